@@ -1,0 +1,11 @@
+namespace WebSocketSharp.Net
+{
+    /// <summary>
+    /// Request line is read first, then the headers.
+    /// </summary>
+    internal enum InputState
+    {
+      RequestLine,
+      Headers
+    }
+}
