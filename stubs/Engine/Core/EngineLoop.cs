@@ -84,6 +84,9 @@ namespace UnityEngine
             PlayerPrefs.ResetCache();
             Application.ResetState();
             Screen.ResetState();
+            Input.Reset();
+            Resources.ResetCache();
+            AssetBundle.ResetAll();
             QuitRequested = false;
         }
 
@@ -126,7 +129,7 @@ namespace UnityEngine
                 if (!includeInactive && !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) { yield return go; continue; }
                 foreach (var c in go.m_Components.ToArray())
-                    if (!c.m_Destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour bh) || bh.enabled || !(c is MonoBehaviour))) yield return c;
+                    if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
             }
         }
         internal static string ActiveSceneName => SceneManagement.SceneManager.GetActiveScene().name;
@@ -223,6 +226,7 @@ namespace UnityEngine
             return null;
         }
 
+        static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
         static MonoBehaviour[] Snapshot() { lock (s_Lock) return s_Behaviours.ToArray(); }
         static bool Runnable(MonoBehaviour b) => !b.m_Destroyed && b.m_OnEnableCalled && b.m_Started;
 
@@ -252,7 +256,8 @@ namespace UnityEngine
         {
             if (go.m_Destroyed || go.m_IsAsset || !go.activeInHierarchy) return;
             foreach (var c in go.m_Components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_Destroyed && go.activeInHierarchy) AwakeAndEnable(mb);
+                if (c is MonoBehaviour mb) { if (!mb.m_Destroyed && go.activeInHierarchy) AwakeAndEnable(mb); }
+                else if (!c.m_Destroyed && go.activeInHierarchy) Guard(c.OnEngineEnable);
             foreach (var ch in go.transform.m_Children.ToArray())
                 if (ch.gameObject.m_ActiveSelf) Activate(ch.gameObject);
         }
@@ -265,6 +270,7 @@ namespace UnityEngine
                     StopCoroutines(mb, _ => true);
                     DisableBehaviour(mb);
                 }
+                else Guard(c.OnEngineDisable);
             foreach (var ch in go.transform.m_Children.ToArray()) Deactivate(ch.gameObject);
         }
         static void StartPass()

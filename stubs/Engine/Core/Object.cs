@@ -154,7 +154,11 @@ namespace UnityEngine
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineLoop.FillSerializedFields(c);
-            if (!m_IsAsset && c is MonoBehaviour mb && activeInHierarchy && !m_Destroyed) EngineLoop.AwakeAndEnable(mb);
+            if (!m_IsAsset && activeInHierarchy && !m_Destroyed)
+            {
+                if (c is MonoBehaviour mb) EngineLoop.AwakeAndEnable(mb);
+                else c.OnEngineEnable();
+            }
             return c;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
@@ -287,6 +291,9 @@ namespace UnityEngine
 
         // called on the copy made by Instantiate, after its fields were copied and remapped
         internal virtual void OnCloned(Component original) { }
+        // called for engine components (not scripts) when their object becomes active / inactive in the scene
+        internal virtual void OnEngineEnable() { }
+        internal virtual void OnEngineDisable() { }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
