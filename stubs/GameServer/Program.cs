@@ -1,0 +1,52 @@
+// Start program of the stand-in servers.
+//   GameServer --make-cert <pemfile> [<pfxfile>]      make the TLS certificate (the PFX defaults to the PEM's name with .pfx)
+//   GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port 9410] [--patch-port 9400]
+//              run until Ctrl+C or SIGTERM; the certificate is made first when its files are missing.
+namespace GameServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length >= 2 && args[0] == "--make-cert")
+            {
+                ServerCert.Make(args[1], args.Length > 2 ? args[2] : null);
+                Console.WriteLine("certificate written to " + Path.GetFullPath(args[1]));
+                return 0;
+            }
+
+            string cert = null, patchDir = null, repliesFile = null;
+            int gamePort = StandInServer.DefaultGamePort, patchPort = StandInServer.DefaultPatchPort;
+            for (int n = 0; n + 1 < args.Length; n += 2)
+            {
+                switch (args[n])
+                {
+                    case "--cert": cert = args[n + 1]; break;
+                    case "--patch-dir": patchDir = args[n + 1]; break;
+                    case "--replies": repliesFile = args[n + 1]; break;
+                    case "--game-port": gamePort = int.Parse(args[n + 1]); break;
+                    case "--patch-port": patchPort = int.Parse(args[n + 1]); break;
+                    default: return Usage();
+                }
+            }
+            if (cert == null || args.Length % 2 != 0) return Usage();
+
+            using StandInServer server = new StandInServer(ServerCert.LoadOrMake(cert), patchDir, gamePort, patchPort);
+            server.Log = line => Console.WriteLine("[server] " + line);
+            if (repliesFile != null) server.LoadReplies(repliesFile);
+            server.Start();
+
+            using ManualResetEventSlim stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            stop.Wait();
+            return 0;
+        }
+
+        private static int Usage()
+        {
+            Console.Error.WriteLine("usage: GameServer --make-cert <pemfile> [<pfxfile>]");
+            Console.Error.WriteLine("       GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port N] [--patch-port N]");
+            return 2;
+        }
+    }
+}
