@@ -7,7 +7,6 @@ using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
-using System.Text.Json.Nodes;
 using WebSocketSharp.Server;
 using WsHttpServer = WebSocketSharp.Server.HttpServer;
 
@@ -94,14 +93,15 @@ namespace GameServer
         // Replies of a list answer the requests in turn; the last one answers every later request (until another is queued).
         public void LoadReplies(string path)
         {
-            JsonObject root = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-            foreach (KeyValuePair<string, JsonNode> entry in root)
+            using JsonDocument root = JsonDocument.Parse(File.ReadAllText(path));
+            foreach (JsonProperty entry in root.RootElement.EnumerateObject())
             {
-                JsonArray list = entry.Value.AsArray();
-                for (int n = 0; n < list.Count; ++n)
+                int count = entry.Value.GetArrayLength(), n = 0;
+                foreach (JsonElement reply in entry.Value.EnumerateArray())
                 {
-                    JsonNode reply = list[n];
-                    AddReply(entry.Key, (string)reply["PNAME"], reply["PDATA"]?.ToJsonString() ?? "{}", n == list.Count - 1);
+                    JsonElement name, pdata;
+                    AddReply(entry.Name, reply.TryGetProperty("PNAME", out name) ? name.GetString() : null,
+                        reply.TryGetProperty("PDATA", out pdata) ? pdata.GetRawText() : "{}", ++n == count);
                 }
             }
         }
@@ -147,11 +147,12 @@ namespace GameServer
         // Records an envelope {PID,PNAME,PDATA} and gives the reply envelope, or null when none is queued.
         private string Handle(string eventName, string envelope, string authKey, out string pname)
         {
-            JsonNode json = JsonNode.Parse(envelope);
-            long pid = (long)json["PID"].GetValue<double>();
-            pname = (string)json["PNAME"];
-            JsonNode pdata = json["PDATA"];
-            lock (received) received.Add(new ReceivedPacket(eventName, pid, pname, pdata?.ToJsonString() ?? "null", authKey));
+            using JsonDocument json = JsonDocument.Parse(envelope);
+            long pid = (long)json.RootElement.GetProperty("PID").GetDouble();
+            pname = json.RootElement.GetProperty("PNAME").GetString();
+            JsonElement pdata;
+            string pdataText = json.RootElement.TryGetProperty("PDATA", out pdata) ? pdata.GetRawText() : "null";
+            lock (received) received.Add(new ReceivedPacket(eventName, pid, pname, pdataText, authKey));
 
             QueuedReply reply = TakeReply(pname);
             Write(eventName + " " + pname + (reply != null ? " -> " + reply.PName : " (no reply queued)"));
@@ -261,10 +262,10 @@ namespace GameServer
                 }
                 if (!text.StartsWith("42")) return;
 
-                JsonArray args = JsonNode.Parse(text.Substring(2)).AsArray();
-                string eventName = (string)args[0];
+                using JsonDocument args = JsonDocument.Parse(text.Substring(2));
+                string eventName = args.RootElement[0].GetString();
                 if (eventName != "CPacket" && eventName != "CMessage") return;
-                string answer = server.Handle(eventName, args[1].ToJsonString(), authKey, out _);
+                string answer = server.Handle(eventName, args.RootElement[1].GetRawText(), authKey, out _);
                 if (answer != null) Send("42[" + JsonSerializer.Serialize(eventName == "CPacket" ? "SPacket" : "SMessage") + "," + answer + "]");
             }
         }
