@@ -86,6 +86,11 @@ namespace SPPacket
 
 #region HTTP_GET_SERVERINFO
     // BOTH.GET_SERVERINFO
+    public class HTTP_GET_SERVERINFO_REQ
+    {
+        public string ip = string.Empty;             // 접속할 서버의 도메인(주소:포트)
+    }
+
     public class HTTP_GET_SERVERINFO_ACK
     {
         // gameserver connect information
