@@ -1,6 +1,6 @@
 // Start program of the stand-in servers.
 //   GameServer --make-cert <pemfile> [<pfxfile>]      make the TLS certificate (the PFX defaults to the PEM's name with .pfx)
-//   GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port 9410] [--patch-port 9400]
+//   GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port 9410] [--patch-port 9411]
 //              run until Ctrl+C or SIGTERM; the certificate is made first when its files are missing.
 namespace GameServer
 {

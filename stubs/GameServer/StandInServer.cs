@@ -18,7 +18,7 @@ namespace GameServer
     public sealed class StandInServer : IDisposable
     {
         public const int DefaultGamePort = 9410;
-        public const int DefaultPatchPort = 9400;
+        public const int DefaultPatchPort = 9411;
 
         public int GamePort { get; }
         public int PatchPort { get; }
