@@ -2,6 +2,8 @@
 //   GameServer --make-cert <pemfile> [<pfxfile>]      make the TLS certificate (the PFX defaults to the PEM's name with .pfx)
 //   GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port 9410] [--patch-port 9411]
 //              run until Ctrl+C or SIGTERM; the certificate is made first when its files are missing.
+using System.Runtime.InteropServices;
+
 namespace GameServer
 {
     public static class Program
@@ -37,7 +39,8 @@ namespace GameServer
             server.Start();
 
             using ManualResetEventSlim stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            using PosixSignalRegistration onInt = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); });
+            using PosixSignalRegistration onTerm = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); });
             stop.Wait();
             return 0;
         }
