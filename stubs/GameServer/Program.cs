@@ -2,6 +2,8 @@
 //   GameServer --make-cert <pemfile> [<pfxfile>]      make the TLS certificate (the PFX defaults to the PEM's name with .pfx)
 //   GameServer --cert <pemfile> [--patch-dir <dir>] [--replies <file>] [--game-port 9410] [--patch-port 9411]
 //              run until Ctrl+C or SIGTERM; the certificate is made first when its files are missing.
+// Replies file: {"HTTP_CHECKCONN_REQ": [{"PNAME": "HTTP_CHECKCONN_ACK", "PDATA": {"result": 0, ...}}], ...}; PNAME may be
+// left out (REQ name with _ACK); a list answers the requests in turn and its last reply answers every later one.
 using System.Runtime.InteropServices;
 
 namespace GameServer
