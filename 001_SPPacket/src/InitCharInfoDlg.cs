@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PrivaRa;
 using GAME;
-using SPPacket.PID;
+using PacketID = SPPacket.PID;
 using SPPacket;
 
 /// <summary>

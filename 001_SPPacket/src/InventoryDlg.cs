@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GAME;
-using SPPacket.PID;
+using static SPPacket.PID;
 using SPPacket;
 using PrivaRa;
 

@@ -4,7 +4,7 @@ using PrivaRa;
 using ObvaTec;
 using GAME;
 using SPPacket;
-using SPPacket.PID;
+using static SPPacket.PID;
 
 /*
 -----------------------------------------------------------------------------

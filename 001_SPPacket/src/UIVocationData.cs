@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SPPacket;
-using SPPacket.PID;
+using static SPPacket.PID;
 using PrivaRa;
 using ObvaTec;
 using GAME;
