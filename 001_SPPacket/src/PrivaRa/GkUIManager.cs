@@ -134,6 +134,7 @@ namespace PrivaRa
 		Queue<KeyValuePair<int, int>> kItemGetBuffer;
 
 		GameObject goUIRoot;
+		CanvasScaler pkUIScaler;
 		Camera pkUICamera;
 		UISpriteCollector pkSpriteCollector;
 		SpriteCollection pkIconSheet;
@@ -147,6 +148,7 @@ namespace PrivaRa
 			kItemGetBuffer = new Queue<KeyValuePair<int, int>>();
 
 			goUIRoot = null;
+			pkUIScaler = null;
 			pkUICamera = null;
 			pkSpriteCollector = null;
 			pkIconSheet = null;
@@ -173,8 +175,8 @@ namespace PrivaRa
 		#region UI root
 
 		/// <summary>
-		/// The root every global dialog hangs under: a canvas drawn by the UI camera, kept across
-		/// scene loads. Made again if it was destroyed.
+		/// The root every global dialog hangs under: a canvas drawn by the UI camera and scaled
+		/// from the 1280x720 layout, kept across scene loads. Made again if it was destroyed.
 		/// </summary>
 		GameObject GetUIRoot()
 		{
@@ -182,6 +184,9 @@ namespace PrivaRa
 			{
 				goUIRoot = new GameObject(kUIRootName);
 				Canvas pkCanvas = goUIRoot.AddComponent<Canvas>();
+				pkUIScaler = goUIRoot.AddComponent<CanvasScaler>();
+				pkUIScaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+				pkUIScaler.referenceResolution = new Vector2(kUIWidth, kUIHeight);
 
 				GameObject goCamera = new GameObject(kUICameraName);
 				goCamera.transform.SetParent(goUIRoot.transform, false);
@@ -222,27 +227,29 @@ namespace PrivaRa
 		}
 
 		/// <summary>
-		/// The canvas width in UI units: 1280, or wider on screens wider than 16:9.
+		/// The canvas width in UI units: 1280 while the canvas keeps the layout's width, or the
+		/// screen's width at 720 high once it keeps the height (wide screens, SetWideScreen).
 		/// </summary>
 		public float GetUIScreenWidth()
 		{
-			float fScreenRate = GetScreenRate();
-			if (fScreenRate > kUIWidth / kUIHeight)
-				return kUIHeight * fScreenRate;
+			if (IsUIMatchHeight())
+				return kUIHeight * GetScreenRate();
 
 			return kUIWidth;
 		}
 
-		/// <summary>
-		/// The canvas height in UI units: 720, or taller on screens narrower than 16:9.
-		/// </summary>
 		public float GetUIScreenHeight()
 		{
-			float fScreenRate = GetScreenRate();
-			if (fScreenRate < kUIWidth / kUIHeight)
-				return kUIWidth / fScreenRate;
+			if (IsUIMatchHeight())
+				return kUIHeight;
 
-			return kUIHeight;
+			return kUIWidth / GetScreenRate();
+		}
+
+		bool IsUIMatchHeight()
+		{
+			GetUIRoot();
+			return pkUIScaler != null && pkUIScaler.matchWidthOrHeight >= 0.5f;
 		}
 
 		float GetScreenRate()
