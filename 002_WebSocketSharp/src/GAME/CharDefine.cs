@@ -131,7 +131,7 @@ namespace GAME
         {
             // Relies on the race enum being contiguous from RACE_HUMAN up to MAX_RACE_NUM, since
             // the loop steps by one.
-            for (eCharRaceType i = eCharRaceType.RACE_HUMAN; i < eCharRaceType.MAX_RACE_NUM; ++i)
+            for (eCharRaceType i = eCharRaceType.RACE_HUMAN; i < eCharRaceType.MAX_CHARRACE_NUM; ++i)
             {
                 string tempace = i.ToString().Replace("RACE_", string.Empty);
                 if (charrace.ToUpper().Equals(tempace))
@@ -147,7 +147,7 @@ namespace GAME
         /// </summary>
         public static eCharBaseVocation ConvertBaseVocation(string vocation)
         {
-            for (eCharBaseVocation i = eCharBaseVocation.VOC_Swordman; i < eCharBaseVocation.MAX_Vocation_Num; ++i)
+            for (eCharBaseVocation i = eCharBaseVocation.VOC_Swordman; i < eCharBaseVocation.MAX_BASEVOC_NUM; ++i)
             {
                 string tempvoc = i.ToString().Replace("VOC_", string.Empty);
                 if (vocation.Equals(tempvoc))
@@ -184,7 +184,7 @@ namespace GAME
         {
             if (effect.Length < 3) return eEffectType.EFFECT_NONE;
 
-            for (eEffectType i = eEffectType.EFFECT_SLASH; i <= eEffectType.EFFECT_ENEMYCHAR; ++i)
+            for (eEffectType i = eEffectType.EFFECT_SLASH; i <= eEffectType.EFFECT_STAGEHIT; ++i)
             {
                 string temps = i.ToString().Replace("EFFECT_", string.Empty);
                 if (effect.Equals(temps))

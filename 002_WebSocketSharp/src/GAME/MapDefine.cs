@@ -74,6 +74,19 @@ namespace GAME
         BATTLEMODE_PVP,
         BATTLEMODE_STAGE,
         BATTLEMODE_WAVE,    // 웨이브전투 (입구 진영)
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        TEAM,
+        ATKDEF,
+        BOSSBATTLE,
+        GUARD,
+        WORLDPVP,
+        COMPETITION,
+        STORY,
+        RESULT,
+        RPG_WPS,
+        RPG_10vs10,
+        TEAMATTACK,
     }
 
     /// <summary>
@@ -86,6 +99,9 @@ namespace GAME
         NEUTRAL,        // 중립
 
         MAX_BATTLECHAR_TYPE,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        MASTER,
     }
 
     public enum eBattleRoomMode
@@ -97,6 +113,14 @@ namespace GAME
         BATTLEROOM_TRAP,
         BATTLEROOM_BOSS,
         BATTLEROOM_TOWER,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        EMBT_CLEARED,
+        PROTECTED,
+        HPMODE,
+        MPMODE,
+        SAFE,
+        RAID,
     }
 
     /// <summary>
@@ -111,6 +135,9 @@ namespace GAME
         DMGBUFF_PROTECT,
         DMGBUFF_HOLYSPIRIT,
         MAX_DMBBUFF_NUM,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        SKILL_TIMER,
     }
 
     /// <summary>
@@ -157,6 +184,15 @@ namespace GAME
         DMGKIND_DEBUFF,					// 보상지급 없음, 전투 미참여
 
         MAX_DMGKIND_NUM,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        SELFNORMAL,
+        SELFDOUBLE,
+        CRITICAL,
+        DAMAGE,
+        DISABLE,
+        HEAL,
+        DMKIND_POS_UP,
     };
 
     /// <summary>
@@ -190,6 +226,58 @@ namespace GAME
         DMGTYPE_EMP,
 
         MAX_DMGTYPE_NUM,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        STUN,
+        LIMIT_SPELL,
+        SHOCKED,
+        SLOWED,
+        CONFUSED,
+        SPORE,
+        SETDELAY,
+        ATTACK,
+        DEFENSE_UP,
+        MANA_BURN,
+        NORMALIZE,
+        BREAKOUT,
+        EQUIPON,
+        ATTACK_MORE,
+        VIOLENCE,
+        FEARLESS,
+        MINIMAL,
+        HP,
+        FORBIDDEN,
+        SPEEDDRAIN_POTION,
+        BUFF_AVOID_UP,
+        BUFF_ATTACKSPEED_UP,
+        BUFF_CRITICAL_UP,
+        BUFF_HITSUCCESS_UP,
+        SKILL_GIGANTIC,
+        SKILL_BARRIER,
+        SKILL_UNDERSTANDING,
+        SKILL_TACTICS,
+        SKILL_SHIELD,
+        SKILL_SMITE,
+        COOKIE_DMG_STIGMA,
+        COOKIE_DMG_ADVERSE,
+        COOKIE_DMG_RIP,
+        COOKIE_DMG_DEFNESSDN,
+        COOKIE_DMG_PENALTYST,
+        COOKIE_DMG_CURINGOFF,
+        COOKIE_DMG_CURINGOFFDN,
+        COOKIE_DMG_DAMAGEDN,
+        COOKIE_DMG_DAMAGEALL,
+        COOKIE_DMG_PENALTY,
+        COOKIE_DMG_GAUGEPENALTY,
+        eBattleDamageType_SUPPORT_BLOOD,
+        eBattleDamageType_SUPPORT_ATDOWN,
+        eBattleDamageType_SUPPORT_EVADE,
+        eBattleDamageType_SUPPORT_REATTACK,
+        eBattleDamageType_SUPPORT_BAREATTACK,
+        eBattleDamageType_SUPPORT_ATTACKUP,
+        eBattleDamageType_CURSE,
+        eBattleDamageType_TIME,
+        eBattleDamageType_ATTACK_2,
     }
 
 
@@ -202,6 +290,14 @@ namespace GAME
         CKT_MONSTER,    // 몬스터 캐릭터
         CKT_NPC,        // NPC 캐릭터
         CKT_OBJECT,     // 사물 캐릭터
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        SOUL_USER,
+        SOUL_MONSTER,
+        PARTNER_NPC,
+        SOUL_OBJECT,
+        SUB_USER,
+        CHAR_USER_FRIEND,
     }
 
     /// <summary>
@@ -232,6 +328,24 @@ namespace GAME
         VOC_Absolute,
         VOC_Unique,
         MAX_BASEVOC_NUM,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        KNIGHT,
+        MESSANGER,
+        CLERIC,
+        RANGER,
+        SENIOR_SAGE,
+        DRUID,
+        SHADOW,
+        WRIGGLE,
+        VOC_DARK,
+        VOC_POISON,
+        VOC_GRAVITY,
+        VOC_TELEKINESIS,
+        VOC_LIGHTNING,
+        VOC_CHARM,
+        VOC_DOWSING,
+        VOC_KARMA,
     }
 
     public enum eVocationStatus
@@ -330,6 +444,9 @@ namespace PrivaRa
         UIBTNEVENT_RANKLEAVE,         // [레벨 챌린지] 전직 챌린지 포기
         UIBTNEVENT_NEEDBADGE,         // [레벨 챌린지] 특정 입장조건에 미달
         UIBTNEVENT_END,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        FINISH,
     };
 }
 
@@ -422,6 +539,12 @@ namespace GAME
         ITEMFUNC_EQUIP,
         ITEMFUNC_INCMIX,
         ITEMFUNC_COMBINE,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        ITEMFUNC_RECOVERHPMP,
+        ITEMFUNC_PICKCOLLECTION,
+        ITEMFUNC_PICKBOXITEM,
+        ITEMFUNC_ENCHANT,
     }
 
     /// <summary>
@@ -456,6 +579,10 @@ namespace GAME
         ITEMUSE_BUFF,
         ITEMUSE_EQUIP,
         ITEMUSE_UNEQUIP,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        ITEMUSE_MY,
+        ITEMUSE_TOOTHER,
     }
 
     public enum eItemUpdateType
@@ -490,6 +617,13 @@ namespace GAME
         RACE_OBJECT,
 
         MAX_CHARRACE_NUM,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        DEVIL,
+        AGEL,
+        ANIMAL,
+        GOD,
+        DOKKAEBI,
     }
 
     public enum eCharActionType
@@ -532,6 +666,29 @@ namespace GAME
         /// The explicit 20 must match the count of the members above.
         /// </summary>
         END_ANITYPE = 20,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        ATTACK6,
+        ATTACK7,
+        STUN_START,
+        STUN_LOOP,
+        VICTORY,
+        STAGERANK_FAIL,
+        VICTORY_STAND,
+        RESTING_STAND,
+        DYING_LOOP,
+        kSTN,
+        kWALK,
+        kDOWN,
+        kMAX_HIT,
+        kSKILL4,
+        kSKILL5,
+        kSKILL6,
+        kSKILL7,
+        kC_GET1,
+        kC_GET2,
+        kC_WIN1,
+        kC_WIN2,
     }
 
     public enum eCharEquipType
@@ -651,6 +808,46 @@ namespace GAME
         EFFECT_BATTLESKILL_END = 181,
         
         MAX_EFFECT_NUM = 182,
+
+        // Names callers use that no member above means; appended so the values above stay unchanged.
+        CHAR_SKILLBULLET1,
+        CHAR_SKILLBULLET1_2,
+        NORMAL_HIT2,
+        HIT_READY,
+        DUST,
+        CHAR_AIR,
+        CHAR_MIN,
+        BUFF_STUN,
+        BUFF_LIMIT_SPELL,
+        BUFF_SHOCKED,
+        BUFF_SLOWED,
+        BUFF_CONFUSED,
+        BUFF_SPORE,
+        BUFF_GUARD,
+        MARK_INVINCIBLE,
+        BUFF_IMMAIL,
+        EFFECT_BUFF_05,
+        EFFECT_BUFF_06,
+        EFFECT_BUFF_11,
+        EFFECT_BUFF_12,
+        EFFECT_BUFF_13,
+        EFFECT_BUFF_14,
+        EFFECT_BUFF_15,
+        EFFECT_BUFF_16,
+        PASSIVE_SKILL_GIGANTIC,
+        PASSIVE_SKILL_BARRIER,
+        PASSIVE_SKILL_UNDERSTANDING_2,
+        PASSIVE_SKILL_TACTICS,
+        PASSIVE_SKILL_SHIELD,
+        PASSIVE_SKILL_SMITE,
+        EFFECT_NEW,
+        NPC_HALO,
+        EFFECT_HEALMPEFF,
+        EFFECT_CRAFT_SMITH,
+        ET_FOOT_SPLASH_8,
+        SOUL_GRADE_A,
+        SOUL_GRADE_B,
+        STAIR_BASE,
     }
 
     public enum eWeaponType

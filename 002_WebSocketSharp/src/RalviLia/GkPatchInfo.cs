@@ -109,7 +109,7 @@ namespace RalviLia
 
                 string path					= TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath();
                 eERRORFILE result			= fl.SaveFileInfoByText( path, "AppPatchInfo.txt" );
-                if( eERRORFILE.ERROR_SUCCESS != result )
+                if( eERRORFILE.SUCCESS != result )
                 {
                     Debug.LogWarning( "AppPatchInfo.txt SaveFileInfoByText Error = " + result.ToString() );
                 }

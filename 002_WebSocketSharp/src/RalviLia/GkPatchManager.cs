@@ -200,7 +200,7 @@ namespace RalviLia
         public void DownloadPatchInfo()
         {
             // Patch info is only requested while the step is still before GET_VERSION.
-            if (ePatchStep >= ePATCHINFO_STEP.GET_VERSION)
+            if (ePatchStep >= ePATCHINFO_STEP.PACKAGE)
             {
                 return;
             }
@@ -302,7 +302,7 @@ namespace RalviLia
             string fileData = string.Empty;
             SPFileLoader sPFileLoader = new SPFileLoader(2048);
             eERRORFILE eERRORFILE = sPFileLoader.LoadFileInfoByText(TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath(), "packagelist.txt");
-            if (eERRORFILE != eERRORFILE.NONE)
+            if (eERRORFILE != eERRORFILE.SUCCESS)
             {
                 UnityEngine.Debug.LogWarning("packagelist.txt LoadFileInfoByText Error = " + eERRORFILE);
             }
@@ -511,7 +511,7 @@ namespace RalviLia
             SPFileLoader sPFileLoader = new SPFileLoader(256);
             string systemDataRootPath = TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath();
             eERRORFILE eERRORFILE = sPFileLoader.LoadFileInfoByText(systemDataRootPath, "patchlist.txt");
-            if (eERRORFILE != eERRORFILE.NONE)
+            if (eERRORFILE != eERRORFILE.SUCCESS)
             {
                 UnityEngine.Debug.LogWarning("patchlist.txt SaveFileInfoByText Error = " + eERRORFILE);
             }

@@ -27,7 +27,7 @@ namespace RenbeRia
 		{
 			// One slot per load type, indexed by the enum value, so MAX_eBLT must stay the last
 			// enum member.
-			pkBundleManiFest	= new AssetBundleManifest[(int)eBundleLoadType.MAX_eBLT];
+			pkBundleManiFest	= new AssetBundleManifest[(int)eBundleLoadType.MAX_BUNDLELOAD_NUM];
 			pkLoadedBundleList	= new Dictionary<string, AssetBundle>();
 
 			Init();
@@ -38,7 +38,7 @@ namespace RenbeRia
 		/// </summary>
 		public void Init()
 		{
-			for(int i=0; i<(int)eBundleLoadType.MAX_eBLT; i++)
+			for(int i=0; i<(int)eBundleLoadType.MAX_BUNDLELOAD_NUM; i++)
 			{
 				pkBundleManiFest[i] = null;
 			}
