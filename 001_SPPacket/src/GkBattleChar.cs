@@ -45,7 +45,7 @@ public class GkBattleChar
     private bool m_bActionControl = false;
 
     private int[] m_nDirAreaNum;
-    private GAME.eMapAreaDirType m_eAttackAreaDir = GAME.eMapAreaDirType.Left;
+    private GAME.eMapAreaDirType m_eAttackAreaDir = GAME.eMapAreaDirType.AREADIR_WEST;
     private GAME.eMapAreaDirType[] m_eCanDirType;
     private int m_nPrevAreaNum = 0;
 
@@ -96,9 +96,9 @@ public class GkBattleChar
     private Vector3 m_kDamagePos = Vector3.zero;
     private Vector2 m_kChar2DPos = Vector2.zero;
     
-    private GAME.eEffectType m_eWeaponBullet = GAME.eEffectType.UNKNOWN;
-    private GAME.eEffectType m_eWeaponHitEffect = GAME.eEffectType.UNKNOWN;
-    private GAME.eEffectType m_eHitEffect = GAME.eEffectType.UNKNOWN;
+    private GAME.eEffectType m_eWeaponBullet = GAME.eEffectType.EFFECT_NONE;
+    private GAME.eEffectType m_eWeaponHitEffect = GAME.eEffectType.EFFECT_NONE;
+    private GAME.eEffectType m_eHitEffect = GAME.eEffectType.EFFECT_NONE;
 
     private int m_nEnableHitDelay = 0;
     private bool m_bDamageAction = false;
@@ -154,7 +154,7 @@ public class GkBattleChar
     public virtual void Init()
     {
         m_nBattleID = 0;
-        m_eBattleCharType = GAME.eBattleCharType.BCT_ALLY;
+        m_eBattleCharType = GAME.eBattleCharType.ALLY;
         m_pkCharBase = null;
         m_bLoadCompleted = false;
         m_nRevivalSkipFrame = 0;
@@ -170,7 +170,7 @@ public class GkBattleChar
         m_fForceActionTimer = 0.0f;
         m_fCharActionTimer = 0.0f;
         m_bActionControl = false;
-        m_eAttackAreaDir = GAME.eMapAreaDirType.Left;
+        m_eAttackAreaDir = GAME.eMapAreaDirType.AREADIR_WEST;
         for (int i = 0; i < 4; i++)
             m_nDirAreaNum[i] = 0;
         for (int i = 0; i < 3; i++)
@@ -211,9 +211,9 @@ public class GkBattleChar
         m_nEnableHitDelay = 0;
         m_bDamageAction = false;
 
-        m_eWeaponBullet = GAME.eEffectType.UNKNOWN;
-        m_eWeaponHitEffect = GAME.eEffectType.UNKNOWN;
-        m_eHitEffect = GAME.eEffectType.UNKNOWN;
+        m_eWeaponBullet = GAME.eEffectType.EFFECT_NONE;
+        m_eWeaponHitEffect = GAME.eEffectType.EFFECT_NONE;
+        m_eHitEffect = GAME.eEffectType.EFFECT_NONE;
         m_pkHolySpiritChar = null;
 
         m_kSkillList.Clear();
@@ -261,7 +261,7 @@ public class GkBattleChar
         m_nEnableHitDelay = 0;
         m_bDamageAction = false;
 
-        m_eHitEffect = GAME.eEffectType.UNKNOWN;
+        m_eHitEffect = GAME.eEffectType.EFFECT_NONE;
         m_pkHolySpiritChar = null;
 
         m_bCrazyMode = false;
@@ -394,10 +394,10 @@ public class GkBattleChar
             int dirindex = 0;
             if (GkBattleManager.IsUserPVPMode() == true)
             {
-                if (eAlly == GAME.eBattleCharType.BCT_ALLY)
-                    m_eAttackAreaDir = GAME.eMapAreaDirType.Right;
+                if (eAlly == GAME.eBattleCharType.ALLY)
+                    m_eAttackAreaDir = GAME.eMapAreaDirType.AREADIR_EAST;
                 else
-                    m_eAttackAreaDir = GAME.eMapAreaDirType.Left;
+                    m_eAttackAreaDir = GAME.eMapAreaDirType.AREADIR_WEST;
             }
             else
             {
@@ -424,7 +424,7 @@ public class GkBattleChar
              
             // AI and dungeon-victory modes never revive. Versus modes, and user characters below
             // level 10, do revive.
-            if (GkBattleManager.IsAIMode() || GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON_VICTORY)
+            if (GkBattleManager.IsAIMode() || GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_VS)
             {
                 m_bRevivalChar = false;
             }
@@ -479,7 +479,7 @@ public class GkBattleChar
         SetBattleSkill();
         m_bRangeAttack = IsCharATB(256L);
 
-        if (m_pkCharBase.GetCharKindType() == eCharKindType.USER)
+        if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_USER)
         {
             GkCharUser pkUser = m_pkCharBase as GkCharUser;
             if (pkUser != null)
@@ -489,7 +489,7 @@ public class GkBattleChar
                 pkUser.SetBattleID(GetBID());
                 pkUser.SetAllyType(m_eBattleCharType);
 
-                int weaponunique = pkUser.GetEquipInfo().GetEquipItemUnique(eCharEquipType.WEAPON);
+                int weaponunique = pkUser.GetEquipInfo().GetEquipItemUnique(eCharEquipType.EQUIP_WEAPON);
                 if (weaponunique > 0)
                 {
                     GkItemInfo recentitem = TSingleton<GkItemManager>.Instance.GetItemInfo(weaponunique);
@@ -501,15 +501,15 @@ public class GkBattleChar
                 }
                 else
                 {
-                    if (pkUser.GetRaceType() == GAME.eCharRaceType.ARCHER)
+                    if (pkUser.GetRaceType() == GAME.eCharRaceType.RACE_ELF)
                         m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1;
-                    else if (pkUser.GetRaceType() == GAME.eCharRaceType.ARCHER)
+                    else if (pkUser.GetRaceType() == GAME.eCharRaceType.RACE_ELF)
                         m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1_2;
-                    m_eWeaponHitEffect = GAME.eEffectType.NORMAL_HIT1;
+                    m_eWeaponHitEffect = GAME.eEffectType.EFFECT_HIT;
                 }
             }
         }
-        if (m_pkCharBase.GetCharKindType() == eCharKindType.MONSTER)
+        if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_MONSTER)
         {
             GkCharMonster pkMonster = m_pkCharBase as GkCharMonster;
             if (pkMonster != null)
@@ -518,7 +518,7 @@ public class GkBattleChar
                 pkMonster.SetBattleAreaNum(m_nAreaNum);
                 pkMonster.SetBattleID(GetBID());
                 pkMonster.SetAllyType(m_eBattleCharType);
-                if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON)
+                if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON)
                 {
                     int revivechar = pkMonster.GetReviveChar();
                     // Dungeon monsters with a revive kind always revive when they have the ATB,
@@ -536,7 +536,7 @@ public class GkBattleChar
                 CHAR_MONSTERINFO pkCharInfo = pkMonster.GetMonsterInfo() as CHAR_MONSTERINFO;
                 if (pkCharInfo != null)
                 {
-                    if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON)
+                    if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON)
                     {
                         m_nCallCharKind = pkCharInfo.CALLCHAR;
                         if (IsCharATB(4112L) == true)                        
@@ -555,10 +555,10 @@ public class GkBattleChar
             }
         }
         // Falls back to the default bullet and hit effects when the weapon or table gives none.
-        if (m_eWeaponBullet == GAME.eEffectType.UNKNOWN)
+        if (m_eWeaponBullet == GAME.eEffectType.EFFECT_NONE)
             m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1;
-        if (m_eWeaponHitEffect == GAME.eEffectType.UNKNOWN)
-            m_eWeaponHitEffect = GAME.eEffectType.NORMAL_HIT1;
+        if (m_eWeaponHitEffect == GAME.eEffectType.EFFECT_NONE)
+            m_eWeaponHitEffect = GAME.eEffectType.EFFECT_HIT;
     }
 
     public GkCharBase GetCharBase() { return m_pkCharBase; }
@@ -650,7 +650,7 @@ public class GkBattleChar
             m_bMoveToTarget = false;
             m_bCharMovingStart = false;
             CleanBattleOption();
-            m_pkCharBase.GetCharMove().MoveStop(bSetAni);
+            m_pkCharBase.GetCharMove().MoveStop(bSetAni, false);
         }
     }
 
@@ -747,7 +747,7 @@ public class GkBattleChar
     {
         if (m_pkCharBase != null)
         {
-            if (m_pkCharBase.GetRaceType() == GAME.eCharRaceType.ARCHER)
+            if (m_pkCharBase.GetRaceType() == GAME.eCharRaceType.RACE_ELF)
             {
                 return GetBulletPosition();
             }
@@ -862,7 +862,7 @@ public class GkBattleChar
     public void CalcStat(bool bPotion)
     {
         m_kBattlePower.CalcStat(bPotion);
-        if (m_pkCharBase.GetCharKindType() == eCharKindType.MONSTER)
+        if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_MONSTER)
             m_fStartTargetTime = 1.0f;
     }
 
@@ -1071,13 +1071,13 @@ public class GkBattleChar
     {
         SetOldBattleStarted(m_bBattleStarted);
         m_bBattleStarted = bStart;
-        if (m_pkCharBase.GetCharKindType() == eCharKindType.USER)
+        if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_USER)
         {
             GkCharUser pkUser = m_pkCharBase as GkCharUser;
             if (pkUser != null)
                 pkUser.SetBattleStart(bStart);
         }
-        else if (m_pkCharBase.GetCharKindType() == eCharKindType.MONSTER)
+        else if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_MONSTER)
         {
             GkCharMonster pkMonster = m_pkCharBase as GkCharMonster;
             if (pkMonster != null)
@@ -1180,7 +1180,7 @@ public class GkBattleChar
         SetBattleStarted(true);
         SetCharActionTimer(0.5f, false);
 
-        if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON && IsUserChar() == false && m_nFollowID == 0)
+        if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON && IsUserChar() == false && m_nFollowID == 0)
         {
             float advance = Mathf.Max(0.5f, 3.0f - GkBattleManager.Difficulty);
             m_fAttackDeltaTime = UnityEngine.Random.Range(0.0f, advance);
@@ -1213,7 +1213,7 @@ public class GkBattleChar
         if (GetBID() == 1 && battleroom != null)
         {
             CheckMoveControl(false);
-            if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON)
+            if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON)
             {
                 CheckAreaClear(battleroom);
 
@@ -1307,15 +1307,15 @@ public class GkBattleChar
                         int dropitem = 0;
                         int dropcount = 0;
                         int deductgold = 0;
-                        if (mapdata.GetDropItem(out dropitem, out dropcount, out deductgold, rand) == true)
+                        if (mapdata.GetDropItem(ref dropitem, ref dropcount, ref deductgold, rand) == true)
                         {
-                            TSingleton<GkItemManager>.Instance.GiveItem(dropitem, dropcount, GAME.eItemUpdateType.STATE_BATTLE_AREACLEAR, deductgold);
+                            TSingleton<GkItemManager>.Instance.GiveItem(dropitem, dropcount, GAME.eItemUpdateType.ITEMUPDATE_BATTLEREWARD, deductgold);
                             TSingleton<GkUIManager>.Instance.SetTutorial("TUTO_GetItem");
                         }
                     }
                 }
             } 
-            if (battleroom.GetRoomMode() == GAME.eBattleRoomMode.EMBT_BOSS2)
+            if (battleroom.GetRoomMode() == GAME.eBattleRoomMode.BATTLEROOM_BOSS)
             {
                 TSingleton<GkBattleManager>.Instance.SetBossClear();
                 TSingleton<GameClient>.Instance.SetGameSlowMotion();
@@ -1339,7 +1339,7 @@ public class GkBattleChar
             if (TSingleton<GkBattleManager>.Instance.GetBattleEnemyCount() > 0)
                 return;
             
-            if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_FIGHT)
+            if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_FIGHT)
             {
                 int fightrand = UnityEngine.Random.Range(0, 100);
                 // A fight win is always reported with an odd number. DeleteChar reports a loss
@@ -1361,7 +1361,7 @@ public class GkBattleChar
             if (TSingleton<GkBattleManager>.Instance.GetBattleEnemyCount() > 0)
                 return;
             
-            if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_AI)
+            if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_WAVE)
             {
                 SOCKET_WAVE_CLEAR_REQ kPacket = new SOCKET_WAVE_CLEAR_REQ();
                 kPacket.cuid = TSingleton<GameClient>.Instance.CharUnique;
@@ -1392,10 +1392,10 @@ public class GkBattleChar
             if (m_nMinimapPosIndex < 0)
             {
                 string racestr = m_pkCharBase.GetCharRace();
-                if (m_eBattleCharType == GAME.eBattleCharType.BCT_ENEMY && IsUserChar() == false)
+                if (m_eBattleCharType == GAME.eBattleCharType.ENEMY && IsUserChar() == false)
                 {
                     GkBattleRoom battleroom = TSingleton<GkBattleManager>.Instance.GetBattleRoom(m_nAreaNum);
-                    if (battleroom != null && battleroom.GetRoomMode() == GAME.eBattleRoomMode.EMBT_BOSS2)
+                    if (battleroom != null && battleroom.GetRoomMode() == GAME.eBattleRoomMode.BATTLEROOM_BOSS)
                         racestr = "BOSS";
                 }
 
@@ -1409,7 +1409,7 @@ public class GkBattleChar
             GkMapAreaInfo mapareainfo = TSingleton<GkMapManager>.Instance.GetMapAreaInfo(toarea);
             if (mapareainfo != null)
             {
-                if (m_eBattleCharType == GAME.eBattleCharType.BCT_ALLY)
+                if (m_eBattleCharType == GAME.eBattleCharType.ALLY)
                     kDlg.SetCharAreaPos(m_nMinimapPosIndex, mapareainfo.GetAreaPosX(), mapareainfo.GetAreaPosY(), bPosUpdate);
                 else
                     kDlg.SetEnemyAreaPos(m_nMinimapPosIndex, mapareainfo.GetAreaPosX(), mapareainfo.GetAreaPosY(), bPosUpdate);
@@ -1480,7 +1480,7 @@ public class GkBattleChar
         {
             GkCharUser pkUser = m_pkCharBase as GkCharUser;
             if (pkUser != null)
-                pkUser.GetCharMove().MoveStop(true);
+                pkUser.GetCharMove().MoveStop(true, false);
             if (GetBID() == 1)
                 TSingleton<GkMapManager>.Instance.SetMapCameraDistRate(false);
         }
@@ -1521,7 +1521,7 @@ public class GkBattleChar
         if (m_bLoadCompleted == true)
         {
             TSingleton<GkBattleManager>.Instance.AddLoadCompleteCount(1);
-            if (GetBID() == 1 || GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_PVP)
+            if (GetBID() == 1 || GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP)
             {
                 m_pkCharBase.SetHPBarControl(false);
             }
@@ -1714,7 +1714,7 @@ public class GkBattleChar
                         return;
                     string noticemessage = string.Format(TSingleton<GkTextManager>.Instance.GetTextFromUI("needbadge"), TSingleton<GkTextManager>.Instance.GetTextFromItem(keyiteminfo.GetItemName()), mapinfo.NEEDKEYNUM);
                     string movemapindex = mapinfo.MAPINDEX.ToString();
-                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(noticemessage, movemapindex, eUIButtonEvent.MAINUI_MESSAGEBOX17);
+                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(noticemessage, movemapindex, eUIButtonEvent.UIBTNEVENT_NEEDBADGE);
                     PlayerPrefs.SetInt("SaveAutoSkillUse", 0);
                     if (pkAutoSkillDlg != null)
                         pkAutoSkillDlg.SetUseAuto();
@@ -1725,16 +1725,16 @@ public class GkBattleChar
                     switch (mapindex)
                     {
                         case 1:
-                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.GAMESCENE_TOWN);
+                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_TREE_OF_LIFE);
                             break;
                         case 2:
                         case 3:
                         case 4:
                         case 5:
-                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.GAMESCENE_3DDUNGEON);
+                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
                             break;
                         default:
-                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.GAMESCENE_3DDUNGEON2);
+                            TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_DUNGEON);
                             break;
                     }
                     TSingleton<GkSoundManager>.Instance.MakeSound(SPSound.eAudioType.SFX, "SFX_WARP");
@@ -1882,16 +1882,16 @@ public class GkBattleChar
         Vector2 dir = Vector2.zero;
         switch (movedir)
         {
-            case GAME.eMapAreaDirType.Right:
+            case GAME.eMapAreaDirType.AREADIR_EAST:
                 dir = Vector2.right;
                 break;
-            case GAME.eMapAreaDirType.Left:
+            case GAME.eMapAreaDirType.AREADIR_WEST:
                 dir = Vector2.left;
                 break;
-            case GAME.eMapAreaDirType.Up:
+            case GAME.eMapAreaDirType.AREADIR_NORTH:
                 dir = Vector2.up;
                 break;
-            case GAME.eMapAreaDirType.Down:
+            case GAME.eMapAreaDirType.AREADIR_SOUTH:
                 dir = Vector2.down;
                 break;
         }
@@ -1934,11 +1934,11 @@ public class GkBattleChar
         }
         TSingleton<GkMapManager>.Instance.MoveAreaTargetPos(m_nAreaNum, toareanum, targetpos, m_pkCharBase, bWarp);
 
-        if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_PVP)
+        if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP)
         {
             SendAICharPos(targetpos, 0, toareanum);
         }
-        else if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_AI)
+        else if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_WAVE)
         {
             SendAICharArea(toareanum);
         }
@@ -1953,7 +1953,7 @@ public class GkBattleChar
             m_bCharMovingStart = false;
             CleanBattleOption();
             if (m_pkCharBase != null)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
         }
         // Stops BossCharAction from choosing another move while this one is in progress.
         SetActionControl(true);
@@ -1980,7 +1980,7 @@ public class GkBattleChar
             m_fCharMovingTime = 0.0f;
         }
         if (m_pkCharBase != null)
-            m_pkCharBase.GetCharMove().MoveStop(false);
+            m_pkCharBase.GetCharMove().MoveStop(false, false);
         // Knockback glides toward m_kDamagePos at 12×deltaTime per frame, and snaps in place once
         // within 1 unit.
         Vector3 damagepos = Vector3.Lerp(GetCharPos(), m_kDamagePos, Time.deltaTime * 12.0f);
@@ -2026,7 +2026,7 @@ public class GkBattleChar
     public void SetUseAutoSkill(bool bUse)
     {
         bUseAutoSkill = bUse;
-        if (GkBattleManager.BattleMode == GAME.eBattleMode.EMBT_DUNGEON)
+        if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON)
         {
             if (bUseAutoSkill == true)
                 SetBattleCharAction("ATTACK");
@@ -2054,7 +2054,7 @@ public class GkBattleChar
         Vector3 dir = m_pkBattleTargetChar.GetCharPos() - GetCharPos();
         dir.Normalize();
         pos += dir * 3.0f;
-        GkEffectBase pkEffect = TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.CHAR_DASH, pos);
+        GkEffectBase pkEffect = TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_DASHMELEE, pos);
         if (pkEffect != null)
         {
             pkEffect.SetLifeTime(1.2f);
@@ -2065,7 +2065,7 @@ public class GkBattleChar
                 pkEffectObject.transform.rotation = Quaternion.Euler(charang);
             }
         }
-        m_pkCharBase.SetAnimation(GAME.eCharAniType.RUN);
+        m_pkCharBase.SetAnimation(GAME.eCharAniType.Run1);
 
         if (TSingleton<GameClient>.Instance.IsOptimize() == false)
             TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.DUST, GetCharPos());
@@ -2229,18 +2229,18 @@ public class GkBattleChar
         if (m_bPreventMoving == true || m_bPreventAttack == true)
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             return true;
         }
 
         if (IsValidBattleTarget() == false)
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             return true;
         }
 
-        if (m_pkCharBase.GetCurrentAniType() == eCharAniType.HIT1 ||
+        if (m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage1 ||
             m_pkCharBase.GetCurrentAniType() == eCharAniType.STUN_START)
         {
             return true;
@@ -2255,7 +2255,7 @@ public class GkBattleChar
         if (target <= charbounds + GetAttackRange())
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             m_pkCharBase.SetLookAt(tpos.x, tpos.y, tpos.z);
             m_bMoveToTarget = false;
             return false;
@@ -2266,7 +2266,7 @@ public class GkBattleChar
             if (m_bUserChar == true && target > 12.0f && target <= 15.0f)
             {
                 if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                    m_pkCharBase.GetCharMove().MoveStop(true);
+                    m_pkCharBase.GetCharMove().MoveStop(true, false);
                 Vector3 dir = tpos - charpos;
                 dir.y = 0;
                 dir.Normalize();
@@ -2303,7 +2303,7 @@ public class GkBattleChar
     public void PVPMoveDash(float x, float y, float z)
     {
         if (m_pkCharBase.GetCharMove().IsMoving() == true)
-            m_pkCharBase.GetCharMove().MoveStop(true);
+            m_pkCharBase.GetCharMove().MoveStop(true, false);
         m_pkCharBase.SetLookAt(x, y, z);
         m_kDashPos.x = x;
         m_kDashPos.y = y;
@@ -2322,7 +2322,7 @@ public class GkBattleChar
             return;
 
         if (m_pkCharBase.GetCharMove().IsMoving() == true)
-            m_pkCharBase.GetCharMove().MoveStop(false);
+            m_pkCharBase.GetCharMove().MoveStop(false, false);
 
         // A critical needs a high roll that also beats the target's evasion minus our critical
         // rate. Users always crit in crazy mode. Example for a user: randval 0.85 with diffper 0.3
@@ -2385,7 +2385,7 @@ public class GkBattleChar
             // A miss still plays an attack, but it marks the target MINIMAL with param 0, so the
             // hit lands as a scratch.
             m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.SELFNORMAL, eBattleDamageType.MINIMAL, 0.0f, 0);
-            m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK1);
+            m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack1);
             m_fAttackHitTime2 = 0.0f;
         }
         else if (doublerate > 0)
@@ -2394,12 +2394,12 @@ public class GkBattleChar
             if (IsUserChar() == true)
             {
                 if (UnityEngine.Random.value > 0.7f)
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK4);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack4);
                 else
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK3);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack3);
             }
             else
-                m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK2);
+                m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack2);
             GkEffectBase keffect = TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.HIT_READY, GetCenterPosition());
             if (keffect != null)
                 keffect.SetLifeTime(1.0f);
@@ -2423,12 +2423,12 @@ public class GkBattleChar
                 if (IsUserChar() == true)
                 {
                     if (UnityEngine.Random.value > 0.8f)
-                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK4);
+                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack4);
                     else
-                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK5);
+                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack5);
                 }
                 else
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK3);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack3);
                 if (GkBattleManager.IsUserPVPMode() == false)
                     specialsound = IsUserChar();
                 PlayBattleVoice("CRITICAL");
@@ -2438,12 +2438,12 @@ public class GkBattleChar
                 if (IsUserChar() == true)
                 {
                     if (UnityEngine.Random.value > 0.5f)
-                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK2);
+                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack2);
                     else
-                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK1);
+                        m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack1);
                 }
                 else
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK1);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack1);
                 if (UnityEngine.Random.value <= 0.5f)
                     PlayBattleVoice("ATTACK1");
                 else
@@ -2614,14 +2614,14 @@ public class GkBattleChar
                     {
                         switch (m_pkCharBase.GetRaceType())
                         {
-                            case eCharRaceType.KNIGHT:
-                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DEBUFF, eBattleDamageType.SHOCKED, 3.0f, 40);
+                            case eCharRaceType.RACE_HUMAN:
+                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DMGKIND_DEBUFF, eBattleDamageType.SHOCKED, 3.0f, 40);
                                 break;
-                            case eCharRaceType.THIEF:
-                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DEBUFF, eBattleDamageType.FAINTED, 3.0f, 30);
+                            case eCharRaceType.RACE_DRAGON:
+                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DMGKIND_DEBUFF, eBattleDamageType.DMGTYPE_FAINT, 3.0f, 30);
                                 break;
-                            case eCharRaceType.LIGHTFOOT:
-                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DEBUFF, eBattleDamageType.SLOWED, 3.0f, 20);
+                            case eCharRaceType.RACE_VIKING:
+                                m_pkBattleTargetChar.SetDamageType(eBattleDamageKind.DMGKIND_DEBUFF, eBattleDamageType.SLOWED, 3.0f, 20);
                                 break;
                         }
                     }
@@ -2644,18 +2644,18 @@ public class GkBattleChar
         if (m_bPreventMoving == true)
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             return true;
         }
 
         if (IsValidBattleTarget() == false)
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             return true;
         }
 
-        if (m_pkCharBase.GetCurrentAniType() == eCharAniType.HIT1 ||
+        if (m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage1 ||
             m_pkCharBase.GetCurrentAniType() == eCharAniType.STUN_START)
         {
             return true;
@@ -2670,7 +2670,7 @@ public class GkBattleChar
         if (target <= charbounds + GetAttackRange())
         {
             if (m_pkCharBase.GetCharMove().IsMoving() == true)
-                m_pkCharBase.GetCharMove().MoveStop(true);
+                m_pkCharBase.GetCharMove().MoveStop(true, false);
             m_pkCharBase.SetLookAt(tpos.x, tpos.y, tpos.z);
             m_bMoveToTarget = false;
             return false;
@@ -2698,7 +2698,7 @@ public class GkBattleChar
             return;
 
         if (m_pkCharBase.GetCharMove().IsMoving() == true)
-            m_pkCharBase.GetCharMove().MoveStop(false);
+            m_pkCharBase.GetCharMove().MoveStop(false, false);
 
         bool bUltra = false;
         float diffper = m_pkBattleTargetChar.GetEvasionRate() - GetCriticalRate();
@@ -2820,7 +2820,7 @@ public class GkBattleChar
             return;
         if (IsAIChar() == true)
             return;
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             SOCKET_WAVE_CHAR_REQ kPacket = new SOCKET_WAVE_CHAR_REQ();
             kPacket.cuid = GetCharUnique();
@@ -2844,7 +2844,7 @@ public class GkBattleChar
             return;
         if (IsAIChar() == true)
             return;
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             SOCKET_WAVE_AREA_REQ kPacket = new SOCKET_WAVE_AREA_REQ();
             kPacket.cuid = GetCharUnique();
@@ -2862,7 +2862,7 @@ public class GkBattleChar
             return;
         if (IsAIChar() == true)
             return;
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_PVP)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
         {
             SOCKET_PVP_POS_REQ kPacket = new SOCKET_PVP_POS_REQ();
             kPacket.roomid = TSingleton<GkBattleManager>.Instance.GetPVPRoomID();
@@ -2874,7 +2874,7 @@ public class GkBattleChar
             kPacket.s = sync;
             TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_PVP_POS_REQ, kPacket);
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             SOCKET_WAVE_POS_REQ kPacket = new SOCKET_WAVE_POS_REQ();
             kPacket.cuid = GetCharUnique();
@@ -2890,7 +2890,7 @@ public class GkBattleChar
             return;
         if (IsAIChar() == true)
             return;
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_PVP)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
         {
             Vector3 pos = GetCharPos();
             SOCKET_PVP_BATTLE_REQ kPacket = new SOCKET_PVP_BATTLE_REQ();
@@ -2905,7 +2905,7 @@ public class GkBattleChar
             kPacket.z = pos.z;
             TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_PVP_BATTLE_REQ, kPacket);
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             Vector3 pos = GetCharPos();
             SOCKET_WAVE_BATTLE_REQ kPacket = new SOCKET_WAVE_BATTLE_REQ();
@@ -2931,7 +2931,7 @@ public class GkBattleChar
             return;
         if (IsAIChar() == true)
             return;
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_PVP)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
         {
             SOCKET_PVP_HPMP_REQ kPacket = new SOCKET_PVP_HPMP_REQ();
             kPacket.roomid = TSingleton<GkBattleManager>.Instance.GetPVPRoomID();
@@ -2939,7 +2939,7 @@ public class GkBattleChar
             kPacket.hp = GetHP();
             TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_PVP_HPMP_REQ, kPacket);
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             SOCKET_WAVE_HP_REQ kPacket = new SOCKET_WAVE_HP_REQ();
             kPacket.cuid = GetCharUnique();
@@ -2956,23 +2956,23 @@ public class GkBattleChar
         string soundkey = string.Empty;
         switch (m_pkCharBase.GetRaceType())
         {
-            case GAME.eCharRaceType.KNIGHT:
+            case GAME.eCharRaceType.RACE_HUMAN:
                 soundkey = "SFX_SWORDATTACK";
                 break;
 
-            case GAME.eCharRaceType.ARCHER:
+            case GAME.eCharRaceType.RACE_ELF:
                 soundkey = "SFX_BOWATTACK";
                 break;
 
-            case GAME.eCharRaceType.THIEF:
+            case GAME.eCharRaceType.RACE_DRAGON:
                 soundkey = "SFX_BLADEATTACK";
                 break;
 
-            case GAME.eCharRaceType.LIGHTFOOT:
+            case GAME.eCharRaceType.RACE_VIKING:
                 soundkey = "SFX_AXEATTACK";
                 break;
 
-            case GAME.eCharRaceType.WIZARD:
+            case GAME.eCharRaceType.RACE_WIZARD:
                 soundkey = "SFX_STAFFATTACK";
                 break;
         }
@@ -2984,31 +2984,31 @@ public class GkBattleChar
         string soundkey = string.Empty;
         switch (m_pkCharBase.GetRaceType())
         {
-            case GAME.eCharRaceType.KNIGHT:
+            case GAME.eCharRaceType.RACE_HUMAN:
                 if (bCritical == false)
                     soundkey = "SFX_SWORDHIT";
                 else
                     soundkey = "SFX_SWORDCRITICAL";
                 break;
-            case GAME.eCharRaceType.ARCHER:
+            case GAME.eCharRaceType.RACE_ELF:
                 if (bCritical == false)
                     soundkey = "SFX_BOWHIT";
                 else
                     soundkey = "SFX_BOWCRITICAL";
                 break;
-            case GAME.eCharRaceType.THIEF:
+            case GAME.eCharRaceType.RACE_DRAGON:
                 if (bCritical == false)
                     soundkey = "SFX_BLADEHIT";
                 else
                     soundkey = "SFX_BLADECRITICAL";
                 break;
-            case GAME.eCharRaceType.LIGHTFOOT:
+            case GAME.eCharRaceType.RACE_VIKING:
                 if (bCritical == false)
                     soundkey = "SFX_AXEHIT";
                 else
                     soundkey = "SFX_AXECRITICAL";
                 break;
-            case GAME.eCharRaceType.WIZARD:
+            case GAME.eCharRaceType.RACE_WIZARD:
                 if (bCritical == false)
                     soundkey = "SFX_STAFFHIT";
                 else
@@ -3068,7 +3068,7 @@ public class GkBattleChar
             if (GetBID() == 1)
                 TSingleton<GkMapManager>.Instance.SetMapCameraDistRate(false);
             m_bCharMovingStart = false;
-            m_pkCharBase.GetCharMove().MoveStop(true);
+            m_pkCharBase.GetCharMove().MoveStop(true, false);
         }
     }
     /// <summary>
@@ -3142,7 +3142,7 @@ public class GkBattleChar
         if (pkRoot == null)
             return null;
         Vector3 pos = m_pkCharBase.Get3DChar().GetNamePosition();
-        return TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.CHAR_TARGET, pkRoot, pos, 1);
+        return TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_TARGETING, pkRoot, pos, 1);
     }
 
     /// <summary>
@@ -3301,8 +3301,8 @@ public class GkBattleChar
                 if (pkAttacker != null && pkAttacker.GetBID() == 1)
                     TSingleton<GkMapManager>.Instance.SetCameraFocus();
             }
-            if (bSkillAttack == false && m_eHitEffect == GAME.eEffectType.UNKNOWN)
-                m_eHitEffect = GAME.eEffectType.NORMAL_HIT1;
+            if (bSkillAttack == false && m_eHitEffect == GAME.eEffectType.EFFECT_NONE)
+                m_eHitEffect = GAME.eEffectType.EFFECT_HIT;
         }
         else
         {
@@ -3338,14 +3338,14 @@ public class GkBattleChar
             
             if (bSkillAttack == false)
             {
-                if (randval < 0.6f || m_eHitEffect == GAME.eEffectType.UNKNOWN)
+                if (randval < 0.6f || m_eHitEffect == GAME.eEffectType.EFFECT_NONE)
                     m_eHitEffect = GAME.eEffectType.NORMAL_HIT2;
             }
         }
 
         Vector3 hitpostion = GetCenterPosition();
         TSingleton<GkEffectManager>.Instance.AddEffect(m_eHitEffect, hitpostion);
-        m_eHitEffect = GAME.eEffectType.UNKNOWN;
+        m_eHitEffect = GAME.eEffectType.EFFECT_NONE;
 
 
         int curHP = 0;
@@ -3389,18 +3389,18 @@ public class GkBattleChar
             {
                 if (bInvincible == true)
                 {
-                    m_pkCharBase.GetCharMove().MoveStop(true);
+                    m_pkCharBase.GetCharMove().MoveStop(true, false);
                     m_pkCharBase.SetAnimation(eCharAniType.STUN_START);
                 }
                 else if (IsDamageStatus(eBattleDamageType.MINIMAL) == true)
                 {
-                    m_pkCharBase.GetCharMove().MoveStop(true);
+                    m_pkCharBase.GetCharMove().MoveStop(true, false);
                     m_pkCharBase.SetAnimation(eCharAniType.STUN_LOOP);
                 }
                 else if (IsUserChar() == false || randval > 0.6f)
                 {
-                    m_pkCharBase.GetCharMove().MoveStop(true);
-                    m_pkCharBase.SetAnimation(eCharAniType.HIT1);
+                    m_pkCharBase.GetCharMove().MoveStop(true, false);
+                    m_pkCharBase.SetAnimation(eCharAniType.Damage1);
                 }
             }
             
@@ -3447,7 +3447,7 @@ public class GkBattleChar
 
         // In PVP the remaining HP is reported. In dungeon-victory mode the army bar drops by the
         // HP actually lost, which is zero for AI characters.
-        if (GkBattleManager.BattleMode == eBattleMode.EMBT_PVP)
+        if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
         {
             SendAIHPInfo(pkAttacker);
             if (IsUserChar() == true)
@@ -3457,22 +3457,22 @@ public class GkBattleChar
                     pkDlg.SetArmyCount(GetBattleCharType(), curHP, false);
             }
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.EMBT_DUNGEON_VICTORY)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
         {
             BattleVSStatusDlg pkDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEVSSTATUS_DLG) as BattleVSStatusDlg;
             if (pkDlg != null)
                 pkDlg.SetArmyCount(GetBattleCharType(), hpLoss, true);
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
         {
             SendAIHPInfo(pkAttacker);
-            if (curHP <= 0 && IsAIChar() == false && GetBattleCharType() == eBattleCharType.BCT_ENEMY)
+            if (curHP <= 0 && IsAIChar() == false && GetBattleCharType() == eBattleCharType.ENEMY)
             {
                 if (pkAttacker != null)
                 {
                     if (pkAttacker.IsUserChar() == true)
                         TSingleton<GkBattleManager>.Instance.AddWaveCharKillCount(pkAttacker.GetCharUnique(), 1);
-                    else if (pkAttacker.GetBattleCharType() == eBattleCharType.BCT_ALLY)
+                    else if (pkAttacker.GetBattleCharType() == eBattleCharType.ALLY)
                     {
                         // An allied monster's char unique is offset by 120001 from its owner's
                         // unique. The kill is credited to that owner when one exists, and
@@ -3517,7 +3517,7 @@ public class GkBattleChar
 
         if (m_pkCharBase != null)
         {
-            m_pkCharBase.GetCharMove().MoveStop(true);
+            m_pkCharBase.GetCharMove().MoveStop(true, false);
         }
 
         if (m_bUserChar == false)
@@ -3593,11 +3593,11 @@ public class GkBattleChar
             kDlg.SetKillCount(m_kBattlePower);
             if (m_kBattlePower.GetGoldReward() > 0)
             {
-                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.GETGOLD, GetCharPos());
+                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_DROPGOLD, GetCharPos());
                 if (m_kBattlePower.GetRandomGrade() > 10)
                 {
-                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.GETGOLD, GetCharPos());
-                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.GETGOLD, GetCharPos());
+                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_DROPGOLD, GetCharPos());
+                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_DROPGOLD, GetCharPos());
                 }
                 TSingleton<GkSoundManager>.Instance.MakeSound(SPSound.eAudioType.SFX, "SFX_GOLD");
             }
@@ -3612,9 +3612,9 @@ public class GkBattleChar
             {
                 int dropitem = 0;
                 int dropcount = 0;
-                if (pkMonster.GetRandomDropItem(out dropitem, out dropcount, (float)myRandom.NextDouble()) == true)
+                if (pkMonster.GetRandomDropItem(ref dropitem, ref dropcount, (float)myRandom.NextDouble()) == true)
                 {
-                    TSingleton<GkItemManager>.Instance.GiveItem(dropitem, dropcount, GAME.eItemUpdateType.STATE_BATTLE_DUNGEON, charkind);
+                    TSingleton<GkItemManager>.Instance.GiveItem(dropitem, dropcount, GAME.eItemUpdateType.ITEMUPDATE_BATTLERAND, charkind);
                 }
             }
         }
@@ -3681,7 +3681,7 @@ public class GkBattleChar
             UpdateHP(50);
             m_pkCharBase.SetCharActionSep();
             m_pkCharBase.SetAnimation(m_pkCharBase.GetIdleAnimation(), false, true);
-            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.SUMMON, m_pkCharBase.GetCharPos());
+            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_GENERATE1, m_pkCharBase.GetCharPos());
 
             m_nRevivalSkipFrame = 0;
         }
@@ -3695,7 +3695,7 @@ public class GkBattleChar
     {
         if (m_pkCharBase != null)
         {
-            m_pkCharBase.GetCharMove().MoveStop(true);
+            m_pkCharBase.GetCharMove().MoveStop(true, false);
             m_pkCharBase.SetRevivalAfterDie(m_bRevivalChar);
             m_pkCharBase.GoToDieAction();        
         }
@@ -3746,7 +3746,7 @@ public class GkBattleChar
                     charmonster.SetMoveCenterPos(mapareainfo.GetCenterPos(), currentmap.GetAreaSize());
             }
             TSingleton<GkBattleManager>.Instance.PrepareBattleEnemyChar(charmonster, areanum, GetBattleCharType(), false, string.Empty, 0, false);
-            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.SUMMON, reservepos);
+            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_GENERATE1, reservepos);
         }
     }
 
@@ -3807,7 +3807,7 @@ public class GkBattleChar
                 // the area center when the caller is at the origin.
                 charmonster.SetReservePos(reservepos.x, reservepos.y + 200.0f, reservepos.z);
                 TSingleton<GkBattleManager>.Instance.PrepareBattleEnemyChar(charmonster, areanum, GetBattleCharType(), false, string.Empty, GetBID(), true);
-                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.SUMMON, reservepos);
+                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_GENERATE1, reservepos);
                 if (bSound == true)
                 {
                     TSingleton<GkSoundManager>.Instance.MakeSound(SPSound.eAudioType.SFX, "SFX_SPAWN");
@@ -3829,7 +3829,7 @@ public class GkBattleChar
         {
             if (m_pkCharBase.GetID() == 1)
             {
-                if (GkBattleManager.BattleMode == eBattleMode.EMBT_FIGHT)
+                if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_FIGHT)
                 {
                     int fightrand = UnityEngine.Random.Range(0, 100);
                     if (fightrand % 2 == 1)
@@ -3839,28 +3839,28 @@ public class GkBattleChar
                     kPacket.fight = fightrand;
                     TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_FIGHT_RESULT_REQ, kPacket);
                 }
-                else if (GkBattleManager.BattleMode == eBattleMode.EMBT_PVP)
+                else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
                 {
                     SOCKET_PVP_END_REQ kPacket = new SOCKET_PVP_END_REQ();
                     kPacket.roomid = TSingleton<GkBattleManager>.Instance.GetPVPRoomID();
                     TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_PVP_END_REQ, kPacket);
                     TSingleton<GkBattleManager>.Instance.SetPVPRoomID(0);
                 }
-                else if (GkBattleManager.BattleMode == eBattleMode.EMBT_DUNGEON_VICTORY)
+                else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
                 {
                 }
-                else if (GkBattleManager.BattleMode == eBattleMode.EMBT_AI)
+                else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
                 {
                     SOCKET_WAVE_LEAVE_REQ kPacket = new SOCKET_WAVE_LEAVE_REQ();
                     kPacket.cuid = TSingleton<GameClient>.Instance.CharUnique;
                     TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_WAVE_LEAVE_REQ, kPacket);
                     TSingleton<GkBattleManager>.Instance.SetWaveRoomID(0);
                     string noticestr = TSingleton<GkTextManager>.Instance.GetTextFromUI("roundfail");
-                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(noticestr, eUIButtonEvent.CANCEL);
+                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(noticestr, eUIButtonEvent.UIBTNEVENT_CLOSE);
                 }
                 else
                 {
-                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(TSingleton<GkTextManager>.Instance.GetTextFromUI("dietotree"), eUIButtonEvent.MAINUI_MESSAGEBOX);
+                    TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(TSingleton<GkTextManager>.Instance.GetTextFromUI("dietotree"), eUIButtonEvent.UIBTNEVENT_GOTOTREE);
                     TSingleton<GkBattleManager>.Instance.SendPacketMapClearInfo(1, 0);
                     TSingleton<GkUIManager>.Instance.SetTutorial("TUTO_BattleDie");
                     TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
@@ -3878,9 +3878,9 @@ public class GkBattleChar
             {
                 bool bAlly = false;
                 bool bEnemy = false;
-                if (m_eBattleCharType == GAME.eBattleCharType.BCT_ALLY)
+                if (m_eBattleCharType == GAME.eBattleCharType.ALLY)
                     bAlly = true;
-                if (m_eBattleCharType == GAME.eBattleCharType.BCT_ENEMY)
+                if (m_eBattleCharType == GAME.eBattleCharType.ENEMY)
                     bEnemy = true;
                 pkDlg.SetDisablePosIndicator(bAlly, bEnemy, m_nMinimapPosIndex);
             }
@@ -3915,7 +3915,7 @@ public class GkBattleChar
             return;
         m_kSkillList.Clear();
         m_kSpecialSkillList.Clear();
-        if (m_pkCharBase.GetCharKindType() == eCharKindType.USER)
+        if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_USER)
         {
             GkCharUser pkUser = m_pkCharBase as GkCharUser;
             if (pkUser != null)
@@ -3966,7 +3966,7 @@ public class GkBattleChar
                 }
             }
         }
-        else if (m_pkCharBase.GetCharKindType() == eCharKindType.MONSTER)
+        else if (m_pkCharBase.GetCharKindType() == eCharKindType.CKT_MONSTER)
         {
             GkCharMonster pkMonster = m_pkCharBase as GkCharMonster;
             if (pkMonster != null)
@@ -4160,7 +4160,7 @@ public class GkBattleChar
         }
 
         if (m_pkCharBase.GetCharMove().IsMoving() == true)
-            m_pkCharBase.GetCharMove().MoveStop(false);
+            m_pkCharBase.GetCharMove().MoveStop(false, false);
 
         // MP is spent before the AI-mode early return, so a skill sent to the server still costs
         // MP.
@@ -4214,7 +4214,7 @@ public class GkBattleChar
             return;
 
         if (m_pkCharBase.GetCharMove().IsMoving() == true)
-            m_pkCharBase.GetCharMove().MoveStop(false);
+            m_pkCharBase.GetCharMove().MoveStop(false, false);
 
         bool bUltra = false;
         int bDoubleRate = 0;
@@ -4256,7 +4256,7 @@ public class GkBattleChar
             if (bHolyMagic == false)
             {
                 if (charskill.SkillData.SKILLFUNC == 3)
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK4);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack4);
                 else if (charskill.SkillData.IsATB(16L) == true)
                     m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK7);
                 else
@@ -4274,7 +4274,7 @@ public class GkBattleChar
         }
         else
         {
-            m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.BUFF);
+            m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Buff1);
             TSingleton<GkBattleManager>.Instance.SkillAttackEffect(charskill, this, this, 0, false, 0.0f);
             PlayBattleVoice("BUFF");
         }
@@ -4338,7 +4338,7 @@ public class GkBattleChar
         int enemycount = 0;
         GkBattleRoom kInvolvedBattleRoom = TSingleton<GkBattleManager>.Instance.GetBattleRoom(GetAreaNum());
         if (kInvolvedBattleRoom != null)
-            enemycount = kInvolvedBattleRoom.GetEnemyCharCount(eBattleCharType.BCT_ALLY);
+            enemycount = kInvolvedBattleRoom.GetEnemyCharCount(eBattleCharType.ALLY);
         if (GkBattleManager.IsDungeonBattle() == true)
         {
             BattleRewardDlg kDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEREWARD_DLG) as BattleRewardDlg;
@@ -4375,7 +4375,7 @@ public class GkBattleChar
         if (lifetime < 0.0f)
             return;
         float randval = UnityEngine.Random.value;
-        GAME.eBattleDamageType calctype = GAME.eBattleDamageType.BDT_NONE;
+        GAME.eBattleDamageType calctype = GAME.eBattleDamageType.DMGTYPE_NONE;
         float stunlifetime = 0.0f;
         switch (dmgkind)
         {
@@ -4391,14 +4391,14 @@ public class GkBattleChar
                 PushDamageStatus(dmgtype, lifetime, UnityEngine.Random.value, param);
                 calctype = dmgtype;
                 break;
-            case eBattleDamageKind.DEBUFF:
+            case eBattleDamageKind.DMGKIND_DEBUFF:
                 bool bSetDebuff = true;
                 if (m_eDeBuffStatus == eBattleDamageType.DEFENSE_UP)
                 {
                     switch (dmgtype)
                     {
                         case eBattleDamageType.STUN:
-                        case eBattleDamageType.FAINTED:
+                        case eBattleDamageType.DMGTYPE_FAINT:
                         case eBattleDamageType.LIMIT_SPELL:
                         case eBattleDamageType.SHOCKED:
                         case eBattleDamageType.SLOWED:
@@ -4444,7 +4444,7 @@ public class GkBattleChar
     private void InitDamageStatus()
     {
         m_nStatusCount = 0;
-        m_eDamageStatus = GAME.eBattleDamageType.BDT_NONE;
+        m_eDamageStatus = GAME.eBattleDamageType.DMGTYPE_NONE;
         m_nInstantDamagePercent = 100;
         m_nInstantIntervalPercent = 0;
     }
@@ -4466,7 +4466,7 @@ public class GkBattleChar
     }
     private void InitDeBuffStatus()
     {
-        m_eDeBuffStatus = GAME.eBattleDamageType.BDT_NONE;
+        m_eDeBuffStatus = GAME.eBattleDamageType.DMGTYPE_NONE;
         m_nDebuffDamagePercent = 0;
         if (m_pkStatusEffect != null)
         {
@@ -4516,17 +4516,17 @@ public class GkBattleChar
         switch (dmgtype)
         {
             case GAME.eBattleDamageType.DEFENSE_UP:
-                return eBuffTimeType.DEFENSE_TIMER;
+                return eBuffTimeType.DMGBUFF_PROTECT;
             case GAME.eBattleDamageType.MANA_BURN:
-                return eBuffTimeType.MANA_TIMER;
+                return eBuffTimeType.DMGBUFF_STONEBODY;
             case GAME.eBattleDamageType.NORMALIZE:
-                return eBuffTimeType.NORAML_TIMER;
+                return eBuffTimeType.DMGBUFF_INVISIBLE;
             case GAME.eBattleDamageType.BREAKOUT:
-                return eBuffTimeType.BREAK_TIMER;
+                return eBuffTimeType.DMGBUFF_REFLECT;
             case GAME.eBattleDamageType.EQUIPON:
-                return eBuffTimeType.EQUIP_TIMER;
+                return eBuffTimeType.DMGBUFF_HOLYSPIRIT;
             case GAME.eBattleDamageType.ATTACK_MORE:
-                return eBuffTimeType.ATTACK_TIMER;
+                return eBuffTimeType.DMGBUFF_OVERMIND;
             default:
                 return eBuffTimeType.SKILL_TIMER;
         }
@@ -4612,14 +4612,14 @@ public class GkBattleChar
                 m_bPreventAttack = true;
                 MoveStop(true);
                 break;
-            case eBattleDamageType.FAINTED:
+            case eBattleDamageType.DMGTYPE_FAINT:
                 InitDeBuffStatus();
                 GameObject pkRoot2 = null;
                 if (m_pkCharBase != null)
                 {
                     pkRoot2 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkStatusEffect = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.BUFF_FAINTED, pkRoot2, Vector3.zero, 1);
+                m_pkStatusEffect = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_FAINT, pkRoot2, Vector3.zero, 1);
                 m_fDebuffStatusTimer = Time.time + lifetime;
                 if (m_bUserChar == false)
                     m_nAttackIntervalPercent = 180;
@@ -4640,14 +4640,14 @@ public class GkBattleChar
                 m_nDamageParam = param + GetMagicDefensePower() / 2;
                 m_fSelfDamageTimer = 1.0f;
                 break;
-            case eBattleDamageType.POISONED:
+            case eBattleDamageType.DMGTYPE_POISON:
                 InitDeBuffStatus();
                 GameObject pkRoot4 = null;
                 if (m_pkCharBase != null)
                 {
                     pkRoot4 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkStatusEffect = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.BUFF_POISONED, pkRoot4, Vector3.zero, 1);
+                m_pkStatusEffect = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_POISON, pkRoot4, Vector3.zero, 1);
                 m_fDebuffStatusTimer = Time.time + lifetime;
                 m_bPreventMoving = true;
                 m_bPreventAttack = true;
@@ -4705,7 +4705,7 @@ public class GkBattleChar
                 SetAttackInterval(GetAttackInterval());
                 break;
             case eBattleDamageType.ATTACK:
-                GkEffectBase pkEffect2 = TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.BUFF_ATTACK, m_pkCharBase.GetCharPos());
+                GkEffectBase pkEffect2 = TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_RISINGATTACK, m_pkCharBase.GetCharPos());
                 pkEffect2.SetLifeTime(lifetime);
                 UpdateHP(param);
                 break;
@@ -4721,7 +4721,7 @@ public class GkBattleChar
                 {
                     pkRoot8 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[defenseupindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.MARK_GUARD, pkRoot8, Vector3.zero, 1);
+                m_pkBuffEffect[defenseupindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_RISINGDEFENSE, pkRoot8, Vector3.zero, 1);
                 m_fBuffStatusTimer[defenseupindex] = fDefenseUpTimer;
                 m_nBuffStatusDefense[defenseupindex] = param;
                 SetBuffDamagePercent();
@@ -4784,7 +4784,7 @@ public class GkBattleChar
                 {
                     pkRoot12 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[equipindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.MARK_REFLECT, pkRoot12, Vector3.zero, 1);
+                m_pkBuffEffect[equipindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_REFLECT, pkRoot12, Vector3.zero, 1);
                 m_fBuffStatusTimer[equipindex] = fEquipOnTimer;
                 m_nBuffStatusDefense[equipindex] = param;
                 SetBuffDamagePercent();
@@ -4800,7 +4800,7 @@ public class GkBattleChar
                 {
                     pkRoot13 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[attackindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.BUFF_ATTACKUP, pkRoot13, Vector3.up, 1);
+                m_pkBuffEffect[attackindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_RISINGATTACK, pkRoot13, Vector3.up, 1);
                 m_fBuffStatusTimer[attackindex] = fAttackupTimer;
                 m_nBuffAttackPercent = param;
                 break;
@@ -4827,11 +4827,11 @@ public class GkBattleChar
                 InitBuffByTime(i);
             }
         }
-        if (m_fDebuffStatusTimer > 0.0f && Time.time > m_fDebuffStatusTimer && m_eDeBuffStatus != GAME.eBattleDamageType.BDT_NONE)
+        if (m_fDebuffStatusTimer > 0.0f && Time.time > m_fDebuffStatusTimer && m_eDeBuffStatus != GAME.eBattleDamageType.DMGTYPE_NONE)
         {
             InitDeBuffStatus();
         }
-        if (m_eDeBuffStatus != GAME.eBattleDamageType.BDT_NONE && m_fSelfDamageTimer > 0.0f && m_nDamageParam > 0 && m_bBattleStarted == true)
+        if (m_eDeBuffStatus != GAME.eBattleDamageType.DMGTYPE_NONE && m_fSelfDamageTimer > 0.0f && m_nDamageParam > 0 && m_bBattleStarted == true)
         {
             m_fSelfDamageTimer -= Time.deltaTime;
             if (m_fSelfDamageTimer <= 0.0f)

@@ -9,7 +9,7 @@ public class AniTypeMap
 	public AniTypeMap()
 	{
 		// One slot per animation type; slots never set with AddAniMap stay null.
-		m_kAniTypeString = new string[(int)eCharAniType.kMaxAnimationType];
+		m_kAniTypeString = new string[(int)eCharAniType.END_ANITYPE];
 	}
 	
 	public void AddAniMap(eCharAniType anitype, string aniname )
@@ -50,8 +50,8 @@ public class GkCharAnimation
 			m_pkAnimation = k3DChar.GetRootGameObject().GetComponent<Animation>();
 		}
 		
-		m_eCurrentAniType = eCharAniType.kSTAND;
-		m_ePrevAniType = eCharAniType.kSTAND;
+		m_eCurrentAniType = eCharAniType.Stay1;
+		m_ePrevAniType = eCharAniType.Stay1;
 		m_bLoop = false;
 		m_bBattleState = false;
 		m_CurrentAniState = null;
@@ -71,7 +71,7 @@ public class GkCharAnimation
 		
 		// The parent character is checked for null first because a 3D character may have none.
 		if( m_pkParent3DChar.GetParentChar() != null &&
-			m_pkParent3DChar.GetParentChar().GetCharKindType() == eCharKindType.kMonster )
+			m_pkParent3DChar.GetParentChar().GetCharKindType() == eCharKindType.CKT_MONSTER )
 		{	// 몬스터는 전투중모드 고정.
 			m_bBattleState = true;
 		}
@@ -315,7 +315,7 @@ public class GkCharAnimation
 	public eCharAniType FindAniTypeByCode( string anitype )
 	{
 		eCharAniType fn;
-		for( fn = ( eCharAniType ) 0; fn < eCharAniType.kMaxAnimationType; ++fn )
+		for( fn = ( eCharAniType ) 0; fn < eCharAniType.END_ANITYPE; ++fn )
 		{
 			if( anitype.Equals( fn.ToString() ) == true )
 			{
@@ -333,11 +333,11 @@ public class GkCharAnimation
 	{
 		switch( sourceanitype )
 		{
-			case eCharAniType.kSTAND:	sourceanitype = eCharAniType.kBATTLE_STAND;		break;
+			case eCharAniType.Stay1:	sourceanitype = eCharAniType.BStay1;		break;
 			
-			case eCharAniType.kSTN:		sourceanitype = eCharAniType.kBATTLE_STAND;		break;
+			case eCharAniType.kSTN:		sourceanitype = eCharAniType.BStay1;		break;
 			
-			case eCharAniType.kWALK:	sourceanitype = eCharAniType.kRUN;				break;
+			case eCharAniType.kWALK:	sourceanitype = eCharAniType.Run1;				break;
 		}
 		
 		return sourceanitype;
@@ -349,21 +349,21 @@ public class GkCharAnimation
 	public eCharAniType GetSafeAniType( eCharAniType sourceanitype )
 	{
 		// Any type without a listed mapping and not a moving pose falls back to STAND.
-		eCharAniType 	anitype = eCharAniType.kSTAND;
+		eCharAniType 	anitype = eCharAniType.Stay1;
 		
 		switch( sourceanitype )
 		{
-		case eCharAniType.kSKILL1:
-		case eCharAniType.kSKILL2:
-		case eCharAniType.kSKILL3:
+		case eCharAniType.Skill1:
+		case eCharAniType.Skill2:
+		case eCharAniType.Skill3:
 		case eCharAniType.kSKILL4:
 		case eCharAniType.kSKILL5:
 		case eCharAniType.kSKILL6:
 		case eCharAniType.kSKILL7:
-			anitype = eCharAniType.kATK1; break;
+			anitype = eCharAniType.Attack1; break;
 		
-		case eCharAniType.kBATTLE_STAND:
-			anitype = eCharAniType.kSTAND;
+		case eCharAniType.BStay1:
+			anitype = eCharAniType.Stay1;
 			break;
 		case eCharAniType.kC_GET2:
 			anitype = eCharAniType.kC_WIN1;
@@ -375,11 +375,11 @@ public class GkCharAnimation
 		
 		// WIN1 maps to ATK1, so WIN2 and GET2 map to WIN1 and need a further call to reach ATK1.
 		case eCharAniType.kC_WIN1:
-			anitype = eCharAniType.kATK1;
+			anitype = eCharAniType.Attack1;
 			break;
 			
-		case eCharAniType.kDEFAULT:
-			anitype = eCharAniType.kBATTLE_STAND;
+		case eCharAniType.None:
+			anitype = eCharAniType.BStay1;
 			break;
 			
 		default:
@@ -388,7 +388,7 @@ public class GkCharAnimation
 				// Moving poses choose RUN or WALK by the scene rather than by the battle flag.
 				if( GkScene.IsBattleScene() == true )
 				{
-					anitype = eCharAniType.kRUN;
+					anitype = eCharAniType.Run1;
 				}
 				else
 				{
@@ -406,12 +406,12 @@ public class GkCharAnimation
 	{
 		switch( sourceanitype )
 		{
-		case eCharAniType.kSTAND:
+		case eCharAniType.Stay1:
 		case eCharAniType.kSTN:
 		case eCharAniType.kWALK:
-		case eCharAniType.kRUN:
-		case eCharAniType.kBATTLE_STAND:
-		case eCharAniType.kDEFAULT:
+		case eCharAniType.Run1:
+		case eCharAniType.BStay1:
+		case eCharAniType.None:
 			return true;
 		}
 		return false;
@@ -423,7 +423,7 @@ public class GkCharAnimation
 		switch( sourceanitype )
 		{
 		case eCharAniType.kWALK:
-		case eCharAniType.kRUN:
+		case eCharAniType.Run1:
 			return true;
 		}
 		return false;
@@ -449,10 +449,10 @@ public class GkCharAnimation
 	{
 		switch( anitype )
 		{
-		case eCharAniType.kSTAND:
+		case eCharAniType.Stay1:
 		case eCharAniType.kSTN:
-		case eCharAniType.kBATTLE_STAND:
-		case eCharAniType.kDEFAULT:
+		case eCharAniType.BStay1:
+		case eCharAniType.None:
 			return true;
 		}
 		return false;
@@ -463,12 +463,12 @@ public class GkCharAnimation
 	{
 		switch( anitype )
 		{
-		case eCharAniType.kBATTLE_STAND:
-		case eCharAniType.kRUN:
-		case eCharAniType.kATK1:
-		case eCharAniType.kSKILL1:
-		case eCharAniType.kSKILL2:
-		case eCharAniType.kSKILL3:
+		case eCharAniType.BStay1:
+		case eCharAniType.Run1:
+		case eCharAniType.Attack1:
+		case eCharAniType.Skill1:
+		case eCharAniType.Skill2:
+		case eCharAniType.Skill3:
 		case eCharAniType.kSKILL4:
 		case eCharAniType.kSKILL5:
 		case eCharAniType.kSKILL6:
@@ -478,7 +478,7 @@ public class GkCharAnimation
 		case eCharAniType.kC_GET2:
 		case eCharAniType.kC_WIN1:
 		case eCharAniType.kC_WIN2:
-		case eCharAniType.kDEFAULT:
+		case eCharAniType.None:
 		
 		return true;
 		}
@@ -491,10 +491,10 @@ public class GkCharAnimation
 	{
 		switch( anitype )
 		{
-		case eCharAniType.kATK1:
-		case eCharAniType.kSKILL1:
-		case eCharAniType.kSKILL2:
-		case eCharAniType.kSKILL3:
+		case eCharAniType.Attack1:
+		case eCharAniType.Skill1:
+		case eCharAniType.Skill2:
+		case eCharAniType.Skill3:
 		case eCharAniType.kSKILL4:
 		case eCharAniType.kSKILL5:
 		case eCharAniType.kSKILL6:
@@ -517,10 +517,10 @@ public class GkCharAnimation
 		switch( anitype )
 		{
 		case eCharAniType.kMAX_HIT:
-		case eCharAniType.kATK1:
-		case eCharAniType.kSKILL1:
-		case eCharAniType.kSKILL2:
-		case eCharAniType.kSKILL3:
+		case eCharAniType.Attack1:
+		case eCharAniType.Skill1:
+		case eCharAniType.Skill2:
+		case eCharAniType.Skill3:
 		case eCharAniType.kSKILL4:
 		case eCharAniType.kSKILL5:
 		case eCharAniType.kSKILL6:

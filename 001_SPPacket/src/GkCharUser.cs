@@ -90,7 +90,7 @@ public class GkCharUser : GkCharBase
 		m_kSkillList.Clear();
 		kTempSkillInfo.Init();
 
-		m_eCharKindType = eCharKindType.USER;
+		m_eCharKindType = eCharKindType.CKT_USER;
 		m_nOPLEVEL = 0;
 		m_fLifeCheckTimer = 10.0f;
 		m_bReadyAgeBuff = false;
@@ -108,7 +108,7 @@ public class GkCharUser : GkCharBase
 		bBattleAreaMoving = false;
 		nBattleAreaNum = 0;
 		nBattleID = 0;
-		eAllyType = eBattleCharType.ALLY1;
+		eAllyType = eBattleCharType.ALLY;
 		pkSpotUserLight = null;
 
 		CleanBuffRate();
@@ -255,11 +255,11 @@ public class GkCharUser : GkCharBase
 	{
 		switch (weapontype)
 		{
-		case (int)eWEAPON_TYPE.SWORD:		if (GetRaceType() == eCharRaceType.HUMAN) return true; break;
-		case (int)eWEAPON_TYPE.SHIELD:		if (GetRaceType() == eCharRaceType.BAKAN) return true; break;
-		case (int)eWEAPON_TYPE.BOW:			if (GetRaceType() == eCharRaceType.ELF) return true; break;
-		case (int)eWEAPON_TYPE.AXE:			if (GetRaceType() == eCharRaceType.ANDGI) return true; break;
-		case (int)eWEAPON_TYPE.HAND:		if (GetRaceType() == eCharRaceType.FOGS) return true; break;
+		case (int)eWEAPON_TYPE.SWORD:		if (GetRaceType() == eCharRaceType.RACE_HUMAN) return true; break;
+		case (int)eWEAPON_TYPE.SHIELD:		if (GetRaceType() == eCharRaceType.RACE_DRAGON) return true; break;
+		case (int)eWEAPON_TYPE.BOW:			if (GetRaceType() == eCharRaceType.RACE_ELF) return true; break;
+		case (int)eWEAPON_TYPE.AXE:			if (GetRaceType() == eCharRaceType.RACE_VIKING) return true; break;
+		case (int)eWEAPON_TYPE.HAND:		if (GetRaceType() == eCharRaceType.RACE_WIZARD) return true; break;
 		}
 		return false;
 	}
@@ -271,7 +271,7 @@ public class GkCharUser : GkCharBase
 		// the shown weapon is refreshed.
 		if (itemtype == WEAPON_ITEM_TYPE)
 		{
-			SetEquipInfo((int)eCharEquipType.WEAPON, itemunique, itemrank);
+			SetEquipInfo((int)eCharEquipType.EQUIP_WEAPON, itemunique, itemrank);
 		}
 		ChangeEquipItem();
 	}
@@ -279,7 +279,7 @@ public class GkCharUser : GkCharBase
 	public	void	SetEquipInfo(int equiptype, int itemunique, int itemrank)
 	{
 		// Out-of-range slots are ignored silently and nothing is recalculated.
-		if (equiptype < 0 || equiptype >= (int)eCharEquipType.EQUIPMAX)
+		if (equiptype < 0 || equiptype >= (int)eCharEquipType.MAX_EQUIPTYPE)
 		{
 			return;
 		}
@@ -348,15 +348,15 @@ public class GkCharUser : GkCharBase
 		maxmp += m_kEquipInfo.GetEquipAddMP();
 		// The race bonus is applied after buffs and equipment, so it scales those too. Example:
 		// 400 for an ELF gives 400 + 32 = 432, before the vocation cap.
-		if (m_eRaceType == eCharRaceType.ELF)
+		if (m_eRaceType == eCharRaceType.RACE_ELF)
 		{
 			maxmp += maxmp * 8 / 100;
 		}
-		else if (m_eRaceType == eCharRaceType.BAKAN)
+		else if (m_eRaceType == eCharRaceType.RACE_DRAGON)
 		{
 			maxmp += maxmp * 6 / 100;
 		}
-		else if (m_eRaceType == eCharRaceType.FOGS)
+		else if (m_eRaceType == eCharRaceType.RACE_WIZARD)
 		{
 			maxmp += maxmp * 12 / 100;
 		}
@@ -512,19 +512,19 @@ public class GkCharUser : GkCharBase
 			lightobj.transform.localPosition = Vector3.zero;
 			lightobj.transform.localScale *= 2.0f;
 		}
-		else if (GkScene.IsCurScene(GkScene.SceneType.VILLAGE))
+		else if (GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE))
 		{
 			pos += Vector3.down * 0.05f;
 			effectscale = 0.5f;
 		}
 		GameObject staireffect = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(effecttype, chargo, pos, scale * effectscale);
-		if (staireffect != null && GkScene.IsCurScene(GkScene.SceneType.VILLAGE))
+		if (staireffect != null && GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE))
 		{
 			staireffect.transform.Rotate(Vector3.right, 12, Space.Self);
 		}
 
 		// Characters below level 10 get a "new" marker over their name outside the village.
-		if (!GkScene.IsCurScene(GkScene.SceneType.VILLAGE) && GetCharLevel() < 10)
+		if (!GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE) && GetCharLevel() < 10)
 		{
 			Vector3 npcpos = m_k3DChar.GetNamePosition();
 			npcpos.y += 0.06f;
@@ -533,7 +533,7 @@ public class GkCharUser : GkCharBase
 
 		SetRaceShape();
 
-		SetAnimation(eCharAniType.IDLE_1);
+		SetAnimation(eCharAniType.Stay1);
 	}
 
 	private	void	SetRaceShape()
@@ -593,9 +593,9 @@ public class GkCharUser : GkCharBase
 		CapsuleCollider cc = m_k3DChar.GetPickingCollider();
 		if (cc != null) cc.isTrigger = true;
 
-		if (GkScene.IsCurScene(GkScene.SceneType.FIELD) ||
-			GkScene.IsCurScene(GkScene.SceneType.MILITARY) ||
-			GkScene.IsCurScene(GkScene.SceneType.VILLAGE))
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE) ||
+			GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) ||
+			GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE))
 		{
 			// effect
 			TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.CHAR_MIN, GetCharPos());
@@ -623,7 +623,7 @@ public class GkCharUser : GkCharBase
 	{
 		if (IsReadyCharAction() == false) return;
 
-		int itemunique = m_kEquipInfo.GetEquipItemUnique(eCharEquipType.WEAPON);
+		int itemunique = m_kEquipInfo.GetEquipItemUnique(eCharEquipType.EQUIP_WEAPON);
 		// With no weapon equipped, the race's gift weapon is shown.
 		if (itemunique <= 0)
 		{
@@ -643,12 +643,12 @@ public class GkCharUser : GkCharBase
 				{
 					switch (GetRaceType())
 					{
-					case eCharRaceType.HUMAN:
+					case eCharRaceType.RACE_HUMAN:
 						// Outside battle, HUMAN and BAKAN weapons are lowered by a fraction of the
 						// bundle scale. Other races keep offset zero.
 						disguise = Vector3.down * (itemdata.BUNDLESCALE/2);
 						break;
-					case eCharRaceType.BAKAN:
+					case eCharRaceType.RACE_DRAGON:
 						disguise = Vector3.down * (itemdata.BUNDLESCALE/4);
 						break;
 					}
@@ -756,7 +756,7 @@ public class GkCharUser : GkCharBase
 		// Optimize mode shows no buff visuals.
 		if (TSingleton<GameClient>.Instance.IsOptimize()) return;
 
-		if (GkScene.IsCurScene(GkScene.SceneType.FIELD))
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE))
 		{
 			int skillid = 0;
 			SKILL_INFO skillinfo = null;
@@ -776,14 +776,14 @@ public class GkCharUser : GkCharBase
 			{
 				Vector3 pos = m_k3DChar.GetBottomPosition();
 				pos.y -= 0.2f;
-				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.BUFF_ATTACK, m_k3DChar.GetRootGameObject(), pos, 1.0f);
+				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EFFECT_RISINGATTACK, m_k3DChar.GetRootGameObject(), pos, 1.0f);
 			}
 
 			if (GetBuffDefenseRate() >= 30)
 			{
 				Vector3 pos = m_k3DChar.GetBottomPosition();
 				pos.y -= 0.1f;
-				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.BUFF_DEFENSE, m_k3DChar.GetRootGameObject(), pos, 1.0f);
+				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EFFECT_RISINGDEFENSE, m_k3DChar.GetRootGameObject(), pos, 1.0f);
 			}
 		}
 	}
@@ -922,7 +922,7 @@ public class GkCharUser : GkCharBase
 	public	void	MoveStartToTarget(Vector3 tpos)
 	{
 		tpos.y += 0.2f;
-		TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.CHAR_DOWN, tpos);
+		TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.EFFECT_MOVEMARK, tpos);
 		m_kCharMove.MoveTo(tpos.x, tpos.y, tpos.z);
 	}
 
@@ -1148,19 +1148,19 @@ public class GkCharUser : GkCharBase
 
 		// A vessel buff always replaces the current soul monster. A new one is spawned only in the
 		// field while the character can act.
-		if (buffinfo.GetBuffKind() == (int)eBuffKind.CREATE_VESSEL)
+		if (buffinfo.GetBuffKind() == (int)eBuffKind.BUFFKIND_SOULMON)
 		{
 			if (m_nSoulMonID > 0)
 			{
 				DeleteSoulMonster(true);
 			}
-			if (GkScene.IsCurScene(GkScene.SceneType.FIELD) && IsCharActionStatus())
+			if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE) && IsCharActionStatus())
 			{
 				MakeSoulMonster();
 			}
 		}
 
-		if (GkScene.IsCurScene(GkScene.SceneType.FIELD))
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE))
 		{
 			int skillid = buffinfo.GetSkillID();
 			if (skillid > 0)
@@ -1456,7 +1456,7 @@ public class GkCharUser : GkCharBase
 
 	public	int		GetSoulMonsterKind()
 	{
-		GkCharBuffInfo soulmon = FindBuffInfoByBuffKind(eBuffKind.CREATE_VESSEL);
+		GkCharBuffInfo soulmon = FindBuffInfoByBuffKind(eBuffKind.BUFFKIND_SOULMON);
 		if (soulmon != null && soulmon.IsValidBuff())
 		{
 			return	soulmon.m_nBuffParam;
@@ -1466,7 +1466,7 @@ public class GkCharUser : GkCharBase
 
 	public	int		GetSoulMonsterTime()
 	{
-		GkCharBuffInfo soulmon = FindBuffInfoByBuffKind(eBuffKind.CREATE_VESSEL);
+		GkCharBuffInfo soulmon = FindBuffInfoByBuffKind(eBuffKind.BUFFKIND_SOULMON);
 		if (soulmon != null && soulmon.IsValidBuff())
 		{
 			return	soulmon.m_nEndDate;
@@ -1503,17 +1503,17 @@ public class GkCharUser : GkCharBase
 		if (charsoul != null)
 		{
 			Vector3 charpos = GetCharPos();
-			if (GkScene.IsCurScene(GkScene.SceneType.VILLAGE) == false)
+			if (GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE) == false)
 			{
 				// Outside the village it is placed 2 units off on x and z and 20 units up from the
 				// owner.
 				charsoul.SetReservePos(charpos.x + 2.0f, charpos.y + 20.0f, charpos.z + 2.0f);
 			}
-			if (GkScene.IsCurScene(GkScene.SceneType.FIELD))
+			if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE))
 			{
 				charsoul.GetCharMove().SetTargetChar(this);
 			}
-			if (GkScene.IsCurScene(GkScene.SceneType.MILITARY))
+			if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON))
 			{
 				GkMapAreaInfo mapinfo = TSingleton<GkMapManager>.Instance.GetMapAreaInfo(GetBattleAreaNum());
 				if (mapinfo != null)
@@ -1590,7 +1590,7 @@ public class GkCharUser : GkCharBase
 
 	private	void	MakeSoulFriend()
 	{
-		if (GkScene.IsCurScene(GkScene.SceneType.MILITARY) == false)
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) == false)
 		{
 			return;
 		}
@@ -1877,14 +1877,14 @@ public class GkCharUser : GkCharBase
 
 	public override void MouseEvent_Enter()
 	{
-		if (GkScene.IsCurScene(GkScene.SceneType.VILLAGE)) return;
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE)) return;
 		if (bBattleStart) return;
 		m_k3DChar.OnStartFade(true);
 	}
 
 	public override void MouseEvent_Exit()
 	{
-		if (GkScene.IsCurScene(GkScene.SceneType.VILLAGE)) return;
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE)) return;
 		if (bBattleStart) return;
 		m_k3DChar.OnStartFade(false);
 	}
@@ -1920,7 +1920,7 @@ public class GkCharUser : GkCharBase
 
 		GkCharBase charbase = TSingleton<GkCharManager>.Instance.GetChar(id);
 		if (charbase == null) return;
-		if (charbase.GetCharKindType() == eCharKindType.USER)
+		if (charbase.GetCharKindType() == eCharKindType.CKT_USER)
 		{
 			GkCharUser charuser = charbase as GkCharUser;
 			if (charuser != null && charuser.ISBattleMoving() == false)
@@ -1932,7 +1932,7 @@ public class GkCharUser : GkCharBase
 				charuser.MoveChar(pushfactor.x, pushfactor.y, pushfactor.z);
 			}
 		}
-		else if (charbase.GetCharKindType() == eCharKindType.MONSTER)
+		else if (charbase.GetCharKindType() == eCharKindType.CKT_MONSTER)
 		{
 			GkCharMonster wonsterchar = charbase as GkCharMonster;
 			if (wonsterchar != null && wonsterchar.ISBattleMoving() == false)

@@ -25,9 +25,9 @@ public class GkEffectManager : TSingleton<GkEffectManager>
 		// build effect root
 		m_kEffectRoot = new GameObject("_EffectRoot");
 
-        m_kEffectTypeRoot = new GameObject[(int)GAME.eEffectType.eEffectType_End];
+        m_kEffectTypeRoot = new GameObject[(int)GAME.eEffectType.MAX_EFFECT_NUM];
 
-        m_kEffectTypeOriginal = new GameObject[(int)GAME.eEffectType.eEffectType_End];
+        m_kEffectTypeOriginal = new GameObject[(int)GAME.eEffectType.MAX_EFFECT_NUM];
 		
 		m_kEffectMakeList = new List<GkEffectBase>();		
 		m_kEffectDeleteList = new List<GkEffectBase>();		
@@ -37,7 +37,7 @@ public class GkEffectManager : TSingleton<GkEffectManager>
 	public bool Initialize()
 	{
 		// 타입별 이펙트 Root 작성
-		for(eEffectType kType = 0; kType < eEffectType.eEffectSkillPartical; kType++)
+		for(eEffectType kType = 0; kType < eEffectType.EFFECT_BATTLESKILL; kType++)
 		{			
 			// Roots are created only for types below eEffectSkillPartical; skill-particle types
 			// get theirs on demand in AddBattleSkillEffect.
@@ -118,108 +118,108 @@ public class GkEffectManager : TSingleton<GkEffectManager>
 	// 초기 이펙트 프리로드
     public void PreloadEffect()
     {
-		LoadEffect(GAME.eEffectType.eEffect_Generate, "generate");	
-		LoadEffect(GAME.eEffectType.eEffect_Generate2, "generate2");	
-		LoadEffect(GAME.eEffectType.eEffect_CrystalSoul, "crystalsoul");	
-		LoadEffect(GAME.eEffectType.eEffect_Collect, "collect");	
-		LoadEffect(GAME.eEffectType.eEffect_Targeting, "targeting");
+		LoadEffect(GAME.eEffectType.EFFECT_GENERATE1, "generate");	
+		LoadEffect(GAME.eEffectType.EFFECT_GENERATE2, "generate2");	
+		LoadEffect(GAME.eEffectType.EFFECT_CRYSTALSOUL, "crystalsoul");	
+		LoadEffect(GAME.eEffectType.EFFECT_COLLECT, "collect");	
+		LoadEffect(GAME.eEffectType.EFFECT_TARGETING, "targeting");
 		
 		// hiteffect
-		LoadEffect(GAME.eEffectType.eEffect_SlashHit, "slasheffect");	
-		LoadEffect(GAME.eEffectType.eEffect_Hit, "hiteffect");	
-		LoadEffect(GAME.eEffectType.eEffect_FireHit, "firehit");	
-		LoadEffect(GAME.eEffectType.eEffect_LightningHit, "lightninghit");	
-		LoadEffect(GAME.eEffectType.eEffect_PoisonHit, "poisonhit");	
-		LoadEffect(GAME.eEffectType.eEffect_EvilHit, "evilhit");	
-		LoadEffect(GAME.eEffectType.eEffect_MagicHit, "magichit");	
-		LoadEffect(GAME.eEffectType.eEffect_BloodHit, "bloodhit");	
-		LoadEffect(GAME.eEffectType.eEffect_BlackHit, "blackhit");	
-		LoadEffect(GAME.eEffectType.eEffect_PurpleHit, "purplehit");	
-		LoadEffect(GAME.eEffectType.eEffect_StageHit, "stagehit");
+		LoadEffect(GAME.eEffectType.EFFECT_SLASH, "slasheffect");	
+		LoadEffect(GAME.eEffectType.EFFECT_HIT, "hiteffect");	
+		LoadEffect(GAME.eEffectType.EFFECT_FIREHIT, "firehit");	
+		LoadEffect(GAME.eEffectType.EFFECT_LIGHTHIT, "lightninghit");	
+		LoadEffect(GAME.eEffectType.EFFECT_POISONHIT, "poisonhit");	
+		LoadEffect(GAME.eEffectType.EFFECT_EVILHIT, "evilhit");	
+		LoadEffect(GAME.eEffectType.EFFECT_MAGICHIT, "magichit");	
+		LoadEffect(GAME.eEffectType.EFFECT_BLOODHIT, "bloodhit");	
+		LoadEffect(GAME.eEffectType.EFFECT_BLACKHIT, "blackhit");	
+		LoadEffect(GAME.eEffectType.EFFECT_PURPLEHIT, "purplehit");	
+		LoadEffect(GAME.eEffectType.EFFECT_STAGEHIT, "stagehit");
 		
 		// 안개, 먼지
-		LoadEffect(GAME.eEffectType.eEffect_SimpleSmoke, "simplesmoke");	
-		LoadEffect(GAME.eEffectType.eEffect_WhiteSmoke, "whitesmoke");	
-		LoadEffect(GAME.eEffectType.eEffect_BlackSmoke, "blacksmoke");		
+		LoadEffect(GAME.eEffectType.EFFECT_SIMPLESMOKE, "simplesmoke");	
+		LoadEffect(GAME.eEffectType.EFFECT_WHITESMOKE, "whitesmoke");	
+		LoadEffect(GAME.eEffectType.EFFECT_BLACKSMOKE, "blacksmoke");		
 		
 		// 보상 표시
-		LoadEffect(GAME.eEffectType.eEffect_DropGold, "dropgold");			
-		LoadEffect(GAME.eEffectType.eEffect_DropMana, "dropmana");		
-		LoadEffect(GAME.eEffectType.eEffect_LevelUp, "levelup");		
+		LoadEffect(GAME.eEffectType.EFFECT_DROPGOLD, "dropgold");			
+		LoadEffect(GAME.eEffectType.EFFECT_DROPMANA, "dropmana");		
+		LoadEffect(GAME.eEffectType.EFFECT_LEVELUP, "levelup");		
 		
 		// 이동 마크
-		LoadEffect(GAME.eEffectType.eEffect_MoveMark, "movemark");				
+		LoadEffect(GAME.eEffectType.EFFECT_MOVEMARK, "movemark");				
 		
 		// 이동체
-		LoadEffect(GAME.eEffectType.eEffect_FakeShadow, "fakeshadow");	
+		LoadEffect(GAME.eEffectType.EFFECT_FAKESHADOW, "fakeshadow");	
 		
 		// 차지 손 이펙트
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade1, "chargrade1");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade2, "chargrade2");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade3, "chargrade3");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade4, "chargrade4");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade5, "chargrade5");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade6, "chargrade6");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade7, "chargrade7");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade8, "chargrade8");
-		LoadEffect(GAME.eEffectType.eEffect_ChargeCraftGrade9, "chargrade9");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE1, "chargrade1");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE2, "chargrade2");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE3, "chargrade3");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE4, "chargrade4");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE5, "chargrade5");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE6, "chargrade6");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE7, "chargrade7");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE8, "chargrade8");
+		LoadEffect(GAME.eEffectType.EFFECT_CHARGRADE9, "chargrade9");
 		
 		// Boss 등장 이펙트
-		LoadEffect(GAME.eEffectType.eEffect_Boss, "bossfx");		
+		LoadEffect(GAME.eEffectType.EFFECT_BOSSFX, "bossfx");		
 		
 		// Stage 이펙트
-		LoadEffect(GAME.eEffectType.eEffect_Rising1, "rising1");
-		LoadEffect(GAME.eEffectType.eEffect_Rising2, "rising2");
+		LoadEffect(GAME.eEffectType.EFFECT_RISINGATTACK, "rising1");
+		LoadEffect(GAME.eEffectType.EFFECT_RISINGDEFENSE, "rising2");
 		
 		// 특화 스킬
-		LoadEffect(GAME.eEffectType.eEffect_DashMelee, "dashmelee");
-		LoadEffect(GAME.eEffectType.eEffect_HealArea, "healarea");
-		LoadEffect(GAME.eEffectType.eEffect_TrapArea, "traparea");
-		LoadEffect(GAME.eEffectType.eEffect_StageRecovery, "stagerecovery");
-		LoadEffect(GAME.eEffectType.eEffect_EnhanceEffect, "enhanceeffect");
-		LoadEffect(GAME.eEffectType.eEffect_ScreenCraft, "screencraft");
+		LoadEffect(GAME.eEffectType.EFFECT_DASHMELEE, "dashmelee");
+		LoadEffect(GAME.eEffectType.EFFECT_HEALAREA, "healarea");
+		LoadEffect(GAME.eEffectType.EFFECT_TRAPAREA, "traparea");
+		LoadEffect(GAME.eEffectType.EFFECT_HEALINGSTAGE, "stagerecovery");
+		LoadEffect(GAME.eEffectType.EFFECT_ENHANCEEFFECT, "enhanceeffect");
+		LoadEffect(GAME.eEffectType.EFFECT_SCREENCRAFT, "screencraft");
 		
 		// 원거리 스킬
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T1_G1, "bulletarrow11");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T1_G2, "bulletarrow12");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T1_G3, "bulletarrow13");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T2_G1, "bulletarrow21");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T2_G2, "bulletarrow22");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T2_G3, "bulletarrow23");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T3_G1, "bulletarrow31");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T3_G2, "bulletarrow32");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T3_G3, "bulletarrow33");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T4_G1, "bulletarrow41");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T4_G2, "bulletarrow42");
-		LoadEffect(GAME.eEffectType.eEffect_BulletArrow_T4_G3, "bulletarrow43");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T1_G1, "bulletmagic11");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T1_G2, "bulletmagic12");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T2_G1, "bulletmagic21");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T2_G2, "bulletmagic22");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T3_G1, "bulletmagic31");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T3_G2, "bulletmagic32");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T4_G1, "bulletmagic41");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T4_G2, "bulletmagic42");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T5_G1, "bulletmagic51");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T5_G2, "bulletmagic52");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T6_G1, "bulletmagic61");
-		LoadEffect(GAME.eEffectType.eEffect_BulletMagic_T6_G2, "bulletmagic62");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW11, "bulletarrow11");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW12, "bulletarrow12");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW13, "bulletarrow13");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW21, "bulletarrow21");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW22, "bulletarrow22");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW23, "bulletarrow23");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW31, "bulletarrow31");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW32, "bulletarrow32");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW33, "bulletarrow33");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW41, "bulletarrow41");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW42, "bulletarrow42");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_ARROW43, "bulletarrow43");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC11, "bulletmagic11");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC12, "bulletmagic12");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC21, "bulletmagic21");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC22, "bulletmagic22");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC31, "bulletmagic31");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC32, "bulletmagic32");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC41, "bulletmagic41");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC42, "bulletmagic42");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC51, "bulletmagic51");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC52, "bulletmagic52");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC61, "bulletmagic61");
+		LoadEffect(GAME.eEffectType.EFFECT_BULLET_MAGIC62, "bulletmagic62");
 				
-		LoadEffect(GAME.eEffectType.eEffect_Sleep, "buffsleep");							// 수면
-		LoadEffect(GAME.eEffectType.eEffect_Poison, "buffpoison");							// 중독
-		LoadEffect(GAME.eEffectType.eEffect_Dark, "buffdark");							    // 실명
-		LoadEffect(GAME.eEffectType.eEffect_Freeze, "bufffreeze");		                    // 냉각
-		LoadEffect(GAME.eEffectType.eEffect_Fear, "bufffear");				                // 공포
-		LoadEffect(GAME.eEffectType.eEffect_Weaken, "buffweaken");			                // 약화
-		LoadEffect(GAME.eEffectType.eEffect_Faint, "bufffaint");			                // 혼절
-		LoadEffect(GAME.eEffectType.eEffect_Cure, "buffcure");				                // 치료
-		LoadEffect(GAME.eEffectType.eEffect_Recovery, "buffrecovery");						// 화력 
-		LoadEffect(GAME.eEffectType.eEffect_ProtectShield, "buffprotect");					// 보호 
-		LoadEffect(GAME.eEffectType.eEffect_StoneBody, "stonebody");						// 석화
-		LoadEffect(GAME.eEffectType.eEffect_OverMind, "overmind");						// 오버마인드
-		LoadEffect(GAME.eEffectType.eEffect_Invisible, "invisible");						// 투명화.
-		LoadEffect(GAME.eEffectType.eEffect_Reflect, "reflect");						// 반사
-		LoadEffect(GAME.eEffectType.eEffect_HolySpirit, "holyspirit");						// 수호천사
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_SLEEP, "buffsleep");							// 수면
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_POISON, "buffpoison");							// 중독
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_DARK, "buffdark");							    // 실명
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_FREEZE, "bufffreeze");		                    // 냉각
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_FEAR, "bufffear");				                // 공포
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_WEAKEN, "buffweaken");			                // 약화
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_FAINT, "bufffaint");			                // 혼절
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_CURE, "buffcure");				                // 치료
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_RECOVER, "buffrecovery");						// 화력 
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_PROTECT, "buffprotect");					// 보호 
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_STONEBODY, "stonebody");						// 석화
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_OVERMIND, "overmind");						// 오버마인드
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_INVISIBLE, "invisible");						// 투명화.
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_REFLECT, "reflect");						// 반사
+		LoadEffect(GAME.eEffectType.EFFECT_BUFF_HOLYSPIRIT, "holyspirit");						// 수호천사
     }
 	
     private bool LoadEffect(GAME.eEffectType loadtype, string effectname)
@@ -237,118 +237,118 @@ public class GkEffectManager : TSingleton<GkEffectManager>
 		switch(loadtype)
 		{
             // Effect 추가시 여기에 scale을 설정
-            case GAME.eEffectType.eEffect_Generate:			effectscale = 1.5f;	break;
-			case GAME.eEffectType.eEffect_Generate2:		effectscale = 1.5f;	break;
-			case GAME.eEffectType.eEffect_CrystalSoul:		effectscale = 2.5f;	break;
-			case GAME.eEffectType.eEffect_Collect:			effectscale = 2.6f;	break;
-			case GAME.eEffectType.eEffect_Targeting:		effectscale = 3.2f;	break;
+            case GAME.eEffectType.EFFECT_GENERATE1:			effectscale = 1.5f;	break;
+			case GAME.eEffectType.EFFECT_GENERATE2:		effectscale = 1.5f;	break;
+			case GAME.eEffectType.EFFECT_CRYSTALSOUL:		effectscale = 2.5f;	break;
+			case GAME.eEffectType.EFFECT_COLLECT:			effectscale = 2.6f;	break;
+			case GAME.eEffectType.EFFECT_TARGETING:		effectscale = 3.2f;	break;
 			
-			case GAME.eEffectType.eEffect_Hit:				
-			case GAME.eEffectType.eEffect_FireHit:			
-			case GAME.eEffectType.eEffect_LightningHit:	
-			case GAME.eEffectType.eEffect_PoisonHit: 
-			case GAME.eEffectType.eEffect_EvilHit: 
-			case GAME.eEffectType.eEffect_MagicHit: 
-			case GAME.eEffectType.eEffect_BloodHit: 
-			case GAME.eEffectType.eEffect_BlackHit:
-			case GAME.eEffectType.eEffect_PurpleHit: 		effectscale = 2.0f;	break;
-			case GAME.eEffectType.eEffect_StageHit:			effectscale = 2.6f;	break;
-			case GAME.eEffectType.eEffect_SlashHit:			effectscale = 2.5f;	break;
+			case GAME.eEffectType.EFFECT_HIT:				
+			case GAME.eEffectType.EFFECT_FIREHIT:			
+			case GAME.eEffectType.EFFECT_LIGHTHIT:	
+			case GAME.eEffectType.EFFECT_POISONHIT: 
+			case GAME.eEffectType.EFFECT_EVILHIT: 
+			case GAME.eEffectType.EFFECT_MAGICHIT: 
+			case GAME.eEffectType.EFFECT_BLOODHIT: 
+			case GAME.eEffectType.EFFECT_BLACKHIT:
+			case GAME.eEffectType.EFFECT_PURPLEHIT: 		effectscale = 2.0f;	break;
+			case GAME.eEffectType.EFFECT_STAGEHIT:			effectscale = 2.6f;	break;
+			case GAME.eEffectType.EFFECT_SLASH:			effectscale = 2.5f;	break;
 					
 			
 			// 안개, 먼지
-			case GAME.eEffectType.eEffect_SimpleSmoke:		effectscale = 1.4f;	break;
-			case GAME.eEffectType.eEffect_WhiteSmoke:		effectscale = 1.2f;	break;	
-			case GAME.eEffectType.eEffect_BlackSmoke:		effectscale = 1.0f;	break;			
+			case GAME.eEffectType.EFFECT_SIMPLESMOKE:		effectscale = 1.4f;	break;
+			case GAME.eEffectType.EFFECT_WHITESMOKE:		effectscale = 1.2f;	break;	
+			case GAME.eEffectType.EFFECT_BLACKSMOKE:		effectscale = 1.0f;	break;			
 				
 			// 보상 표시
-			case GAME.eEffectType.eEffect_DropGold:			effectscale = 2.0f;	break;
-			case GAME.eEffectType.eEffect_DropMana:			effectscale = 1.0f;	break;
-			case GAME.eEffectType.eEffect_LevelUp:			effectscale = 1.3f;	break;
+			case GAME.eEffectType.EFFECT_DROPGOLD:			effectscale = 2.0f;	break;
+			case GAME.eEffectType.EFFECT_DROPMANA:			effectscale = 1.0f;	break;
+			case GAME.eEffectType.EFFECT_LEVELUP:			effectscale = 1.3f;	break;
 					
 			// 이동 마크
-			case GAME.eEffectType.eEffect_MoveMark:			effectscale = 1.0f;	break;
+			case GAME.eEffectType.EFFECT_MOVEMARK:			effectscale = 1.0f;	break;
 					
 			// 이동체
-			case GAME.eEffectType.eEffect_FakeShadow:		effectscale = 4.0f;	break;
+			case GAME.eEffectType.EFFECT_FAKESHADOW:		effectscale = 4.0f;	break;
 					
 			// 차지 손 이펙트
-			case GAME.eEffectType.eEffect_ChargeCraftGrade1: effectscale = 0.7f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade2: effectscale = 0.72f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade3: effectscale = 0.74f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade4: effectscale = 0.76f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade5: effectscale = 0.77f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade6: effectscale = 0.78f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade7: effectscale = 0.79f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade8: effectscale = 0.81f;	break;
-			case GAME.eEffectType.eEffect_ChargeCraftGrade9: effectscale = 0.82f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE1: effectscale = 0.7f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE2: effectscale = 0.72f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE3: effectscale = 0.74f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE4: effectscale = 0.76f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE5: effectscale = 0.77f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE6: effectscale = 0.78f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE7: effectscale = 0.79f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE8: effectscale = 0.81f;	break;
+			case GAME.eEffectType.EFFECT_CHARGRADE9: effectscale = 0.82f;	break;
 					
 			// Boss 등장 이펙트
-			case GAME.eEffectType.eEffect_Boss:				effectscale = 1.0f;	break;
+			case GAME.eEffectType.EFFECT_BOSSFX:				effectscale = 1.0f;	break;
 					
 			// Stage 이펙트
-			case eEffectType.eEffect_Rising1:				effectscale = 2.0f;	break;
-			case eEffectType.eEffect_Rising2:				effectscale = 2.0f;	break;
+			case eEffectType.EFFECT_RISINGATTACK:				effectscale = 2.0f;	break;
+			case eEffectType.EFFECT_RISINGDEFENSE:				effectscale = 2.0f;	break;
 			
 			// 특화 스킬
-			case eEffectType.eEffect_DashMelee:				effectscale = 1.2f;	break;
-			case eEffectType.eEffect_HealArea:				effectscale = 1.8f;	break;
-			case eEffectType.eEffect_TrapArea:				effectscale = 2.6f;	break;
-			case eEffectType.eEffect_StageRecovery:			effectscale = 1.6f;	break;
-			case eEffectType.eEffect_EnhanceEffect:			effectscale = 1.8f;	break;
-		    case eEffectType.eEffect_ScreenCraft:			effectscale = 1.8f;	break;
+			case eEffectType.EFFECT_DASHMELEE:				effectscale = 1.2f;	break;
+			case eEffectType.EFFECT_HEALAREA:				effectscale = 1.8f;	break;
+			case eEffectType.EFFECT_TRAPAREA:				effectscale = 2.6f;	break;
+			case eEffectType.EFFECT_HEALINGSTAGE:			effectscale = 1.6f;	break;
+			case eEffectType.EFFECT_ENHANCEEFFECT:			effectscale = 1.8f;	break;
+		    case eEffectType.EFFECT_SCREENCRAFT:			effectscale = 1.8f;	break;
 
             // 원거리 스킬
-            case eEffectType.eEffect_BulletArrow_T1_G1:		effectscale = 0.4f;	break;
-			case eEffectType.eEffect_BulletArrow_T1_G2:		effectscale = 0.44f;	break;
-			case eEffectType.eEffect_BulletArrow_T1_G3:		effectscale = 0.48f;	break;
-			case eEffectType.eEffect_BulletArrow_T2_G1:		effectscale = 0.52f;	break;
-			case eEffectType.eEffect_BulletArrow_T2_G2:		effectscale = 0.56f;	break;
-			case eEffectType.eEffect_BulletArrow_T2_G3:		effectscale = 0.6f;	break;
-			case eEffectType.eEffect_BulletArrow_T3_G1:		effectscale = 0.64f;	break;
-			case eEffectType.eEffect_BulletArrow_T3_G2:		effectscale = 0.68f;	break;
-			case eEffectType.eEffect_BulletArrow_T3_G3:		effectscale = 0.72f;	break;
-			case eEffectType.eEffect_BulletArrow_T4_G1:		effectscale = 0.76f;	break;
-			case eEffectType.eEffect_BulletArrow_T4_G2:		effectscale = 0.8f;	break;
-			case eEffectType.eEffect_BulletArrow_T4_G3:		effectscale = 0.84f;	break;
-			case eEffectType.eEffect_BulletMagic_T1_G1:		effectscale = 1.5f;	break;
-			case eEffectType.eEffect_BulletMagic_T1_G2:		effectscale = 1.5f;	break;
-			case eEffectType.eEffect_BulletMagic_T2_G1:		effectscale = 1.6f;	break;
-			case eEffectType.eEffect_BulletMagic_T2_G2:		effectscale = 1.6f;	break;
-			case eEffectType.eEffect_BulletMagic_T3_G1:		effectscale = 1.7f;	break;
-			case eEffectType.eEffect_BulletMagic_T3_G2:		effectscale = 1.7f;	break;
-			case eEffectType.eEffect_BulletMagic_T4_G1:		effectscale = 1.8f;	break;
-			case eEffectType.eEffect_BulletMagic_T4_G2:		effectscale = 1.8f;	break;
-			case eEffectType.eEffect_BulletMagic_T5_G1:		effectscale = 1.9f;	break;
-			case eEffectType.eEffect_BulletMagic_T5_G2:		effectscale = 1.9f;	break;
-			case eEffectType.eEffect_BulletMagic_T6_G1:		effectscale = 2.0f;	break;
-			case eEffectType.eEffect_BulletMagic_T6_G2:		effectscale = 2.0f;	break;
+            case eEffectType.EFFECT_BULLET_ARROW11:		effectscale = 0.4f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW12:		effectscale = 0.44f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW13:		effectscale = 0.48f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW21:		effectscale = 0.52f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW22:		effectscale = 0.56f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW23:		effectscale = 0.6f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW31:		effectscale = 0.64f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW32:		effectscale = 0.68f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW33:		effectscale = 0.72f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW41:		effectscale = 0.76f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW42:		effectscale = 0.8f;	break;
+			case eEffectType.EFFECT_BULLET_ARROW43:		effectscale = 0.84f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC11:		effectscale = 1.5f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC12:		effectscale = 1.5f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC21:		effectscale = 1.6f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC22:		effectscale = 1.6f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC31:		effectscale = 1.7f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC32:		effectscale = 1.7f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC41:		effectscale = 1.8f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC42:		effectscale = 1.8f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC51:		effectscale = 1.9f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC52:		effectscale = 1.9f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC61:		effectscale = 2.0f;	break;
+			case eEffectType.EFFECT_BULLET_MAGIC62:		effectscale = 2.0f;	break;
 						
 			// 상태 이상 효과
-			case eEffectType.eEffect_Sleep:		
-			case eEffectType.eEffect_Poison:		
-			case eEffectType.eEffect_Dark:						
-			case eEffectType.eEffect_Freeze:		
-			case eEffectType.eEffect_Fear:		
-			case eEffectType.eEffect_Weaken:		
-			case eEffectType.eEffect_Faint:		
-			case eEffectType.eEffect_Cure:		
-			case eEffectType.eEffect_Recovery:	
-			case eEffectType.eEffect_ProtectShield:		effectscale = 1.5f;	break;										// 수면 공포 약화 혼절 화력	보호막
+			case eEffectType.EFFECT_BUFF_SLEEP:		
+			case eEffectType.EFFECT_BUFF_POISON:		
+			case eEffectType.EFFECT_BUFF_DARK:						
+			case eEffectType.EFFECT_BUFF_FREEZE:		
+			case eEffectType.EFFECT_BUFF_FEAR:		
+			case eEffectType.EFFECT_BUFF_WEAKEN:		
+			case eEffectType.EFFECT_BUFF_FAINT:		
+			case eEffectType.EFFECT_BUFF_CURE:		
+			case eEffectType.EFFECT_BUFF_RECOVER:	
+			case eEffectType.EFFECT_BUFF_PROTECT:		effectscale = 1.5f;	break;										// 수면 공포 약화 혼절 화력	보호막
 			
 			// 2010. 09. 13 CBT 4 추가
-			case eEffectType.eEffect_StoneBody:				effectscale = 1.4f;	break;
-			case eEffectType.eEffect_OverMind:				effectscale = 1.8f;	break;
-			case eEffectType.eEffect_Invisible:				effectscale = 1.5f;	break;
+			case eEffectType.EFFECT_BUFF_STONEBODY:				effectscale = 1.4f;	break;
+			case eEffectType.EFFECT_BUFF_OVERMIND:				effectscale = 1.8f;	break;
+			case eEffectType.EFFECT_BUFF_INVISIBLE:				effectscale = 1.5f;	break;
 			
 			// CBT5 추가 
-			case eEffectType.eEffect_Reflect:               effectscale = 1.2f; break;
-			case eEffectType.eEffect_HolySpirit:			effectscale = 1.6f; break;
+			case eEffectType.EFFECT_BUFF_REFLECT:               effectscale = 1.2f; break;
+			case eEffectType.EFFECT_BUFF_HOLYSPIRIT:			effectscale = 1.6f; break;
 			
 			default:
 				// Skill-particle types load at scale 1; any other type not listed in the switch is
 				// refused and never loaded.
-				if((int)loadtype >= (int)GAME.eEffectType.eEffectSkillPartical && (int)loadtype <= (int)GAME.eEffectType.eEffectSkillPartical_End)
+				if((int)loadtype >= (int)GAME.eEffectType.EFFECT_BATTLESKILL && (int)loadtype <= (int)GAME.eEffectType.EFFECT_BATTLESKILL_END)
 				{
 					
 				}
