@@ -479,7 +479,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         {
             // A zero or negative unique means no weapon. The empty state also deletes every child
             // of the slot, which removes any grade icon added below.
-            nWeaponItem = equipinfo.GetEquipItemUnique(eCharEquipType.TYPE_WEAPON);
+            nWeaponItem = equipinfo.GetEquipItemUnique(eCharEquipType.EQUIP_WEAPON);
             if (nWeaponItem > 0)
             {
                 ITEM_INFO iteminfo = TSingleton<GkGameDataManager>.Instance.GetItemInfo(nWeaponItem.ToString());
@@ -673,13 +673,13 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         if (pkStatLUC != null)
             pkStatLUC.text = string.Format("{0} / {1}", user.GetLUC(), vocinfo.MAXLUC);
 
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_STR);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_DEX);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_PHY);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_INT);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_LUC);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_HP);
-        CheckPossibleIncStat(eCharStatMode.CHARSTAT_MP);
+        CheckPossibleIncStat(eCharStatMode.STAT_STR);
+        CheckPossibleIncStat(eCharStatMode.STAT_DEX);
+        CheckPossibleIncStat(eCharStatMode.STAT_PHY);
+        CheckPossibleIncStat(eCharStatMode.STAT_INT);
+        CheckPossibleIncStat(eCharStatMode.STAT_LUC);
+        CheckPossibleIncStat(eCharStatMode.STAT_HP);
+        CheckPossibleIncStat(eCharStatMode.STAT_MP);
 
         // 스탯 포인트
         if (pkStatPoint != null)
@@ -781,7 +781,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
         switch (statmode)
         {
-            case eCharStatMode.CHARSTAT_STR:
+            case eCharStatMode.STAT_STR:
                 // The per-stat cap check runs only when the point/experience test passed, and the
                 // result also drives the button's interactable state.
                 if (bpossible == true && user.GetSTR() >= vocinfo.MAXSTR)
@@ -789,25 +789,25 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
                 if (pkIncSTR != null)
                     pkIncSTR.interactable = bpossible;
                 break;
-            case eCharStatMode.CHARSTAT_DEX:
+            case eCharStatMode.STAT_DEX:
                 if (bpossible == true && user.GetDEX() >= vocinfo.MAXDEX)
                     bpossible = false;
                 if (pkIncDEX != null)
                     pkIncDEX.interactable = bpossible;
                 break;
-            case eCharStatMode.CHARSTAT_PHY:
+            case eCharStatMode.STAT_PHY:
                 if (bpossible == true && user.GetPHY() >= vocinfo.MAXPHY)
                     bpossible = false;
                 if (pkIncPHY != null)
                     pkIncPHY.interactable = bpossible;
                 break;
-            case eCharStatMode.CHARSTAT_INT:
+            case eCharStatMode.STAT_INT:
                 if (bpossible == true && user.GetINT() >= vocinfo.MAXINT)
                     bpossible = false;
                 if (pkIncINT != null)
                     pkIncINT.interactable = bpossible;
                 break;
-            case eCharStatMode.CHARSTAT_LUC:
+            case eCharStatMode.STAT_LUC:
                 if (bpossible == true && user.GetLUC() >= vocinfo.MAXLUC)
                     bpossible = false;
                 if (pkIncLUC != null)
@@ -815,7 +815,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
                 break;
             // HP and MP raises compare the current maximum against the class cap, and they are
             // never allowed at grade 0, even when points are free.
-            case eCharStatMode.CHARSTAT_HP:
+            case eCharStatMode.STAT_HP:
                 if (bpossible == true && user.GetMaxHP() >= vocinfo.MAXHP)
                     bpossible = false;
                 if (vocinfo.GRADE == 0)
@@ -823,7 +823,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
                 if (pkIncHP != null)
                     pkIncHP.interactable = bpossible;
                 break;
-            case eCharStatMode.CHARSTAT_MP:
+            case eCharStatMode.STAT_MP:
                 if (bpossible == true && user.GetMaxMP() >= vocinfo.MAXMP)
                     bpossible = false;
                 if (vocinfo.GRADE == 0)
@@ -992,37 +992,37 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
     // 스텟 보내기 
     void OnClickIncreaseSTR()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_STR);
+        SendPacketIncStat(eCharStatMode.STAT_STR);
     }
 
     void OnClickIncreaseDEX()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_DEX);
+        SendPacketIncStat(eCharStatMode.STAT_DEX);
     }
 
     void OnClickIncreasePHY()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_PHY);
+        SendPacketIncStat(eCharStatMode.STAT_PHY);
     }
 
     void OnClickIncreaseINT()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_INT);
+        SendPacketIncStat(eCharStatMode.STAT_INT);
     }
 
     void OnClickIncreaseLUC()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_LUC);
+        SendPacketIncStat(eCharStatMode.STAT_LUC);
     }
 
     void OnClickIncreaseHP()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_HP);
+        SendPacketIncStat(eCharStatMode.STAT_HP);
     }
 
     void OnClickIncreaseMP()
     {
-        SendPacketIncStat(eCharStatMode.CHARSTAT_MP);
+        SendPacketIncStat(eCharStatMode.STAT_MP);
     }
 
     void DisableStatButton()
@@ -1066,7 +1066,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             // Effect, flag, timer and button disabling run only after the request is sent. The
             // 3-second timer matches the effect lifetime, and buttons stay disabled until
             // UpdateStatInfo runs again.
-            PushCharEffect(eEffectType.PARTICLE_LEVELUP, 50.0f, 3.0f);
+            PushCharEffect(eEffectType.EFFECT_LEVELUP, 50.0f, 3.0f);
             bAttachedCharEffect = true;
             fCharEffectTimer = Time.time + 3.0f;
 
@@ -1213,7 +1213,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         if (vocdatas == null || vocdatas.Length == 0)
             return;
 
-        eVocationStatus status = eVocationStatus.NONE;
+        eVocationStatus status = eVocationStatus.MASTER_WAIT;
         int itemp = 0;
         for (int i = 0; i < vocdatas.Length; ++i)
         {
@@ -1222,19 +1222,19 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             itemp = 0x01 << (int)vocdatas[i].GetVocationType();
             if (statinfo.IsHaveVocation(itemp) == true)
             {
-                status = eVocationStatus.HAVE;
+                status = eVocationStatus.MASTER_DONE;
             }
             else if (vocdatas[i].GetVocationGrade() == 0)
             {
-                status = eVocationStatus.NONE;
+                status = eVocationStatus.MASTER_WAIT;
             }
             else if (user.IsBaseMasterVocation() == true && vocdatas[i].IsSameVocation(uservocinfo.NEXTGRADE) == true)
             {
-                status = eVocationStatus.NONE;
+                status = eVocationStatus.MASTER_WAIT;
             }
             else
             {
-                status = eVocationStatus.LOCK;
+                status = eVocationStatus.NOT_MASTERED;
             }
 
             vocdatas[i].SetVocationStatus(status);
@@ -1327,7 +1327,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         // The effect sits 100 in front of the dialog on z, in front of the plane the preview uses
         // at 300.
         charpos.z = base.transform.parent.position.z - 100;
-        GkEffectBase effectbase = TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.PARTICLE_ENHANCE_DONE, charpos);
+        GkEffectBase effectbase = TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.EFFECT_ENHANCEEFFECT, charpos);
         if (effectbase != null)
         {
             effectbase.SetLifeTime(3.0f);

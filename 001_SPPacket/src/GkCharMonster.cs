@@ -34,7 +34,7 @@ public class GkCharMonster : GkCharBase
 	{
 		base.Init();
 
-		m_eCharKindType = GAME.eCharKindType.MONSTER;
+		m_eCharKindType = GAME.eCharKindType.CKT_MONSTER;
 
 		m_pkMonsterInfo = null;
 
@@ -120,7 +120,7 @@ public class GkCharMonster : GkCharBase
 		// In showdown, monsters with a unique of 120001 or more mirror a user whose unique is the
 		// offset from 120001. For example, 120005 mirrors user 4. The monster dies once that user
 		// is no longer found.
-		if (GkScene.IsCurScene(GkScene.SceneType.SHOWDOWN) && GetCharUnique() >= 120001)
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) && GetCharUnique() >= 120001)
 			{
 				int charUnique = GetCharUnique() - 120001;
 				GkCharUser pkCharUser = TSingleton<GkCharManager>.Instance.GetCharByCharUnique(charUnique) as GkCharUser;
@@ -183,7 +183,7 @@ public class GkCharMonster : GkCharBase
 			m_k3DChar.SetEventBattleAlly(eAllyType);
 		}
 
-		if (!GkScene.IsCurScene(GkScene.SceneType.BATTLE_ROYAL)) {
+		if (!GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON)) {
 			// The model is re-centred on its parent everywhere except battle royale, where the
 			// offset is kept.
 			pkRootObj.transform.localPosition = Vector3.zero;
@@ -210,7 +210,7 @@ public class GkCharMonster : GkCharBase
 		if (GkScene.IsBattleScene()) {
 			elynormalscale = 0.6f;
 		}
-		else if (GkScene.IsCurScene(GkScene.SceneType.BATTLE_ROYAL)) {
+		else if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON)) {
 			// Battle royale lowers the effect and squashes its height to 40% before the 12-degree
 			// tilt applied below.
 			effectposition = effectposition + (Vector3.down * 0.05f);
@@ -220,7 +220,7 @@ public class GkCharMonster : GkCharBase
 
 		UnityEngine.GameObject pkEffectObj = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(effectgrade, pkRootObj, effectposition, effectsize * elynormalscale);
 		if (pkEffectObj != null) {
-			if (GkScene.IsCurScene(GkScene.SceneType.BATTLE_ROYAL)) {
+			if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON)) {
 				pkEffectObj.transform.Rotate(Vector3.right, 12f);
 			}
 		}
@@ -247,7 +247,7 @@ public class GkCharMonster : GkCharBase
 			}
 		}
 
-		SetAnimation(GAME.eCharAniType.IDLE);
+		SetAnimation(GAME.eCharAniType.Stay1);
 	}
 
 	//-----------------------------------------------------------------------------
@@ -286,7 +286,7 @@ public class GkCharMonster : GkCharBase
 			return;
 		}
 
-		if(GkScene.IsCurScene(GkScene.SceneType.SHOWDOWN)) 
+		if(GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON)) 
 		{
 			// The check is <=, so a unique of exactly 120001 returns here and never mirrors buffs,
 			// even though Update treats it as a mirror of user 0.
@@ -326,13 +326,13 @@ public class GkCharMonster : GkCharBase
 	{
 		switch (dmgtype)
 		{
-			case GAME.eBattleDamageType.BUFF_ATTACK_UP:
+			case GAME.eBattleDamageType.ATTACK_MORE:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
 				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_11, pkCharObj, Vector3.zero, 1f);
 			}
 				break;
-			case GAME.eBattleDamageType.BUFF_DEFENCE_UP:
+			case GAME.eBattleDamageType.DEFENSE_UP:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
 				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_12, pkCharObj, Vector3.zero, 1f);
@@ -505,7 +505,7 @@ public class GkCharMonster : GkCharBase
 			GkBattleChar pkBattleChar = TSingleton<GkBattleManager>.Instance.GetBattleChar(nBattleID);
 			if (pkBattleChar != null) {
 				pkBattleChar.MoveChar(movepos.x, movepos.y, movepos.z);
-				pkBattleChar.SendAICharPos(movepos);
+				pkBattleChar.SendAICharPos(movepos, 0);
 			}
 		} else {
 			MoveChar(movepos.x, movepos.y, movepos.z);
@@ -658,7 +658,7 @@ public class GkCharMonster : GkCharBase
 						if (GkScene.IsBattleScene()) {
 							GkBattleChar pkBattleChar = TSingleton<GkBattleManager>.Instance.GetBattleChar(nBattleID);
 							if (pkBattleChar != null) {
-								pkBattleChar.SendAICharPos(movepos);
+								pkBattleChar.SendAICharPos(movepos, 0);
 							}
 						}
 					}
@@ -666,7 +666,7 @@ public class GkCharMonster : GkCharBase
 			}
 		}
 		// 적이 죽어있는데 다가 왔다
-		else if (pkChar.GetCharKindType() == GAME.eCharKindType.USER &&
+		else if (pkChar.GetCharKindType() == GAME.eCharKindType.CKT_USER &&
 				UpdateStep == GkCharBase.eCharActionStep.DIEACTION) {
 			// A user touching this dead monster resets its death timer, which keeps the body in
 			// place longer.

@@ -188,13 +188,13 @@ public class StageSystemCheck : GkStage
                         eMAINTENANCE_STATUS ret = TSingleton<GkPatchManager>.Instance.GetMaintenance();
                         // NONE means the maintenance answer has not arrived yet, so the check
                         // repeats on the next frame instead of letting the client through.
-                        if (ret == eMAINTENANCE_STATUS.NONE)
+                        if (ret == eMAINTENANCE_STATUS.NOT_LOADING)
                             break;
 
                         bool isPreTest = TSingleton<GkSystemInformation>.Instance.IsPreTestMode();
                         // In pre-test mode the client continues to the version check even while
                         // maintenance is ON.
-                        if(isPreTest == false && ret == eMAINTENANCE_STATUS.ON){
+                        if(isPreTest == false && ret == eMAINTENANCE_STATUS.STATUS_ON){
                             pkSystemVersion.ShowMaintenance(TSingleton<GkPatchManager>.Instance.GetMaintenanceTime());
                             ChangeSystemStep(SystemStep.WAIT);
                         }else{
@@ -207,7 +207,7 @@ public class StageSystemCheck : GkStage
                 {
                     ePATCHINFO_STATUS ret = TSingleton<GkPatchManager>.Instance.GetPatchInfo();
 
-                    if (ret == ePATCHINFO_STATUS.SUCCESS)
+                    if (ret == ePATCHINFO_STATUS.COMPLETED)
                     {
                         // The local copy is written before the new patch info is saved.
                         // CopyGameDataToPatch returns early unless the app patch version equals
@@ -221,7 +221,7 @@ public class StageSystemCheck : GkStage
                         fSkipCheckTime = 1f;
                         ChangeSystemStep(SystemStep.GAMEDATA_CHECK);
                     }
-                    else if (ret == ePATCHINFO_STATUS.CHANGE)
+                    else if (ret == ePATCHINFO_STATUS.NOTMATCH_APPVER)
                     {
                         string tempText = TSingleton<GkTextManager>.Instance.GetTextFromUI("updateapp");
                         string sErrorText = string.Format(tempText, TSingleton<GkPatchManager>.Instance.GetAppVersion());
@@ -240,7 +240,7 @@ public class StageSystemCheck : GkStage
                     ePATCHINFO_STEP nPatchStatus = TSingleton<GkPatchManager>.Instance.GetPatchStep();
                     // The wait indicator is hidden when patching has already finished or when
                     // bundles ship locally.
-                    if (nPatchStatus == ePATCHINFO_STEP.FINISHED || GkPlatform.IsBundleLocal) {
+                    if (nPatchStatus == ePATCHINFO_STEP.FINISH || GkPlatform.IsBundleLocal) {
                         pkSystemLoad.ShowPleaseWait(false);
                     }else{
                         pkSystemLoad.ShowPleaseWait(true);
@@ -274,9 +274,9 @@ public class StageSystemCheck : GkStage
 
                     ePATCHDOWNLOAD_STATUS ret = TSingleton<GkPatchManager>.Instance.DownloadPatchData();
 
-                    if (ret == ePATCHDOWNLOAD_STATUS.RETRY || ret == ePATCHDOWNLOAD_STATUS.FINISHED)
+                    if (ret == ePATCHDOWNLOAD_STATUS.DOWN_RETRY || ret == ePATCHDOWNLOAD_STATUS.DOWN_SUCCESS)
                     {
-                        if (ret == ePATCHDOWNLOAD_STATUS.RETRY)
+                        if (ret == ePATCHDOWNLOAD_STATUS.DOWN_RETRY)
                         {
                             string sErrorText = "Please wait until the synchronization with the server is completed.";
                             pkSystemVersion.ShowAlert(sErrorText);
@@ -336,9 +336,9 @@ public class StageSystemCheck : GkStage
                                 // the same frame so a RETRY or FINISHED result is seen before the
                                 // patch step is checked.
                                 ret = TSingleton<GkPatchManager>.Instance.DownloadPatchData();
-                                if (ret == ePATCHDOWNLOAD_STATUS.RETRY || ret == ePATCHDOWNLOAD_STATUS.FINISHED)
+                                if (ret == ePATCHDOWNLOAD_STATUS.DOWN_RETRY || ret == ePATCHDOWNLOAD_STATUS.DOWN_SUCCESS)
                                 {
-                                    if (ret == ePATCHDOWNLOAD_STATUS.RETRY)
+                                    if (ret == ePATCHDOWNLOAD_STATUS.DOWN_RETRY)
                                     {
                                         string sErrorText = "Please wait until the synchronization with the server is completed..";
                                         pkSystemVersion.ShowAlert(sErrorText);
@@ -353,7 +353,7 @@ public class StageSystemCheck : GkStage
 
                         // The stage only leaves the download step once the patch manager reports
                         // FINISHED. Until then it keeps polling on later frames.
-                        if (TSingleton<GkPatchManager>.Instance.GetPatchStep() == ePATCHINFO_STEP.FINISHED)
+                        if (TSingleton<GkPatchManager>.Instance.GetPatchStep() == ePATCHINFO_STEP.FINISH)
                         {
                             TSingleton<GkPatchManager>.Instance.SaveNewPatchInfo(false);
 
@@ -576,7 +576,7 @@ public class StageSystemCheck : GkStage
                     }
                     else
                     {
-                        TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.ST_LOGIN);
+                        TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_LOGIN);
                     }
                 }   break;
 
@@ -769,11 +769,11 @@ public class StageSystemCheck : GkStage
         kDataLoadManager.AddLoadInfo<TableSoundInfo>();
         kDataLoadManager.AddLoadInfo<TableBattleWave>();
 
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.character, "textchar");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.item, "textitem");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.ui, "textui");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.map, "textmap");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.system, "textsystem");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_CHAR, "textchar");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_ITEM, "textitem");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_UI, "textui");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_MAP, "textmap");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_SYSTEM, "textsystem");
     }
 
     void LoadGameDataTable()
@@ -794,11 +794,11 @@ public class StageSystemCheck : GkStage
         // reloaded. This happens synchronously before the server list step.
         TSingleton<GkTextManager>.Instance.ClearData();
 
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.character, "textchar");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.item, "textitem");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.ui, "textui");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.map, "textmap");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.system, "textsystem");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_CHAR, "textchar");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_ITEM, "textitem");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_UI, "textui");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_MAP, "textmap");
+        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_SYSTEM, "textsystem");
 
         kDataLoadManager.LoadGameData();
     }

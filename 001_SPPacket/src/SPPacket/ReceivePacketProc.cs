@@ -108,7 +108,7 @@ namespace SPPacket
 
 						kChar.UpdateCharNameObject() ;
 
-						TSingleton<GkEffectManager>.Instance.AddEffect( GAME.eEffectType.EFC_CHAR_LEVELUP, kChar.GetCharPos() ) ;
+						TSingleton<GkEffectManager>.Instance.AddEffect( GAME.eEffectType.EFFECT_LEVELUP, kChar.GetCharPos() ) ;
 						
 						if( GkScene.IsBattleScene() == true )
 							TSingleton<GkBattleManager>.Instance.ProcessCalcStat( false ) ;
@@ -172,7 +172,7 @@ namespace SPPacket
 		
 		public static void Recv_SOCKET_SKILL_COLLECTHELP_ACK( SOCKET_SKILL_COLLECTHELP_ACK packet ) 
 		{
-            if (GkScene.IsCurScene(GkScene.SceneType.VILAGE) == false)
+            if (GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE) == false)
                 return;
 
             // 대화 리스트 
@@ -187,7 +187,7 @@ namespace SPPacket
             if (skillinfo != null)
             {
                 string msgbuf = string.Format(TSingleton<GkTextManager>.Instance.GetTextFromUI("callspell"), packet.charname, skillinfo.SKILLNAME);
-			    TSingleton<GkUIManager>.Instance.ReceiveChatPacket( TelviNex.eChatMsgMode.CHAT_CHANNEL_SKILL, string.Empty, msgbuf ) ;
+			    TSingleton<GkUIManager>.Instance.ReceiveChatPacket( TelviNex.eChatMsgMode.SPELL, string.Empty, msgbuf ) ;
             }
 		}
 		
@@ -217,7 +217,7 @@ namespace SPPacket
 				kChar.SetGoldcoin( packet.goldcoin ) ;
 				
 			    string msg = string.Format( TSingleton<GkTextManager>.Instance.GetTextFromUI("collecresult"), packet.addexp, packet.addgold, packet.fromname );
-			    TSingleton<GkUIManager>.Instance.ReceiveChatPacket( TelviNex.eChatMsgMode.CHAT_CHANNEL_SKILL, string.Empty, msg ) ;
+			    TSingleton<GkUIManager>.Instance.ReceiveChatPacket( TelviNex.eChatMsgMode.SPELL, string.Empty, msg ) ;
             }
 		}
 		
@@ -444,7 +444,7 @@ namespace SPPacket
 					GkBattleManager.Difficulty = 1 ;
 				
 				TSingleton<GkMapManager>.Instance.SetTargetMapIndex( 8 ) ;
-				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 			}
 			else
 			{
@@ -540,7 +540,7 @@ namespace SPPacket
 						// values.
 						int result = ( packet.pm1 == myInfo.GetCharID() )? 1:0 ;
 						if( result > 0 )
-							myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_WIN) ;
+							myInfo.SetAnimation( GAME.eCharAniType.VICTORY) ;
 						else
 							myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL) ;
 						
@@ -577,7 +577,7 @@ namespace SPPacket
 			}
 			
 			TSingleton<GkMapManager>.Instance.SetTargetMapIndex( 7 ) ;
-            TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+            TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 			TSingleton<GkBattleManager>.Instance.SetPVPRoomID( packet.roomid ) ;
 		}
 		
@@ -614,7 +614,7 @@ namespace SPPacket
 				TSingleton<GkBattleManager>.Instance.SetReservedPVPCharType( GAME.eBattleCharType.ALLY ) ;
 				GkBattleManager.MyCharType = GAME.eBattleCharType.ENEMY ;
 				TSingleton<GkMapManager>.Instance.SetTargetMapIndex( 7 ) ;
-				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 				TSingleton<GkBattleManager>.Instance.SetPVPRoomID( packet.roomid ) ;
 			}
 		}
@@ -663,7 +663,7 @@ namespace SPPacket
 			if( packet.winner == 0 || packet.result != 0)
 			{
 				if( GkScene.IsBattleScene() == true )
-					TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE ) ;
+					TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_VILLAGE ) ;
 			}
 			else
 			{
@@ -683,7 +683,7 @@ namespace SPPacket
 					int result = ( packet.winner == myInfo.GetCharUnique() )? 1:0 ;
 					resultDlg.SetPVPResultInfo( result, packet.keyindex, packet.keynum, nChange ) ;
 					if( result > 0 )
-						myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_WIN) ;
+						myInfo.SetAnimation( GAME.eCharAniType.VICTORY) ;
 					else
 						myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL) ;
 				}
@@ -838,7 +838,7 @@ namespace SPPacket
                 }
 
                 TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(sb.ToString());
-                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.MAKECHAR);
+                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_CREATE_CHAR);
             }
         }
 
@@ -901,23 +901,23 @@ namespace SPPacket
                 if (kDailyInfo != null)
                 {
                     kDailyInfo.DayID = packet.dayid;
-                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAILYBONUS_LOGIN, packet.lbonus, 0);
-                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAILYBONUS_TIME, packet.tbonus, 0);
-                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAILYBONUS_STAR, packet.sbonus, packet.sdate);
-                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAILYBONUS_MONTH, packet.mbonus, 0);
+                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAYBONUS_LOGIN, packet.lbonus, 0);
+                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAYBONUS_TIME, packet.tbonus, 0);
+                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAYBONUS_STAY, packet.sbonus, packet.sdate);
+                    kDailyInfo.SetDailyBonus(GAME.eDailyBonus.DAYBONUS_MISSION, packet.mbonus, 0);
 					
-                    kDailyInfo.SetDailyMission( GAME.eDailyMission.WORLD_BOSS,	packet.m1 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.TIME_SCORPION, packet.m2 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.RUNE_GOBLIN, packet.m3 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.FIRE_GOBLIN,	packet.m4 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.GRASS_GOBLIN,packet.m5 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DT_TOILET,	packet.m6 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DT_BASIC,	packet.m7 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DT_TRAN,		packet.m8 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DT_VEGA_1,	packet.m9 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DT_VEGA_2,	packet.m10 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.VS_BATTLE,	packet.m11 ) ;
-	                kDailyInfo.SetDailyMission( GAME.eDailyMission.VS_REWARD,	packet.m12 ) ;
+                    kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_SELLITEM,	packet.m1 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_USEKEY, packet.m2 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_MONSTERKILL, packet.m3 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_STAGECLEAR,	packet.m4 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_JOINSPELL,packet.m5 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_INCSTAT,	packet.m6 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_MAKESOULSTONE,	packet.m7 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_SUMMONSOUL,		packet.m8 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_FRIENDSOUL,	packet.m9 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_WINBATTLEVS,	packet.m10 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_FIGHTUSER,	packet.m11 ) ;
+	                kDailyInfo.SetDailyMission( GAME.eDailyMission.DAYMISSION_PVPJOIN,	packet.m12 ) ;
 				}
             }
         }
@@ -949,19 +949,19 @@ namespace SPPacket
 					switch( packet.bonustype )
 					{
 						case 1 :
-							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAILYBONUS_LOGIN, packet.lbonus, 0 ) ;
+							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAYBONUS_LOGIN, packet.lbonus, 0 ) ;
 							break ;
 							
 						case 2 :
-							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAILYBONUS_TIME, packet.tbonus, 0 ) ;
+							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAYBONUS_TIME, packet.tbonus, 0 ) ;
 							break ;
 
 						case 3 :
-							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAILYBONUS_STAR, packet.sbonus, packet.sdate ) ;
+							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAYBONUS_STAY, packet.sbonus, packet.sdate ) ;
 							break ;
 							
 						case 4 :
-							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAILYBONUS_MONTH, packet.mbonus, 0 ) ;
+							kDailyInfo.SetDailyBonus( GAME.eDailyBonus.DAYBONUS_MISSION, packet.mbonus, 0 ) ;
 							break ;
 					}
 				}
@@ -996,7 +996,7 @@ namespace SPPacket
                 }
 				
                 // Monthly bonuses and iPhone builds skip the share prompt.
-                if (packet.bonustype != (int)GAME.eDailyBonus.DAILYBONUS_MONTH)
+                if (packet.bonustype != (int)GAME.eDailyBonus.DAYBONUS_MISSION)
                 {
                     // 모바일 버전이 아이폰이 아니고, 월보상이 아닌 경우 새로 끌어온 무료상품 
                     if (GkPlatform.IsIPhone == false)
@@ -1188,7 +1188,7 @@ namespace SPPacket
                 {
                     dlg.SetCharInfo();
                     dlg.ClearVocationList();
-                    dlg.PushCharEffect(GAME.eEffectType.EFC_UI_LEVELUP, 50.0f, 1.0f);
+                    dlg.PushCharEffect(GAME.eEffectType.EFFECT_LEVELUP, 50.0f, 1.0f);
                     TSingleton<GkSoundManager>.Instance.MakeSound(SPSound.eAudioType.UI, "UI_CELEBRATE");
                 }
 
@@ -1225,7 +1225,7 @@ namespace SPPacket
 					{
 						charInfoDlg.SetCharInfo();
 						charInfoDlg.ClearVocationList();
-                        charInfoDlg.PushCharEffect(GAME.eEffectType.EFC_UI_LEVELUP, 50.0f, 2.0f);
+                        charInfoDlg.PushCharEffect(GAME.eEffectType.EFFECT_LEVELUP, 50.0f, 2.0f);
 						TSingleton<GkSoundManager>.Instance.MakeSound( SPSound.eAudioType.UI, "UI_CELEBRATE" ) ; 
 					}
 
@@ -1235,7 +1235,7 @@ namespace SPPacket
                 else
                 {
                     // 파티원이 전직한 경우 - 전직 연출과 간단한 공지만 출력한다.
-                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFC_CHAR_LEVELUP, kChar.GetCharPos()) ;
+                    TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_LEVELUP, kChar.GetCharPos()) ;
                     TSingleton<GkSoundManager>.Instance.MakeSound(SPSound.eAudioType.UI, "UI_CELEBRATE");
                 }
 			}
@@ -1367,7 +1367,7 @@ namespace SPPacket
 				kChar.SetKeyInfo( packet.key1, packet.key2, packet.key3 ) ;
 				
 				TSingleton<GkMapManager>.Instance.SetTargetMapIndex( packet.mapindex ) ;
-				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 
 				GkBattleManager.Difficulty = packet.ratio ;
 
@@ -1397,7 +1397,7 @@ namespace SPPacket
 			{
                 TSingleton<GkItemManager>.Instance.SetInventoryData(packet.iteminfo, true);
 				TSingleton<GkMapManager>.Instance.SetTargetMapIndex( packet.mapindex ) ;
-				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+				TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 
 				TSingleton<GkSoundManager>.Instance.MakeSound( SPSound.eAudioType.SFX, "SFX_WARP" ) ;
 			}
@@ -1628,7 +1628,7 @@ namespace SPPacket
 				PrivateChatDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog<PrivateChatDlg>(eUIDialogID.UID_PRIVATECHAT_DLG) ;
 				if( dlg != null )
 				{
-					dlg.AddChatLine( packet.charname, string.Empty, true, false ) ;
+					dlg.AddChatLine( packet.charname, string.Empty, true, false, false ) ;
 					if( dlg.IsShow() == false )
 						dlg.SetShow( true ) ;
 				}
@@ -1677,7 +1677,7 @@ namespace SPPacket
 			PrivateChatDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog<PrivateChatDlg>(eUIDialogID.UID_PRIVATECHAT_DLG) ;
 			if( dlg != null && dlg.IsShow() == true )
 			{
-				dlg.AddChatLine( packet.charname, string.Empty, false, true ) ;
+				dlg.AddChatLine( packet.charname, string.Empty, false, true, false ) ;
 			}
 		}
 		
@@ -1699,7 +1699,7 @@ namespace SPPacket
             string msgbuf = string.Format(TSingleton<GkTextManager>.Instance.GetTextFromUI("friendaccept"), packet.fromname);
             TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg( 
 				msgbuf, 
-				packet.fromunique.ToString(), eUIButtonEvent.BTN_EVT_OK_FRIENDACCEPT ) ;
+				packet.fromunique.ToString(), eUIButtonEvent.UIBTNEVENT_ACCEPTFRIEND ) ;
         }
 
 		public static void Recv_SOCKET_FRIEND_MAKE_ACK( SOCKET_FRIEND_MAKE_ACK packet )
@@ -1802,7 +1802,7 @@ namespace SPPacket
 				if( pkFriendInfo != null )
 				{
 					string sBuffer = string.Format( TSingleton<GkTextManager>.Instance.GetTextFromUI("gotexp"), pkFriendInfo.m_nExpReward, pkFriendInfo.m_kMakeInfo.CharName ) ;
-					TSingleton<GkUIManager>.Instance.ReceiveChatPacket( (int)TelviNex.eChatMsgMode.CHAT_CHANNEL_VILLAGE, string.Empty, sBuffer ) ;
+					TSingleton<GkUIManager>.Instance.ReceiveChatPacket( (int)TelviNex.eChatMsgMode.NOTICE, string.Empty, sBuffer ) ;
 					TSingleton<GkUIManager>.Instance.SetGeneralNotice( sBuffer );
 					// The EXP reward is reset after display, so it is shown once.
 					pkFriendInfo.m_nExpReward = 0 ;
@@ -1838,7 +1838,7 @@ namespace SPPacket
 			pkCharInfo.SetStatInfo( packet.charstr, packet.chardex, packet.charphy, packet.charint, packet.charluc, packet.charhp, packet.charmp, packet.addhp, packet.addmp ) ;
 			
 			TSingleton<GkMapManager>.Instance.SetTargetMapIndex( 6 ) ;
-            TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+            TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 		}
 
 		public static void Recv_SOCKET_FIGHT_RESULT_ACK( SOCKET_FIGHT_RESULT_ACK packet ) 
@@ -1852,7 +1852,7 @@ namespace SPPacket
 					kChar.SetKeyInfo( packet.key1, packet.key2, packet.key3 );
 					
 					if( packet.fight > 0 )
-						kChar.SetAnimation( GAME.eCharAniType.STAGERANK_WIN ) ;
+						kChar.SetAnimation( GAME.eCharAniType.VICTORY ) ;
 					else
 					{
 						kChar.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL);
@@ -1861,7 +1861,7 @@ namespace SPPacket
 					if( packet.reward > 0 )
 					{
 						string buf = string.Format( TSingleton<GkTextManager>.Instance.GetTextFromUI("fightjackpot"), kChar.GetCharName(), packet.reward );
-						TSingleton<GkUIManager>.Instance.SendChatPacket( TelviNex.eChatMsgMode.CHAT_CHANNEL_VILLAGE, buf ) ;
+						TSingleton<GkUIManager>.Instance.SendChatPacket( TelviNex.eChatMsgMode.NOTICE, buf ) ;
 					}
 				}
 			
@@ -2195,7 +2195,7 @@ namespace SPPacket
 				{
 					TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_BATTLEWAVE_DLG ) ;
                     TSingleton<GkMapManager>.Instance.SetTargetMapIndex( 9 ) ;
-                    TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILAGE_BATTLE_4 ) ;
+                    TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_DUNGEON ) ;
 					
 					GkBattleManager.Difficulty = 1;
 					
@@ -3510,7 +3510,7 @@ namespace SPPacket
 			else
 			{
                 string text = TSingleton<GkTextManager>.Instance.GetTextFromUI("connproblem");
-                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.BTN_EVT_OK);
+                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.UIBTNEVENT_OK);
 			}
         }
 		
@@ -3601,7 +3601,7 @@ namespace SPPacket
             }
 			else if (packet.result == 5) // 캐릭터가 없는 경우
 			{
-                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.MAKECHAR);
+                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_CREATE_CHAR);
 				
 				TSingleton<GkSoundManager>.Instance.ChangePreloadAudio( "bgm_intro" ) ;
 			}
@@ -3614,18 +3614,18 @@ namespace SPPacket
 				TSingleton<GameClient>.Instance.SendDisconnect();
 				
 				string text = TSingleton<GkTextManager>.Instance.GetTextFromUI("duplogin");
-				TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.BTN_EVT_OK_BREAK_CONNECTION);
+				TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.UIBTNEVENT_LOGOUT);
 				TSingleton<GkSoundManager>.Instance.MakeSound( SPSound.eAudioType.UI, "UI_ERROR" ) ;
 			}
 			else if (packet.result == 10) // 점검중 
 			{
                 string text = TSingleton<GkTextManager>.Instance.GetTextFromUI("serverclose");
-                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.BTN_EVT_OK_RESTART);
+                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(text, eUIButtonEvent.UIBTNEVENT_APPQUIT);
 				TSingleton<GkSoundManager>.Instance.MakeSound( SPSound.eAudioType.UI, "UI_ERROR" ) ;
             }
             else
             {
-                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.WORLD);
+                TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_TREE_OF_LIFE);
             }
         }
 
@@ -3715,7 +3715,7 @@ namespace SPPacket
 			{
 				TSingleton<GameClient>.Instance.Village = packet.village;
 				PlayerPrefs.SetString( "LastChannelVillage", packet.village ) ;
-				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.VILAGE);
+				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
 			}
 		}
 
@@ -3724,7 +3724,7 @@ namespace SPPacket
             if (packet.result == 0)
             {
                 string msg = TSingleton<GkTextManager>.Instance.GetTextFromUI("inforestart");
-                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.BTN_EVT_OK_RESTART);
+                TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.UIBTNEVENT_APPQUIT);
                 // Counts how many times the flag has changed. The first change stores 1.
                 int cnt = PlayerPrefs.GetInt("NationalFlagChange", 0);
                 PlayerPrefs.SetInt("NationalFlagChange", cnt + 1);
