@@ -504,7 +504,7 @@ public class BattleAutoSkillDlg : UIBaseDialog
         pkBonusSkill.gameObject.SetActive(bBonusSkill);
         pkAutoToggle.gameObject.SetActive(!bBonusSkill);
 
-        int equipitemunique = mychar.GetEquipInfo().GetEquipItemUnique(GAME.eCharEquipType.Weapon1);
+        int equipitemunique = mychar.GetEquipInfo().GetEquipItemUnique(GAME.eCharEquipType.EQUIP_WEAPON);
         if (equipitemunique > 0)
         {
             pkDefaultAttack.sprite = TSingleton<GkUIManager>.Instance.GetSpriteItemIcon(equipitemunique);
@@ -769,7 +769,7 @@ public class BattleAutoSkillDlg : UIBaseDialog
         bool bEnable = false;
         // Auto-skill can be toggled only in NORMAL battles. Other modes force it off, and
         // OnChangeUseAuto then saves that off state to PlayerPrefs.
-        if (GkBattleManager.BattleMode == GAME.eBattleMode.NORMAL)
+        if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_DUNGEON)
         {
             bEnable = true;
         }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using GAME;
-using SPUtil;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using PrivaRa;

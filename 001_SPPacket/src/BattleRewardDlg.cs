@@ -4,10 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 using UnityEngine.EventSystems;
-using SPDefine;
 using SPPacket;
 using PrivaRa;
-using SPGame;
 using ObvaTec;
 using GAME;
 using SPSound;
@@ -374,7 +372,7 @@ public class BattleRewardDlg : UIBaseDialog
 			kRewardSkillList = new List<int>();
 		}
 		kRewardSkillList.Clear();
-		List<SKILL_INFO> plist = TSingleton<GkGameDataManager>.Instance.GetListAllData<SKILL_INFO>(BradaRen.GkBaseData.eGameDataType.GAMEDATA_SKILLDATA);
+		List<SKILL_INFO> plist = TSingleton<GkGameDataManager>.Instance.GetListAllData<SKILL_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_SKILL_INFO);
 		if (plist != null && plist.Count > 0)
 		{
 			// Skills above this difficulty are never offered. For example, level 50 with grade 2
@@ -837,7 +835,7 @@ public class BattleRewardDlg : UIBaseDialog
 
 	void OnClickGoVillage()
 	{
-		TSingleton<StageManager>.Instance.MoveStage(SPGame.GkScene.SceneType.STAGE_VILLAGE);
+		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
 		SetShow(false);
 	}
 

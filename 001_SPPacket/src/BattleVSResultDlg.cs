@@ -1,5 +1,3 @@
-using SPAIL;
-using SPMain;
 using SPPacket;
 using SPSound;
 using PrivaRa;
@@ -320,7 +318,7 @@ public class BattleVSResultDlg : UIBaseDialog
 
 	private void GotoVillage()
 	{
-		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.VILLAGE);
+		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
 		base.SetShow(false);
 	}
 

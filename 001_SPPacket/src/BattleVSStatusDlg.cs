@@ -1,7 +1,5 @@
 using System;
-using SPAIL;
 using ObvaTec;
-using SPMain;
 using SPPacket;
 using SPSound;
 using PrivaRa;
@@ -94,11 +92,11 @@ public class BattleVSStatusDlg : UIBaseDialog
 	{
 		// PVP has a fixed 300 second limit, PVP_VS2 uses the reserved time, and other modes use
 		// the map's battle time.
-		if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP)
+		if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP)
 		{
 			this.fBattleTimer = Time.time + 300f;
 		}
-		else if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP_VS2)
+		else if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 		{
 			this.fBattleTimer = Time.time + this.fReservedBattleTime;
 			SOCKET_STAGERANK_FIGHT_REQ socket_STAGERANK_FIGHT_REQ = new SOCKET_STAGERANK_FIGHT_REQ();
@@ -192,7 +190,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 				this.nAllyCurrentArmy = hP;
 				this.nEnemyTotalArmy = num;
 				this.nEnemyCurrentArmy = num2;
-				if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP_VS2)
+				if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 				{
 					this.nAllyTotalArmy = TSingleton<GkBattleManager>.Instance.GetReservedPVPAllyHP();
 					this.nAllyCurrentArmy = TSingleton<GkBattleManager>.Instance.GetReservedPVPAllyHP();
@@ -307,7 +305,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 		{
 			this.nEnemyCurrentArmy -= curarmy;
 		}
-		if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP_VS2)
+		if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 		{
 			SOCKET_STAGERANK_FIGHT_REQ socket_STAGERANK_FIGHT_REQ = new SOCKET_STAGERANK_FIGHT_REQ();
 			socket_STAGERANK_FIGHT_REQ.ft = 1002;
@@ -361,14 +359,14 @@ public class BattleVSStatusDlg : UIBaseDialog
 
 	private void CloseBattle()
 	{
-		if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP)
+		if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP)
 		{
 			SOCKET_PVP_END_REQ socket_PVP_END_REQ = new SOCKET_PVP_END_REQ();
 			socket_PVP_END_REQ.roomid = TSingleton<GkBattleManager>.Instance.GetPVPRoomID();
 			TSingleton<GameProtocol>.Instance.SendPacket(PID.eSOCKET_PacketID.SOCKET_PVP_END_REQ, socket_PVP_END_REQ);
 			TSingleton<GkBattleManager>.Instance.SetPVPRoomID(0);
 		}
-		else if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP_VS2)
+		else if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 		{
 			SOCKET_STAGERANK_FIGHT_REQ socket_STAGERANK_FIGHT_REQ = new SOCKET_STAGERANK_FIGHT_REQ();
 			socket_STAGERANK_FIGHT_REQ.ft = 1003;
@@ -394,7 +392,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 
 	private void ReportBattleVSStart()
 	{
-		if (GkBattleManager.BattleMode == GAME.eBattleMode.PVP || GkBattleManager.BattleMode == GAME.eBattleMode.PVP_VS2)
+		if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP || GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 		{
 			return;
 		}

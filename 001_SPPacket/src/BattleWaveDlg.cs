@@ -90,7 +90,7 @@ public class BattleWaveDlg : PrivaRa.UIBaseDialog
             return;
         }
 
-        List<BATTLE_WAVEINFO> waveinfo = TSingleton<GkGameDataManager>.Instance.GetListAllData<BATTLE_WAVEINFO>(BradaRen.GkBaseData.eGameDataType.battle_waveinfo);
+        List<BATTLE_WAVEINFO> waveinfo = TSingleton<GkGameDataManager>.Instance.GetListAllData<BATTLE_WAVEINFO>(BradaRen.GkBaseData.eGameDataType.eGDT_BATTLE_WAVEINFO);
         // With no data, bSetReward stays false, so the next call tries again.
         if (waveinfo.Count == 0)
         {

@@ -136,9 +136,9 @@ public class BattleWaveStatusDlg : PrivaRa.UIBaseDialog
 
     public void ShowWaveStatus()
     {
-        // Map info is looked up with the wave scene type's integer value as a string key. Without
+        // Map info is looked up with the wave map index as a string key. Without
         // map info the panel never opens.
-        MAP_INFO map = TSingleton<GkGameDataManager>.Instance.GetMapInfo(((int)GkScene.SceneType.SCENE_WAVE).ToString());
+        MAP_INFO map = TSingleton<GkGameDataManager>.Instance.GetMapInfo(MapDefine.EASTWAVE_MAPINDEX.ToString());
         if (map == null)
         {
             return;

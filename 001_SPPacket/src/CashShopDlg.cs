@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using PrivaRa;
 using SPPacket;
 using BradaRen;
-using GkInputEvent;
 
 /// <summary>
 /// Shop dialog: lists store packs for the selected premium currency, exchanges crystals for gold,
@@ -164,7 +163,7 @@ public class CashShopDlg : UIBaseDialog
 		}
 
 		pkAppStore = gameObject.GetComponent<StoreInAppPurchase>();
-		eCurrentCashType = GAME.eCashType.NONE;
+		eCurrentCashType = GAME.eCashType.CASH_INIT;
 
 		kClearCashList = new List<GameObject>();
 		kClearHistoryList = new List<GameObject>();
@@ -255,11 +254,11 @@ public class CashShopDlg : UIBaseDialog
 	{
 		switch(cashtype)
 		{
-		case (int)GAME.eCashType.CRYSTAL:
+		case (int)GAME.eCashType.CASH_CRYSTAL:
 			basenum = nCrystalBaseNum;
 			cashname = "Crystal";
 			break;
-		case (int)GAME.eCashType.SOUL_STONE:
+		case (int)GAME.eCashType.CASH_SOULSTONE:
 			basenum = nSoulStoneBaseNum;
 			cashname = "Soul Stone";
 			break;
@@ -275,7 +274,7 @@ public class CashShopDlg : UIBaseDialog
 		pkKey2Price.text = 40000.ToString();
 		pkKey3Price.text = 300000.ToString();
 
-		List<CASHSHOP_INFO> pkCashList = TSingleton<GkGameDataManager>.Instance.GetListAllData<CASHSHOP_INFO>(BradaRen.GkBaseData.eGameDataType.CASH_SHOP_INFO);
+		List<CASHSHOP_INFO> pkCashList = TSingleton<GkGameDataManager>.Instance.GetListAllData<CASHSHOP_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_CASHSHOP_INFO);
 		if(pkCashList == null || pkCashList.Count <= 0)
 		{
 			pkCashBuyData.gameObject.SetActive(false);
@@ -363,11 +362,11 @@ public class CashShopDlg : UIBaseDialog
 		Text pkTabText = null;
 		switch(eCurrentCashType)
 		{
-		case GAME.eCashType.CRYSTAL:
+		case GAME.eCashType.CASH_CRYSTAL:
 			pkTabImage = pkCrystalTab.GetComponent<Image>();
 			pkTabText = pkCrystalTab.GetComponentInChildren<Text>();
 			break;
-		case GAME.eCashType.SOUL_STONE:
+		case GAME.eCashType.CASH_SOULSTONE:
 			pkTabImage = pkSoulStoneTab.GetComponent<Image>();
 			pkTabText = pkSoulStoneTab.GetComponentInChildren<Text>();
 			break;
@@ -436,12 +435,12 @@ public class CashShopDlg : UIBaseDialog
 
 	void OnClickCrystalTab()
 	{
-		SetCashList(GAME.eCashType.CRYSTAL);
+		SetCashList(GAME.eCashType.CASH_CRYSTAL);
 	}
 
 	void OnClickSoulStoneTab()
 	{
-		SetCashList(GAME.eCashType.SOUL_STONE);
+		SetCashList(GAME.eCashType.CASH_SOULSTONE);
 	}
 
 	public void OnChangeExchangeNum()
@@ -491,7 +490,7 @@ public class CashShopDlg : UIBaseDialog
 				string sMessage = TSingleton<GkTextManager>.Instance.GetTextFromUI("changegold");
 				string sNotice = string.Format(sMessage, nEnterCrystalNum, nEnterCrystalNum*900);
 
-				pkMsgDlg.SetMessage(sNotice, eUIButtonEvent.UIBTN_OK, eUIButtonEvent.UIBTN_CANCEL, SendPacketCrystalExchange, string.Empty);
+				pkMsgDlg.SetMessage(sNotice, eUIButtonEvent.UIBTNEVENT_OK, eUIButtonEvent.UIBTNEVENT_CLOSE, SendPacketCrystalExchange, string.Empty);
 			}
 		}
 		else
@@ -506,7 +505,7 @@ public class CashShopDlg : UIBaseDialog
 	{
 		TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MESSAGEBOX_DLG);
 
-		if(eEvent != eUIButtonEvent.UIBTN_OK)
+		if(eEvent != eUIButtonEvent.UIBTNEVENT_OK)
 		{
 			return;
 		}
@@ -589,7 +588,7 @@ public class CashShopDlg : UIBaseDialog
 			string sMessage = TSingleton<GkTextManager>.Instance.GetTextFromUI("keybuy");
 			string sNotice = string.Format(sMessage, GAME.ItemDefine.KEY_NAME(nSelectedKeyIndex), 10);
 
-			pkMsgDlg.SetMessage(sNotice, eUIButtonEvent.UIBTN_OK, eUIButtonEvent.UIBTN_CANCEL, SendPacketBuyKey, string.Empty);
+			pkMsgDlg.SetMessage(sNotice, eUIButtonEvent.UIBTNEVENT_OK, eUIButtonEvent.UIBTNEVENT_CLOSE, SendPacketBuyKey, string.Empty);
 		}
 	}
 
@@ -597,7 +596,7 @@ public class CashShopDlg : UIBaseDialog
 	{
 		TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MESSAGEBOX_DLG);
 
-		if(eEvent != eUIButtonEvent.UIBTN_OK)
+		if(eEvent != eUIButtonEvent.UIBTNEVENT_OK)
 		{
 			return;
 		}

@@ -1,4 +1,3 @@
-using GkLog;
 using PrivaRa;
 using UnityEngine;
 using UnityEngine.UI;

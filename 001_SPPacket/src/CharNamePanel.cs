@@ -5,7 +5,6 @@ using SPPacket;
 using GAME;
 using ObvaTec;
 using SPSound;
-using SPLog;
 using PrivaRa;
 
 /// <summary>
@@ -173,7 +172,7 @@ public class CharNamePanel : MonoBehaviour
         {
             // Player characters get a localised vocation line above the name; every other kind
             // shows the name alone.
-            if (cktype == eCharKindType.CHAR_USER)
+            if (cktype == eCharKindType.CKT_USER)
                 pkNameText.text = string.Format("{0}\r\n{1}", GkTextManager.Instance.GetTextFromSystem(vocation), charname);
             else
                 pkNameText.text = string.Format("{0}", charname);                
@@ -217,28 +216,28 @@ public class CharNamePanel : MonoBehaviour
         eCharBaseVocation   kVoc = CharDefine.ConvertBaseVocation(voc);
         switch (kVoc)
         {
-            case eCharBaseVocation.VOCATION_W_SW:
+            case eCharBaseVocation.VOC_DARK:
                 nMaxStyleNum    = 2;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
                 kStyleColor[1]  = Color.gray;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_MA:
+            case eCharBaseVocation.VOC_POISON:
                 nMaxStyleNum    = 2;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.gray;
                 kStyleColor[1]  = Color.red;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_AR:
+            case eCharBaseVocation.VOC_GRAVITY:
                 nMaxStyleNum    = 2;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
                 kStyleColor[1]  = Color.yellow;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_I_SW:
+            case eCharBaseVocation.VOC_TELEKINESIS:
                 nMaxStyleNum    = 3;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
@@ -246,7 +245,7 @@ public class CharNamePanel : MonoBehaviour
                 kStyleColor[2]  = Color.yellow;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_I_MA:
+            case eCharBaseVocation.VOC_LIGHTNING:
                 nMaxStyleNum    = 3;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
@@ -254,7 +253,7 @@ public class CharNamePanel : MonoBehaviour
                 kStyleColor[2]  = Color.blue;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_I_AR:
+            case eCharBaseVocation.VOC_CHARM:
                 nMaxStyleNum    = 3;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
@@ -262,7 +261,7 @@ public class CharNamePanel : MonoBehaviour
                 kStyleColor[2]  = Color.yellow;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_H_SW:
+            case eCharBaseVocation.VOC_DOWSING:
                 nMaxStyleNum    = 3;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.white;
@@ -271,7 +270,7 @@ public class CharNamePanel : MonoBehaviour
                 fRotateSpeed    = 1f;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_H_MA:
+            case eCharBaseVocation.VOC_Summoner:
                 nMaxStyleNum    = 3;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.blue;
@@ -281,7 +280,7 @@ public class CharNamePanel : MonoBehaviour
                 fRotateSpeed    = 1.5f;
                 break;
 
-            case eCharBaseVocation.VOCATION_W_H_AR:
+            case eCharBaseVocation.VOC_KARMA:
                 nMaxStyleNum    = 4;
                 kStyleColor     = new Color[nMaxStyleNum];
                 kStyleColor[0]  = Color.black;
@@ -345,7 +344,7 @@ public class CharNamePanel : MonoBehaviour
             || GameClient.Instance.CharID == nCharID)
             SetActiveAddFriend(false);
         else
-            bNPC = kCharBase.GetCharKindType() == eCharKindType.CHAR_USER ? false : true;
+            bNPC = kCharBase.GetCharKindType() == eCharKindType.CKT_USER ? false : true;
     }
 
     private void SetActiveAddFriend(bool bPossible)
@@ -495,7 +494,7 @@ public class CharNamePanel : MonoBehaviour
             return;
         }
 
-        int     nFightCount = GameClient.Instance.GetDailyMissionData(eDailyMission.DAILY_MISSION_FIGHT);
+        int     nFightCount = GameClient.Instance.GetDailyMissionData(eDailyMission.DAYMISSION_FIGHTUSER);
         // Remaining duels for the day are 20 minus the count used. Example: 18 used leaves 2,
         // while 20 or more used blocks the request.
         int     nFightCountDaily = 20 - nFightCount;

@@ -114,7 +114,7 @@ public class ChatMainDlg : UIBaseDialog
 
         bool bOPMode = (pkMyChar.GetOPLevel() > 1) ? true : false;
 
-        TelviNex.eChatMsgMode chatMode = TelviNex.eChatMsgMode.CHAT_ALL;
+        TelviNex.eChatMsgMode chatMode = TelviNex.eChatMsgMode.USERMSG;
 
         // Safe only because empty input returned above; Substring(0, 1) needs at least one
         // character.
@@ -147,13 +147,13 @@ public class ChatMainDlg : UIBaseDialog
                     int index = int.Parse(stringParam[1]);
 
                     GkMapManager.Instance.SetTargetMapIndex(index);
-                    StageManager.Instance.MoveStage(GkScene.SceneType.eST_LOBBY);
+                    StageManager.Instance.MoveStage(GkScene.SceneType.SCENE_DUNGEON);
                 }
                 return;
             }
 
             // Any other "/" text is sent as a system message rather than swallowed.
-            chatMode = TelviNex.eChatMsgMode.CHAT_SYSTEM;
+            chatMode = TelviNex.eChatMsgMode.SYSTEM;
         }
         GkUIManager.Instance.SendChatPacket(chatMode, textValue);
 

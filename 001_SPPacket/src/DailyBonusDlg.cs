@@ -131,7 +131,7 @@ public class DailyBonusDlg : UIBaseDialog
 
         switch( bonustype )
         {
-            case eDailyBonus.LOGINBONUS:
+            case eDailyBonus.DAYBONUS_LOGIN:
                 explaintext = GkTextManager.Instance.GetTextFromUI("loginbonus");
                 // Login bonus rows are keyed by the UTC weekday, 0 for Sunday to 6 for Saturday;
                 // the caller's parameter is ignored.
@@ -140,7 +140,7 @@ public class DailyBonusDlg : UIBaseDialog
                     return;
                 GkUIManager.Instance.SetTutorial("TUTO_LoginBonus");//감지!
                 break;
-            case eDailyBonus.TIMEBONUS:
+            case eDailyBonus.DAYBONUS_TIME:
                 explaintext = GkTextManager.Instance.GetTextFromUI("timebonus");
                 // Time bonus is claimable only in the first 30 minutes of an even UTC hour, e.g.
                 // 14:10 gives parameter 14; the stored value must be lower than that hour.
@@ -155,7 +155,7 @@ public class DailyBonusDlg : UIBaseDialog
                 if (minute < 0 || minute > 29)
                     return;
                 break;
-            case eDailyBonus.STAYBONUS:
+            case eDailyBonus.DAYBONUS_STAY:
                 explaintext = GkTextManager.Instance.GetTextFromUI("staybonus");
                 // pkInfo is not null-checked here, unlike the lookup above.
                 int remaincount = pkInfo.GetStayBonusRemain();
@@ -163,7 +163,7 @@ public class DailyBonusDlg : UIBaseDialog
                     return;//남아있으면 아직 체류 보상 받을 상태가 안됨.
                 bonusparam = pkInfo.GetNextStayWaitTime();
                 break;
-            case eDailyBonus.MISSIONBONUS:
+            case eDailyBonus.DAYBONUS_MISSION:
                 explaintext = GkTextManager.Instance.GetTextFromUI("missionbonus");
                 if (pkInfo.IsGetMissionReward((eDailyMission)bonusparam))
                     return;//이미 받았음.
@@ -178,7 +178,7 @@ public class DailyBonusDlg : UIBaseDialog
 
         // Every data row whose type and parameter both match adds its rewards, so several rows can
         // combine in one popup.
-        List<DAILYBONUS_INFO> BonusList = GkGameDataManager.Instance.GetListAllData<DAILYBONUS_INFO>(GkBaseData.eGameDataType.DAILYBONUS_INFO);
+        List<DAILYBONUS_INFO> BonusList = GkGameDataManager.Instance.GetListAllData<DAILYBONUS_INFO>(GkBaseData.eGameDataType.eGDT_DAILYBONUS_INFO);
         if (BonusList != null && BonusList.Count > 0)
         {
             DAILYBONUS_INFO pkBonusInfo = null;

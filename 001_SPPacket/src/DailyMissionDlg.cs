@@ -43,7 +43,7 @@ public class DailyMissionDlg : UIBaseDialog
         if (pkMyChar == null)
             return;
 
-        List<DAILYBONUS_INFO> BonusList = GkGameDataManager.Instance.GetListAllData<DAILYBONUS_INFO>(GkBaseData.eGameDataType.DAILYBONUS_INFO);
+        List<DAILYBONUS_INFO> BonusList = GkGameDataManager.Instance.GetListAllData<DAILYBONUS_INFO>(GkBaseData.eGameDataType.eGDT_DAILYBONUS_INFO);
         if (BonusList == null || BonusList.Count <= 0)
             return;
 
@@ -53,7 +53,7 @@ public class DailyMissionDlg : UIBaseDialog
         {
             if (BonusList[i] == null)
                 continue;
-            if (BonusList[i].BONUSTYPE != (int)eDailyBonus.MISSIONBONUS)
+            if (BonusList[i].BONUSTYPE != (int)eDailyBonus.DAYBONUS_MISSION)
                 continue;
             // The scene template is reused as the first entry and cloned for the rest.
             if (addcount == 0)

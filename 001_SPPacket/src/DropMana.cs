@@ -54,7 +54,7 @@ public class DropMana : MonoBehaviour
         // Starts at 0.1 so that ChangePos grows it toward the target scale, and larger counts get
         // a larger final scale.
         transform.localScale = Vector3.one * 0.1f;
-        TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EffectType_DropMana, gameObject, Vector3.zero, 0.6f);
+        TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EFFECT_DROPMANA, gameObject, Vector3.zero, 0.6f);
 
         if (count < 10)
             fTargetScale = 0.8f;

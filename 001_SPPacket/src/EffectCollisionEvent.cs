@@ -51,8 +51,8 @@ public class EffectCollisionEvent : MonoBehaviour
         int nBattleMask = 1 << nLayerParticleCollider;
         switch (battleally)
         {
-            case eBattleCharType.TYPE_ENEMY: { nBattleMask |= 1 << nLayerBattleCharHit; } break;
-            case eBattleCharType.TYPE_PLAYER: { nBattleMask |= 1 << nLayerBattleCharAttack; } break;
+            case eBattleCharType.ENEMY: { nBattleMask |= 1 << nLayerBattleCharHit; } break;
+            case eBattleCharType.ALLY: { nBattleMask |= 1 << nLayerBattleCharAttack; } break;
             default: { nBattleMask |= ((1 << nLayerBattleCharAttack) | (1 << nLayerBattleCharHit)); } break;
         }
 

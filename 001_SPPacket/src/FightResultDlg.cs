@@ -4,7 +4,6 @@ using ObvaTec;
 
 using UnityEngine.UI;
 using UnityEngine.Events;
-using _VoltEx;
 using TMPro;
 
 using GAME;
@@ -369,7 +368,7 @@ public class FightResultDlg : UIBaseDialog
     /// </summary>
     void GotoVillage()
     {
-        TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.VILLAGE );
+        TSingleton<StageManager>.Instance.MoveStage( GkScene.SceneType.SCENE_VILLAGE );
         SetShow(false);
     }
 }

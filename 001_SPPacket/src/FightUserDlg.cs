@@ -4,7 +4,6 @@ using ObvaTec;
 
 using UnityEngine.UI;
 using UnityEngine.Events;
-using _VoltEx;
 using TMPro;
 
 using SPPacket;
@@ -60,7 +59,7 @@ public class FightUserDlg : UIBaseDialog
     /// </summary>
     public void SetFightInfo(int charunique, int totalfee, int reward)
     {
-        int realremain = TSingleton<GameClient>.Instance.GetDailyMissionData((GAME.eDailyMission.FIGHT_COUNT));
+        int realremain = TSingleton<GameClient>.Instance.GetDailyMissionData((GAME.eDailyMission.DAYMISSION_FIGHTUSER));
         int remain = 20 - realremain;
         if ( remain <= 0 )
         {

@@ -6,7 +6,6 @@ using ObvaTec;
 
 using UnityEngine.UI;
 using UnityEngine.Events;
-using _VoltEx;
 using TMPro;
 
 using GAME;

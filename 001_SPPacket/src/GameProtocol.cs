@@ -171,7 +171,7 @@ public class GameProtocol : TSingleton<GameProtocol>
 							txt += "\r\n(Case 1003)";
 						}
 
-						TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(txt, eUIButtonEvent.OK_MAINMENU);
+						TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(txt, eUIButtonEvent.UIBTNEVENT_RECONNECT);
 					}
 					TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 				}
@@ -475,7 +475,7 @@ public class GameProtocol : TSingleton<GameProtocol>
 	{
 		string txt = TSingleton<GkTextManager>.Instance.GetTextFromUI("serverconnfail");
 		txt += "\n(Case 1002)";
-		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(txt, eUIButtonEvent.OK_MAINMENU);
+		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(txt, eUIButtonEvent.UIBTNEVENT_RECONNECT);
 
 		TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 	}

@@ -451,7 +451,7 @@ public class Gk3DCharBase
 				{
 					charscale *= 2.4f;
 				}
-				else if (GkScene.IsCurScene(GkScene.SceneType.CHARCREATE))
+				else if (GkScene.IsCurScene(GkScene.SceneType.SCENE_CREATE_CHAR))
 				{
 					charscale *= 1.8f;
 				}
@@ -466,7 +466,7 @@ public class Gk3DCharBase
 				
 				switch(m_pkChar.GetRaceType())
 				{
-				case GAME.eCharRaceType.HUMAN:
+				case GAME.eCharRaceType.RACE_HUMAN:
 					fAnimationSpeed = 1.0f;
 					break;
 				// Both branches set 1.2, so a devil's speed does not depend on the scene.
@@ -511,12 +511,12 @@ public class Gk3DCharBase
 				
 				switch(m_pkChar.GetCharKindType())
 				{
-				case GAME.eCharKindType.NPC:
+				case GAME.eCharKindType.CKT_NPC:
 					strPathFolder = "npc";
 					
 					charscale *= 3.4f;
 					break;
-				case GAME.eCharKindType.OBJECT:
+				case GAME.eCharKindType.CKT_OBJECT:
 					strPathFolder = "object";
 
 					if (GkScene.IsBattleScene() == false)
@@ -530,7 +530,7 @@ public class Gk3DCharBase
 					m_kFadeColor = SPUtil.NewHSV(128, 255, 128, 255);
 					
 					break;
-				case GAME.eCharKindType.MONSTER:
+				case GAME.eCharKindType.CKT_MONSTER:
 					strPathFolder = "monster";
 					m_kFadeColor = SPUtil.NewHSV(255, 128, 128, 255);
 					break;
@@ -586,9 +586,9 @@ public class Gk3DCharBase
 		// 완료
 		m_bCreated = true;
 		
-		if (GkScene.IsCurScene(GkScene.SceneType.LAKESMAP))
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE))
 		{
-			if (m_pkChar.GetCharKindType() == GAME.eCharKindType.CHAR)
+			if (m_pkChar.GetCharKindType() == GAME.eCharKindType.CKT_USER)
 			{
 				// Only player characters on the lake map get +1 to movement speed, through
 				// GetSpeed. Everything else resets the bonus to zero on every load.
@@ -686,7 +686,7 @@ public class Gk3DCharBase
 		
 		// Character select and create scenes get no name panel, HP bar or hit collider, and they
 		// also skip reading the original colour, so m_kOriginColor stays white there.
-		if (GkScene.IsCurScene(GkScene.SceneType.CHARSELECT) || GkScene.IsCurScene(GkScene.SceneType.CHARCREATE))
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_LOGIN) || GkScene.IsCurScene(GkScene.SceneType.SCENE_CREATE_CHAR))
 		{
 			return;
 		}
@@ -720,7 +720,7 @@ public class Gk3DCharBase
 			
 			// Only characters and monsters get a hit collider in battle. SetEventBattleID and
 			// SetEventBattleAlly do nothing on other kinds because they find no HitCollider.
-			if (m_pkChar.GetCharKindType() == GAME.eCharKindType.CHAR || m_pkChar.GetCharKindType() == GAME.eCharKindType.MONSTER) {
+			if (m_pkChar.GetCharKindType() == GAME.eCharKindType.CKT_USER || m_pkChar.GetCharKindType() == GAME.eCharKindType.CKT_MONSTER) {
 				GameObject pkHitCol = new GameObject("HitCollider");
 				if (pkHitCol != null) {
 					pkHitCol.AddComponent<HitCollider>();
@@ -1098,13 +1098,13 @@ public class Gk3DCharBase
 			// Integer arithmetic: with max HP 99, the threshold is 99*20/100 = 19, so 19 HP or
 			// less counts as low.
 			if (m_pkChar != null && m_pkChar.GetHP() <= m_pkChar.GetMaxHP() * 20 / 100) {
-				return GAME.eCharAniType.STAND_STEA;
+				return GAME.eCharAniType.Tired1;
 			}
 
-			return GAME.eCharAniType.IDLE3;
+			return GAME.eCharAniType.BStay1;
 		}
 		
-		return GAME.eCharAniType.IDLE1;
+		return GAME.eCharAniType.Stay1;
 	}
 
 	public virtual GAME.eCharAniType GetMoveAnimation()
@@ -1113,10 +1113,10 @@ public class Gk3DCharBase
 		{
 			// 배틀씬 에서는 배틀이동 RUN_B 에니메이션을 재생.
 			// RUN -> RUN_B로 변경함.
-			return GAME.eCharAniType.RUN_B;
+			return GAME.eCharAniType.BRun1;
 		}
 		
-		return GAME.eCharAniType.RUN;
+		return GAME.eCharAniType.Run1;
 	}
 	
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GAME;
-using Protocol;
 using System;
 using SPSound;
 using ObvaTec;
@@ -154,9 +153,9 @@ public class GkBattleCharSkill
             if (pkUser.GetPlayAge() >= 10)
             {
                 cooltime = Math.Max(0, cooltime - pkUser.GetPlayAge() / 5);
-                if (pkUser.GetRaceType() == eCharRaceType.HUMAN)
+                if (pkUser.GetRaceType() == eCharRaceType.RACE_HUMAN)
                     cooltime--;
-                else if (pkUser.GetRaceType() == eCharRaceType.ELF)
+                else if (pkUser.GetRaceType() == eCharRaceType.RACE_ELF)
                     cooltime -= 2;
 
                 // The reduced cooldown is also written to the user's own skill record, so it

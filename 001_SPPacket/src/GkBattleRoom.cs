@@ -36,7 +36,7 @@ public class GkBattleRoom
 	{
 		m_arBattleRoomChar = new GkBattleChar[MAX_BATTLE_SIZE];
 
-		m_eRoomMode = eBattleRoomMode.NORMAL;
+		m_eRoomMode = eBattleRoomMode.BATTLEROOM_NORMAL;
 		m_nBattleCharCount = new int[BATTLE_CHAR_TYPE_COUNT];
 		m_eRoomAllyType = eBattleCharType.ALLY;
 		m_kCenterPos = Vector3.zero;
@@ -52,7 +52,7 @@ public class GkBattleRoom
 			m_nBattleCharCount [i] = 0;
 		}
 		m_nAreaNum = 0;
-		m_eRoomMode = eBattleRoomMode.NORMAL;
+		m_eRoomMode = eBattleRoomMode.BATTLEROOM_NORMAL;
 		m_eRoomAllyType = eBattleCharType.ALLY;
 		m_bLastGateArea = false;
 		m_nGateCharUnique = 0;
@@ -76,7 +76,7 @@ public class GkBattleRoom
 			m_bChangedChar = false;
 		}
 
-		if(m_eRoomMode == eBattleRoomMode.TREE) {
+		if(m_eRoomMode == eBattleRoomMode.BATTLEROOM_LIFETREE) {
 			//회복이 필요한지 체크한다.
 			if( m_nBattleCharCount[(int)m_eRoomAllyType] > 0 ) {
 				// The timer only counts down while the owning side is present, so a partly elapsed
@@ -100,7 +100,7 @@ public class GkBattleRoom
 					}
 				}
 			}
-		} else if(m_eRoomMode == eBattleRoomMode.TRAP) {
+		} else if(m_eRoomMode == eBattleRoomMode.BATTLEROOM_TRAP) {
 			//회복이 필요하지 체크한다.
 			if( m_nBattleCharCount[(int)GkBattleManager.MyCharType] > 0 ) {
 				m_fRecoveryTimer -= Time.deltaTime;
@@ -165,7 +165,7 @@ public class GkBattleRoom
 
 				//승리의 여신 패시브
 				//리더가 승리의 여신일 경우 처리
-				if (battlechar.IsDeBuffStatus (GAME.eBattleDamageType.HOLY_SPIRIT)) {
+				if (battlechar.IsDeBuffStatus (GAME.eBattleDamageType.DMGTYPE_HOLYSPIRIT)) {
 					if (battlechar.GetBattleCharType () == eBattleCharType.ENEMY) {
 						// The reference is stored crosswise. A HOLY_SPIRIT character of ENEMY type
 						// fills the "ally" reference, which the ENEMY branch below then hands to
@@ -229,7 +229,7 @@ public class GkBattleRoom
 				}
 			}
 
-			if (battlechar.IsDeBuffStatus (GAME.eBattleDamageType.HOLY_SPIRIT)) {
+			if (battlechar.IsDeBuffStatus (GAME.eBattleDamageType.DMGTYPE_HOLYSPIRIT)) {
 				if (battlechar.GetBattleCharType () == eBattleCharType.ENEMY) {
 					m_pkAllyHolySpiritChar = null;
 				} else {
@@ -321,7 +321,7 @@ public class GkBattleRoom
 
 	public void SetRoomMode(GAME.eBattleRoomMode roommode) { 
 		m_eRoomMode = roommode; 
-		if( m_eRoomMode == eBattleRoomMode.TREE ) {
+		if( m_eRoomMode == eBattleRoomMode.BATTLEROOM_LIFETREE ) {
 			// The first tree heal comes 6s after the mode is set. Later ticks reload at 4s or 2s
 			// in Update.
 			m_fRecoveryTimer = 6.0f;
@@ -330,7 +330,7 @@ public class GkBattleRoom
 	public GAME.eBattleRoomMode GetRoomMode() { return m_eRoomMode; }
 
 	public bool IsTreeArea(eBattleCharType allytype) {
-		if (GetRoomMode () != eBattleRoomMode.TREE) {
+		if (GetRoomMode () != eBattleRoomMode.BATTLEROOM_LIFETREE) {
 			return false;
 		}
 		if (GetRoomAllyType () != allytype) {
@@ -488,7 +488,7 @@ public class GkBattleRoom
 		if (percent > 0 && recovercount > 0) {			
 			Vector3 vClonePos = GetCenterPos();
 			vClonePos.y += 0.5f;
-			TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_RECOVERY_CIRCLE, vClonePos);
+			TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_HEALAREA, vClonePos);
 		}
 	}
 
@@ -511,7 +511,7 @@ public class GkBattleRoom
 
 			//타격 타입..
 			if (bCritical) {
-				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.CRITICAL, 0f, 180);
+				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_CRITICAL, 0f, 180);
 			}
 
 			if (battleCharSkill != null) {
@@ -559,7 +559,7 @@ public class GkBattleRoom
 
 			//타격 타입..
 			if (bCritical) {
-				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.CRITICAL, 0f, 180);
+				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_CRITICAL, 0f, 180);
 			}
 
 			if (battleCharSkill != null) {
@@ -629,7 +629,7 @@ public class GkBattleRoom
 				continue;
 			}
 			if (cridmg > 0) {
-				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.CRITICAL, 0f, cridmg);
+				pkHitChar.SetDamageType (eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_CRITICAL, 0f, cridmg);
 			}
 
 			pkHitChar.SetHitEffect(hiteffect);
@@ -705,7 +705,7 @@ public class GkBattleRoom
 
 	public void ApplyWaveControl()
 	{
-		if (GkBattleManager.BattleMode == eBattleMode.BATTLE_PVP) {
+		if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP) {
 			GkBattleChar pkHotChar = TSingleton<GkBattleManager>.Instance.GetBattleChar( 1 );
 			if(pkHotChar == null || pkHotChar.GetAreaNum() != GetAreaNum()) {
 				return;

@@ -94,9 +94,9 @@ public class GkBattleSkillBreath
 			{
 				if (this.bCritical)
 				{
-					this.targetChar.SetDamageType(GAME.eBattleDamageKind.CIRTICAL, GAME.eBattleDamageType.HP, 0f, 180);
+					this.targetChar.SetDamageType(GAME.eBattleDamageKind.CRITICAL, GAME.eBattleDamageType.HP, 0f, 180);
 				}
-				GAME.eEffectType effectType = GAME.eEffectType.NONE;
+				GAME.eEffectType effectType = GAME.eEffectType.EFFECT_NONE;
 				if (null != this.battleCharSkill)
 				{
 					this.battleCharSkill.SetSkillDamageType(this.attackChar, this.targetChar);

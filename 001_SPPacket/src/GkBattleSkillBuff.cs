@@ -102,7 +102,7 @@ public class GkBattleSkillBuff
 			{
 				if (bCritical)
 				{
-					targetChar.SetDamageType(eBattleDamageKind.Critical, eBattleDamageType.None, 0f, 180);
+					targetChar.SetDamageType(eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_NONE, 0f, 180);
 				}
 				if (battleCharSkill != null)
 				{

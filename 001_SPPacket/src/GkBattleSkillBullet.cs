@@ -278,14 +278,14 @@ public class GkBattleSkillBullet
 					num = num * 8 / 10;
 				}
 			}
-			targetChar.SetDamageType(eBattleDamageKind.Critical, eBattleDamageType.None, 0f, num);
+			targetChar.SetDamageType(eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_NONE, 0f, num);
 			targetChar.PlayBattleFX("SFX_SKILLCRITICAL");
 		}
 		else
 		{
 			targetChar.PlayBattleFX("SFX_SKILLHIT");
 		}
-		eEffectType kEffectType = eEffectType.EF_NONE;
+		eEffectType kEffectType = eEffectType.EFFECT_NONE;
 		bool isSkill = false;
 		bool flag = false;
 		if (battleCharSkill != null)

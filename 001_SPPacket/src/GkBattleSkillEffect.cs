@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using PD;
-using SPUtil;
 using PrivaRa;
 using UnityEngine;
 
@@ -177,7 +175,7 @@ public class GkBattleSkillEffect
   {
     Vector3 pos = Vector3.zero;
     // Effect numbers start at 1, so number 1 maps to BATTLE_SKILL_EFFECT_FIRST.
-    GAME.eEffectType eEffectType = (GAME.eEffectType)GAME.eEffectType.BATTLE_SKILL_EFFECT_FIRST + (skillinfo.GetEffectNum() - 1);
+    GAME.eEffectType eEffectType = (GAME.eEffectType)GAME.eEffectType.EFFECT_BATTLESKILL + (skillinfo.GetEffectNum() - 1);
     
     // Without ATB_ALL the skill aims at one target; with it, the skill covers the attacker's whole
     // battle room.

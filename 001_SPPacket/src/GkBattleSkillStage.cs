@@ -1,7 +1,5 @@
 using System;
-using PD;
 using GAME;
-using SPUtil;
 using UnityEngine;
 
 public class GkBattleSkillStage 

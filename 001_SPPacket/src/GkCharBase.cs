@@ -439,7 +439,7 @@ public class GkCharBase : IDisposable, ICharEvent
     /// </summary>
     public bool CheckEnableVocation(GAME.eCharBaseVocation charvoc)
     {
-        if (charvoc == GAME.eCharBaseVocation.NONE)
+        if (charvoc == GAME.eCharBaseVocation.VOC_None)
             return true;
 
         if (GetVocGrade() == 0 && charvoc == GetBaseVocation())
@@ -821,7 +821,7 @@ public class GkCharBase : IDisposable, ICharEvent
             kCharRootObject.transform.localPosition += Vector3.down * 0.005f;
         }
 
-        if (m_k3DChar.GetAnimationCurrentType() == GAME.eCharAniType.DIE)
+        if (m_k3DChar.GetAnimationCurrentType() == GAME.eCharAniType.Die1)
         {
             // Waits while the DIE animation is playing and the dead time has not passed. Time.time
             // - m_fDeadTime <= 0 means the time set in GoToDieAction is not reached yet.
@@ -861,7 +861,7 @@ public class GkCharBase : IDisposable, ICharEvent
 
         if(TSingleton<GameClient>.Instance.IsOptimize() == false)
         {
-            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.PARTICLE_OBJ, GetCharPos());
+            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_WHITESMOKE, GetCharPos());
         }
     }
 
@@ -878,9 +878,9 @@ public class GkCharBase : IDisposable, ICharEvent
         m_kCharMove.MoveStop(false, false);
 
         float endtime = 1.0f;
-        if (IsHaveAnimation(GAME.eCharAniType.DIE))
+        if (IsHaveAnimation(GAME.eCharAniType.Die1))
         {
-            endtime = SetAnimation(GAME.eCharAniType.DIE);
+            endtime = SetAnimation(GAME.eCharAniType.Die1);
         }
         else
         {
@@ -957,7 +957,7 @@ public class GkCharBase : IDisposable, ICharEvent
     public GAME.eCharAniType GetIdleAnimation()
     {
         if (m_k3DChar == null)
-            return GAME.eCharAniType.IDLE;
+            return GAME.eCharAniType.Stay1;
 
         return m_k3DChar.GetIdleAnimation();
     }
@@ -966,7 +966,7 @@ public class GkCharBase : IDisposable, ICharEvent
     public GAME.eCharAniType GetCurrentAniType()
     {
         if (m_k3DChar == null)
-            return GAME.eCharAniType.IDLE;
+            return GAME.eCharAniType.Stay1;
 
         return m_k3DChar.GetAnimationCurrentType();
     }

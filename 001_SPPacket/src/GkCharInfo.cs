@@ -330,7 +330,7 @@ public class GkCharEquipInfo
     /// </summary>
     public int GetWeaponLevel()
     {
-        int weaponnuique = m_nItemUnique[(int)GAME.eCharEquipType.MAIN_WEAPON];
+        int weaponnuique = m_nItemUnique[(int)GAME.eCharEquipType.EQUIP_WEAPON];
         if (weaponnuique > 0)
         {
             ITEM_INFO pkInfo = TSingleton<GkGameDataManager>.Instance.GetItemInfo(weaponnuique.ToString());

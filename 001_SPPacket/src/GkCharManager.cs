@@ -478,7 +478,7 @@ public class GkCharManager : TSingleton<GkCharManager>
 
 		if(m_arChar[charid] != null && !(TSingleton<GameClient>.Instance.IsOptimize()))
 		{
-			TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.CHAR_TERMINATE, m_arChar[charid].GetCharPos());
+			TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_SIMPLESMOKE, m_arChar[charid].GetCharPos());
 		}
 
 		RemoveChar(charid);

@@ -86,7 +86,7 @@ public class GkCharMove
 
 		// Outside the main scene every character gets at least speed 10, and the reserved speed is
 		// a floor, so the later SetSpeed cannot go lower.
-		if( GkScene.IsCurScene( GkScene.SceneType.MAIN ) )
+		if( GkScene.IsCurScene( GkScene.SceneType.SCENE_DUNGEON ) )
 		{
 			GameObject oChar = m_pk3DChar.GetRootGameObject();
 			if( oChar != null && m_pkChar.GetCharKindType() != GAME.eCharKindType.SUB_USER )

@@ -14,7 +14,7 @@ public class GkCharNPC : GkCharBase
     {
         base.Init();
 
-        m_eCharKindType = GAME.eCharKindType.NPC;        
+        m_eCharKindType = GAME.eCharKindType.CKT_NPC;        
     }
 
     public override void Update()
@@ -32,7 +32,7 @@ public class GkCharNPC : GkCharBase
 
 		// 위치 정보 넣기
 		int nCharUnique = ( GetCharUnique() -100001 );
-		CHAR_POSINFO pkPosData = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo( BradaRen.GkBaseData.eGameDataType.CHARPOS_DATA, nCharUnique.ToString() ) as CHAR_POSINFO;
+		CHAR_POSINFO pkPosData = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo( BradaRen.GkBaseData.eGameDataType.eGDT_CHAR_POSINFO, nCharUnique.ToString() ) as CHAR_POSINFO;
 		if( pkPosData != null )
 		{
 			SetReservePos( pkPosData.POSX, pkPosData.POSY, pkPosData.POSZ );
@@ -79,7 +79,7 @@ public class GkCharNPC : GkCharBase
 
 		TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect( effectType, oChar, effectPos, charBoundCenterX );
 
-        SetAnimation(GAME.eCharAniType.NPC_NORMAL);
+        SetAnimation(GAME.eCharAniType.Stay1);
     }
 
 	protected override void OnReadyToAction()
@@ -155,27 +155,27 @@ public class GkCharNPC : GkCharBase
 						// show no list.
 						switch( pkMyChar.GetRaceType() )
 						{
-							case GAME.eCharRaceType.HUMAN:
-								pkShopDlg.SetItemList( GAME.eWeaponType.SWORD );
+							case GAME.eCharRaceType.RACE_HUMAN:
+								pkShopDlg.SetItemList( GAME.eWeaponType.WEAPON_SWORD );
 							break;
 								
-							case GAME.eCharRaceType.ELF:
+							case GAME.eCharRaceType.RACE_ELF:
 								// 활
-								pkShopDlg.SetItemList( GAME.eWeaponType.BOW );
+								pkShopDlg.SetItemList( GAME.eWeaponType.WEAPON_BOW );
 							break;
 							
-							case GAME.eCharRaceType.DWARF:
+							case GAME.eCharRaceType.RACE_VIKING:
 							// 도끼
-							pkShopDlg.SetItemList( GAME.eWeaponType.AXE );
+							pkShopDlg.SetItemList( GAME.eWeaponType.WEAPON_AXE );
 							break;
 								
-							case GAME.eCharRaceType.DARK:
+							case GAME.eCharRaceType.RACE_WIZARD:
 							// 지팡이
-							pkShopDlg.SetItemList( GAME.eWeaponType.STICK );
+							pkShopDlg.SetItemList( GAME.eWeaponType.WEAPON_STAFF );
 							break;
 
-							case GAME.eCharRaceType.FURY:
-								pkShopDlg.SetItemList( GAME.eWeaponType.CLAW );
+							case GAME.eCharRaceType.RACE_DRAGON:
+								pkShopDlg.SetItemList( GAME.eWeaponType.WEAPON_BLADE );
 								break;
 						}
 					}

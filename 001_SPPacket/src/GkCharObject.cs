@@ -22,7 +22,7 @@ public class GkCharObject : GkCharBase
 	{
 		base.Init();
 
-		m_eCharKindType = GAME.eCharKindType.MONSTER;
+		m_eCharKindType = GAME.eCharKindType.CKT_MONSTER;
 
 		nBattleAreaNum = 0;
 		nDungeonATB = 0;
@@ -49,7 +49,7 @@ public class GkCharObject : GkCharBase
 		// "1". Unlike the click and battle paths, this lookup does not skip indices of zero or
 		// below.
 		int nCharIndex = GetCharUnique() - 100001;
-		CHAR_POSINFO kCharPosInfo = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo(BradaRen.GkBaseData.eGameDataType.GDT_CHAR_POS, nCharIndex.ToString()) as CHAR_POSINFO;
+		CHAR_POSINFO kCharPosInfo = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo(BradaRen.GkBaseData.eGameDataType.eGDT_CHAR_POSINFO, nCharIndex.ToString()) as CHAR_POSINFO;
 		if (kCharPosInfo != null) 
 		{
 			// A positive AREANUM makes POSX and POSZ offsets from that battle area's centre, while
@@ -92,7 +92,7 @@ public class GkCharObject : GkCharBase
 		targetObject.transform.localPosition = new Vector3(0.0f, 0.5f, 0.0f);
 		targetObject.transform.localRotation = Quaternion.Euler(0.0f, 180.0f, 0.0f);
 
-		SetAnimation(GAME.eCharAniType.IDLE);
+		SetAnimation(GAME.eCharAniType.Stay1);
 	}
 
 	//------------------------------------------------------------------------
@@ -110,7 +110,7 @@ public class GkCharObject : GkCharBase
 			targetCollider.isTrigger = true;
 		}
 
-		if (GkScene.IsCurScene(GkScene.SceneType.BATTLE) == true)
+		if (GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) == true)
 		{
 			SetDungeonATB();
 			// In battle scenes the object takes its dungeon attribute mask and stays hidden.
@@ -238,7 +238,7 @@ public class GkCharObject : GkCharBase
 
 								string strMessageNotice = string.Format(TSingleton<GkTextManager>.Instance.GetTextFromUI("needbadge"), TSingleton<GkTextManager>.Instance.GetTextFromItem(kItemInfo.GetItemName()), mapInfo.NEEDKEYNUM);
 								string strParam = mapInfo.MAPINDEX.ToString();
-								TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(strMessageNotice, strParam, PrivaRa.eUIButtonEvent.BUTTON_ACCEPT_DUNGEON);
+								TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(strMessageNotice, strParam, PrivaRa.eUIButtonEvent.UIBTNEVENT_NEEDBADGE);
 
 							}
 						}

@@ -120,7 +120,7 @@ public class GkItemInfo : IDisposable
 	/// </summary>
 	public int GetWeaponType()
 	{
-		if (m_nItemType != (int)eItemType.ITEM_WEAPON)
+		if (m_nItemType != (int)eItemType.ITEMTYPE_WEAPON)
 			return 0;
 
 		return GetNumParam1();
@@ -200,7 +200,7 @@ public class GkItemInfo : IDisposable
 
 		switch(m_nItemFunc)
 		{
-			case (int)eItemFunction.ITEMFUNC_RECOVERHP:
+			case (int)eItemFunction.ITEMFUNC_INCHP:
 			{
 				ret							+= "Recover HP ";
 				// A flat amount and a percentage can both appear. For example, NUMPARAM1=50 and
@@ -216,7 +216,7 @@ public class GkItemInfo : IDisposable
 				ret							+= "\r\n";
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_RECOVERMP:
+			case (int)eItemFunction.ITEMFUNC_INCMP:
 			{
 				ret							+= "Recover MP ";
 				if (m_pkITEMINFO.NUMPARAM1 > 0)
@@ -246,7 +246,7 @@ public class GkItemInfo : IDisposable
 				ret							+= "\r\n";
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_CHARBUFF:
+			case (int)eItemFunction.ITEMFUNC_BUFF:
 			{
 				// The buff is looked up by NUMPARAM1 as a string key; a missing buff adds no
 				// lines.
@@ -318,7 +318,7 @@ public class GkItemInfo : IDisposable
 				}
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_PICKSOULSTONE:
+			case (int)eItemFunction.ITEMFUNC_SOULSTONE:
 			case (int)eItemFunction.ITEMFUNC_PICKCOLLECTION:
 			case (int)eItemFunction.ITEMFUNC_PICKBOXITEM:
 			{
@@ -424,7 +424,7 @@ public class GkItemInfo : IDisposable
 
 		switch(m_nItemFunc)
 		{
-			case (int)eItemFunction.ITEMFUNC_RECOVERHP:
+			case (int)eItemFunction.ITEMFUNC_INCHP:
 			{
 				ret							+= "Recover HP ";
 				if (m_pkITEMINFO.NUMPARAM1 > 0)
@@ -438,7 +438,7 @@ public class GkItemInfo : IDisposable
 				ret							+= "\r\n";
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_RECOVERMP:
+			case (int)eItemFunction.ITEMFUNC_INCMP:
 			{
 				ret							+= "Recover MP ";
 				if (m_pkITEMINFO.NUMPARAM1 > 0)
@@ -466,7 +466,7 @@ public class GkItemInfo : IDisposable
 				ret							+= "\r\n";
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_CHARBUFF:
+			case (int)eItemFunction.ITEMFUNC_BUFF:
 			{
 				CHAR_BUFFINFO buffinfo		= TSingleton<GkGameDataManager>.Instance.GetCharBuffInfo(m_pkITEMINFO.NUMPARAM1.ToString());
 				if (buffinfo != null)
@@ -555,7 +555,7 @@ public class GkItemInfo : IDisposable
 				}
 				break;
 			}
-			case (int)eItemFunction.ITEMFUNC_PICKSOULSTONE:
+			case (int)eItemFunction.ITEMFUNC_SOULSTONE:
 			case (int)eItemFunction.ITEMFUNC_PICKCOLLECTION:
 			case (int)eItemFunction.ITEMFUNC_PICKBOXITEM:
 			{
@@ -673,7 +673,7 @@ public class GkItemInfo : IDisposable
 	public string GetTooltipExplain()
 	{
 		StringBuilder builder					= new StringBuilder();
-		if (m_nItemFunc != (int)eItemFunction.ITEMFUNC_CHARBUFF)
+		if (m_nItemFunc != (int)eItemFunction.ITEMFUNC_BUFF)
 		{
 			if (m_nItemFunc == (int)eItemFunction.ITEMFUNC_ENCHANT)
 			{
@@ -700,7 +700,7 @@ public class GkItemInfo : IDisposable
 	public string GetTooltipExplainText()
 	{
 		StringBuilder builder					= new StringBuilder();
-		if (m_nItemFunc != (int)eItemFunction.ITEMFUNC_CHARBUFF)
+		if (m_nItemFunc != (int)eItemFunction.ITEMFUNC_BUFF)
 		{
 			if (m_nItemFunc == (int)eItemFunction.ITEMFUNC_ENCHANT)
 			{

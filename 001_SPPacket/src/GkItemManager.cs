@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GAME;
 using SPPacket;
-using SPPacketEvent;
 using BradaRen;
 using PrivaRa;
 using UnityEngine;
@@ -100,7 +99,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 		if (m_kItemList == null)
 			return;
 			
-		Dictionary<string, GkBaseData> dicData = TSingleton<GkGameDataManager>.Instance.GetAllData(GkBaseData.eGameDataType.ITEM_INFO);
+		Dictionary<string, GkBaseData> dicData = TSingleton<GkGameDataManager>.Instance.GetAllData(GkBaseData.eGameDataType.eGDT_ITEM_INFO);
 		if(dicData != null)
 		{
 			foreach(GkBaseData data in dicData.Values)
@@ -230,7 +229,7 @@ public class GkItemManager : TSingleton<GkItemManager>
                         GkBattleChar battlechar = TSingleton<GkBattleManager>.Instance.GetBattleChar(1);
                         if (battlechar != null)
                         {
-                            battlechar.SetDamageType(eBattleDamageKind.DMKIND_POS_UP, eBattleDamageType.SPEEDDRAIN_POTION, 1.0f);
+                            battlechar.SetDamageType(eBattleDamageKind.DMKIND_POS_UP, eBattleDamageType.SPEEDDRAIN_POTION, 1.0f, 0);
                         }
                         // Only the HP amount is pushed to the battle damage count; the MP amount
                         // is not.
@@ -303,21 +302,21 @@ public class GkItemManager : TSingleton<GkItemManager>
 		}
 		
 		switch (slotindex) {
-		case eInvenBagSlot.BAGSLOT1:
+		case eInvenBagSlot.INVEN_BAG1:
 			break;
-		case eInvenBagSlot.BAGSLOT2:
+		case eInvenBagSlot.INVEN_BAG2:
             if (character.GetCharLevel() < 10)
 				return false;
 			break;
-		case eInvenBagSlot.BAGSLOT3:
+		case eInvenBagSlot.INVEN_BAG3:
             if (character.GetCharLevel() < 50)
 				return false;
 			break;
-		case eInvenBagSlot.BAGSLOT4:
+		case eInvenBagSlot.INVEN_BAG4:
             if (character.GetCharLevel() < 100)
 				return false;
 			break;
-		case eInvenBagSlot.BAGSLOT5:
+		case eInvenBagSlot.INVEN_BAG5:
             // The fifth slot depends on vocation grade, not on level.
             if (character.GetVocGrade() == 0)
 				return false;
@@ -329,19 +328,19 @@ public class GkItemManager : TSingleton<GkItemManager>
 	{
 		string slotinfo = string.Empty;
 		switch (slotindex) {
-		case eInvenBagSlot.BAGSLOT1:
+		case eInvenBagSlot.INVEN_BAG1:
 			slotinfo = TSingleton<GkTextManager>.Instance.GetTextFromUI("empty");
 			break;
-		case eInvenBagSlot.BAGSLOT2:
+		case eInvenBagSlot.INVEN_BAG2:
             slotinfo = string.Format("Need\r\nLv.{0}", 10);
 			break;
-		case eInvenBagSlot.BAGSLOT3:
+		case eInvenBagSlot.INVEN_BAG3:
             slotinfo = string.Format("Need\r\nLv.{0}", 50);
 			break;
-		case eInvenBagSlot.BAGSLOT4:
+		case eInvenBagSlot.INVEN_BAG4:
             slotinfo = string.Format("Need\r\nLv.{0}", 100);
 			break;
-		case eInvenBagSlot.BAGSLOT5:
+		case eInvenBagSlot.INVEN_BAG5:
             slotinfo = string.Format("Need\r\nMaster");
 			break;
 		}
@@ -446,7 +445,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 				{
 					// A running experience ticket makes the player confirm first. The buff is then
 					// sent from UseTicketItem only if OK is pressed.
-					GkCharBuffInfo buffInfo = monster.GetBuffInfoByID((int)eBuffID.BUFF_EXPCHECK_TICKET);
+					GkCharBuffInfo buffInfo = monster.GetBuffInfoByID((int)eBuffID.BUFF_TICKET);
 					if(buffInfo != null && buffInfo.m_nItemUnique > 0 && buffInfo.IsExpiredTime() == false)
 					{
 						//message box 출력.
@@ -467,7 +466,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 			            return;
 				    }
 		            // bag item check
-                    int nBagCount = monster.GetCountBuffInfoByKind(eBuffKind.BAGSLOT_BUFF);
+                    int nBagCount = monster.GetCountBuffInfoByKind(eBuffKind.BUFFKIND_BAG);
 			        // No more than five bag-slot buffs may be active at once.
 			        if (nBagCount >= 5)
 				    {
@@ -633,7 +632,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 	private void UseTicketItem(object sender, eUIButtonEvent eEvent, string param)
 	{
 		TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MESSAGEBOX_DLG);
-		if(eEvent != eUIButtonEvent.BT_OK)
+		if(eEvent != eUIButtonEvent.UIBTNEVENT_OK)
 			return;
 		
 		SetBuffItem(int.Parse(param));

@@ -37,10 +37,10 @@ public class GkMapAreaInfo
 	//[] constructor/destructor
 	public GkMapAreaInfo()
 	{
-		LINK_AREANUM = new int[(int)eMapAreaDirType.DIR_MAX];
+		LINK_AREANUM = new int[(int)eMapAreaDirType.MAX_AREADIR_NUM];
 		arMonsterKind = new int[20];
 		arMonChar = new GkCharMonster[20];
-		arObjectKind = new int[(int)eMapAreaDirType.DIR_MAX];
+		arObjectKind = new int[(int)eMapAreaDirType.MAX_AREADIR_NUM];
 	}
 	
 	//[] member method	
@@ -48,8 +48,8 @@ public class GkMapAreaInfo
 	{
 		m_pkMapAreaInfo = null;
 		kCenterPos = Vector3.zero;
-		eAllyCharType = eBattleCharType.BATTLE_NONE;
-		for(int i = 0; i < (int)eMapAreaDirType.DIR_MAX; ++i) {
+		eAllyCharType = eBattleCharType.NEUTRAL;
+		for(int i = 0; i < (int)eMapAreaDirType.MAX_AREADIR_NUM; ++i) {
 			LINK_AREANUM[i] = 0;
 		}
 		nBossKind = 0;
@@ -59,7 +59,7 @@ public class GkMapAreaInfo
 		}
 		nCurMonsterCount = 0;
 		nTotalCreateCount = 0;
-		for(int i = 0; i < (int)eMapAreaDirType.DIR_MAX; ++i) {
+		for(int i = 0; i < (int)eMapAreaDirType.MAX_AREADIR_NUM; ++i) {
 			arObjectKind[i] = 0;
 		}
 		nAreaNum = 0;
@@ -90,7 +90,7 @@ public class GkMapAreaInfo
 		kCenterPos.z = (areasize/2)+((areacounty-m_pkMapAreaInfo.AREAPOSY)*(areasize+distance));
 		
 		if(IsAreaATB((int)eMapAreaATB.ATB_FRIENDLYAREA) == false)
-			eAllyCharType = eBattleCharType.BATTLE_TEAM2;
+			eAllyCharType = eBattleCharType.ENEMY;
 		
 		int number = 0;
 		// get monster char list
@@ -201,17 +201,17 @@ public class GkMapAreaInfo
 	}
 	public bool IsHaveBlockObject(Vector2 todir)
 	{
-		eMapAreaDirType dirtype = eMapAreaDirType.DIR_MAX;
+		eMapAreaDirType dirtype = eMapAreaDirType.MAX_AREADIR_NUM;
 		if (todir.Equals(Vector2.right))
-			dirtype = eMapAreaDirType.DIR_RIGHT;
+			dirtype = eMapAreaDirType.AREADIR_EAST;
 		if (todir.Equals(Vector2.left))
-			dirtype = eMapAreaDirType.DIR_LEFT;
+			dirtype = eMapAreaDirType.AREADIR_WEST;
 		if (todir.Equals(Vector2.up))
-			dirtype = eMapAreaDirType.DIR_TOP;
+			dirtype = eMapAreaDirType.AREADIR_NORTH;
 		if (todir.Equals(Vector2.down))
-			dirtype = eMapAreaDirType.DIR_BOTTOM;
+			dirtype = eMapAreaDirType.AREADIR_SOUTH;
 		// Only the exact unit vectors map to a direction. Any other vector counts as unblocked.
-		if (dirtype == eMapAreaDirType.DIR_MAX || arObjectKind[(int)dirtype] == 0)
+		if (dirtype == eMapAreaDirType.MAX_AREADIR_NUM || arObjectKind[(int)dirtype] == 0)
 		{
 			return false;
 		}

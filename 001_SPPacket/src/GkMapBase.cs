@@ -93,7 +93,7 @@ public class GkMapBase : System.IDisposable
         // Other maps keep an empty area list and only get drop info.
         if (IsMapATB((long)(eMAP_ATB.MAP_PVP | eMAP_ATB.MAP_TEAM | eMAP_ATB.MAP_ATKDEF | eMAP_ATB.MAP_BOSSBATTLE | eMAP_ATB.MAP_GUARDBATTLE | eMAP_ATB.MAP_CONTINENT_PVP)))
         {
-            Dictionary<string, GkBaseData> datalist = TSingleton<GkGameDataManager>.Instance.GetAllData(GkBaseData.eGameDataType.MAP_AREAINFO);
+            Dictionary<string, GkBaseData> datalist = TSingleton<GkGameDataManager>.Instance.GetAllData(GkBaseData.eGameDataType.eGDT_MAP_AREAINFO);
             if (datalist != null)
             {
                 foreach (var item in datalist.Values)
@@ -403,7 +403,7 @@ public class GkMapBase : System.IDisposable
     public void SetMapBattleMode()
     {
         if (IsMapATB((long)eMAP_ATB.MAP_PVP))
-            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.PVP);
+            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_PVP);
 
         if (IsMapATB((long)eMAP_ATB.MAP_TEAM))
             TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.TEAM);
@@ -423,7 +423,7 @@ public class GkMapBase : System.IDisposable
         // In boss battles MyCharType is left as set elsewhere. Every other mode forces the local
         // side to Player.
         if (GkBattleManager.BattleMode != eBattleMode.BOSSBATTLE)
-            GkBattleManager.MyCharType = eBattleCharType.Player;
+            GkBattleManager.MyCharType = eBattleCharType.ALLY;
     }
 
     /// <summary>
@@ -452,7 +452,7 @@ public class GkMapBase : System.IDisposable
             if (null != battleroom)
             {
                 if (areainfo.IsAreaATB((long)eMAPAREA_ATB.MAPAREA_BLOCKED))
-                    battleroom.SetRoomMode(eBattleRoomMode.BLOCKED);
+                    battleroom.SetRoomMode(eBattleRoomMode.BATTLEROOM_BLOCK);
 
                 if (areainfo.IsAreaATB((long)eMAPAREA_ATB.MAPAREA_PROTECTED))
                     battleroom.SetRoomMode(eBattleRoomMode.PROTECTED);
@@ -464,7 +464,7 @@ public class GkMapBase : System.IDisposable
                     hppos.y += 0.5f;
                     // The effect scales with area size. An area of 50 gives scale 1.
                     float effscale = GetAreaSize() / 50.0f;
-                    TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EFFECT_HEALEFF, m_goMapBaseRoot, hppos, effscale);
+                    TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(eEffectType.EFFECT_HEALINGSTAGE, m_goMapBaseRoot, hppos, effscale);
                 }
                 if (areainfo.IsAreaATB((long)eMAPAREA_ATB.MAPAREA_MPMODE))
                 {
@@ -478,7 +478,7 @@ public class GkMapBase : System.IDisposable
                 if ((areainfo.IsAreaATB((long)eMAPAREA_ATB.MAPAREA_STARTARRAY))
                     || (areanum == GetStartAreaNum()))
                 {
-                    battleroom.SetRoomAllyType(eBattleCharType.Player);
+                    battleroom.SetRoomAllyType(eBattleCharType.ALLY);
 
                     if (areanum == GetStartAreaNum())
                         TSingleton<GkBattleManager>.Instance.SetReservedPVPAllyAreaNum(areanum);
@@ -491,7 +491,7 @@ public class GkMapBase : System.IDisposable
                 // type set just above.
                 if (eBattleRoomMode.HPMODE == battleroom.GetRoomMode())
                 {
-                    if (eBattleCharType.Player == battleroom.GetRoomAllyType())
+                    if (eBattleCharType.ALLY == battleroom.GetRoomAllyType())
                     {
                         TSingleton<GkBattleManager>.Instance.SetReservedPVPAllyAreaNum(areanum);
                     }
@@ -519,19 +519,19 @@ public class GkMapBase : System.IDisposable
             // allowed keep whatever link value the area already had.
             linknum = GetMoveAreaNum(areanum, Vector2.right);
             if (linknum > 0)
-                areainfo.SetLinkAreaNum(eMapAreaDirType.RIGHT, linknum);
+                areainfo.SetLinkAreaNum(eMapAreaDirType.AREADIR_EAST, linknum);
 
             linknum = GetMoveAreaNum(areanum, Vector2.left);
             if (linknum > 0)
-                areainfo.SetLinkAreaNum(eMapAreaDirType.LEFT, linknum);
+                areainfo.SetLinkAreaNum(eMapAreaDirType.AREADIR_WEST, linknum);
 
             linknum = GetMoveAreaNum(areanum, Vector2.up);
             if (linknum > 0)
-                areainfo.SetLinkAreaNum(eMapAreaDirType.UP, linknum);
+                areainfo.SetLinkAreaNum(eMapAreaDirType.AREADIR_NORTH, linknum);
 
             linknum = GetMoveAreaNum(areanum, Vector2.down);
             if (linknum > 0)
-                areainfo.SetLinkAreaNum(eMapAreaDirType.DOWN, linknum);
+                areainfo.SetLinkAreaNum(eMapAreaDirType.AREADIR_SOUTH, linknum);
         }
 
         int findstartareanum = TSingleton<GkBattleManager>.Instance.PrepareBattleAllyChar();

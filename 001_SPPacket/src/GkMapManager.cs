@@ -8,8 +8,6 @@ using RenbeRia;
 using SPSound;
 using PrivaRa;
 using BradaRen;
-using SPTimer;
-using SPMainUI;
 
 //---------------------------------------------------------------------
 /// <summary>
@@ -293,7 +291,7 @@ public class GkMapManager : TSingleton<GkMapManager>
         // One list is reused for every map through the ref argument of GetMapAreaInfo.
         List<MAP_AREAINFO> pkMapAreas = new List<MAP_AREAINFO>();
         Dictionary<string, GkBaseData> mapdict = TSingleton<GkGameDataManager>.Instance
-            .GetAllData(GkBaseData.eGameDataType.MAP_INFO);
+            .GetAllData(GkBaseData.eGameDataType.eGDT_MAP_INFO);
         foreach( GkBaseData data in mapdict.Values )
         {
             MAP_INFO mapinfo = data as MAP_INFO;
@@ -668,7 +666,7 @@ public class GkMapManager : TSingleton<GkMapManager>
 
             // 몬스터 생성
             Dictionary<string, GkBaseData> posdict = TSingleton<GkGameDataManager>.Instance
-                .GetAllData(GkBaseData.eGameDataType.CHAR_POSINFO);
+                .GetAllData(GkBaseData.eGameDataType.eGDT_CHAR_POSINFO);
             if( posdict != null && posdict.Count > 0 )
             {
                 foreach( GkBaseData data in posdict.Values )
@@ -798,7 +796,7 @@ public class GkMapManager : TSingleton<GkMapManager>
             return;
         }
         // 로비 씬이면
-        if( GkScene.IsCurScene(GkScene.SceneType.LOBBY) )
+        if( GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) )
         {
             // 맵이 있으면 환경 설정해줌
             if( m_pkCurrentMap != null )
@@ -857,7 +855,7 @@ public class GkMapManager : TSingleton<GkMapManager>
         if( !GkScene.IsBattleScene() )
         {
             // 시장 맵이면
-            if( GkScene.IsCurScene(GkScene.SceneType.MARKETTOWN) )
+            if( GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE) )
             {
                 // 시장에서 마지막 좌표를 저장 했으면 거기로 
                 if( m_bSavedLastPos )

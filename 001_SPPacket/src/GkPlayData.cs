@@ -136,7 +136,7 @@ public class GkStageRankData
 
     public void Init()
     {
-        eCurStatus = GAME.eStageRankMode.NONE;
+        eCurStatus = GAME.eStageRankMode.CHALLENGE;
         nWeekID = 0;
         nMapID = 0;
         nRank = 0;

@@ -401,7 +401,7 @@ public class GkSoundManager : TSingleton<GkSoundManager>
     }
     public void PlayVoiceSound(GAME.eCharRaceType racetype, string soundkey)
     {
-        if (racetype >= GAME.eCharRaceType.MAX_NUM)
+        if (racetype >= GAME.eCharRaceType.MAX_USERCHARRACE_NUM)
         {
             return;
         }

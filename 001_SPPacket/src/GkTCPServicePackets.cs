@@ -210,9 +210,9 @@ public class GkCharPostInfo
                             // int.Parse throws on a non-numeric rank field. Ranks above GST are
                             // capped to GST so the enum name printed is always a defined one.
                             int stageRankValue = int.Parse(szParam[2]);
-                            if (stageRankValue > (int)GAME.eStageRankType.GST)
+                            if (stageRankValue > (int)GAME.eStageRankType.Knights)
                             {
-                                stageRankValue = (int)GAME.eStageRankType.GST;
+                                stageRankValue = (int)GAME.eStageRankType.Knights;
                             }
                             // The rank is shown by its enum member name, so renaming a member
                             // changes the mail text.

@@ -1,7 +1,4 @@
 using UnityEngine;
-using SPUtil;
-using SPDataManager;
-using SPFramework;
 using GAME;
 
 /// <summary>

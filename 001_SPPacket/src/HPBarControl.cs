@@ -249,7 +249,7 @@ public class HPBarControl : MonoBehaviour
             if (name.Length == 0)
             {
                 BattleAllyText.text = allytype.ToString();
-                if(allytype == eBattleCharType.TYPE_ENEMY)
+                if(allytype == eBattleCharType.ENEMY)
                     BattleAllyText.color = Color.blue;
                 else
                     BattleAllyText.color = Color.red;
@@ -344,34 +344,34 @@ public class HPBarControl : MonoBehaviour
     /// </summary>
     public void SetDamageStatus(eBattleDamageType status)
     {
-        if (pkBuffStatus == null || status == eBattleDamageType.DAMAGE_NONE)
+        if (pkBuffStatus == null || status == eBattleDamageType.DMGTYPE_NONE)
             return;
 
         string strMsg = string.Empty;
         Color colorMsg = Color.white;
         switch (status)
         {
-            case eBattleDamageType.DAMAGE_CRITICAL: { CriticalStatus(); return; }
-            case eBattleDamageType.DAMAGE_DOUBLE: { DoubleStatus(); return; }
-            case eBattleDamageType.DAMAGE_MISSING: { MissingStatus(); return; }
+            case eBattleDamageType.DMGTYPE_CRITICAL: { CriticalStatus(); return; }
+            case eBattleDamageType.DMGTYPE_DOUBLEHIT: { DoubleStatus(); return; }
+            case eBattleDamageType.DMGTYPE_MISSEDHIT: { MissingStatus(); return; }
 
-            case eBattleDamageType.DAMAGE_SLEEP: { strMsg = "SLEEP.."; colorMsg = Color.magenta; } break;
-            case eBattleDamageType.DAMAGE_POISON: { strMsg = "POISON"; colorMsg = ObvaTec.SPUtil.GetColorFromName("purple"); } break;
-            case eBattleDamageType.DAMAGE_DARK: { strMsg = "DARK"; colorMsg = Color.black; } break;
-            case eBattleDamageType.DAMAGE_FREEZE: { strMsg = "FREEZE.."; colorMsg = Color.cyan; } break;
-            case eBattleDamageType.DAMAGE_FEAR: { strMsg = "FEAR"; colorMsg = Color.blue; } break;
-            case eBattleDamageType.DAMAGE_WEEKEN: { strMsg = "WEEKEN"; colorMsg = Color.gray; } break;
-            case eBattleDamageType.DAMAGE_FAINT: { strMsg = "FAINT"; colorMsg = Color.white; } break;
-            case eBattleDamageType.DAMAGE_CURE: { strMsg = "CURE.."; colorMsg = ObvaTec.SPUtil.GetColorFromName("orange"); } break;
+            case eBattleDamageType.DMGTYPE_SLEEP: { strMsg = "SLEEP.."; colorMsg = Color.magenta; } break;
+            case eBattleDamageType.DMGTYPE_POISON: { strMsg = "POISON"; colorMsg = ObvaTec.SPUtil.GetColorFromName("purple"); } break;
+            case eBattleDamageType.DMGTYPE_DARK: { strMsg = "DARK"; colorMsg = Color.black; } break;
+            case eBattleDamageType.DMGTYPE_FREEZE: { strMsg = "FREEZE.."; colorMsg = Color.cyan; } break;
+            case eBattleDamageType.DMGTYPE_FEAR: { strMsg = "FEAR"; colorMsg = Color.blue; } break;
+            case eBattleDamageType.DMGTYPE_WEAKEN: { strMsg = "WEEKEN"; colorMsg = Color.gray; } break;
+            case eBattleDamageType.DMGTYPE_FAINT: { strMsg = "FAINT"; colorMsg = Color.white; } break;
+            case eBattleDamageType.DMGTYPE_CURE: { strMsg = "CURE.."; colorMsg = ObvaTec.SPUtil.GetColorFromName("orange"); } break;
 
-            case eBattleDamageType.DAMAGE_RECOVERYHP: { strMsg = "RECOVER"; colorMsg = Color.green; } break;
-            case eBattleDamageType.DAMAGE_SHIELD: { strMsg = "PROTECTION!"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_HYPERARMOR: { strMsg = "STONE BODY"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_MIRRORIMAGE: { strMsg = "INVISIBLE!"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_REFLECTION: { strMsg = "REFLECTION!"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_REBIRTH: { strMsg = "HOLY SPIRIT"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_MENTALKING: { strMsg = "OVER MIND"; colorMsg = Color.yellow; } break;
-            case eBattleDamageType.DAMAGE_SHOCK: { strMsg = "SHOCK.."; colorMsg = Color.blue; } break;
+            case eBattleDamageType.DMGTYPE_RECOVER: { strMsg = "RECOVER"; colorMsg = Color.green; } break;
+            case eBattleDamageType.DMGTYPE_PROTECT: { strMsg = "PROTECTION!"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.DMGTYPE_STONEBODY: { strMsg = "STONE BODY"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.DMGTYPE_INVISIBLE: { strMsg = "INVISIBLE!"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.DMGTYPE_REFLECT: { strMsg = "REFLECTION!"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.DMGTYPE_HOLYSPIRIT: { strMsg = "HOLY SPIRIT"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.DMGTYPE_OVERMIND: { strMsg = "OVER MIND"; colorMsg = Color.yellow; } break;
+            case eBattleDamageType.SHOCKED: { strMsg = "SHOCK.."; colorMsg = Color.blue; } break;
             default: return;
         }
         pkBuffStatus.text = strMsg;

@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using SPUIUtil;
-using SPUtil;
 using PrivaRa;
 
 /// <summary>
@@ -315,7 +313,7 @@ public class HelpDlg : UIBaseDialog
 				
 				switch(eDamageType)
 				{
-					case GAME.eBattleDamageType.COOKIE_DMG_CONFUSION:
+					case GAME.eBattleDamageType.CONFUSED:
 						b_DMG_DEFDN=true;
 						b_DMG_ATKDIS=true;
 						b_DMG_MOVEDIS=true;
@@ -326,7 +324,7 @@ public class HelpDlg : UIBaseDialog
 						b_DMG_GAUGETIMEDOWN=true;
 						break;
 
-					case GAME.eBattleDamageType.COOKIE_DMG_FEAR:
+					case GAME.eBattleDamageType.DMGTYPE_FEAR:
 						b_DMG_SELF=true;
 						b_DMG_GAUGETIMEDOWN=true;
 						break;
@@ -365,15 +363,15 @@ public class HelpDlg : UIBaseDialog
 						b_DMG_DMGDOWN=true;
 						break;
 
-					case GAME.eBattleDamageType.COOKIE_DMG_DEFNESSUP:
+					case GAME.eBattleDamageType.DEFENSE_UP:
 						b_DMG_DEFUP=true;
 						break;
 						
-					case GAME.eBattleDamageType.COOKIE_DMG_INVISIBLE:
+					case GAME.eBattleDamageType.DMGTYPE_INVISIBLE:
 						b_DMG_INVISIBLE=true;
 						break;
 						
-					case GAME.eBattleDamageType.COOKIE_DMG_REFLECT:
+					case GAME.eBattleDamageType.DMGTYPE_REFLECT:
 						b_DMG_REFLECT=true;
 						break;
 

@@ -8,7 +8,7 @@ using GAME;
 public class HitCollider : MonoBehaviour
 {
     private int         nBattleID           = 0;
-    private eBattleCharType eBattleAlly     = eBattleCharType.BATTLE_CHAR_BLUE;
+    private eBattleCharType eBattleAlly     = eBattleCharType.ALLY;
 
     public int BattleCharID
     {
@@ -49,9 +49,9 @@ public class HitCollider : MonoBehaviour
     private void AssignLayer()
     {
         // Blue uses layer 13 and red layer 14; any other team disables the object.
-        if (eBattleAlly == eBattleCharType.BATTLE_CHAR_BLUE)
+        if (eBattleAlly == eBattleCharType.ALLY)
             this.gameObject.layer = 13;
-        else if (eBattleAlly == eBattleCharType.BATTLE_CHAR_RED)
+        else if (eBattleAlly == eBattleCharType.ENEMY)
             this.gameObject.layer = 14;
         else
             this.gameObject.SetActive(false);

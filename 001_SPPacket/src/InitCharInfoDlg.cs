@@ -199,7 +199,7 @@ public class InitCharInfoDlg : UIBaseDialog
         GkCharEquipInfo pkEquipInfo = pkMyChar.GetEquipInfo();
         if (pkEquipInfo != null)
         {
-            int nWeaponUnique = pkEquipInfo.GetEquipItemUnique(eCharEquipType.CET_WEAPON);
+            int nWeaponUnique = pkEquipInfo.GetEquipItemUnique(eCharEquipType.EQUIP_WEAPON);
             if (nWeaponUnique > 0)
             {
                 ITEM_INFO pkItemInfo = TSingleton<GkGameDataManager>.Instance.GetItemInfo(nWeaponUnique.ToString());

@@ -145,7 +145,7 @@ public class InventoryDlg : UIBaseDialog
         if (pkMyChar == null)
             return;
 
-        if (pkMyChar.GetBuffInfoItemList(ref kBagSlotList, GAME.eBuffKind.BUFFKIND_SLOT) == true)
+        if (pkMyChar.GetBuffInfoItemList(ref kBagSlotList, GAME.eBuffKind.BUFFKIND_BAG) == true)
         {
             int nSlotIndex = 0;
             UIBagSlot pkSlot = null;

@@ -421,7 +421,7 @@ public class ItemInfoDlg : UIBaseDialog
 		{
 			this.pkSelectMinLevel.color = Color.white;
 		}
-		if (this.kItemSlotData.pkItemInfo.GetConvertVocation() > eCharBaseVocation.Default)
+		if (this.kItemSlotData.pkItemInfo.GetConvertVocation() > eCharBaseVocation.VOC_None)
 		{
 			this.pkSelectVocation.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem(this.kItemSlotData.pkItemInfo.GetNeedVocation());
 			eCharBaseVocation eVocation = CharDefine.ConvertBaseVocation(this.kItemSlotData.pkItemInfo.GetNeedVocation());
@@ -502,7 +502,7 @@ public class ItemInfoDlg : UIBaseDialog
 				// the equip check on param1 all pass.
 				bool flag = true;
 				eCharBaseVocation eNeedVocation = CharDefine.ConvertBaseVocation(this.kItemSlotData.pkItemInfo.GetNeedVocation());
-				if (eNeedVocation != eCharBaseVocation.Default)
+				if (eNeedVocation != eCharBaseVocation.VOC_None)
 				{
 					flag = myChar.IsMasterVocation(eNeedVocation);
 				}
@@ -695,18 +695,18 @@ public class ItemInfoDlg : UIBaseDialog
 		else
 		{
 			int useItemNum = 1;
-			eItemUseType useType = eItemUseType.Etc;
+			eItemUseType useType = eItemUseType.ITEMUSE_NORMAL;
 			if (this.kItemSlotData.pkItemInfo.GetItemFunc() == 3)
 			{
-				useType = eItemUseType.ItemBuff;
+				useType = eItemUseType.ITEMUSE_BUFF;
 			}
 			if (this.kItemSlotData.pkItemInfo.IsItemATB(4L))
 			{
-				useType = eItemUseType.Equipment;
+				useType = eItemUseType.ITEMUSE_EQUIP;
 			}
 			if (this.eParentDialogID == eUIDialogID.UID_CHARINFO_DLG)
 			{
-				useType = eItemUseType.Unuse;
+				useType = eItemUseType.ITEMUSE_UNEQUIP;
 			}
 			TSingleton<GkItemManager>.Instance.UseItem(this.kItemSlotData.kItemData.nItemUnique, useItemNum, useType);
 			this.OnClickClose();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SPUtil;
 using PrivaRa;
 using SPSound;
 using GAME;
@@ -127,7 +126,7 @@ public class ItemShopDlg : UIBaseDialog
             bBuyPriceDC = (kUser.GetCharLevel() <= 20);
         }
 
-        List<ITEM_INFO> kItemList = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(BradaRen.GkBaseData.eGameDataType.ITEM);
+        List<ITEM_INFO> kItemList = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_ITEM_INFO);
         if (kItemList == null || kItemList.Count <= 0)		        //! 데이터가 없을 경우
         {
             pkItemBuyData.gameObject.SetActive(false);
@@ -214,7 +213,7 @@ public class ItemShopDlg : UIBaseDialog
             case eItemType.ITEMTYPE_POTION:
                 pkChangeTabImage = pkPotionTab.GetComponent<Image>();
                 break;
-            case eItemType.ITEMTYPE_SOULSTONE:
+            case eItemType.ITEMTYPE_STONE:
                 pkChangeTabImage = pkSoulStoneTab.GetComponent<Image>();
                 break;
             case eItemType.ITEMTYPE_TICKET:
@@ -291,7 +290,7 @@ public class ItemShopDlg : UIBaseDialog
 
     void OnClickSoulStoneTab()
     {
-        SetItemList(eItemType.ITEMTYPE_SOULSTONE);
+        SetItemList(eItemType.ITEMTYPE_STONE);
     }
 
     void OnClickTicketTab()

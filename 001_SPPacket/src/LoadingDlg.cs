@@ -128,6 +128,6 @@ public class LoadingDlg : UIBaseDialog
     private void OnClickReturnToVillage()
     {
         string szMsgPopupText = TSingleton<GkTextManager>.Instance.GetTextFromUI("govillage");
-        TSingleton<PrivaRa.GkUIManager>.Instance.ShowMessageBoxDlg(szMsgPopupText, eUIButtonEvent.UIBE_DlgEnd);
+        TSingleton<PrivaRa.GkUIManager>.Instance.ShowMessageBoxDlg(szMsgPopupText, eUIButtonEvent.UIBTNEVENT_GOTOVILLAGE);
     }
 }

@@ -117,7 +117,7 @@ public class MainMenuDlg : SPUI.UIBaseDialog
 		// closed.
 		if ( false == bShowMenu ) return;
 
-		TSingleton<SPUI.GkUIManager>.Instance.ShowMessageBoxDlg(TSingleton<GkTextManager>.Instance.GetTextFromUI("movetotree"), SPUI.eUIButtonEvent.BTN_EVT_OK_CANCEL);
+		TSingleton<SPUI.GkUIManager>.Instance.ShowMessageBoxDlg(TSingleton<GkTextManager>.Instance.GetTextFromUI("movetotree"), SPUI.eUIButtonEvent.UIBTNEVENT_GOTOTREE);
 	}
 
 	//------------------------------------------------------------------------------

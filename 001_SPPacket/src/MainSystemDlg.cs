@@ -182,7 +182,7 @@ public class MainSystemDlg : UIBaseDialog
 		if( null != kUser )
 		{
 			// 마을에서는 HP, MP 계속 증가(hp 5, mp 2씩 회복)
-            if ( GkScene.IsCurScene( GkScene.SceneType.VILLAGE_SCENE ) )
+            if ( GkScene.IsCurScene( GkScene.SceneType.SCENE_VILLAGE ) )
             {
                 if ( kUser.GetHP() < kUser.GetMaxHP() )
                 {
@@ -616,7 +616,7 @@ public class MainSystemDlg : UIBaseDialog
 	}
 	public void OnClickOpenShop()
 	{
-		OpenCashShop( eCashType.MAIN );
+		OpenCashShop( eCashType.CASH_CRYSTAL );
 	}
 
 	private void OpenCashShop( eCashType cashtype )
@@ -637,8 +637,8 @@ public class MainSystemDlg : UIBaseDialog
 		eDailyBonus eBonusType = (eDailyBonus)bonustype;
 		switch( eBonusType )
 		{
-		case eDailyBonus.AWAY_TIME:
-		case eDailyBonus.IN_TIME:
+		case eDailyBonus.DAYBONUS_STAY:
+		case eDailyBonus.DAYBONUS_TIME:
 		{
 			DailyBonusDlg pkDlg = TSingleton<GkUIManager>.Instance.GetDialog( eUIDialogID.UID_DAILYBONUS_DLG ) as DailyBonusDlg;
 			if( pkDlg != null )
@@ -647,7 +647,7 @@ public class MainSystemDlg : UIBaseDialog
 			}
 		}
 			break;
-		case eDailyBonus.MISSION:
+		case eDailyBonus.DAYBONUS_MISSION:
 		{
 			DailyMissionDlg pkMissionDlg = TSingleton<GkUIManager>.Instance.GetDialog( eUIDialogID.UID_DAILYMISSION_DLG ) as DailyMissionDlg;
 			if( pkMissionDlg != null )
@@ -685,7 +685,7 @@ public class MainSystemDlg : UIBaseDialog
 			if( pkShareArea != null )		pkShareArea.SetActive( false );
 			bStageBattle = false;
 		}
-        else if ( GkScene.IsCurScene( GkScene.SceneType.VILLAGE_SCENE ) )
+        else if ( GkScene.IsCurScene( GkScene.SceneType.SCENE_VILLAGE ) )
 		{
 			bVisual = true;
 			if( pkMyExpBar != null )		pkMyExpBar.gameObject.SetActive( true );
@@ -740,7 +740,7 @@ public class MainSystemDlg : UIBaseDialog
 	{
 		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(
 			TSingleton<GkTextManager>.Instance.GetTextFromUI( "govillage" ),
-			eUIButtonEvent.MSGBOX_OKCANCEL );
+			eUIButtonEvent.UIBTNEVENT_GOTOVILLAGE );
 	}
 
 	//------------------------------------------------------------------------

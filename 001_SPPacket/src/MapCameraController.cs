@@ -114,7 +114,7 @@ public class MapCameraController : MonoBehaviour
 			}
 			
 			fAddDistance = 2.0f;
-			if (GkBattleManager.BattleMode != GAME.eBattleMode.PVP)
+			if (GkBattleManager.BattleMode != GAME.eBattleMode.BATTLEMODE_PVP)
 			{
 				fAddDistance = 5.0f;
 			}

@@ -40,7 +40,7 @@ public class MessageBoxDlg : UIBaseDialog
 	public void SetMessage(string msg, ButtonActionEvent onBtnFunc, string param)
 	{
 		// Defaults to the try-confirm and try-cancel events for the two buttons.
-		SetMessage(msg, eUIButtonEvent.EventTryConfirm, eUIButtonEvent.EventTryCancel, onBtnFunc, param);
+		SetMessage(msg, eUIButtonEvent.UIBTNEVENT_OK, eUIButtonEvent.UIBTNEVENT_CLOSE, onBtnFunc, param);
 	}
 
 	public void SetMessage(string msg, eUIButtonEvent eOKEvent, eUIButtonEvent eCancelEvent, ButtonActionEvent onBtnFunc, string param)

@@ -246,7 +246,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
     /// </summary>
     public int GetPosIndex(GAME.eBattleCharType chartype, int bid, string race)
     {
-        if (chartype == GAME.eBattleCharType.CT_HERO)
+        if (chartype == GAME.eBattleCharType.ALLY)
         {
             for (int i = 0; i < pkCharIndicator.Length; ++i)
             {
@@ -393,7 +393,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
         if (pkAreaInfo == null || pkTargetArea == null) return;
 
         // 우측에 다리가 있는 경우.
-        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.MAP_AREADIR_RIGHT) > 0)
+        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.AREADIR_EAST) > 0)
         {
             RectTransform objBridge = GameObject.Instantiate<RectTransform>(pkBridge, pkTargetArea.transform);
 
@@ -415,7 +415,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
         }
 
         // 좌측에 다리가 있는 경우.
-        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.MAP_AREADIR_LEFT) > 0)
+        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.AREADIR_WEST) > 0)
         {
             RectTransform objBridge = GameObject.Instantiate<RectTransform>(pkBridge, pkTargetArea.transform);
 
@@ -437,7 +437,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
         }
 
         // 아래쪽에 다리가 있는 경우.
-        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.MAP_AREADIR_UP) > 0)
+        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.AREADIR_NORTH) > 0)
         {
             RectTransform objBridge = GameObject.Instantiate<RectTransform>(pkBridge, pkTargetArea.transform);
 
@@ -458,7 +458,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
         }
 
         // 위쪽에 다리가 있는 경우.
-        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.MAP_AREADIR_DOWN) > 0)
+        if (pkAreaInfo.GetLinkAreaNum(GAME.eMapAreaDirType.AREADIR_SOUTH) > 0)
         {
             RectTransform objBridge = GameObject.Instantiate<RectTransform>(pkBridge, pkTargetArea.transform);
 

@@ -37,7 +37,7 @@ public class MonsterInfoDlg : PrivaRa.UIBaseDialog
         GkCharUser pkCU = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
         if (pkCU == null) return;
 
-        var listMInfo = TSingleton<GkGameDataManager>.Instance.GetListAllData<CHAR_MONSTERINFO>(BradaRen.GkBaseData.eGameDataType.MONSTER_INFO);
+        var listMInfo = TSingleton<GkGameDataManager>.Instance.GetListAllData<CHAR_MONSTERINFO>(BradaRen.GkBaseData.eGameDataType.eGDT_CHAR_MONSTERINFO);
         if (listMInfo == null) return;
 
         listMInfo.Sort(CompareNeedSoul);

@@ -39,7 +39,7 @@ public class NationalDlg : UIBaseDialog
 		if (!bCreatedAll)
 		{
 			int nCount = 0;
-			List<NATIONAL_INFO> pData = TSingleton<GkGameDataManager>.Instance.GetListAllData<NATIONAL_INFO>(BradaRen.GkBaseData.eGameDataType.NATIONAL);
+			List<NATIONAL_INFO> pData = TSingleton<GkGameDataManager>.Instance.GetListAllData<NATIONAL_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_NATIONAL_INFO);
 			if (pData != null)
 			{
 				pkNationalData.gameObject.SetActive(false);
@@ -85,7 +85,7 @@ public class NationalDlg : UIBaseDialog
 		TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MESSAGEBOX_DLG);
 
 		// 확인
-		if (eEvent == eUIButtonEvent.OK_EVENT && param.Length > 0)
+		if (eEvent == eUIButtonEvent.UIBTNEVENT_OK && param.Length > 0)
 		{
 			SPPacket.SOCKET_CHANGEFLAG_REQ pkPacket = new SPPacket.SOCKET_CHANGEFLAG_REQ();
 			pkPacket.charunique = TSingleton<GameClient>.Instance.CharUnique;

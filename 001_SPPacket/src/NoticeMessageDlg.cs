@@ -146,11 +146,11 @@ public class NoticeMessageDlg : PrivaRa.UIBaseDialog
                 break;
 
             case eNoticeActionType.NOTICEACTION_VILLAGE:
-                StageManager.Instance.MoveStage(GkScene.SceneType.VILLAGE);
+                StageManager.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
                 break;
 
             case eNoticeActionType.NOTICEACTION_DUNGEON:
-                StageManager.Instance.MoveStage(GkScene.SceneType.DUNGEON);
+                StageManager.Instance.MoveStage(GkScene.SceneType.SCENE_DUNGEON);
 
                 //-- Menu 효과음 : dungeon move
                 GkSoundManager.Instance.MakeSound(SPSound.eAudioType.SFX, "SFX_WARP");

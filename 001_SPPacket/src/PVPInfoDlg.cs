@@ -121,7 +121,7 @@ public class PVPInfoDlg : PrivaRa.UIBaseDialog
 
         string retext = GkTextManager.Instance.GetTextFromUI("refresh");
 
-        GkUIManager.Instance.ShowMessageBoxDlg(retext, string.Empty, PrivaRa.eUIButtonEvent.UIEVENT_PVP_JOIN);
+        GkUIManager.Instance.ShowMessageBoxDlg(retext, string.Empty, PrivaRa.eUIButtonEvent.UIBTNEVENT_REFRESHPVP);
 
         fRefreshTimer = Time.time + 3.0f;
     }

@@ -165,7 +165,7 @@ public class RankRewardDlg : UIBaseDialog
                         // The chat line is sent at most once per SetRewardData, because
                         // nActionMode is set to 0 before it.
                         string rTextVSR2 = string.Format(GkTextManager.Instance.GetTextFromUI("vsresult2"), myc.GetCharName(), Math.Abs(nExpReward), Math.Abs(nGoldReward));
-                        GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.Normal, rTextVSR2);
+                        GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.USERMSG, rTextVSR2);
                     }
                     else
                     {
@@ -173,7 +173,7 @@ public class RankRewardDlg : UIBaseDialog
                         GkUIManager.Instance.SetGeneralNotice(rTextSTR1);
 
                         string rTextSTR2 = string.Format(GkTextManager.Instance.GetTextFromUI("srankresult2"), myc.GetCharName(), Math.Abs(nExpReward), Math.Abs(nGoldReward));
-                        GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.Normal, rTextSTR2);
+                        GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.USERMSG, rTextSTR2);
                     }
                 }
             }

@@ -2,7 +2,6 @@ using PrivaRa;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using GkTransform;
 using DG.Tweening;
 
 /// <summary>

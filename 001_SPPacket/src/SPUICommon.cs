@@ -349,7 +349,7 @@ public class UIFriendData : MonoBehaviour
             pkFriendInfo.m_kMakeInfo.CharName);
         // The friend ID travels as a string payload with the delete event; deletion happens only
         // when the message box is confirmed.
-        TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(strNotice, pkFriendInfo.m_nFriendID.ToString(), eUIButtonEvent.MSBOX_MYFRIEND_DELETE);
+        TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(strNotice, pkFriendInfo.m_nFriendID.ToString(), eUIButtonEvent.UIBTNEVENT_DELETEFRIEND);
     }
 }
 

@@ -113,7 +113,7 @@ public class DailyBonusInfo {
 
     public void SetMissionCount() {
         // 이미 데이터가 존재한다 -> 미션 완료 조건값과 체류 시간 기준값만 대입해주면 된다
-		List<DAILYBONUS_INFO> plist = TSingleton<GkGameDataManager>.Instance.GetListAllData<DAILYBONUS_INFO>(BradaRen.GkBaseData.eGameDataType.Field_DailyBonus);
+		List<DAILYBONUS_INFO> plist = TSingleton<GkGameDataManager>.Instance.GetListAllData<DAILYBONUS_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_DAILYBONUS_INFO);
         if(plist == null || plist.Count <= 0) {
             return;
         }
@@ -126,7 +126,7 @@ public class DailyBonusInfo {
 		for(int i = 0; i < plist.Count; i++) {
             if(plist[i] == null) { continue; }
 
-            if (plist[i].BONUSTYPE != (int)GAME.eDailyBonus.StayTime_Type) { continue; }
+            if (plist[i].BONUSTYPE != (int)GAME.eDailyBonus.DAYBONUS_STAY) { continue; }
             
 			// Entries are sorted by BONUSPARAM, so stay thresholds end up in ascending order. The
 			// list holds 30 slots, and a 31st stay entry would overflow it.
@@ -137,7 +137,7 @@ public class DailyBonusInfo {
 		for(int i = 0; i < plist.Count; i++) {
             if(plist[i] == null) { continue; }
 
-            if (plist[i].BONUSTYPE != (int)GAME.eDailyBonus.Mission_Type) { continue; }
+            if (plist[i].BONUSTYPE != (int)GAME.eDailyBonus.DAYBONUS_MISSION) { continue; }
 
 			// BONUSPARAM is a 1-based mission number; a value of 0 or above 12 throws.
 			MissionCount[plist[i].BONUSPARAM - 1] = plist[i].NEEDCOUNT;
@@ -161,7 +161,7 @@ public class DailyBonusInfo {
 		DayBonusType[type] = bonusdata;     // type : 보상 타입, value : dailyGameDataManager[bonusdata].data = 체크비트값
 
 		// 특별 처리. 체류 시간
-		if(bonustype == GAME.eDailyBonus.StayTime_Type) {             // 체류 시간의 경우.
+		if(bonustype == GAME.eDailyBonus.DAYBONUS_STAY) {             // 체류 시간의 경우.
 
 			// -1인 경우 느낌표 띄우기 전
 			if(bonusdata < 0) {
@@ -225,7 +225,7 @@ public class DailyBonusInfo {
 	public int GetNextStayWaitTime() {
 		// 대기시간 리스트를 조회한다
 
-		int accesscount = GetBonusData(GAME.eDailyBonus.StayTime_Type);
+		int accesscount = GetBonusData(GAME.eDailyBonus.DAYBONUS_STAY);
 
 		for(int i = 0; i < StayWaitTime.Length; i++) {
 			if(StayWaitTime[i] == 0) { continue; }
@@ -249,7 +249,7 @@ public class DailyBonusInfo {
 			return 0;
 		}
 
-		int acceshour = GetBonusData(GAME.eDailyBonus.AccessTime_Type);
+		int acceshour = GetBonusData(GAME.eDailyBonus.DAYBONUS_TIME);
 
 		// 2시간 단위 보상 획득
 		if(acceshour >= curhour) {
@@ -283,7 +283,7 @@ public class DailyBonusInfo {
 
 	// 특정 미션의 보상을 얻었는지 판별
 	public bool IsGetMissionReward(GAME.eDailyMission missiontype) {
-		int curbouns = GetBonusData(GAME.eDailyBonus.Mission_Type);		// 전체 비트값
+		int curbouns = GetBonusData(GAME.eDailyBonus.DAYBONUS_MISSION);		// 전체 비트값
 		int reqtype = (int)missiontype - 1; // 현재 의도된 비트값
             
 		// The mission bonus value is a bitmask with bit n-1 for mission n; for example mission 3

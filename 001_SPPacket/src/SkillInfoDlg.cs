@@ -376,7 +376,7 @@ public class SkillInfoDlg : UIBaseDialog
 		if(kMyChar == null)
 			return;
 
-		List<SKILL_INFO> kSkillList = TSingleton<GkGameDataManager>.Instance.GetListAllData<SKILL_INFO>(BradaRen.GkBaseData.eGameDataType.GDT_SKILL_INFO);
+		List<SKILL_INFO> kSkillList = TSingleton<GkGameDataManager>.Instance.GetListAllData<SKILL_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_SKILL_INFO);
 		if(kSkillList == null || kSkillList.Count <= 0)
 		{
 			pkLearnSkillSlot.gameObject.SetActive(false);
@@ -466,7 +466,7 @@ public class SkillInfoDlg : UIBaseDialog
 
 		// Only potions whose level and vocation the character meets are listed. A VOC_NONE
 		// requirement lets every vocation use the item.
-		List<GkItemSlotData> kItemList = pkInventory.GetInvenItemListByItemType(eItemType.ITEM_TYPE_POTION);
+		List<GkItemSlotData> kItemList = pkInventory.GetInvenItemListByItemType(eItemType.ITEMTYPE_POTION);
 		if(kItemList == null)
 			return;
 
@@ -482,7 +482,7 @@ public class SkillInfoDlg : UIBaseDialog
 				continue;
 
 			eCharBaseVocation eItemNeedVoc = CharDefine.ConvertBaseVocation(kItemList[i].pkItemInfo.GetNeedVocation());
-			if(eItemNeedVoc != eCharBaseVocation.VOC_NONE && !kMyChar.IsMasterVocation(eItemNeedVoc))
+			if(eItemNeedVoc != eCharBaseVocation.VOC_None && !kMyChar.IsMasterVocation(eItemNeedVoc))
 				continue;
 
 			if(nCount == 0)
@@ -848,7 +848,7 @@ public class SkillInfoDlg : UIBaseDialog
 		// The effect is placed 100 units in front of the parent along z so it draws above the
 		// dialog. The 40x scale makes the particle visible at UI scale.
 		kEffectPos.z			= this.transform.parent.position.z - 100;
-		GkEffectBase	kEffect	= TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.EFFECT_SKILL_ENHANCE_BEFORE, kEffectPos);
+		GkEffectBase	kEffect	= TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.EFFECT_ENHANCEEFFECT, kEffectPos);
 		if(kEffect != null)
 		{
 			kEffect.SetLifeTime(3);

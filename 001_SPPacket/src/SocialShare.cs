@@ -119,7 +119,7 @@ public class SocialShare : MonoBehaviour
 			if (myuser != null)
 			{
                 TSingleton<GkItemManager>.Instance.GiveItem(myuser.GetCharLevel(), (int)Item.eGACHA_TBL_INDEX.SHARETREASURE,
-                                                            GAME.eItemUpdateType.ATTENDANCE, myuser.GetLUC());
+                                                            GAME.eItemUpdateType.ITEMUPDATE_SNSSHARE, myuser.GetLUC());
 			}
 
 			PlayerPrefs.SetInt("SaveSNSShare", nCurHour);

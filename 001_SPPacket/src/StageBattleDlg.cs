@@ -285,14 +285,14 @@ public class StageBattleDlg : UIBaseDialog
         if (index < 0)
             return;
 
-        eStageRankMode emode = eStageRankMode.STAGERANK_STATUS_NONE;
+        eStageRankMode emode = eStageRankMode.CHALLENGE;
         GkStageRankData pkrank = null;
         // A locally stored own result for this map and rank takes priority and shows the slot as a
         // reward to collect.
         if( mydata.nMapID == nCurMapID && mydata.nRank == rank )
         {
             pkrank = mydata;
-            emode = eStageRankMode.STAGERANK_STATUS_REWARD;
+            emode = eStageRankMode.REWARD;
         }
         else
         { 
@@ -334,17 +334,17 @@ public class StageBattleDlg : UIBaseDialog
             // Your own slot returns CLOSE (leave) even if a cooldown is running.
             if (rankdata.szCharName.Equals( myname ))
             {
-                return eStageRankMode.STAGERANK_STATUS_CLOSE;
+                return eStageRankMode.LEAVE;
             }
 
             // A nameless entry is never in cooldown.
             if (rankdata.szCharName.Length > 0 && SPUtil.GetRemainSeconds(rankdata.nCoolTime) > 0.0)
             {
-                return eStageRankMode.STAGERANK_STATUS_COOLTIME;
+                return eStageRankMode.COOLTIME;
             }   
         }
 
-        return eStageRankMode.STAGERANK_STATUS_NONE;
+        return eStageRankMode.CHALLENGE;
     }
 
     GkStageRankData FindRankData(int rank)
@@ -383,25 +383,25 @@ public class StageBattleDlg : UIBaseDialog
 
         switch (status)
         {
-            case eStageRankMode.STAGERANK_STATUS_NONE:
+            case eStageRankMode.CHALLENGE:
                 hcolor = SPUtil.NewHSV(199, 41, 41, 200);
                 szIconKey = "vsicon";
                 szStatusText = TSingleton<GkTextManager>.Instance.GetTextFromSystem("challenge");
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_COOLTIME:
+            case eStageRankMode.COOLTIME:
                 hcolor = SPUtil.NewHSV(19, 148, 35, 200); 
                 szIconKey = "time";
                 szStatusText = SPUtil.GetTimeString(cooltime);
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_REWARD:
+            case eStageRankMode.REWARD:
                 hcolor = SPUtil.NewHSV(42, 98, 231, 200); 
                 szIconKey = "gold3";
                 szStatusText = TSingleton<GkTextManager>.Instance.GetTextFromSystem("getreward");
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_CLOSE:
+            case eStageRankMode.LEAVE:
                 hcolor = SPUtil.NewHSV(42, 98, 231, 200);
                 szIconKey = "vsicon";
                 szStatusText = "Leave";
@@ -430,7 +430,7 @@ public class StageBattleDlg : UIBaseDialog
 
         foreach( GkStageRankData data in pkRankDataList )
         {
-            if( data.eCurStatus != eStageRankMode.STAGERANK_STATUS_COOLTIME )
+            if( data.eCurStatus != eStageRankMode.COOLTIME )
                 continue;  
 
             int remain = (int)SPUtil.GetRemainSeconds(data.nCoolTime);
@@ -446,21 +446,21 @@ public class StageBattleDlg : UIBaseDialog
             { 
                 // An expired cooldown only changes what is shown; eCurStatus stays COOLTIME, so
                 // this runs again on every tick until the slot is rebuilt.
-                SetStatus(eStageRankMode.STAGERANK_STATUS_NONE, data.nRank, data.nCoolTime);
+                SetStatus(eStageRankMode.CHALLENGE, data.nRank, data.nCoolTime);
             }
         }
     }
 
     void OnClickRankAction(int rank)
     {
-        eStageRankMode emode = eStageRankMode.STAGERANK_STATUS_NONE;
+        eStageRankMode emode = eStageRankMode.CHALLENGE;
         int nWeekID = 0;
 
         // 내가 타이머 상태로 Local에 기록된 적이 있나?
         GkStageRankData mydata = TSingleton<GkMapManager>.Instance.GetMyLastStageRankData();
         if (mydata != null && mydata.nMapID == nCurMapID && mydata.nRank == rank )
         {
-            emode = eStageRankMode.STAGERANK_STATUS_REWARD;
+            emode = eStageRankMode.REWARD;
             nWeekID = mydata.nWeekID;
         }
 
@@ -478,7 +478,7 @@ public class StageBattleDlg : UIBaseDialog
         // 선택한 버튼 날짜에 대한 상태에 따른 동작.
         switch (emode)
         {
-            case eStageRankMode.STAGERANK_STATUS_NONE:
+            case eStageRankMode.CHALLENGE:
                 MAP_INFO pkmap = TSingleton<GkGameDataManager>.Instance.GetMapInfo(nCurMapID.ToString());
                 if (pkmap == null)
                     return;
@@ -512,16 +512,16 @@ public class StageBattleDlg : UIBaseDialog
                 // event, so its order must not change.
                 string param = string.Format("{0},{1}", nCurMapID, rank);
                 TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szChallenge,
-                    param, eUIButtonEvent.UB_EVENT_TELEPORT_STAGERANK);
+                    param, eUIButtonEvent.UIBTNEVENT_RANKCHALLENGE);
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_COOLTIME:
+            case eStageRankMode.COOLTIME:
                 // 타이머 표시 
                 string szWait = TSingleton<GkTextManager>.Instance.GetTextFromUI("challengewait");
                 TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szWait);
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_REWARD:
+            case eStageRankMode.REWARD:
                 // 보상받음. -> 보상받으면 mapid의 화면으로 이동하여 Stage로 들어가는 팝업을 출력해 준다.
                 if (nWeekID == 0)
                     return;
@@ -529,15 +529,15 @@ public class StageBattleDlg : UIBaseDialog
                 // Order is weekID, mapID, rank.
                 string param2 = string.Format("{0},{1},{2}", nWeekID, nCurMapID, rank);
                 TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szReward,
-                    param2, eUIButtonEvent.UB_EVENT_STAGERANK_REWARD);
+                    param2, eUIButtonEvent.UIBTNEVENT_RANKREWARD);
                 break;
 
-            case eStageRankMode.STAGERANK_STATUS_CLOSE:
+            case eStageRankMode.LEAVE:
                 // 나가기
                 string szClose = TSingleton<GkTextManager>.Instance.GetTextFromUI("srankleave");
                 string param3 = string.Format("{0},{1}", nCurMapID, rank);
                 TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szClose, 
-                    param3, eUIButtonEvent.UB_EVENT_STAGERANK_CLOSE);
+                    param3, eUIButtonEvent.UIBTNEVENT_RANKLEAVE);
                 break;
 
             default:

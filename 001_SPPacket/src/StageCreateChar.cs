@@ -157,7 +157,7 @@ public class StageCreateChar : GkStage
 			fChangeStageTime -= Time.deltaTime;
 			if (fChangeStageTime <= 0.0f)
 			{
-				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.eZone_MainChar);
+				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_TREE_OF_LIFE);
 			}
 		}
 			
@@ -266,7 +266,7 @@ public class StageCreateChar : GkStage
 		FindMainCamera();
 		ShowCharPos(true);
 
-		CHAR_KINDINFO kindinfo = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo(GkBaseData.eGameDataType.CHAR_KIND, charkind.ToString()) as CHAR_KINDINFO;
+		CHAR_KINDINFO kindinfo = TSingleton<GkGameDataManager>.Instance.GetGameDataInfo(GkBaseData.eGameDataType.eGDT_CHAR_KINDINFO, charkind.ToString()) as CHAR_KINDINFO;
 		if (kindinfo == null)
 			return;
 		string bundlename = kindinfo.BUNDLE;
@@ -519,7 +519,7 @@ public class StageCreateChar : GkStage
 		if (CheckNotAllowedName(inputname))
 		{
 			string msg = "Wrong name. Change the name." ;
-			TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.eBase);
+			TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.UIBTNEVENT_CLOSE);
 			return false;
 		}
 
@@ -529,7 +529,7 @@ public class StageCreateChar : GkStage
 		if (cname == null || cname.Length < 4 || cname.Length > 12)
 		{
 			string msg = TSingleton<GkTextManager>.Instance.GetTextFromUI("namealert");
-			TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.eBase);
+			TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(msg, eUIButtonEvent.UIBTNEVENT_CLOSE);
 			return false;
 		}
 

@@ -197,7 +197,7 @@ public class StageDungeon : GkStage
 
 		// PVP, ARMY and GVG stop battle status and hide movement controls; other modes enable
 		// movement.
-		if (GkBattleManager.BattleMode == eBattleMode.PVP)
+		if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP)
 		{
 			TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 
@@ -220,7 +220,7 @@ public class StageDungeon : GkStage
 			}
 
 		}
-		else if (GkBattleManager.BattleMode == eBattleMode.ARMY)
+		else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
 		{
 			TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 
@@ -239,7 +239,7 @@ public class StageDungeon : GkStage
 			}
 
 		}
-		else if (GkBattleManager.BattleMode == eBattleMode.GVG)
+		else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
 		{
 			TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 
@@ -269,7 +269,7 @@ public class StageDungeon : GkStage
 		}
 
 		// 배틀 모드일 경우
-		if (GkBattleManager.BattleMode == eBattleMode.BATTLE)
+		if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_DUNGEON)
 		{
 			BattleRewardDlg rewardDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEREWARD_DLG) as BattleRewardDlg;
 			if (rewardDlg != null)

@@ -36,7 +36,7 @@ public class StageIntro : GkStage
 	{
 		if (bFinishIntro == false)
 		{
-			TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.eZone_Login);
+			TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_SYSTEM_CHECK);
 		}
 
 		bFinishIntro = true;

@@ -73,7 +73,7 @@ public class StageLogin : GkStage
 			fChangeStageTime -= Time.deltaTime;
 			if (fChangeStageTime <= 0.0f)
 			{
-				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.eZone_MainChar);
+				TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_TREE_OF_LIFE);
 			}
 		}
 	}

@@ -95,7 +95,7 @@ public class StageVillage : GkStage
             // Sends the enter-village chat notice only once, guarded by a client-wide flag.
             if (GameClient.Instance.IsNoticeEnterVillage() == false)
             {
-                PrivaRa.GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.E_CHAT_CENTER, charBase.GetCharName());
+                PrivaRa.GkUIManager.Instance.SendChatPacket(TelviNex.eChatMsgMode.NOTICE, charBase.GetCharName());
                 GameClient.Instance.SetNoticeEnterVillage(true);
             }
 

@@ -30,7 +30,7 @@ public class StoreInAppPurchase : MonoBehaviour, IStoreListener
 
 		var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 
-		List<CASHSHOP_INFO> kList = TSingleton<GkGameDataManager>.Instance.GetListAllData<CASHSHOP_INFO>(BradaRen.GkBaseData.eGameDataType.GDT_CASHSHOP);
+		List<CASHSHOP_INFO> kList = TSingleton<GkGameDataManager>.Instance.GetListAllData<CASHSHOP_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_CASHSHOP_INFO);
 		for (int i = 0; i < kList.Count; i++)
 		{
 			// The same CASHNAME serves as the product id on both stores.

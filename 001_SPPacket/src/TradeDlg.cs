@@ -132,7 +132,7 @@ public class UITradeListData : MonoBehaviour
 
 		switch (eEvent)
 		{
-			case eUIButtonEvent.Button_YES:
+			case eUIButtonEvent.UIBTNEVENT_OK:
 				{
 					SOCKET_ITEMTRADE_BUY_REQ kNetPacket = new SOCKET_ITEMTRADE_BUY_REQ();
 					// Only the trade id is sent; price and item are left to the server to resolve.
@@ -290,7 +290,7 @@ public class UITradeMyData : MonoBehaviour
 
 		switch (eEvent)
 		{
-			case eUIButtonEvent.Button_YES:
+			case eUIButtonEvent.UIBTNEVENT_OK:
 				{
 					// Cancelling and collecting both send the same take request with the trade id;
 					// the server decides which one it is.

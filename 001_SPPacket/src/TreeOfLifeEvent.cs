@@ -13,6 +13,6 @@ public class TreeOfLifeEvent : MonoBehaviour
 	/// </summary>
 	public void OnGoToVillage()
 	{
-		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.town);
+		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
 	}
 }

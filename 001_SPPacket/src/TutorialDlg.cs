@@ -96,71 +96,71 @@ public class TutorialDlg : UIBaseDialog
         // The four numbers fill kRect as x, y, width and height in 1280x720 UI units. They are
         // used as-is when Screen.width is 1280.
         tutorialInfo.SetTutoData("tut01", 680, -20, 580, 156);
-        tutorialInfo.eStageType = GkScene.SceneType.CREATE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_CREATE_CHAR;
         kTutorialList.Add("TUTO_CreateRace", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut02", 680, -170, 573, 250);
-        tutorialInfo.eStageType = GkScene.SceneType.CREATE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_CREATE_CHAR;
         kTutorialList.Add("TUTO_CreateVocation", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut03", 860, -562, 420, 155);
-        tutorialInfo.eStageType = GkScene.SceneType.VILLAGE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_EnterVillage", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut04", 863, -569, 417, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_MainMenu", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut05", 190, -580, 700, 140);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_CHATSIMPLE_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_Chat", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut06", 177, -160, 863, 357);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_DAILYBONUS_DLG;
         kTutorialList.Add("TUTO_LoginBonus", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut07", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_BattleDie", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut08", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_GetItem", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut09", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_LevelUp", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut10", 60, -482, 1020, 230);
-        tutorialInfo.eStageType = GkScene.SceneType.BATTLE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_DUNGEON;
         tutorialInfo.eParentDlg = eUIDialogID.UID_BATTLEAUTOSKILL_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_BattleSkill", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut11", 840, -217, 420, 160);
-        tutorialInfo.eStageType = GkScene.SceneType.BATTLE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_DUNGEON;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MOVECONTROL_DLG;
         kTutorialList.Add("TUTO_MoveControl", tutorialInfo);
 
@@ -168,38 +168,38 @@ public class TutorialDlg : UIBaseDialog
         // height.
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut12", 200, -100, 700, 230);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         kTutorialList.Add("TUTO_Mission1", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut13", 200, -120, 722, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_WORLDMAP_DLG;
         kTutorialList.Add("TUTO_Mission2", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut14", 200, -100, 840, 200);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         kTutorialList.Add("TUTO_Mission3", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut15", 200, -100, 700, 200);
-        tutorialInfo.eStageType = GkScene.SceneType.BATTLE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_DUNGEON;
         kTutorialList.Add("TUTO_Mission4", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut16", 200, -100, 920, 160);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         kTutorialList.Add("TUTO_Mission5", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut17", 200, -100, 900, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.BATTLE_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_DUNGEON;
         kTutorialList.Add("TUTO_Mission6", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut18", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         // szNextStep chains hints. When Info1 finishes, Info2 is queued, then Info3.
         tutorialInfo.szNextStep = "TUTO_Info2";
@@ -207,14 +207,14 @@ public class TutorialDlg : UIBaseDialog
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut19", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         tutorialInfo.szNextStep = "TUTO_Info3";
         kTutorialList.Add("TUTO_Info2", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut20", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.WORLD_SCENE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         kTutorialList.Add("TUTO_Info3", tutorialInfo);
     }

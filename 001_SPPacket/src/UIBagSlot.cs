@@ -1,5 +1,4 @@
 using GAME;
-using SPSkill;
 using UnityEngine;
 using UnityEngine.UI;
 

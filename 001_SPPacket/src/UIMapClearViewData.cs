@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System.Text;
-using SPUtil;
 using SPPacket;
 using GAME;
 using PrivaRa;

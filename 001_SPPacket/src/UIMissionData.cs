@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SPUtil;
 using SPPacket;
 using PrivaRa;
 using GAME;

@@ -1,7 +1,6 @@
 using SPUtil = ObvaTec.SPUtil;
 using PrivaRa;
 using ePUID = SPPacket.PID.eSOCKET_PacketID;
-using GkMonkingdom;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -346,7 +345,7 @@ public class UIMonsterInfo : MonoBehaviour
         string msg = string.Format(TSingleton<GkTextManager>.Instance.GetTextFromUI("monsummon"), pkMonName.text);
         // Confirmation goes through the shared message box; SubmitSummon receives the OK or Cancel
         // result.
-        pkMsgBox.SetMessage(msg, eUIButtonEvent.eUIButtonEvent_OK, eUIButtonEvent.eUIButtonEvent_Cancel, SubmitSummon, string.Empty);
+        pkMsgBox.SetMessage(msg, eUIButtonEvent.UIBTNEVENT_OK, eUIButtonEvent.UIBTNEVENT_CLOSE, SubmitSummon, string.Empty);
     }
 
 	// 몬스터 변경
@@ -354,7 +353,7 @@ public class UIMonsterInfo : MonoBehaviour
     {
         // Soul stones, level and grade are checked again at confirm time, because state may change
         // while the box is open.
-        if (eEvent == eUIButtonEvent.eUIButtonEvent_OK && nMonsterKind > 0)
+        if (eEvent == eUIButtonEvent.UIBTNEVENT_OK && nMonsterKind > 0)
         {
             bool bRet = true;
 
@@ -422,7 +421,7 @@ public class UIMonsterInfo : MonoBehaviour
 
         // The request carries both slots, so the other team's current kind is resent unchanged and
         // mode 1 marks slot one as the one changed.
-        if (eEvent == eUIButtonEvent.eUIButtonEvent_OK && nMonsterKind > 0)
+        if (eEvent == eUIButtonEvent.UIBTNEVENT_OK && nMonsterKind > 0)
         {
             SPPacket.SOCKET_BATTLEVS_TEAM_REQ pkPacket = new SPPacket.SOCKET_BATTLEVS_TEAM_REQ();
             pkPacket.team1 = nMonsterKind;
@@ -464,7 +463,7 @@ public class UIMonsterInfo : MonoBehaviour
 
         // Mirror of SubmitTeam1: slot one is resent unchanged and mode 2 marks slot two as the one
         // changed.
-        if (eEvent == eUIButtonEvent.eUIButtonEvent_OK && nMonsterKind > 0)
+        if (eEvent == eUIButtonEvent.UIBTNEVENT_OK && nMonsterKind > 0)
         {
             SPPacket.SOCKET_BATTLEVS_TEAM_REQ pkPacket = new SPPacket.SOCKET_BATTLEVS_TEAM_REQ();
             pkPacket.team1 = TSingleton<GameClient>.Instance.GetVSTeamMonKind1();

@@ -2,7 +2,6 @@ using ObvaTec;
 using SPPacket;
 using PrivaRa;
 
-using GkMonkingdom;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using PrivaRa;
 
-using GkMonkingdom;
 using UnityEngine;
 using UnityEngine.UI;
 

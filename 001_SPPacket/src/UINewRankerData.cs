@@ -1,6 +1,5 @@
 using PrivaRa;
 
-using GkMonkingdom;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

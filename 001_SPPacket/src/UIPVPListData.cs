@@ -192,7 +192,7 @@ public class UIPVPListData : MonoBehaviour
 		// Room ID and max HP go to the confirmation dialog as a comma-joined parameter string.
 		string szUseParams = string.Format("{0},{1}", nRoomID, charuser.GetMaxHP());
 
-		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szCreateTitle, szUseParams, eUIButtonEvent.eUIButtonEvent_CreatePVP);
+		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szCreateTitle, szUseParams, eUIButtonEvent.UIBTNEVENT_CREATEPVP);
 	}
 
 	public void OnClickJoinBattle()
@@ -216,6 +216,6 @@ public class UIPVPListData : MonoBehaviour
 		string szJoinTitle = TSingleton<GkTextManager>.Instance.GetTextFromUI("joinpvp");
 		string szUseParams = string.Format("{0},{1}", nRoomID, charuser.GetMaxHP());
 
-		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szJoinTitle, szUseParams, eUIButtonEvent.eUIButtonEvent_JoinPVP);
+		TSingleton<GkUIManager>.Instance.ShowMessageBoxDlg(szJoinTitle, szUseParams, eUIButtonEvent.UIBTNEVENT_JOINPVP);
 	}
 }

@@ -102,7 +102,7 @@ public class UISkillLearnInfo : MonoBehaviour
 			// damage.
 			if (skillinfo.IsATB((int)eSkillConst.eSkillConst_SUPPORT)) {
 				switch ((eBattleDamageType)skillinfo.DAMAGETYPE) {
-					case eBattleDamageType.eBattleDamageType_SUPPORT_CURE: {
+					case eBattleDamageType.DMGTYPE_CURE: {
 						szAbility = "All Cure!";
 					}
 					break;
@@ -111,7 +111,7 @@ public class UISkillLearnInfo : MonoBehaviour
 					}
 					break;
 					case eBattleDamageType.eBattleDamageType_SUPPORT_ATDOWN:
-					case eBattleDamageType.eBattleDamageType_SUPPORT_SHIELD: {
+					case eBattleDamageType.DMGTYPE_PROTECT: {
 						szAbility = string.Format("Dmg. -{0}%", skillinfo.DAMAGEPARAM);
 					}
 					break;
@@ -143,11 +143,11 @@ public class UISkillLearnInfo : MonoBehaviour
 				// suffixes.
 				if (skillinfo.DAMAGETYPE > 0) {
 					switch ((eBattleDamageType)skillinfo.DAMAGETYPE) {
-						case eBattleDamageType.eBattleDamageType_SLEEP: {
+						case eBattleDamageType.DMGTYPE_SLEEP: {
 							szAbility += " (w/Sleep)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_POISON: {
+						case eBattleDamageType.DMGTYPE_POISON: {
 							szAbility += " (w/Poison)";
 						}
 						break;
@@ -155,11 +155,11 @@ public class UISkillLearnInfo : MonoBehaviour
 							szAbility += " (w/Dark)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_FREEZE: {
+						case eBattleDamageType.DMGTYPE_FREEZE: {
 							szAbility += " (w/Freeze)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_BLIND: {
+						case eBattleDamageType.DMGTYPE_DARK: {
 							szAbility += " (w/Fear)";
 						}
 						break;
@@ -167,7 +167,7 @@ public class UISkillLearnInfo : MonoBehaviour
 							szAbility += " (w/Weak)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_FAINT: {
+						case eBattleDamageType.DMGTYPE_FAINT: {
 							szAbility += " (w/Faint)";
 						}
 						break;

@@ -119,7 +119,7 @@ public class UISkillOwnInfo : MonoBehaviour
 
 		if (pkNeedMP != null) {
 			// Grade adds to the base MP cost.
-			pkNeedMP.text = (skillinfo.NEEDMP + charskillinfo.NeedMPByGrade(skillinfo.NEEDMP)).ToString();
+			pkNeedMP.text = (skillinfo.NEEDMP + charskillinfo.NeedMPByGrade(skillinfo.NEEDMP, 0)).ToString();
 		}
 
 		if (pkCoolTime != null) {
@@ -130,10 +130,10 @@ public class UISkillOwnInfo : MonoBehaviour
 			string szAbility = string.Empty;
 			int nDamageParam = skillinfo.DAMAGEPARAM;
 			// Support values add the character's increase on top of the base parameter.
-			nDamageParam += charskillinfo.GetInreaseParam(skillinfo);
+			nDamageParam += charskillinfo.GetInreaseParam(skillinfo, 0);
 			if (skillinfo.IsATB((int)eSkillConst.eSkillConst_SUPPORT)) {
 				switch ((eBattleDamageType)skillinfo.DAMAGETYPE) {
-					case eBattleDamageType.eBattleDamageType_SUPPORT_CURE: {
+					case eBattleDamageType.DMGTYPE_CURE: {
 						szAbility = "All Cure!";
 					}
 					break;
@@ -142,7 +142,7 @@ public class UISkillOwnInfo : MonoBehaviour
 					}
 					break;
 					case eBattleDamageType.eBattleDamageType_SUPPORT_ATDOWN:
-					case eBattleDamageType.eBattleDamageType_SUPPORT_SHIELD: {
+					case eBattleDamageType.DMGTYPE_PROTECT: {
 						szAbility = string.Format("Dmg. -{0}%", nDamageParam);
 					}
 					break;
@@ -178,11 +178,11 @@ public class UISkillOwnInfo : MonoBehaviour
 				szAbility = string.Format("Dmg. <color=red>{0}</color>", nSkillParam);
 				if (skillinfo.DAMAGETYPE > 0) {
 					switch ((eBattleDamageType)skillinfo.DAMAGETYPE) {
-						case eBattleDamageType.eBattleDamageType_SLEEP: {
+						case eBattleDamageType.DMGTYPE_SLEEP: {
 							szAbility += " (w/Sleep)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_POISON: {
+						case eBattleDamageType.DMGTYPE_POISON: {
 							szAbility += " (w/Poison)";
 						}
 						break;
@@ -190,11 +190,11 @@ public class UISkillOwnInfo : MonoBehaviour
 							szAbility += " (w/Dark)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_FREEZE: {
+						case eBattleDamageType.DMGTYPE_FREEZE: {
 							szAbility += " (w/Freeze)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_BLIND: {
+						case eBattleDamageType.DMGTYPE_DARK: {
 							szAbility += " (w/Fear)";
 						}
 						break;
@@ -202,7 +202,7 @@ public class UISkillOwnInfo : MonoBehaviour
 							szAbility += " (w/Weak)";
 						}
 						break;
-						case eBattleDamageType.eBattleDamageType_FAINT: {
+						case eBattleDamageType.DMGTYPE_FAINT: {
 							szAbility += " (w/Faint)";
 						}
 						break;

@@ -165,7 +165,7 @@ public class UIVocationData : MonoBehaviour
 
 		switch (curstatus)
 		{
-			case eVocationStatus.Learned:
+			case eVocationStatus.MASTER_DONE:
 				{
 					this.pkMaxWeight!.text = string.Format("{0:n0}", pkVocationInfo.MAXWEIGHT);
 					this.pkMaxHP!.text = string.Format("{0:n0}", pkVocationInfo.MAXHP);
@@ -192,7 +192,7 @@ public class UIVocationData : MonoBehaviour
 					pkUpgradeVoc!.interactable = true;
 				}
 				break;
-			case eVocationStatus.Unlocked:
+			case eVocationStatus.MASTER_WAIT:
 				{
 					this.pkMaxWeight!.text = string.Format("{0:n0}", pkVocationInfo.MAXWEIGHT);
 					this.pkMaxHP!.text = string.Format("{0:n0}", pkVocationInfo.MAXHP);
@@ -217,7 +217,7 @@ public class UIVocationData : MonoBehaviour
 					pkUpgradeVoc!.interactable = false;
 				}
 				break;
-			case eVocationStatus.Locked:
+			case eVocationStatus.NOT_MASTERED:
 				{
 					// Locked vocations hide all their stats behind placeholders.
 					this.pkMaxWeight!.text = "????";
@@ -305,7 +305,7 @@ public class UIVocationData : MonoBehaviour
 				bRotateStyle = true;
 				fRotateSpeed = 1.0f;
 				break;
-			case eCharBaseVocation.VOC_SUMMON:
+			case eCharBaseVocation.VOC_Summoner:
 				nMaxStyleNum = 3;
 				kStyleColor = new Color[nMaxStyleNum];
 				kStyleColor[0] = Color.blue;
@@ -386,7 +386,7 @@ public class UIVocationData : MonoBehaviour
 			pkMessageBox!.SetShow(false);
 
 		// Only an explicit No cancels; any other button result carries on with the request.
-		if (eEvent == eUIButtonEvent.Button_NO)
+		if (eEvent == eUIButtonEvent.UIBTNEVENT_CLOSE)
 			return;
 
 		if (pkVocationInfo == null)

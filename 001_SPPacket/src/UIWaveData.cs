@@ -166,7 +166,7 @@ public class UIWaveData : MonoBehaviour
 		// The message box closes on every answer, before the button is checked.
 		TSingleton<GkUIManager>.Instance.CloseDialog( eUIDialogID.UID_MESSAGEBOX_DLG );
 		
-		if( eEvent != eUIButtonEvent.eButtonOk )
+		if( eEvent != eUIButtonEvent.UIBTNEVENT_OK )
 			return;
 		
 		BattleWaveDlg waveDlg = TSingleton<GkUIManager>.Instance.GetDialog<BattleWaveDlg>(eUIDialogID.UID_BATTLEWAVE_DLG);

@@ -234,7 +234,7 @@ public class WeaponCraftDlg : PrivaRa.UIBaseDialog
         }
 
         List<ITEM_INFO> pkListInfo = TSingleton<GkGameDataManager>.Instance.
-            GetListAllData<ITEM_INFO>(BradaRen.GkBaseData.eGameDataType.eITEM_INFO);
+            GetListAllData<ITEM_INFO>(BradaRen.GkBaseData.eGameDataType.eGDT_ITEM_INFO);
         if (pkListInfo == null || pkListInfo.Count <= 0)
         {
             pkItemCraftData.gameObject.SetActive(false);
@@ -245,7 +245,7 @@ public class WeaponCraftDlg : PrivaRa.UIBaseDialog
         UIItemCraftData pkNewObject;
         for (int i = 0; i < pkListInfo.Count; ++i)
         {
-            if (pkListInfo[i].ITEMTYPE != (int)GAME.eItemType.WEAPON)
+            if (pkListInfo[i].ITEMTYPE != (int)GAME.eItemType.ITEMTYPE_WEAPON)
             {
                 continue;
             }
@@ -338,7 +338,7 @@ public class WeaponCraftDlg : PrivaRa.UIBaseDialog
             return;
         }
 
-        List<GkItemSlotData> pkWeaponInventory = pkInventory.GetInvenItemListByItemType(eItemType.WEAPON);
+        List<GkItemSlotData> pkWeaponInventory = pkInventory.GetInvenItemListByItemType(eItemType.ITEMTYPE_WEAPON);
         if (pkWeaponInventory == null)
         {
             pkItemCraftData.gameObject.SetActive(false);

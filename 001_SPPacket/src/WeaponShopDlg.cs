@@ -41,7 +41,7 @@ public class WeaponShopDlg : UIBaseDialog
     public Button pkBuyItemButton = null;
     public Button pkBuyCloseButton = null;
 
-    private eWeaponType eCurrentWeaponType = eWeaponType.eWT_SWORD;
+    private eWeaponType eCurrentWeaponType = eWeaponType.WEAPON_SWORD;
     
     private ITEM_INFO pkBuyItemInfo = null;
     private List<GameObject> kClearItemList = null;
@@ -121,7 +121,7 @@ public class WeaponShopDlg : UIBaseDialog
         if (pkItemShop != null)
             pkItemShop.gameObject.SetActive(false); // 상점이동이 불가능해짐
 
-        eCurrentWeaponType = eWeaponType.eWT_SWORD;
+        eCurrentWeaponType = eWeaponType.WEAPON_SWORD;
         pkBuyItemInfo = null;
         kClearItemList = new List<GameObject>();
 
@@ -171,19 +171,19 @@ public class WeaponShopDlg : UIBaseDialog
                 // other labels stay gray.
                 switch (user.GetRaceType())
                 {
-                    case eCharRaceType.RT_SWORDMAN:
+                    case eCharRaceType.RACE_HUMAN:
                         pkText0.color = SPUtil.GetColorFromName(racedata.RACECOLOR.ToLower());
                         break;
-                    case eCharRaceType.RT_ARCHOR:
+                    case eCharRaceType.RACE_ELF:
                         pkText1.color = SPUtil.GetColorFromName(racedata.RACECOLOR.ToLower());
                         break;
-                    case eCharRaceType.RT_BLADEMASTER:
+                    case eCharRaceType.RACE_DRAGON:
                         pkText2.color = SPUtil.GetColorFromName(racedata.RACECOLOR.ToLower());
                         break;
-                    case eCharRaceType.RT_HUNTER:
+                    case eCharRaceType.RACE_VIKING:
                         pkText3.color = SPUtil.GetColorFromName(racedata.RACECOLOR.ToLower());
                         break;
-                    case eCharRaceType.RT_WIZARD:
+                    case eCharRaceType.RACE_WIZARD:
                         pkText4.color = SPUtil.GetColorFromName(racedata.RACECOLOR.ToLower());
                         break;
                 }
@@ -229,7 +229,7 @@ public class WeaponShopDlg : UIBaseDialog
 
 
         //아이템 정보 Table 읽기
-        List<ITEM_INFO> list = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(GkBaseData.eGameDataType.GDAT_ITEM_INFO);
+        List<ITEM_INFO> list = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(GkBaseData.eGameDataType.eGDT_ITEM_INFO);
         if (list == null || list.Count <= 0)
         {
             pkItemBuyData.gameObject.SetActive(false);
@@ -318,19 +318,19 @@ public class WeaponShopDlg : UIBaseDialog
 
         switch (eCurrentWeaponType)
         {
-            case eWeaponType.eWT_SWORD:
+            case eWeaponType.WEAPON_SWORD:
                 pkImage = pkSwordTab.GetComponent<Image>();
                 break;
-            case eWeaponType.eWT_BOW:
+            case eWeaponType.WEAPON_BOW:
                 pkImage = pkBowTab.GetComponent<Image>();
                 break;
-            case eWeaponType.eWT_BLADE:
+            case eWeaponType.WEAPON_BLADE:
                 pkImage = pkBladeTab.GetComponent<Image>();
                 break;
-            case eWeaponType.eWT_AXE:
+            case eWeaponType.WEAPON_AXE:
                 pkImage = pkAxeTab.GetComponent<Image>();
                 break;
-            case eWeaponType.eWT_STAFF:
+            case eWeaponType.WEAPON_STAFF:
                 pkImage = pkStaffTab.GetComponent<Image>();
                 break;
             default:
@@ -382,27 +382,27 @@ public class WeaponShopDlg : UIBaseDialog
 
     private void OnClickSwordTab()
     {
-        SetItemList(eWeaponType.eWT_SWORD);
+        SetItemList(eWeaponType.WEAPON_SWORD);
     }
 
     private void OnClickBowTab()
     {
-        SetItemList(eWeaponType.eWT_BOW);
+        SetItemList(eWeaponType.WEAPON_BOW);
     }
 
     private void OnClickBladeTab()
     {
-        SetItemList(eWeaponType.eWT_BLADE);
+        SetItemList(eWeaponType.WEAPON_BLADE);
     }
 
     private void OnClickAxeTab()
     {
-        SetItemList(eWeaponType.eWT_AXE);
+        SetItemList(eWeaponType.WEAPON_AXE);
     }
 
     private void OnClickStaffTab()
     {
-        SetItemList(eWeaponType.eWT_STAFF);
+        SetItemList(eWeaponType.WEAPON_STAFF);
     }
 
     public void OnClickBuySelection(ITEM_INFO iteminfo)
