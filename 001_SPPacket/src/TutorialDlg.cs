@@ -336,7 +336,7 @@ public class TutorialDlg : UIBaseDialog
         }
 
         GkTutorialInfo pkInfo = kTutorialList[stepkey];
-        if (pkInfo.eParentDlg != eUIDialogID.NONE)
+        if (pkInfo.eParentDlg != eUIDialogID.UID_INIT)
         {
             UIBaseDialog pkParentDlg = TSingleton<GkUIManager>.Instance.GetDialog(pkInfo.eParentDlg);
             if (pkParentDlg != null && pkParentDlg.IsShow() == true)
