@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine scene components: Camera, Light, Skybox, renderers (SkinnedMeshRenderer, SpriteRenderer,
 // LineRenderer, TrailRenderer, TextMesh), audio (AudioSource, AudioListener), physics (colliders, Rigidbody,
-// CharacterController, Physics, LayerMask), ParticleSystem, Animator. Nothing is drawn, heard or simulated;
+// CharacterController, Physics, LayerMask), ParticleSystem. (UnityEngine.XR.XRSettings is in stubs/Engine/Assets.) Nothing is drawn, heard or simulated;
 // their state is kept (playing flags run out with game time).
 using System;
 using System.Collections.Generic;
@@ -13,21 +13,6 @@ namespace UnityEngine.Rendering
     public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
     public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
     public enum LightShadowResolution { FromQualitySettings = -1, Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
-}
-
-namespace UnityEngine.XR
-{
-    public static class XRSettings
-    {
-        public static bool enabled { get; set; }
-        public static bool isDeviceActive => false;
-        public static string loadedDeviceName => "";
-        public static string[] supportedDevices => new string[0];
-        public static float eyeTextureResolutionScale { get; set; } = 1f;
-        public static float renderViewportScale { get; set; } = 1f;
-        public static bool showDeviceView { get; set; } = true;
-        public static void LoadDeviceByName(string deviceName) { }
-    }
 }
 
 namespace UnityEngine
@@ -621,6 +606,9 @@ namespace UnityEngine
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
     public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, Circle = 10, Edge = 12 }
+    public enum ParticleSystemCollisionType { Planes = 0, World = 1 }
+    public enum ParticleSystemCollisionMode { Collision3D = 0, Collision2D = 1 }
+    public enum ParticleSystemCollisionQuality { High = 0, Medium = 1, Low = 2 }
     public enum ParticleSystemRenderMode { Billboard = 0, Stretch = 1, HorizontalBillboard = 2, VerticalBillboard = 3, Mesh = 4, None = 5 }
 
     public class ParticleSystemRenderer : Renderer
@@ -725,8 +713,14 @@ namespace UnityEngine
             public float shapeRadius = 1f, shapeAngle = 25f, shapeArc = 360f;
             public Vector3 shapeScale = Vector3.one, shapePosition, shapeRotation;
             public List<Burst> bursts = new List<Burst>();
-            public readonly Dictionary<string, bool> moduleEnabled = new Dictionary<string, bool>();
-            public Data Clone() { var d = (Data)MemberwiseClone(); d.bursts = new List<Burst>(bursts); return d; }
+            public Dictionary<string, bool> moduleEnabled = new Dictionary<string, bool>();
+            public CollisionData collision = new CollisionData();
+            public Data Clone()
+            {
+                var d = (Data)MemberwiseClone(); d.bursts = new List<Burst>(bursts); d.moduleEnabled = new Dictionary<string, bool>(moduleEnabled);
+                d.collision = collision.Clone();
+                return d;
+            }
         }
         Data m_Data = new Data();
         float m_StartTime = -1f, m_PausedAt = -1f, m_StoppedAt = -1f;
@@ -788,6 +782,26 @@ namespace UnityEngine
             public Vector3 rotation { get => m_P.m_Data.shapeRotation; set => m_P.m_Data.shapeRotation = value; }
             public Mesh mesh { get; set; }
         }
+        public struct CollisionModule
+        {
+            readonly ParticleSystem m_P; internal CollisionModule(ParticleSystem p) { m_P = p; }
+            public bool enabled { get => m_P.m_Data.collision.enabled; set => m_P.m_Data.collision.enabled = value; }
+            public bool sendCollisionMessages { get => m_P.m_Data.collision.sendMessages; set => m_P.m_Data.collision.sendMessages = value; }
+            public LayerMask collidesWith { get => m_P.m_Data.collision.mask; set => m_P.m_Data.collision.mask = value; }
+            public ParticleSystemCollisionType type { get => m_P.m_Data.collision.type; set => m_P.m_Data.collision.type = value; }
+            public ParticleSystemCollisionMode mode { get => m_P.m_Data.collision.mode; set => m_P.m_Data.collision.mode = value; }
+            public MinMaxCurve bounce { get => m_P.m_Data.collision.bounce; set => m_P.m_Data.collision.bounce = value; }
+            public MinMaxCurve dampen { get => m_P.m_Data.collision.dampen; set => m_P.m_Data.collision.dampen = value; }
+            public MinMaxCurve lifetimeLoss { get => m_P.m_Data.collision.lifetimeLoss; set => m_P.m_Data.collision.lifetimeLoss = value; }
+            public float radiusScale { get => m_P.m_Data.collision.radiusScale; set => m_P.m_Data.collision.radiusScale = value; }
+            public ParticleSystemCollisionQuality quality { get; set; }
+        }
+        internal sealed class CollisionData
+        {
+            public bool enabled, sendMessages; public LayerMask mask = -1; public ParticleSystemCollisionType type; public ParticleSystemCollisionMode mode;
+            public MinMaxCurve bounce = 1f, dampen = 0f, lifetimeLoss = 0f; public float radiusScale = 1f;
+            public CollisionData Clone() => (CollisionData)MemberwiseClone();
+        }
         /// <summary>Modules that only carry an enabled flag here.</summary>
         public struct ToggleModule
         {
@@ -807,7 +821,7 @@ namespace UnityEngine
         public ToggleModule sizeBySpeed => new ToggleModule(this, "sizeBySpeed");
         public ToggleModule rotationOverLifetime => new ToggleModule(this, "rotationOverLifetime");
         public ToggleModule noise => new ToggleModule(this, "noise");
-        public ToggleModule collision => new ToggleModule(this, "collision");
+        public CollisionModule collision => new CollisionModule(this);
         public ToggleModule trigger => new ToggleModule(this, "trigger");
         public ToggleModule subEmitters => new ToggleModule(this, "subEmitters");
         public ToggleModule textureSheetAnimation => new ToggleModule(this, "textureSheetAnimation");

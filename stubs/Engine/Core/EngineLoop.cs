@@ -100,6 +100,14 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
+        /// <summary>Runs the script's Start now if it is awake, enabled, active and not started yet (as if a frame had begun).</summary>
+        public static void StartNow(MonoBehaviour script)
+        {
+            if (Object.IsNull(script) || !script.m_OnEnableCalled || script.m_Started) return;
+            script.m_Started = true;
+            Call(script, Hook.Start);
+        }
+
         /// <summary>Calls OnApplicationPause(bool) and OnApplicationFocus(bool) on every live script.</summary>
         public static void SetPaused(bool paused)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine SystemInfo, QualitySettings, WWW/WWWForm, Ping, Gizmos, Handheld, Cursor, ScreenCapture,
-// and the UI core kept in UnityEngine (Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility).
+// and the UI core kept in UnityEngine (Canvas, CanvasGroup, RectTransformUtility; CanvasRenderer is in stubs/Engine/UI).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -316,38 +316,6 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
-    }
-
-    public sealed class CanvasRenderer : Component
-    {
-        Color m_Color = Color.white;
-        public void SetColor(Color color) => m_Color = color;
-        public Color GetColor() => m_Color;
-        public void SetAlpha(float alpha) => m_Color.a = alpha;
-        public float GetAlpha() => m_Color.a;
-        public float GetInheritedAlpha()
-        {
-            float a = m_Color.a;
-            for (var t = transform; t != null; t = t.parent) { var g = t.GetComponent<CanvasGroup>(); if (g != null) { a *= g.alpha; if (g.ignoreParentGroups) break; } }
-            return a;
-        }
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public bool hasPopInstruction { get; set; }
-        public bool hasMoved => false;
-        public bool hasRectClipping => false;
-        public int absoluteDepth => 0;
-        public int materialCount { get; set; }
-        public int popMaterialCount { get; set; }
-        public void SetMaterial(Material material, int index) { }
-        public void SetMaterial(Material material, Texture texture) { }
-        public Material GetMaterial(int index = 0) => null;
-        public void SetTexture(Texture texture) { }
-        public void SetAlphaTexture(Texture texture) { }
-        public void SetMesh(Mesh mesh) { }
-        public void Clear() { }
-        public void EnableRectClipping(Rect rect) { }
-        public void DisableRectClipping() { }
     }
 
     public static class RectTransformUtility
