@@ -51,7 +51,6 @@ public class GkBattleManager : TSingleton<GkBattleManager>
 
     private bool m_bBattleStatus = false;
     private int m_nEnemyKillCount = 0;
-    private int m_nClearAreaCount = 0;
     private bool m_bBossClear = false;
     private bool m_bBossRegen = false;
     private bool m_bSafeMonsterCall = false;
@@ -266,7 +265,6 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         m_nCharCreateCount = 0;
         m_nLoadCompleteCount = 0;
         m_nEnemyKillCount = 0;
-        m_nClearAreaCount = 0;
         m_bBossClear = false;
         m_bBossRegen = false;
         m_bSafeMonsterCall = false;
@@ -1121,7 +1119,6 @@ public class GkBattleManager : TSingleton<GkBattleManager>
     /// </summary>
     public void SetDungeonClear()
     {
-        m_nClearAreaCount++;
         BattleRewardDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEREWARD_DLG) as BattleRewardDlg;
         if (dlg != null && dlg.IsShow())
             dlg.ShowStageClear();
@@ -1142,7 +1139,6 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (m_bBossClear)
             return;
         m_bBossClear = true;
-        m_nClearAreaCount++;
 
         BattleRewardDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEREWARD_DLG) as BattleRewardDlg;
         if (dlg != null && dlg.IsShow())
