@@ -550,7 +550,7 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                var o = original.CloneShallow();
+                var o = original.CloneAsset();
                 o.name = original.name + "(Clone)";
                 return o;
             }

@@ -46,23 +46,9 @@ namespace UnityEngine
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public interface ILogger { void Log(LogType logType, object message); bool logEnabled { get; set; } LogType filterLogType { get; set; } }
-    public class Logger : ILogger
-    {
-        public bool logEnabled { get; set; } = true;
-        public LogType filterLogType { get; set; } = LogType.Log;
-        public void Log(LogType logType, object message) { if (logEnabled) Debug.Write(logType, message?.ToString(), null); }
-        public void Log(object message) => Log(LogType.Log, message);
-        public void LogWarning(string tag, object message) => Log(LogType.Warning, tag + ": " + message);
-        public void LogError(string tag, object message) => Log(LogType.Error, tag + ": " + message);
-        public void LogException(Exception e) => Debug.LogException(e);
-    }
-
     public static class Debug
     {
         static readonly object s_Lock = new object();
-        public static ILogger unityLogger { get; } = new Logger();
-        public static ILogger logger => unityLogger;
         public static bool isDebugBuild => true;
         public static bool developerConsoleVisible { get; set; }
         internal static void Write(LogType type, string msg, string stack)
@@ -116,8 +102,6 @@ namespace UnityEngine
     }
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
-    public enum ApplicationSandboxType { Unknown, NotSandboxed, Sandboxed, SandboxBroken }
 
     public static class Application
     {
@@ -157,8 +141,6 @@ namespace UnityEngine
         public static string dataPath => Dir("data");
         public static string streamingAssetsPath => Dir("data/StreamingAssets");
         public static string temporaryCachePath => Dir("cache");
-        public static string consoleLogPath => "";
-        public static string absoluteURL => "";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
@@ -166,24 +148,18 @@ namespace UnityEngine
         public static bool isBatchMode => false;
         public static bool isMobilePlatform => false;
         public static bool isConsolePlatform => false;
-        public static bool isShowingSplashScreen => false;
         public static bool genuine => true;
-        public static bool genuineCheckAvailable => true;
         public static string version => EngineLoop.ApplicationVersion;
         public static string unityVersion => "2019.4.40f1";
         public static string identifier => "com.game.client";
         public static string bundleIdentifier => identifier;
         public static string productName => "Game";
         public static string companyName => "Company";
-        public static string cloudProjectId => "";
-        public static string buildGUID => "00000000000000000000000000000000";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static ApplicationInstallMode installMode => ApplicationInstallMode.Store;
-        public static ApplicationSandboxType sandboxType => ApplicationSandboxType.NotSandboxed;
         public static bool isLoadingLevel => false;
         public static int levelCount => SceneManagement.SceneManager.sceneCountInBuildSettings;
         public static int loadedLevel => SceneManagement.SceneManager.GetActiveScene().buildIndex;
@@ -196,12 +172,7 @@ namespace UnityEngine
         public static void Unload() { }
         public static bool CanStreamedLevelBeLoaded(string levelName) => true;
         public static bool CanStreamedLevelBeLoaded(int levelIndex) => levelIndex >= 0;
-        public static bool HasUserAuthorization(UserAuthorization mode) => true;
-        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) => new AsyncOperation(true);
-        public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback cb) { cb?.Invoke("", false, "not supported"); return false; }
-        public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
     }
-    public enum UserAuthorization { WebCam = 1, Microphone = 2 }
 
     public static class PlayerPrefs
     {
@@ -273,7 +244,6 @@ namespace UnityEngine
 
     // ---- attributes ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { public int order { get; set; } }
     public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
@@ -283,9 +253,6 @@ namespace UnityEngine
     public class TextAreaAttribute : PropertyAttribute { public readonly int minLines, maxLines; public TextAreaAttribute() { minLines = 3; maxLines = 3; } public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; } }
     public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
-    public sealed class ColorUsageAttribute : PropertyAttribute { public ColorUsageAttribute(bool showAlpha) { } public ColorUsageAttribute(bool showAlpha, bool hdr) { } }
-    public sealed class ContextMenuItemAttribute : PropertyAttribute { public ContextMenuItemAttribute(string name, string function) { } }
-    public sealed class DelayedAttribute : PropertyAttribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -298,16 +265,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public int order { get; } public DefaultExecutionOrder(int order) { this.order = order; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class HelpURLAttribute : Attribute { public HelpURLAttribute(string url) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } public ContextMenu(string itemName, bool isValidateFunction) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { public RuntimeInitializeOnLoadMethodAttribute() { } public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { } }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
-    [AttributeUsage(AttributeTargets.All)] public sealed class ImageEffectOpaque : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ImageEffectTransformsToLDR : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class PreferBinarySerialization : Attribute { }
 }
 
 namespace UnityEngine.Serialization

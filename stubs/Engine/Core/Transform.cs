@@ -99,15 +99,6 @@ namespace UnityEngine
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
         public void GetPositionAndRotation(out Vector3 p, out Quaternion r) { p = position; r = rotation; }
         public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
-        public Matrix4x4 localToWorldMatrix => m_Parent == null ? Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale) : m_Parent.localToWorldMatrix * Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get
-            {
-                var s = lossyScale; var inv = Quaternion.Inverse(rotation);
-                return Matrix4x4.Scale(new Vector3(s.x != 0 ? 1 / s.x : 0, s.y != 0 ? 1 / s.y : 0, s.z != 0 ? 1 / s.z : 0)) * Matrix4x4.Rotate(inv) * Matrix4x4.Translate(-position);
-            }
-        }
 
         public Vector3 TransformPoint(Vector3 p)
         {
