@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using PrivaRa;
 
 /// <summary>
 /// Plays six title and story slides, each with a fade-in, title, story text and fade-out; it can be

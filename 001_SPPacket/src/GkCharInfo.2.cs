@@ -4,6 +4,9 @@ using System;
 
 public class GkCharSkillInfo
 {
+	// Fields of one skill entry in the server's skill text.
+	public enum eSKILLDATA { SKILLID = 0, LEVEL, EXP, eMAX }
+
 	public int m_nSkillID;
 	public int m_nGrade;
 	public int m_nLevel;

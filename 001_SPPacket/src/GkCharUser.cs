@@ -77,7 +77,7 @@ public class GkCharUser : GkCharBase
 		m_kBattleSkillList = new List<int>();
 
 		// One slot per eBUFFRATE entry. CalcBuffRate rebuilds the whole array from the buff list.
-		m_nBuffRate = new int[(int)GkCharBuffInfo.eBUFFRATE.eMAX];
+		m_nBuffRate = new int[(int)eBuffRateType.MAX_BUFFRATE_NUM];
 	}
 
 	public override void Init()
@@ -1315,7 +1315,7 @@ public class GkCharUser : GkCharBase
 
 	private	void	CleanBuffRate()
 	{
-		for (int i = 0; i < (int)GkCharBuffInfo.eBUFFRATE.eMAX; ++i)
+		for (int i = 0; i < (int)eBuffRateType.MAX_BUFFRATE_NUM; ++i)
 		{
 			m_nBuffRate[i] = 0;
 		}
@@ -1333,16 +1333,16 @@ public class GkCharUser : GkCharBase
 			CHAR_BUFFINFO bufftype = each.GetBuffDataInfo();
 			if (bufftype == null) continue;
 
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.INVENADD] += bufftype.ADDINVEN;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.SAVEWEIGHT] += bufftype.SAVEWEIGHT;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.HP] += bufftype.HPRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.MP] += bufftype.MPRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.EXP] += bufftype.EXPRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.GOLD] += bufftype.GOLDRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.ATTACK] += bufftype.ATTACKRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.DEFENSE] += bufftype.DEFENSERATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.SKILL] += bufftype.SKILLRATE;
-			m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.MAGICDEF] += bufftype.MAGICDEFRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_SLOT] += bufftype.ADDINVEN;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_WEIGHT] += bufftype.SAVEWEIGHT;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_HP] += bufftype.HPRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_MP] += bufftype.MPRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_EXP] += bufftype.EXPRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_GOLD] += bufftype.GOLDRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_ATTACK] += bufftype.ATTACKRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_DEF] += bufftype.DEFENSERATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_SKILL] += bufftype.SKILLRATE;
+			m_nBuffRate[(int)eBuffRateType.BUFFRATE_MDEF] += bufftype.MAGICDEFRATE;
 		}
 
 		BuffListDlg dlg = GkUIManager.Instance.GetDialog<BuffListDlg>(eUIDialogID.UID_BUFFLIST_DLG);
@@ -1392,62 +1392,62 @@ public class GkCharUser : GkCharBase
 
 		// The cap is vocation MAXWEIGHT plus the age buff's weight. The computed weight adds the
 		// summed weight rate of all valid buffs. The smaller of the two wins.
-		return Math.Min(m_pkVocationInfo.MAXWEIGHT + weightbuff, maxweight + m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.SAVEWEIGHT]);
+		return Math.Min(m_pkVocationInfo.MAXWEIGHT + weightbuff, maxweight + m_nBuffRate[(int)eBuffRateType.BUFFRATE_WEIGHT]);
 	}
 
 	public	int		GetInvenAddSlot()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.INVENADD];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_SLOT];
 	}
 
 	public	int		GetInvenSavedWeight()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.SAVEWEIGHT];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_WEIGHT];
 	}
 
 	public	int		GetBuffHPRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.HP];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_HP];
 	}
 
 	public	int		GetBuffMPRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.MP];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_MP];
 	}
 
 	public	int		GetBuffExpRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.EXP];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_EXP];
 	}
 
 	public	int		GetBuffGoldRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.GOLD];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_GOLD];
 	}
 
 	public	int		GetBuffAttackRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.ATTACK];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_ATTACK];
 	}
 
 	public	int		GetBuffDefenseRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.DEFENSE];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_DEF];
 	}
 
 	public	int		GetBuffSkillRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.SKILL];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_SKILL];
 	}
 
 	public	int		GetBuffMagicDefRate()
 	{
-		return m_nBuffRate[(int)GkCharBuffInfo.eBUFFRATE.MAGICDEF];
+		return m_nBuffRate[(int)eBuffRateType.BUFFRATE_MDEF];
 	}
 
 	public	int		GetBuffRate(int buffratetype)
 	{
-		if (buffratetype < 0 || buffratetype >= (int)GkCharBuffInfo.eBUFFRATE.eMAX)
+		if (buffratetype < 0 || buffratetype >= (int)eBuffRateType.MAX_BUFFRATE_NUM)
 		{
 			return 0;
 		}

@@ -302,7 +302,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                 break;
             }
             // 시장 스타팅 지역은 제외
-            if( mapinfo.IsATB(MAP_INFO.eATB.NOTVILLAGEMARKET) )
+            if( mapinfo.IsATB(MapDefine.ATB_VILLAGE) )
             {
                 continue;
             }
@@ -326,7 +326,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                     CHAR_KINDINFO kindinfo = TSingleton<GkGameDataManager>.Instance.GetCharKindInfo(
                         pkMapAreas[ii].BOSSKIND.ToString());
                     // 캐릭터가 없거나 분신이면 스킵
-                    if( kindinfo == null || kindinfo.IsATB(CHAR_KINDINFO.eATB.BUNSIN) )
+                    if( kindinfo == null || kindinfo.IsATB(CharDefine.ATB_BUNSIN) )
                     {
                         continue;
                     }
@@ -350,7 +350,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                         kindinfo = TSingleton<GkGameDataManager>.Instance.GetCharKindInfo(
                             monsterinfo.REVIVECHAR.ToString());
                         // 캐릭터가 없거나 분신이면 스킵
-                        if( kindinfo == null || kindinfo.IsATB(CHAR_KINDINFO.eATB.BUNSIN) )
+                        if( kindinfo == null || kindinfo.IsATB(CharDefine.ATB_BUNSIN) )
                         {
                             // These continues skip only the revived form, since the first form's
                             // reward is already added; the loop moves on to the next area.
@@ -617,7 +617,7 @@ public class GkMapManager : TSingleton<GkMapManager>
     {
         // Battle maps have no bundle of their own: they load a skybox and the village map named
         // from GameClient.Village plus "village".
-        if( !m_pkCurrentMap.IsMapATB(MAP_INFO.eATB.BATTLEMAP) )
+        if( !m_pkCurrentMap.IsMapATB(MapDefine.ATB_BATTLEVS | MapDefine.ATB_FIGHTMAP | MapDefine.ATB_PVPMAP | MapDefine.ATB_STAGEBATTLE | MapDefine.ATB_WAVE) )
         {
             GkBundleManager.Instance.LoadMap(m_pkCurrentMap.GetMapIndex());
         }
@@ -689,7 +689,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                         continue;
                     }
                     // 몬스터 캐릭터 이면
-                    if( kindinfo.IsATB(CHAR_KINDINFO.eATB.CHARTYPE_MONSTER) )
+                    if( kindinfo.IsATB(CharDefine.ATB_MONSTER) )
                     {
                         NEW_MAKECHAR_INFO reserveinfo = new NEW_MAKECHAR_INFO();
                         // IDs are derived from the position index: POSINDEX 5 gives CharUnique
@@ -709,12 +709,12 @@ public class GkMapManager : TSingleton<GkMapManager>
                         TSingleton<GkCharManager>.Instance.AddReservedCharMakeInfo(reserveinfo);
 
                         // 중립 NPC라면
-                        if( kindinfo.IsATB(CHAR_KINDINFO.eATB.NONEUTILITY) && posinfo.NUMINFO > 0 )
+                        if( kindinfo.IsATB(CharDefine.ATB_NPC) && posinfo.NUMINFO > 0 )
                         {
                             MAP_INFO addinfo = TSingleton<GkGameDataManager>.Instance.GetMapInfo(
                                 posinfo.NUMINFO.ToString());
                             if( addinfo != null &&
-                                !addinfo.IsATB(MAP_INFO.eATB.NEED_EAU | MAP_INFO.eATB.NOTSAVECLEARINFO) )
+                                !addinfo.IsATB(MapDefine.ATB_NEEDBADGE | MapDefine.ATB_NOTSAVECLEARINFO) )
                             {
                                 GkBattleRoom pkBattleRoom = GkBattleManager.Instance.GetBattleRoom(
                                     posinfo.AREANUM);
@@ -1224,7 +1224,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                 {
                     // 캐릭터와 고정 마운트 체크
                     cameraContoller.SetCameraTarget(charobj.transform,
-                        pkChar.IsCharATB(GkCharBase.eCHAR_ATB.MOUNT));
+                        pkChar.IsCharATB(CharDefine.ATB_MOUNT));
                 }
                 MoveAreaTargetPos(fromareanum, m_pkCurrentMap.GetCurrentAreaNum(),
                     raycastpos, pkChar, bWarp);
@@ -1477,7 +1477,7 @@ public class GkMapManager : TSingleton<GkMapManager>
     /// </summary>
     public void InitBossBattleCoolTime()
     {
-        if( IsCurrentMapATB( (Int64)GkMapBase.eMAPATB.ABYSSMAP ) )
+        if( IsCurrentMapATB( (Int64)MapDefine.ATB_COOLTIME ) )
         {
             // The count is kept in PlayerPrefs, so it persists on the device across sessions. Map
             // 12 uses the key "BossBattleTryCount12". Only abyss maps are counted; other maps
@@ -1493,7 +1493,7 @@ public class GkMapManager : TSingleton<GkMapManager>
     /// </summary>
     public void AddBossBattleCoolTime()
     {
-        if( IsCurrentMapATB( (Int64)GkMapBase.eMAPATB.ABYSSMAP ) )
+        if( IsCurrentMapATB( (Int64)MapDefine.ATB_COOLTIME ) )
         {
             string key = string.Format("{0}{1}", "BossBattleTryCount",
                 GetCurrentMapIndex());
@@ -1507,7 +1507,7 @@ public class GkMapManager : TSingleton<GkMapManager>
     /// </summary>
     public int GetBossBattleCoolTime()
     {
-        if( IsCurrentMapATB( (Int64)GkMapBase.eMAPATB.ABYSSMAP ) )
+        if( IsCurrentMapATB( (Int64)MapDefine.ATB_COOLTIME ) )
         {
             string key = string.Format("{0}{1}", "BossBattleTryCount",
                 GetCurrentMapIndex());

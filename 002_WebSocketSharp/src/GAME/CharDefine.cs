@@ -103,6 +103,8 @@ namespace GAME
         public const long ATB_UIHIDE = (1L << 11);
         public const long ATB_RAIDMON = (1L << 12);
         public const long ATB_BOXMON = (1L << 13);
+        public const long ATB_BUNSIN = (1L << 14);                 // a clone of another character
+        public const long ATB_MOUNT = (1L << 15);                  // rides a fixed mount
 
         /// <summary>
         /// Skill attribute bits, a separate mask from the character bits above even where positions

@@ -41,6 +41,7 @@ namespace GAME
         public const long ATB_NOWARP = (1 << 18);                  // 워프 맵이 아닌 경우
         public const long ATB_NEEDBADGE = (1 << 19);               // [레벨 챌린지] 신규 입장시 레벨 제한을 건다
         public const long ATB_WAVE = (1 << 20);                    // [ATB_NEEDBADGE와 연계] 레벨 챌린지
+        public const long ATB_NOTSAVECLEARINFO = (1 << 24);        // its clear record is not kept
 
         /// <summary>
         /// Area flags reuse the same bit positions as map flags, so area and map attribute values
