@@ -315,7 +315,8 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
         public static string LayerToName(int layer) { lock (s_Names) return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : ""; }
-        /// <summary>The stand-in has no project settings: a user layer name seen for the first time gets the next free user layer (8..31).</summary>
+        /// <summary>The stand-in has no project settings: a user layer name seen for the first time gets the highest free user layer
+        /// (31 down to 8), away from the low user layers that scripts set by number.</summary>
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -323,7 +324,7 @@ namespace UnityEngine
             {
                 int i = Array.IndexOf(s_Names, layerName);
                 if (i >= 0) return i;
-                for (i = 8; i < 32; i++) if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
+                for (i = 31; i >= 8; i--) if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
                 return -1;
             }
         }
