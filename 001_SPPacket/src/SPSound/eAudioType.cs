@@ -1,8 +1,8 @@
 namespace SPSound
 {
     /// <summary>
-    /// Kind of a sound. GkAudioBase indexes its per-type volume and mute arrays by this value, so
-    /// the order here must match its default volume list; MAX_NUM is the count.
+    /// Kinds of sound, each with its own volume and mute setting. The order is that of the default
+    /// volumes in GkAudioBase, and MAX_NUM sizes its per-type arrays.
     /// </summary>
     public enum eAudioType
     {
