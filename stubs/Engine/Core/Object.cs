@@ -69,6 +69,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
         internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o.m_InstanceID = System.Threading.Interlocked.Increment(ref s_NextId); o.m_Destroyed = false; return o; }
+        // Instantiate of an asset (not a GameObject/Component): a copy that shares nothing mutable with the original
+        internal virtual Object CloneAsset() => CloneShallow();
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
@@ -154,7 +156,11 @@ namespace UnityEngine
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineLoop.FillSerializedFields(c);
-            if (!m_IsAsset && c is MonoBehaviour mb && activeInHierarchy && !m_Destroyed) EngineLoop.AwakeAndEnable(mb);
+            if (!m_IsAsset && activeInHierarchy && !m_Destroyed)
+            {
+                if (c is MonoBehaviour mb) EngineLoop.AwakeAndEnable(mb);
+                else c.OnEngineEnable();
+            }
             return c;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
@@ -287,6 +293,9 @@ namespace UnityEngine
 
         // called on the copy made by Instantiate, after its fields were copied and remapped
         internal virtual void OnCloned(Component original) { }
+        // called for engine components (not scripts) when their object becomes active / inactive in the scene
+        internal virtual void OnEngineEnable() { }
+        internal virtual void OnEngineDisable() { }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
