@@ -186,6 +186,8 @@ public class GameClient : TSingleton<GameClient>
 		TSingleton<GkItemManager>.Instance.Update();
 		TSingleton<GkEffectManager>.Instance.Update();
 		TSingleton<GkSoundManager>.Instance.Update();
+		TSingleton<GkUIManager>.Instance.Update();
+		TSingleton<GkBattleManager>.Instance.Update();
 	}
 
 	public void FixedUpdate()
@@ -198,6 +200,7 @@ public class GameClient : TSingleton<GameClient>
 		TSingleton<GkCharManager>.Instance.LateUpdate();
 		TSingleton<GkEffectManager>.Instance.LateUpdate();
 		TSingleton<GkSoundManager>.Instance.LateUpdate();
+		TSingleton<GkBattleManager>.Instance.LateUpdate();
 
 		// A click on a character is handled once in the frame it happens.
 		bEventOnChar = false;
