@@ -20,7 +20,7 @@ public static class GameStart
 {
     public const float FrameTime = 1f / 30f;
     // The patch folder of the main code's data set, the replies file of the start (both from the repository root).
-    public const string PatchFolder = "GameData/patch";
+    public const string PatchFolder = "Assets/PatchServer";
     public const string RepliesFile = "example/replies.json";
 
     // What each scene holds for its stage: object path (parents made as blank objects) and the components on it.
@@ -35,7 +35,8 @@ public static class GameStart
             .Concat("Swordman Assassin Warrior Hunter".Split(' ').Select(v => Row("CreateCharUI/CreateSelect/pkVocationArea/" + v, typeof(Button))))
             .Concat("STR DEX PHY INT LUC".Split(' ').Select(s => Row("CreateCharUI/CreateSelect/pkCharStat/pkStat" + s + "/Text", typeof(Text))))
             .ToArray(),
-        ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)) },
+        ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
+            Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
         ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
     };
 
@@ -67,7 +68,7 @@ public static class GameStart
         {
             Transform t = null;
             foreach (string name in path.Split('/'))
-                t = (t == null ? null : t.Find(name)) ?? Make(t, name).transform;
+                t = (t == null ? scene.GetRootGameObjects().FirstOrDefault(go => go.name == name)?.transform : t.Find(name)) ?? Make(t, name).transform;
             foreach (Type type in types) t.gameObject.AddComponent(type);
             if (types.Contains(typeof(Camera))) t.gameObject.tag = "MainCamera";
         }
@@ -130,7 +131,7 @@ public static class GameStart
                     _ => null,
                 };
                 if (value != null)
-                    sb.Append("  " + PathOf(c.gameObject).Substring(PathOf(dialog).Length).TrimStart('/') + ": " + value.Replace("\r\n", "\n").Replace("\n", " | ") + "\n");
+                    sb.Append("  " + PathOf(c.gameObject).Substring(PathOf(dialog).Length).TrimStart('/') + ": " + value.Trim().Replace("\r\n", "\n").Replace("\n", " | ") + "\n");
             }
         }
         return sb.ToString();

@@ -206,7 +206,7 @@ public class SystemVersion : MonoBehaviour
 			serverinfoElem.nExpRate = int.Parse(row[3]);
 			serverinfoElem.nGoldRate = int.Parse(row[4]);
 
-			Text btnName = ServerList[nServerCount].GetComponentInChildren<Text>();
+			Text btnName = ServerList[nServerCount].GetComponentInChildren<Text>(true);
 			if (btnName != null)
 			{
 				btnName.text = serverinfoElem.szName;

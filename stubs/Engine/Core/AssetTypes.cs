@@ -56,6 +56,7 @@ namespace UnityEngine
         static Type Guess(string path)
         {
             string p = path.ToLowerInvariant();
+            if (p.Contains("prefab")) return typeof(GameObject);
             if (p.Contains("material")) return typeof(Material);
             if (p.Contains("sound") || p.Contains("audio") || p.Contains("bgm") || p.Contains("sfx")) return typeof(AudioClip);
             if (p.Contains("animation") || p.Contains("animator")) return typeof(RuntimeAnimatorController);
@@ -205,7 +206,8 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
-            if (string.IsNullOrEmpty(path) || !File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            // No art file is shipped: a bundle whose file is missing is a blank one, whose assets are blank placeholders.
+            if (string.IsNullOrEmpty(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
             var full = Path.GetFullPath(path);
             lock (s_Loaded)
             {

@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class EngineLoop
     {
         /// <summary>Number of blank elements given to null/empty arrays and lists of objects in serialized fields.</summary>
-        public const int SerializedArrayLength = 4;
+        public const int SerializedArrayLength = 10;
         /// <summary>Blank objects made for serialized fields get their own fields filled down to this depth.</summary>
         public const int SerializedFillDepth = 3;
         internal const string DontDestroyScene = "DontDestroyOnLoad";
