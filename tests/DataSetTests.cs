@@ -1,4 +1,5 @@
 using BradaRen;
+using ObvaTec;
 using RalviLia;
 using UnityEngine;
 using Xunit;
@@ -43,8 +44,20 @@ public class DataSetTests : IDisposable
     }
 
     [Fact]
-    public void PatchListsMatchTheirFiles()
+    public void PatchFilesParseAndListsMatchTheirFiles()
     {
+        // patchinfo.txt at the path GkPatchManager asks for, and the server list, as their parsers read them.
+        SPTextParser kParser = new SPTextParser(6);
+        Assert.True(kParser.SetParseDataFromString(File.ReadAllText(szPatchServer + "andapp/1.0.1/patchinfo.txt"), "[PatchInformation]"));
+        Assert.Equal("1.0.1", kParser.GetPropertyValue("appver"));
+        Assert.Equal(10000, kParser.GetValueToInt("patchver"));
+        Assert.Equal(0, kParser.GetValueToInt("status"));
+        kParser.Dispose();
+        kParser = new SPTextParser(256);
+        Assert.True(kParser.SetParseDataFromString(File.ReadAllText(szPatchServer + "maininfo/serverlist.txt"), "[GameServerList]"));
+        Assert.Equal("Local,1,127.0.0.1:9410,100,100,1", kParser.GetPropertyValue("ServerInfo"));
+        kParser.Dispose();
+
         foreach (string list in new[] { "andpatch/package/packagelist.txt", "andpatch/10000/patchlist.txt" })
         {
             string folder = Path.GetDirectoryName(szPatchServer + list) + "/";
