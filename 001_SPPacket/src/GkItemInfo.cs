@@ -768,7 +768,7 @@ public class GkItemInfo : IDisposable
 		builder.Append(string.Format("<color=#F76DFF>SP {0}</color> (<color=white>+{1}</color>)\t",	m_pkITEMINFO.ADDSKILLPOWER, data.ADDSKILLPOWER - m_pkITEMINFO.ADDSKILLPOWER));
 		builder.AppendLine(string.Format("<color=green>M.Def {0}</color> (<color=white>+{1}</color>)", m_pkITEMINFO.ADDMAGICDEF,data.ADDMAGICDEF	- m_pkITEMINFO.ADDMAGICDEF));
 		builder.AppendLine(string.Format("<color=white>Critical {0}%</color> (<color=white>+{1}%</color>)\t",	m_pkITEMINFO.CRITICALRATE,data.CRITICALRATE	- m_pkITEMINFO.CRITICALRATE));
-		builder.AppendLine(string.Format("<color=yellow>Max.CriDMG {0}</color> (<color=white>+{1}</color>)", GetMaxCriticalDamage(), info.GetMaxCriticalDamage()));
+		builder.AppendLine(string.Format("<color=yellow>Max.CriDMG {0}</color> (<color=white>+{1}</color>)", GetMaxCriticalDamage(), info.GetMaxCriticalDamage() - GetMaxCriticalDamage()));
 		builder.AppendLine(string.Format("<color=white>Range {0}</color> (<color=white>+{1}</color>)        ", m_pkITEMINFO.ADDRANGE,data.ADDRANGE -		m_pkITEMINFO.ADDRANGE));
 		builder.AppendLine(string.Format("<color=yellow>Interval {0}s</color> (<color=white>-{1}s</color>)",	m_pkITEMINFO.REDUCEINTERVAL,data.REDUCEINTERVAL - m_pkITEMINFO.REDUCEINTERVAL));
 

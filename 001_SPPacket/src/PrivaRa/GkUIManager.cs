@@ -441,6 +441,8 @@ namespace PrivaRa
 
 			kMadeDialogs.Add(pkDialog);
 
+			GkDialogPrefab.Shape(pkDialog);
+
 			// A scene's dialog had run its Start long before anyone asked for it.
 			EngineLoop.StartNow(pkDialog);
 

@@ -1,0 +1,54 @@
+using System.Reflection;
+using UnityEngine;
+
+namespace PrivaRa
+{
+	/// <summary>
+	/// The shape a dialog's prefab gives its widgets where the dialog's code relies on it: which
+	/// widgets sit together on a panel, which templates carry a row or slot script, how many
+	/// elements an array holds. GkUIManager applies it to a dialog it makes, after the dialog's own
+	/// fields got their blank objects and before its Start. A dialog class X is shaped by a method
+	/// "Shape" + X taking the dialog, in any part of this class; a dialog without one keeps its
+	/// blank objects as they are.
+	/// </summary>
+	public static partial class GkDialogPrefab
+	{
+		public static void Shape(UIBaseDialog pkDialog)
+		{
+			MethodInfo pkShape = typeof(GkDialogPrefab).GetMethod("Shape" + pkDialog.GetType().Name, BindingFlags.Static | BindingFlags.NonPublic);
+			if (pkShape != null)
+				pkShape.Invoke(null, new object[] { pkDialog });
+		}
+
+		/// <summary>
+		/// Puts the widgets of the named fields on one panel under the dialog (a panel with an Image
+		/// when asked), as the prefab holds them. Returns the panel.
+		/// </summary>
+		static GameObject MakePanel(Component pkDialog, string szPanel, bool bImage, params string[] szFields)
+		{
+			GameObject goPanel = new GameObject(szPanel);
+			goPanel.transform.SetParent(pkDialog.transform, false);
+			if (bImage)
+				goPanel.AddComponent<UnityEngine.UI.Image>();
+
+			foreach (string szField in szFields)
+			{
+				object pkValue = pkDialog.GetType().GetField(szField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(pkDialog);
+				Transform trWidget = (pkValue is GameObject) ? ((GameObject)pkValue).transform : ((Component)pkValue).transform;
+				trWidget.SetParent(goPanel.transform, false);
+			}
+			return goPanel;
+		}
+
+		/// <summary>
+		/// The script a template or slot object of the prefab carries beside its own widget.
+		/// </summary>
+		static T AddScript<T>(Component pkWidget) where T : Component
+		{
+			T pkScript = pkWidget.GetComponent<T>();
+			if (pkScript == null)
+				pkScript = pkWidget.gameObject.AddComponent<T>();
+			return pkScript;
+		}
+	}
+}
