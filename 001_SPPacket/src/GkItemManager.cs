@@ -427,7 +427,7 @@ public class GkItemManager : TSingleton<GkItemManager>
         UseItem(data.kItemData.nItemUnique, usenum, eItemUseType.ITEMUSE_MY);
     }
 	/// <summary>
-	/// Only the to-other path checks locally before sending. Equip, unequip and the default use
+	/// Only the buff path checks locally before sending. Equip, unequip and the default use
 	/// path send the request as is.
 	/// </summary>
 	public void UseItem(int itemunique, int itemnum, eItemUseType usetype)
@@ -435,7 +435,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 		GkCharUser monster = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
 		if (monster == null)
 			return;
-		if (usetype == eItemUseType.ITEMUSE_TOOTHER) {
+		if (usetype == eItemUseType.ITEMUSE_BUFF) {
 			GkItemInfo itemInfo = GetItemInfo(itemunique);
 			if (itemInfo == null) {
 				return;

@@ -583,7 +583,6 @@ namespace GAME
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
         ITEMUSE_MY,
-        ITEMUSE_TOOTHER,
     }
 
     public enum eItemUpdateType
