@@ -194,7 +194,7 @@ public class GkCharManager : TSingleton<GkCharManager>
 
 				switch(kindtype)
 				{
-				case GAME.eCharKindType.SOUL_USER:
+				case GAME.eCharKindType.CKT_USER:
 					{
 						m_arChar[ret] = new GkCharUser();
 
@@ -212,19 +212,19 @@ public class GkCharManager : TSingleton<GkCharManager>
 					}
 					break;
 
-				case GAME.eCharKindType.SOUL_MONSTER:
+				case GAME.eCharKindType.CKT_MONSTER:
 					{
 						m_arChar[ret] = new GkCharMonster();
 					}
 					break;
 
-				case GAME.eCharKindType.PARTNER_NPC:
+				case GAME.eCharKindType.CKT_NPC:
 					{
 						m_arChar[ret] = new GkCharNPC();
 					}
 					break;
 
-				case GAME.eCharKindType.SOUL_OBJECT:
+				case GAME.eCharKindType.CKT_OBJECT:
 					{
 						m_arChar[ret] = new GkCharObject();
 					}
@@ -258,23 +258,23 @@ public class GkCharManager : TSingleton<GkCharManager>
 		}
 
 		// The checks below run in order and each match overwrites the one before, so the last one
-		// wins. For example, a kind with ATB bits 2 and 8 becomes SOUL_OBJECT.
-		GAME.eCharKindType ekCharKindType = GAME.eCharKindType.SOUL_USER;
+		// wins. For example, a kind with ATB bits 2 and 8 becomes CKT_OBJECT.
+		GAME.eCharKindType ekCharKindType = GAME.eCharKindType.CKT_USER;
 		if(pkEntity.IsATB(1L))
 		{
-			ekCharKindType = GAME.eCharKindType.SOUL_USER;
+			ekCharKindType = GAME.eCharKindType.CKT_USER;
 		}
 		if(pkEntity.IsATB(4L))
 		{
-			ekCharKindType = GAME.eCharKindType.PARTNER_NPC;
+			ekCharKindType = GAME.eCharKindType.CKT_NPC;
 		}
 		if(pkEntity.IsATB(2L))
 		{
-			ekCharKindType = GAME.eCharKindType.SOUL_MONSTER;
+			ekCharKindType = GAME.eCharKindType.CKT_MONSTER;
 		}
 		if(pkEntity.IsATB(8L))
 		{
-			ekCharKindType = GAME.eCharKindType.SOUL_OBJECT;
+			ekCharKindType = GAME.eCharKindType.CKT_OBJECT;
 		}
 
 		// The status argument is always 0 from here.
@@ -304,7 +304,7 @@ public class GkCharManager : TSingleton<GkCharManager>
 			// Clones and queued spawns skip the request for another user's full info.
 			if(!bClone)
 			{
-				if(ekCharKindType == GAME.eCharKindType.SOUL_USER)
+				if(ekCharKindType == GAME.eCharKindType.CKT_USER)
 				{
 					SPPacket.SOCKET_OTHERUSER_BASICALL_REQ rqOtherUser = new SPPacket.SOCKET_OTHERUSER_BASICALL_REQ();
 					rqOtherUser.charunique = makecharinfo.CharUnique;
@@ -490,7 +490,7 @@ public class GkCharManager : TSingleton<GkCharManager>
 		{
 			// Both counts are clamped at 0 so a double removal cannot make them negative.
 			m_nCharCount = Math.Max(0, m_nCharCount - 1);
-			if(GAME.eCharKindType.SOUL_USER == m_arChar[id].GetCharKindType())
+			if(GAME.eCharKindType.CKT_USER == m_arChar[id].GetCharKindType())
 			{
 				// Removing a user also removes the soul monster it owns.
 				m_nUserCharCount = Math.Max(0, m_nUserCharCount - 1);
@@ -580,7 +580,7 @@ public class GkCharManager : TSingleton<GkCharManager>
 				continue;
 			}
 
-			if(_char.GetCharKindType() != GAME.eCharKindType.SOUL_OBJECT)
+			if(_char.GetCharKindType() != GAME.eCharKindType.CKT_OBJECT)
 			{
 				continue;
 			}

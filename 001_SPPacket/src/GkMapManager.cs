@@ -689,7 +689,7 @@ public class GkMapManager : TSingleton<GkMapManager>
                         continue;
                     }
                     // 몬스터 캐릭터 이면
-                    if( kindinfo.IsATB(CharDefine.ATB_MONSTER) )
+                    if( kindinfo.IsATB(CharDefine.ATB_MONSTER | CharDefine.ATB_NPC | CharDefine.ATB_OBJECT) )
                     {
                         NEW_MAKECHAR_INFO reserveinfo = new NEW_MAKECHAR_INFO();
                         // IDs are derived from the position index: POSINDEX 5 gives CharUnique

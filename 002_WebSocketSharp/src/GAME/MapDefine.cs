@@ -293,10 +293,6 @@ namespace GAME
         CKT_OBJECT,     // 사물 캐릭터
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
-        SOUL_USER,
-        SOUL_MONSTER,
-        PARTNER_NPC,
-        SOUL_OBJECT,
         SUB_USER,
         CHAR_USER_FRIEND,
     }
