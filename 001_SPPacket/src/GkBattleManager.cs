@@ -246,6 +246,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
             GameObject.Destroy(m_goDamageRoot);
             m_goDamageRoot = null;
         }
+
+        // The battle HUD is global UI: it closes with the battle stage, so the next stage does not
+        // show it.
+        TSingleton<GkUIManager>.Instance.CloseBattleBaseDlg();
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MINIMAP_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_BATTLEREWARD_DLG);
     }
 
     private void ClearBattleData()
@@ -1082,9 +1088,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         {
             m_bImpactReserved = false;
             Time.timeScale = IMPACT_TIME_SCALE;
-            m_fImpactEndRealTime = Time.realtimeSinceStartup + IMPACT_HOLD_TIME;
+            m_fImpactEndRealTime = Time.unscaledTime + IMPACT_HOLD_TIME;
         }
-        if (m_fImpactEndRealTime > 0.0f && Time.realtimeSinceStartup >= m_fImpactEndRealTime)
+        if (m_fImpactEndRealTime > 0.0f && Time.unscaledTime >= m_fImpactEndRealTime)
         {
             m_fImpactEndRealTime = 0.0f;
             Time.timeScale = 1.0f;

@@ -796,7 +796,7 @@ public class GkMapManager : TSingleton<GkMapManager>
             return;
         }
         // 로비 씬이면
-        if( GkScene.IsCurScene(GkScene.SceneType.SCENE_DUNGEON) )
+        if( GkScene.IsCurScene(GkScene.SceneType.SCENE_TREE_OF_LIFE) )
         {
             // 맵이 있으면 환경 설정해줌
             if( m_pkCurrentMap != null )

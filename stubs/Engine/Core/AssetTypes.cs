@@ -56,6 +56,7 @@ namespace UnityEngine
         static Type Guess(string path)
         {
             string p = path.ToLowerInvariant();
+            if (p.StartsWith("prefabs/")) return typeof(GameObject);
             if (p.Contains("material")) return typeof(Material);
             if (p.Contains("sound") || p.Contains("audio") || p.Contains("bgm") || p.Contains("sfx")) return typeof(AudioClip);
             if (p.Contains("animation") || p.Contains("animator")) return typeof(RuntimeAnimatorController);
@@ -247,6 +248,8 @@ namespace UnityEngine
                 if (m_Assets.TryGetValue(key, out var o) && o) return o;
                 o = Resources.Placeholder(type, Path.GetFileNameWithoutExtension(name));
                 if (o is AssetBundleManifest m && m_Path != null) m.m_Folder = Path.GetDirectoryName(m_Path);
+                // A model from a bundle stands on the capsule that a character prefab carries as its pick collider.
+                if (o is GameObject g) g.AddComponent<CapsuleCollider>().center = Vector3.up;
                 return m_Assets[key] = o;
             }
         }
