@@ -181,13 +181,16 @@ public class GameClient : TSingleton<GameClient>
 		UpdateScreenRate();
 
 		TSingleton<StageManager>.Instance.Update();
+		// The battle acts on the characters before they load and move this frame, so a model that
+		// just came up has run its Start (its HP bar takes its sizes there) when the battle first
+		// reads it.
+		TSingleton<GkBattleManager>.Instance.Update();
 		TSingleton<GkCharManager>.Instance.Update();
 		TSingleton<GkMapManager>.Instance.Update();
 		TSingleton<GkItemManager>.Instance.Update();
 		TSingleton<GkEffectManager>.Instance.Update();
 		TSingleton<GkSoundManager>.Instance.Update();
 		TSingleton<GkUIManager>.Instance.Update();
-		TSingleton<GkBattleManager>.Instance.Update();
 	}
 
 	public void FixedUpdate()

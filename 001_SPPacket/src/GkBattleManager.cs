@@ -33,6 +33,7 @@ public class GkBattleManager : TSingleton<GkBattleManager>
     private const float IMPACT_TIME_SCALE = 0.05f;
     private const float IMPACT_HOLD_TIME = 0.15f;
     private const float SAFE_POS_SPREAD = 10.0f;
+    private const int DAMAGE_POOL_SIZE = 10;
 
     public static eBattleMode BattleMode { get; private set; } = eBattleMode.BATTLEMODE_DUNGEON;
     public static int Difficulty { get; set; } = 1;
@@ -205,6 +206,15 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         transitroom.SetRoomMode(eBattleRoomMode.BATTLEROOM_WAITING);
 
         m_goDamageRoot = new GameObject("BattleDamageRoot");
+        // The pool of floating numbers is made with the stage: a number hides itself when it
+        // starts, so one made at the moment of a hit would not be seen.
+        for (int i = 0; i < DAMAGE_POOL_SIZE; i++)
+        {
+            GkBattleDamage battledamage = new GkBattleDamage();
+            battledamage.Init();
+            battledamage.CreateDamageEffect(i, m_goDamageRoot, GetDamageEffect());
+            m_kBattleDamageList.Add(battledamage);
+        }
         m_bBattleStatus = true;
     }
 

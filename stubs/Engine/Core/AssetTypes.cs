@@ -42,6 +42,9 @@ namespace UnityEngine
         /// <summary>The folder text assets are read from (default: "Resources" next to the running program).</summary>
         public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         internal static void ResetCache() { lock (s_Cache) s_Cache.Clear(); }
+        /// <summary>The scripts a prefab under Resources carries, keyed by its path (such as "Prefabs/HPBar"); the start
+        /// program fills it. Its placeholder gets them, their serialized fields filled as for any component.</summary>
+        public static readonly Dictionary<string, Type[]> PrefabScripts = new Dictionary<string, Type[]>();
 
         static string TextFile(string path)
         {
@@ -111,7 +114,9 @@ namespace UnityEngine
             lock (s_Cache)
             {
                 if (s_Cache.TryGetValue(key, out var o) && o) return o;
-                return s_Cache[key] = Placeholder(type, LastPart(path));
+                o = Placeholder(type, LastPart(path));
+                if (o is GameObject g && PrefabScripts.TryGetValue(path, out var scripts)) foreach (var t in scripts) g.AddComponent(t);
+                return s_Cache[key] = o;
             }
         }
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
