@@ -38,6 +38,7 @@ public static class GameStart
         ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
             Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
         ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
+        ["SceneDungeon"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
     };
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }
@@ -142,6 +143,14 @@ public static class GameStart
     {
         string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+        // A path with spaces (a character named "World Gate") is written in quotes.
+        int quote = line.IndexOf('"');
+        if (parts.Length > 1 && parts[1].StartsWith("\"") && line.IndexOf('"', quote + 1) > quote)
+        {
+            int end = line.IndexOf('"', quote + 1);
+            string rest = line.Substring(end + 1).Trim();
+            parts = rest.Length > 0 ? new[] { parts[0], line.Substring(quote + 1, end - quote - 1), rest } : new[] { parts[0], line.Substring(quote + 1, end - quote - 1) };
+        }
         GameObject target = parts.Length > 1 && parts[0] != "wait" ? Find(parts[1]) : null;
         switch (parts[0])
         {
