@@ -16,6 +16,7 @@ public sealed class GameHarness : IDisposable
     private readonly string szRepo = GameStart.RepoRoot();
     private readonly string szResourcesFolder = Resources.Folder;
     private readonly JsonObject kReplies;
+    private readonly List<string> kServerLog = new List<string>();
 
     public GameHarness()
     {
@@ -62,19 +63,50 @@ public sealed class GameHarness : IDisposable
         kReplies[request] = list;
     }
 
-    // A device that has run this patch version before: its package list is saved, so no package step comes first.
-    public void SeedInstalledPackage(int patchver)
+    // The PDATA of the start's reply number `index` to a request, as JSON text.
+    public string StartReply(string request, int index = 0)
     {
-        Directory.CreateDirectory(Path.Combine(DataFolder, "persistent", "SystemData"));
-        File.WriteAllText(Path.Combine(DataFolder, "persistent", "SystemData", "packagelist.txt"), "[FileInfo]\r\nPatchVersion=" + patchver + "\r\n[FileList]\r\n[End]\r\n");
+        return kReplies[request][index]["PDATA"].ToJsonString();
     }
 
-    // A fresh game: the servers start, the engine and the game's singletons are cleared, and the first scene is made.
-    public void Start()
+    // Takes a table out of the data set: its file and its lines in the package and patch lists.
+    public void RemoveTable(string name)
+    {
+        foreach (string list in new[] { "andpatch/package/packagelist.txt", "andpatch/10000/patchlist.txt" })
+        {
+            string path = Path.Combine(PatchFolder, list);
+            File.WriteAllText(path, string.Join("\r\n", File.ReadAllText(path).Split("\r\n").Where(line => !line.Contains("/" + name + ".gdt"))));
+        }
+        foreach (string file in Directory.GetFiles(PatchFolder, name + ".gdt", SearchOption.AllDirectories)) File.Delete(file);
+    }
+
+    // A device that ran this data set before: the package and patch lists saved and the tables in place.
+    public void SeedInstalledDevice()
+    {
+        string system = Path.Combine(DataFolder, "persistent", "SystemData");
+        Directory.CreateDirectory(system);
+        File.Copy(Path.Combine(PatchFolder, "andpatch/package/packagelist.txt"), Path.Combine(system, "packagelist.txt"));
+        File.Copy(Path.Combine(PatchFolder, "andpatch/10000/patchlist.txt"), Path.Combine(system, "patchlist.txt"));
+        string tables = Path.Combine(DataFolder, "persistent", "GameData", "gdtinfo");
+        Directory.CreateDirectory(tables);
+        foreach (string file in Directory.GetFiles(Path.Combine(PatchFolder, "andpatch/10000/gdtinfo")))
+            File.Copy(file, Path.Combine(tables, Path.GetFileName(file)));
+    }
+
+    // What the patch server served or refused ("GET /path 200"), in order.
+    public List<string> Gets
+    {
+        get { lock (kServerLog) return kServerLog.Where(line => line.StartsWith("GET ")).ToList(); }
+    }
+
+    // A fresh game: the servers start, the engine and the game's singletons are cleared, `prepare` runs (PlayerPrefs
+    // of the device, say), and the first scene is made.
+    public void Start(Action prepare = null)
     {
         string replies = Path.Combine(szRoot, "replies.json");
         File.WriteAllText(replies, kReplies.ToJsonString());
         Server.LoadReplies(replies);
+        Server.Log = line => { lock (kServerLog) kServerLog.Add(line); };
         Server.Start();
 
         EngineLoop.DataFolder = DataFolder;
@@ -82,6 +114,7 @@ public sealed class GameHarness : IDisposable
         ClearSingletons();
         Resources.Folder = Path.Combine(szRoot, "Resources");
         GameStart.Speed = 20f;
+        prepare?.Invoke();
         GameStart.Boot();
     }
 
@@ -165,6 +198,38 @@ public sealed class GameHarness : IDisposable
         Do("type LoginDlg/pkInputID " + id);
         Do("type LoginDlg/pkInputPassword " + password);
         Do("click LoginDlg/pkLoginButton");
+    }
+
+    // On from the login: the character loads with result 5, so the character creation opens.
+    public void ToCreateChar()
+    {
+        ToLogin();
+        LogIn();
+        Assert(Until(() => InStage<StageCreateChar>()), "character creation");
+    }
+
+    // The race and vocation buttons as the scene binds them, then the stat roll (about 1.2 s).
+    public void PickRaceAndVocation(string race = "human", string vocation = "Swordman")
+    {
+        Do("send CreateSelect StartSelect");
+        Do("send CreateSelect SelectRace pkRaceArea/" + race);
+        Do("send CreateSelect SelectVocation pkVocationArea/" + vocation);
+        Wait(2f);
+    }
+
+    public void CreateChar(string name)
+    {
+        Do("type CreateSelect/pkCharName " + name);
+        Do("click CreateSelect/pkCreateButton");
+    }
+
+    // On from the character creation to the Tree of Life with its character info shown.
+    public void ToTreeOfLife()
+    {
+        ToCreateChar();
+        PickRaceAndVocation();
+        CreateChar("Hero1");
+        Assert(Until(() => InStage<StageTreeOfLife>() && Text("InitCharInfoDlg/pkCharName").Length > 0), "Tree of Life");
     }
 
     public void Assert(bool condition, string what)

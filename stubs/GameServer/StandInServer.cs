@@ -51,6 +51,8 @@ namespace GameServer
             PatchFolder = patchFolder == null ? null : Path.GetFullPath(patchFolder);
 
             gameServer = new WsHttpServer(IPAddress.Loopback, gamePort, true);
+            // A restart within a minute finds the port's closed connections still waiting (TIME_WAIT).
+            gameServer.ReuseAddress = true;
             gameServer.SslConfiguration.ServerCertificate = certificate;
             gameServer.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
             gameServer.OnPost += OnGamePost;
@@ -59,6 +61,7 @@ namespace GameServer
             if (PatchFolder != null)
             {
                 patchServer = new WsHttpServer(IPAddress.Loopback, patchPort, false);
+                patchServer.ReuseAddress = true;
                 patchServer.OnGet += OnPatchGet;
             }
         }
