@@ -37,11 +37,17 @@ public static class GameStart
             .ToArray(),
         ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
             Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
-        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
+        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("VillageUI/ChangeVillageDlg", typeof(ChangeVillageDlg)) },
         ["SceneDungeon"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
     };
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }
+
+    // The scripts the prefabs under Resources carry (the engine stand-in puts them on the blank prefab it loads).
+    public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
+    {
+        ["Prefabs/NamePanel"] = new[] { typeof(CharNamePanel) },
+    };
 
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
     public static float Speed = 4f;
@@ -52,6 +58,7 @@ public static class GameStart
     public static GameObject Boot()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        foreach (KeyValuePair<string, Type[]> each in Prefabs) Resources.PrefabScripts[each.Key] = each.Value;
         GameObject root = new GameObject("DontDestroyRoot");
         root.AddComponent<DontDestroyRoot>();
         Make(root.transform, "EventSystem").AddComponent<EventSystem>();

@@ -1222,15 +1222,15 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             itemp = 0x01 << (int)vocdatas[i].GetVocationType();
             if (statinfo.IsHaveVocation(itemp) == true)
             {
-                status = eVocationStatus.MASTER_DONE;
+                status = eVocationStatus.MASTER_WAIT;
             }
             else if (vocdatas[i].GetVocationGrade() == 0)
             {
-                status = eVocationStatus.MASTER_WAIT;
+                status = eVocationStatus.MASTER_DONE;
             }
             else if (user.IsBaseMasterVocation() == true && vocdatas[i].IsSameVocation(uservocinfo.NEXTGRADE) == true)
             {
-                status = eVocationStatus.MASTER_WAIT;
+                status = eVocationStatus.MASTER_DONE;
             }
             else
             {

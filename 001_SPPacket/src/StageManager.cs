@@ -91,8 +91,10 @@ public class StageManager : TSingleton<StageManager> {
 	public void MoveStage( GkScene.SceneType target ) {
 		// A repeated dungeon request is sent to the empty scene first, and the dungeon is reserved
 		// so the dungeon scene is torn down and loaded again.
+		// A settled village is left the same way for another village (the village move, a village
+		// gate); a request made while a change is under way is dropped.
 		if( eNextStage == target ) {
-			if( target != GkScene.SceneType.SCENE_DUNGEON ) {
+			if( target != GkScene.SceneType.SCENE_DUNGEON && ( target != GkScene.SceneType.SCENE_VILLAGE || bStageStable == false ) ) {
 				return;
 			}
 			eReservedNextStage = target;

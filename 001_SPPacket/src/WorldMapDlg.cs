@@ -132,7 +132,7 @@ public class WorldMapDlg : PrivaRa.UIBaseDialog
 
             // Reuses an existing ranker widget under the slot so that reopening the map does not
             // stack copies.
-            UITopRankData toprank = pkRankPos[nRankIndex].GetComponentInChildren<UITopRankData>();
+            UITopRankData toprank = pkRankPos[nRankIndex].GetComponentInChildren<UITopRankData>(true);
             if (toprank == null)
             {
                 toprank = Instantiate(pkTopRank, pkRankPos[nRankIndex].transform);
