@@ -105,11 +105,21 @@ public static class GameStart
     }
 
     // The object at PATH: the full path of an object, or its end (such as LoginDlg/pkLoginButton); active ones first.
+    // PATH#N is the N-th (from 0) of the objects at that path in the hierarchy's order, such as rows cloned from one template.
     public static GameObject Find(string path)
     {
-        return UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
-            .Where(go => PathOf(go) == path || PathOf(go).EndsWith("/" + path))
-            .OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        int nth = 0, mark = path.LastIndexOf('#');
+        if (mark > 0 && int.TryParse(path.Substring(mark + 1), out nth)) path = path.Substring(0, mark);
+        else nth = 0;
+        IEnumerable<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
+            .Where(go => PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+        if (mark > 0 && path.Length == mark) found = found.OrderBy(SiblingPath, StringComparer.Ordinal).Skip(nth);
+        return found.OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+    }
+
+    static string SiblingPath(GameObject go)
+    {
+        return (go.transform.parent == null ? string.Empty : SiblingPath(go.transform.parent.gameObject)) + go.transform.GetSiblingIndex().ToString("D6") + "/";
     }
 
     public static string PathOf(GameObject go)

@@ -181,6 +181,7 @@ public class GameClient : TSingleton<GameClient>
 		UpdateScreenRate();
 
 		TSingleton<StageManager>.Instance.Update();
+		UpdateMyCharMove();
 		// The battle acts on the characters before they load and move this frame, so a model that
 		// just came up has run its Start (its HP bar takes its sizes there) when the battle first
 		// reads it.
@@ -191,6 +192,26 @@ public class GameClient : TSingleton<GameClient>
 		TSingleton<GkEffectManager>.Instance.Update();
 		TSingleton<GkSoundManager>.Instance.Update();
 		TSingleton<GkUIManager>.Instance.Update();
+	}
+
+	/// <summary>
+	/// The player's own steering outside battle: the arrow keys (the "Horizontal" and "Vertical"
+	/// axes) walk the character relative to the camera, and letting go stops it where it stands.
+	/// </summary>
+	void UpdateMyCharMove()
+	{
+		if (GkScene.IsBattleScene())
+			return;
+
+		GkCharUser pkMyChar = TSingleton<GkCharManager>.Instance.GetMyChar();
+		if (pkMyChar == null || pkMyChar.IsReadyCharAction() == false)
+			return;
+
+		GkCharMove pkMove = pkMyChar.GetCharMove();
+		if (Input.GetAxisRaw("Horizontal") != 0f || Input.GetAxisRaw("Vertical") != 0f)
+			pkMove.KeyboardMove();
+		else if (pkMove.IsKeyboardOrMouseMove())
+			pkMove.MoveStop(true, false);
 	}
 
 	public void FixedUpdate()

@@ -10,12 +10,15 @@ namespace PrivaRa
 	public static partial class GkDialogPrefab
 	{
 		/// <summary>
-		/// One label a buff rate: each entry of the list is an icon with its text below it.
+		/// The entries sit on the sliding area, one a buff rate: an icon with its text below it.
 		/// </summary>
 		static void ShapeBuffListDlg(BuffListDlg pkDialog)
 		{
 			foreach (Image pkEntry in pkDialog.pkBuffData)
+			{
+				PutUnder(pkEntry, pkDialog.pkBuffArea.transform);
 				AddLabel(pkEntry);
+			}
 		}
 
 		/// <summary>

@@ -39,15 +39,41 @@ namespace UnityEngine
         static readonly object s_Lock = new object();
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public float due; public float rate; }
+
+        // As Unity's UnitySynchronizationContext: work posted from the frames' thread (the completion of a WebClient
+        // call started in a frame, an await) runs on that thread at the start of a later frame, not on a pool thread.
+        sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            readonly Queue<(System.Threading.SendOrPostCallback callback, object state)> m_Pending = new Queue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (m_Pending) m_Pending.Enqueue((d, state)); }
+            public override void Send(System.Threading.SendOrPostCallback d, object state) { d(state); }
+            public override System.Threading.SynchronizationContext CreateCopy() => this;
+            public void Clear() { lock (m_Pending) m_Pending.Clear(); }
+            public void RunPending()
+            {
+                int count;
+                lock (m_Pending) count = m_Pending.Count;
+                for (int i = 0; i < count; i++)
+                {
+                    (System.Threading.SendOrPostCallback callback, object state) work;
+                    lock (m_Pending) work = m_Pending.Dequeue();
+                    try { work.callback(work.state); } catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+        }
+        static readonly FrameContext s_Context = new FrameContext();
         internal enum Phase { Update, Fixed, EndOfFrame }
 
         // ================= public loop API =================
         public static void Step(float deltaTime = 1f / 30f)
         {
             InFrame = true;
+            var previousContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
             try
             {
                 Time.Advance(deltaTime);
+                s_Context.RunPending();
                 SceneManagement.SceneManager.ProcessPending();
                 lock (s_Lock)
                 {
@@ -67,7 +93,7 @@ namespace UnityEngine
                 StepCoroutines(Phase.EndOfFrame);
                 ProcessDestroy();
             }
-            finally { InFrame = false; }
+            finally { InFrame = false; System.Threading.SynchronizationContext.SetSynchronizationContext(previousContext); }
         }
         public static void Run(int frames) { for (int i = 0; i < frames && !QuitRequested; i++) Step(); }
         public static void Run(int frames, float deltaTime) { for (int i = 0; i < frames && !QuitRequested; i++) Step(deltaTime); }
@@ -79,6 +105,7 @@ namespace UnityEngine
             foreach (var go in s_Objects.ToArray()) DestroyNow(go);
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
             lock (s_Lock) { s_Delayed.Clear(); s_PendingDestroy.Clear(); }
+            s_Context.Clear();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             PlayerPrefs.ResetCache();
