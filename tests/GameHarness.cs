@@ -17,6 +17,7 @@ public sealed class GameHarness : IDisposable
     private readonly string szResourcesFolder = Resources.Folder;
     private readonly JsonObject kReplies;
     private readonly List<string> kServerLog = new List<string>();
+    private readonly List<string> kGameLog = new List<string>();
 
     public GameHarness()
     {
@@ -114,6 +115,7 @@ public sealed class GameHarness : IDisposable
         ClearSingletons();
         Resources.Folder = Path.Combine(szRoot, "Resources");
         GameStart.Speed = 20f;
+        Application.logMessageReceived += (message, stack, type) => { lock (kGameLog) kGameLog.Add(type + " " + message); };
         prepare?.Invoke();
         GameStart.Boot();
     }
@@ -234,7 +236,12 @@ public sealed class GameHarness : IDisposable
 
     public void Assert(bool condition, string what)
     {
-        if (!condition) throw new Xunit.Sdk.XunitException("did not reach " + what + "\n" + Show());
+        if (!condition)
+        {
+            string log;
+            lock (kGameLog) log = string.Join("\n", kGameLog.Skip(Math.Max(0, kGameLog.Count - 40)));
+            throw new Xunit.Sdk.XunitException("did not reach " + what + "\n" + Show() + "\nlast log lines:\n" + log);
+        }
     }
 
     public void Dispose()

@@ -81,7 +81,7 @@ public class StartTests : IDisposable
         h.Assert(h.Until(() => h.Active("SystemVersion/MaintenanceBG")), "maintenance");
         Assert.Contains("Server may be opened at 9:00 (UTC).", h.Text("SystemVersion/MaintenanceText"));
         h.Wait(3f);
-        Assert.Empty(h.Gets.Where(get => get.Contains("list")));
+        Assert.DoesNotContain(h.Gets, get => get.Contains("list"));
         Assert.Equal("Wait for completion.", h.Text("SystemLoad/SystemStatus"));
     }
 
@@ -94,7 +94,7 @@ public class StartTests : IDisposable
         h.Assert(h.Until(() => h.Active("SystemVersion/MaintenanceBG")), "update alert");
         h.Wait(3f);
         Assert.Equal("Wait for completion.", h.Text("SystemLoad/SystemStatus"));
-        Assert.Empty(h.Gets.Where(get => get.Contains("list")));
+        Assert.DoesNotContain(h.Gets, get => get.Contains("list"));
         // The text tables load later in the check, so the alert shows its text key.
         Assert.Equal("updateapp", h.Text("SystemVersion/MaintenanceText"));
     }
@@ -136,6 +136,7 @@ public class StartTests : IDisposable
         JsonElement login = Json(Assert.Single(h.Sent("HTTP_LOGIN_USER_REQ")));
         Assert.Equal(("tester", "5ebe2294ecd0e0f08eab7690d2a6ee69"), (login.GetProperty("id").GetString(), login.GetProperty("pw").GetString()));
         Assert.Equal("K1", h.Server.SocketAuthKeys.Last());
+        Assert.Equal("K1", Json(h.Sent("SOCKET_GET_SOCKETID_REQ").First()).GetProperty("authkey").GetString());
         Assert.Equal("L1", Json(h.Sent("SOCKET_LOAD_CHAR_REQ").First()).GetProperty("loginkey").GetString());
         Assert.Equal((1001L, "L1"), (TSingleton<GameClient>.Instance.MemberID, PlayerPrefs.GetString("LastLoginKey")));
         Assert.False(h.Active("LoginDlg"));

@@ -1,5 +1,7 @@
 // The stand-in's own frame loop (no Unity counterpart): drives the life cycle of MonoBehaviours, coroutines,
 // Invoke timers, delayed Destroy, scene loads and Time. Also holds the object registry and serialized-field filling.
+// While a frame runs, its thread has the main thread's SynchronizationContext, as Unity's has: completions posted to it
+// (WebClient events, await continuations) run on the loop's thread after the Update pass of a later frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +47,8 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1f / 30f)
         {
             InFrame = true;
+            var previousContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(s_MainContext);
             try
             {
                 Time.Advance(deltaTime);
@@ -62,12 +66,29 @@ namespace UnityEngine
                 }
                 foreach (var b in Snapshot()) if (Runnable(b)) Call(b, Hook.Update);
                 StepCoroutines(Phase.Update);
+                s_MainContext.RunPosted();
                 RunInvokes();
                 foreach (var b in Snapshot()) if (Runnable(b)) Call(b, Hook.LateUpdate);
                 StepCoroutines(Phase.EndOfFrame);
                 ProcessDestroy();
             }
-            finally { InFrame = false; }
+            finally { InFrame = false; System.Threading.SynchronizationContext.SetSynchronizationContext(previousContext); }
+        }
+
+        static readonly MainThreadContext s_MainContext = new MainThreadContext();
+        sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            readonly Queue<(System.Threading.SendOrPostCallback callback, object state)> m_Posted = new Queue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (m_Posted) m_Posted.Enqueue((d, state)); }
+            public override System.Threading.SynchronizationContext CreateCopy() => this;
+            internal void Clear() { lock (m_Posted) m_Posted.Clear(); }
+            // Runs what was posted before this call; what those post runs in the next frame.
+            internal void RunPosted()
+            {
+                (System.Threading.SendOrPostCallback callback, object state)[] posted;
+                lock (m_Posted) { posted = m_Posted.ToArray(); m_Posted.Clear(); }
+                foreach (var (callback, state) in posted) Guard(() => callback(state));
+            }
         }
         public static void Run(int frames) { for (int i = 0; i < frames && !QuitRequested; i++) Step(); }
         public static void Run(int frames, float deltaTime) { for (int i = 0; i < frames && !QuitRequested; i++) Step(deltaTime); }
@@ -79,6 +100,7 @@ namespace UnityEngine
             foreach (var go in s_Objects.ToArray()) DestroyNow(go);
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
             lock (s_Lock) { s_Delayed.Clear(); s_PendingDestroy.Clear(); }
+            s_MainContext.Clear();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             PlayerPrefs.ResetCache();
