@@ -6,16 +6,17 @@ using UnityEngine;
 //GkPlatform
 //================================================================================
 /// <summary>
-/// What the client runs on. This build is the desktop player: not the editor, not a phone, and
-/// its asset bundles and game data come from the patch server into the data folder.
+/// What the client runs on: the player's platform (a desktop player unless the engine says a
+/// phone), never the editor; its asset bundles and game data come from the patch server into the
+/// data folder.
 /// </summary>
 public static class GkPlatform
 {
 	public static bool IsEditor { get { return false; } }
 
-	public static bool IsAndroid { get { return false; } }
+	public static bool IsAndroid { get { return Application.platform == RuntimePlatform.Android; } }
 
-	public static bool IsIPhone { get { return false; } }
+	public static bool IsIPhone { get { return Application.platform == RuntimePlatform.IPhonePlayer; } }
 
 	public static bool IsMobile { get { return IsAndroid || IsIPhone; } }
 

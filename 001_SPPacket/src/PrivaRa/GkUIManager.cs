@@ -104,6 +104,14 @@ namespace PrivaRa
 		};
 
 		/// <summary>
+		/// Scripts a dialog's object holds beside the dialog: the cash shop's store.
+		/// </summary>
+		static readonly Dictionary<eUIDialogID, System.Type> kDialogCompanions = new Dictionary<eUIDialogID, System.Type>()
+		{
+			{ eUIDialogID.UID_CASHSHOP_DLG, typeof(StoreInAppPurchase) },
+		};
+
+		/// <summary>
 		/// The HUD of a battle, closed together when the battle's result is shown.
 		/// </summary>
 		static readonly eUIDialogID[] kBattleBaseDialogs =
@@ -428,6 +436,10 @@ namespace PrivaRa
 
 			GameObject goDialog = new GameObject(kType.Name);
 			goDialog.transform.SetParent(GetUIRoot().transform, false);
+
+			System.Type kCompanion;
+			if (kDialogCompanions.TryGetValue(uid, out kCompanion))
+				goDialog.AddComponent(kCompanion);
 
 			UIBaseDialog pkDialog = goDialog.AddComponent(kType) as UIBaseDialog;
 			if (pkDialog == null)

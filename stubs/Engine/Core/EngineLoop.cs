@@ -27,6 +27,14 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; }
         /// <summary>Application.version.</summary>
         public static string ApplicationVersion { get; set; } = "1.0.0";
+        static RuntimePlatform? s_Platform;
+        /// <summary>Application.platform: the desktop player, or the platform named by env UNITY_PLATFORM (such as Android)
+        /// or set here; Reset goes back to that default.</summary>
+        public static RuntimePlatform Platform
+        {
+            get => s_Platform ??= (Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer);
+            set => s_Platform = value;
+        }
         /// <summary>True while Step runs.</summary>
         public static bool InFrame { get; private set; }
 
@@ -88,6 +96,7 @@ namespace UnityEngine
             Resources.ResetCache();
             AssetBundle.ResetAll();
             QuitRequested = false;
+            s_Platform = null;
         }
 
         /// <summary>Application quit: raises Application.quitting and OnApplicationQuit, saves PlayerPrefs, sets QuitRequested.</summary>

@@ -141,12 +141,12 @@ namespace UnityEngine
         public static string dataPath => Dir("data");
         public static string streamingAssetsPath => Dir("data/StreamingAssets");
         public static string temporaryCachePath => Dir("cache");
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => EngineLoop.Platform;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isFocused => true;
         public static bool isBatchMode => false;
-        public static bool isMobilePlatform => false;
+        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static bool isConsolePlatform => false;
         public static bool genuine => true;
         public static string version => EngineLoop.ApplicationVersion;
