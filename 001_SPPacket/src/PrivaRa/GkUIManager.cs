@@ -104,11 +104,13 @@ namespace PrivaRa
 		};
 
 		/// <summary>
-		/// Scripts a dialog's object holds beside the dialog: the cash shop's store.
+		/// Scripts a dialog's object holds beside the dialog: the cash shop's store, the share buttons'
+		/// handlers of the main HUD.
 		/// </summary>
 		static readonly Dictionary<eUIDialogID, System.Type> kDialogCompanions = new Dictionary<eUIDialogID, System.Type>()
 		{
 			{ eUIDialogID.UID_CASHSHOP_DLG, typeof(StoreInAppPurchase) },
+			{ eUIDialogID.UID_MAINSYSTEM_DLG, typeof(SocialShare) },
 		};
 
 		/// <summary>
