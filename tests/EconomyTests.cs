@@ -83,6 +83,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void UnpaidPurchaseChecksWithTheServerAndShowsTheCancelText()
     {
+        h.SetReplies("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"CK1\"}");
         ToVillage();
         OpenCashShop();
         Assert.Equal("<b>Crystal\r\nX 500</b>", h.Text("CashShopDlg/pkCashBuyData/pkCashName"));
@@ -90,7 +91,6 @@ public class EconomyTests : IDisposable
         Assert.Equal("<b>Crystal\r\nX 2750</b>\r\n(2,500<color=yellow>+250</color>)", h.Text("CashShopDlg/pkCashBuyData(Clone)/pkCashName"));
         Assert.Equal("1,500", h.Text("CashShopDlg/pkGoldCoin"));
 
-        h.Server.Reply("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"CK1\"}");
         h.Do("click CashShopDlg/pkCashBuyData/pkPayButton");
 
         h.Assert(NoticeShows("The purchase was cancelled."), "cancel text");
@@ -104,10 +104,10 @@ public class EconomyTests : IDisposable
     [Fact]
     public void PaidPurchaseSendsItsReceiptAndShowsWhatItBought()
     {
+        h.SetReplies("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"CK1\"}");
+        h.SetReplies("SOCKET_CASH_BUY_REQ", "{\"result\":0,\"cashid\":1,\"cashtype\":1,\"crystal\":520,\"soulstone\":0,\"goldcoin\":1500,\"item1\":\"\",\"item2\":\"\",\"item3\":\"\"}");
         ToVillage();
         OpenCashShop();
-        h.Server.Reply("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"CK1\"}");
-        h.Server.Reply("SOCKET_CASH_BUY_REQ", "{\"result\":0,\"cashid\":1,\"cashtype\":1,\"crystal\":520,\"soulstone\":0,\"goldcoin\":1500,\"item1\":\"\",\"item2\":\"\",\"item3\":\"\"}");
         StandardPurchasingModule.MarkNextPurchasePaid("crystal_500");
 
         h.Do("click CashShopDlg/pkCashBuyData/pkPayButton");
@@ -153,15 +153,14 @@ public class EconomyTests : IDisposable
     [Fact]
     public void RefusedCheckOrReceiptEndsThePurchase()
     {
+        h.SetReplies("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"\"}", "{\"cashid\":1,\"cashkey\":\"CK2\"}");
+        h.SetReplies("SOCKET_CASH_BUY_REQ", "{\"result\":6,\"cashid\":1,\"cashtype\":1}");
         ToVillage();
         OpenCashShop();
-        h.Server.Reply("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"\"}");
         h.Do("click CashShopDlg/pkCashBuyData/pkPayButton");
         h.Assert(NoticeShows("The purchase failed."), "refused check");
         Assert.Empty(h.Sent("SOCKET_CASH_BUY_REQ"));
 
-        h.Server.Reply("SOCKET_CASH_CHECK_REQ", "{\"cashid\":1,\"cashkey\":\"CK2\"}");
-        h.Server.Reply("SOCKET_CASH_BUY_REQ", "{\"result\":6,\"cashid\":1,\"cashtype\":1}");
         StandardPurchasingModule.MarkNextPurchasePaid("crystal_500");
         h.Do("click CashShopDlg/pkCashBuyData/pkPayButton");
         h.Assert(NoticeShows("The receipt is not valid."), "refused receipt");
@@ -173,6 +172,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void CrystalsChangeIntoGoldAndGoldBuysKeys()
     {
+        h.SetReplies("SOCKET_CASH_EXCHANGE_REQ", "{\"result\":0,\"cashtype\":1,\"crystal\":16,\"goldcoin\":5100,\"key1\":0,\"key2\":0,\"key3\":0}", "{\"result\":0,\"cashtype\":4,\"crystal\":16,\"goldcoin\":100,\"key1\":10,\"key2\":0,\"key3\":0}");
         ToVillage();
         OpenCashShop();
 
@@ -181,7 +181,6 @@ public class EconomyTests : IDisposable
         Assert.Equal("3,600", h.Text("CashShopDlg/pkGoldRate"));
         h.Do("click CashShopDlg/pkExchangeButton");
         Assert.Equal("Change 4 crystals into 3600 gold?", h.Text("MessageBoxDlg/pkMessageText"));
-        h.Server.Reply("SOCKET_CASH_EXCHANGE_REQ", "{\"result\":0,\"cashtype\":1,\"crystal\":16,\"goldcoin\":5100,\"key1\":0,\"key2\":0,\"key3\":0}");
         h.Do("send MessageBoxDlg OnOK");
 
         h.Assert(h.Until(() => h.Text("CashShopDlg/pkGoldCoin") == "5,100", 5f), "gold after the exchange");
@@ -191,7 +190,6 @@ public class EconomyTests : IDisposable
 
         h.Do("click CashShopDlg/pkKey1Buy");
         Assert.Equal("Buy Yellow Key x10?", h.Text("MessageBoxDlg/pkMessageText"));
-        h.Server.Reply("SOCKET_CASH_EXCHANGE_REQ", "{\"result\":0,\"cashtype\":4,\"crystal\":16,\"goldcoin\":100,\"key1\":10,\"key2\":0,\"key3\":0}");
         h.Do("send MessageBoxDlg OnOK");
 
         h.Assert(h.Until(() => h.Active("ItemGetDlg/pkItemIcon[0]"), 5f), "keys got");
@@ -230,9 +228,9 @@ public class EconomyTests : IDisposable
     [Fact]
     public void PurchaseHistoryListsThePurchasesWithTheirStores()
     {
+        h.SetReplies("SOCKET_CASH_HISTORY_REQ", "{\"result\":0,\"history\":\"12,1,1,1500000000|11,3,2,1400000000\"}");
         ToVillage();
         OpenCashShop();
-        h.Server.Reply("SOCKET_CASH_HISTORY_REQ", "{\"result\":0,\"history\":\"12,1,1,1500000000|11,3,2,1400000000\"}");
 
         h.Do("click CashShopDlg/pkShowHistory");
 
@@ -318,6 +316,7 @@ public class EconomyTests : IDisposable
     public void LoginBonusShowsTodaysGiftAndItsClaimSendsTheBonus()
     {
         int day = (int)DateTime.UtcNow.DayOfWeek;
+        h.SetReplies("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":" + (1600 + 50 * day) + ",\"key1\":1,\"key2\":0,\"key3\":0,\"item\":\"101,3\",\"dayid\":20240101,\"bonustype\":1,\"lbonus\":1}");
         ToVillage();
 
         // Shown on entering the village: today's row of the bonus table, revealed one icon after another.
@@ -328,7 +327,6 @@ public class EconomyTests : IDisposable
         Assert.Equal("+" + (100 + 50 * day), h.Text("DailyBonusDlg/pkItemNum[2]"));
         Assert.False(h.Active("DailyBonusDlg/pkItemIcon[3]"));
 
-        h.Server.Reply("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":" + (1600 + 50 * day) + ",\"key1\":1,\"key2\":0,\"key3\":0,\"item\":\"101,3\",\"dayid\":20240101,\"bonustype\":1,\"lbonus\":1}");
         h.Do("click DailyBonusDlg/pkGetBonus");
 
         Assert.False(h.Active("DailyBonusDlg/pkExplain"));
@@ -339,25 +337,33 @@ public class EconomyTests : IDisposable
         h.Assert(h.Until(() => h.Text("MainSystemDlg/pkKey1Count") == "1", 2f), "key count");
     }
 
+    private static int Now()
+    {
+        return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
     // The HUD's stay count-down ("hh:mm:ss") is within a few seconds of `seconds`.
     private bool StayTimerNear(int seconds)
     {
         string[] parts = h.Text("MainSystemDlg/pkStayTimer").Split(':');
         if (parts.Length != 3 || !h.Active("MainSystemDlg/pkStayTimer")) return false;
         int shown = int.Parse(parts[0]) * 3600 + int.Parse(parts[1]) * 60 + int.Parse(parts[2]);
-        return shown <= seconds && shown > seconds - 10;
+        return shown <= seconds + 1 && shown >= seconds - 2;
     }
 
     [Fact]
     public void StayBonusCountsDownThenCanBeClaimed()
     {
+        // The server notes the claim's time as the new start of the stay.
+        int claimed = Now();
+        h.SetReplies("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":1600,\"key1\":0,\"key2\":0,\"key3\":0,\"item\":\"102,1\",\"dayid\":20240101,\"bonustype\":3,\"sbonus\":600,\"sdate\":" + claimed + "}");
         ToVillage();
         h.Do("click DailyBonusDlg/CloseButton");
-        int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        int now = Now();
 
         // The first stay bonus comes after 600 minutes in the village.
         Push("SOCKET_DAILYBONUS_NFY", DailyBonusNfy, "{\"result\":0,\"dayid\":20240101,\"lbonus\":1,\"tbonus\":0,\"sbonus\":0,\"sdate\":" + (now - 60) + ",\"mbonus\":0}");
-        h.Assert(h.Until(() => StayTimerNear(600 * 60 - 60), 3f), "stay count-down");
+        h.Assert(h.Until(() => StayTimerNear(600 * 60 - 60 - (Now() - now)), 3f), "stay count-down");
         Assert.False(h.Active("MainSystemDlg/pkStayNotice"));
         h.Do("send MainSystemDlg OnClickDailyBonus 3");
         Assert.False(h.Active("DailyBonusDlg/pkExplain"));
@@ -371,13 +377,12 @@ public class EconomyTests : IDisposable
         Assert.Equal("+1", h.Text("DailyBonusDlg/pkItemNum[0]"));
         Assert.Equal("+100", h.Text("DailyBonusDlg/pkItemNum[1]"));
 
-        h.Server.Reply("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":1600,\"key1\":0,\"key2\":0,\"key3\":0,\"item\":\"102,1\",\"dayid\":20240101,\"bonustype\":3,\"sbonus\":600,\"sdate\":" + now + "}");
         h.Do("click DailyBonusDlg/pkGetBonus");
 
         h.Assert(h.Until(() => RewardLines().Contains("MP Potion x1"), 5f), "reward lines");
         Assert.Equal("{\"charunique\":7,\"bonustype\":3,\"bonusparam\":600}", Assert.Single(h.Sent("SOCKET_DAILYBONUS_REQ")));
         // The next one comes 1,800 minutes after the claim.
-        h.Assert(h.Until(() => StayTimerNear(1800 * 60), 3f), "next count-down");
+        h.Assert(h.Until(() => StayTimerNear(1800 * 60 - (Now() - claimed)), 3f), "next count-down");
         Assert.False(h.Active("MainSystemDlg/pkStayNotice"));
     }
 
@@ -390,6 +395,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void DailyMissionsCountAndOnlyFinishedOnesPay()
     {
+        h.SetReplies("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":1700,\"key1\":0,\"key2\":0,\"key3\":0,\"item\":\"101,2\",\"dayid\":20240101,\"bonustype\":4,\"mbonus\":1}");
         ToVillage();
         Push("SOCKET_DAILYBONUS_NFY", DailyBonusNfy, "{\"result\":0,\"dayid\":20240101,\"lbonus\":1,\"tbonus\":0,\"sbonus\":0,\"sdate\":0,\"mbonus\":0,\"m1\":3,\"m3\":5}");
         h.Assert(h.Until(() => h.Active("MainSystemDlg/pkMissionNotice"), 3f), "mission notice");
@@ -401,7 +407,6 @@ public class EconomyTests : IDisposable
         Assert.Contains(("Key user", "0 / 1", true, false), MissionRows());
         Assert.Equal("Sell 3 items in a shop.", h.Text("DailyMissionDlg/pkMissionData/pkMissionExplain"));
 
-        h.Server.Reply("SOCKET_DAILYBONUS_REQ", "{\"result\":0,\"crystal\":20,\"goldcoin\":1700,\"key1\":0,\"key2\":0,\"key3\":0,\"item\":\"101,2\",\"dayid\":20240101,\"bonustype\":4,\"mbonus\":1}");
         h.Do("click DailyMissionDlg/pkMissionData/pkGetReward");
         h.Assert(h.Until(() => RewardLines().Contains("HP Potion x2"), 5f), "mission reward");
         Assert.Equal("{\"charunique\":7,\"bonustype\":4,\"bonusparam\":1}", Assert.Single(h.Sent("SOCKET_DAILYBONUS_REQ")));
@@ -423,9 +428,11 @@ public class EconomyTests : IDisposable
     public void MailListsReadsAndHandsOverItsItems()
     {
         h.SetReplies("SOCKET_POSTAL_CHECK_REQ", "{\"postnum\":0}", "{\"postnum\":1}");
+        h.SetReplies("SOCKET_POSTAL_LIST_REQ", "{\"postlist\":\"" + Mail4 + "|+|" + Mail5 + "\"}");
+        h.SetReplies("SOCKET_POSTAL_READ_REQ", "{\"postid\":5}");
+        h.SetReplies("SOCKET_POSTAL_ITEM_REQ", "{\"postid\":5,\"crystal\":40,\"item1\":\"101,3\",\"item2\":\"\",\"item3\":\"\"}");
         ToVillage();
         Assert.Equal("{\"postid\":0}", Assert.Single(h.Sent("SOCKET_POSTAL_CHECK_REQ")));
-        h.Server.Reply("SOCKET_POSTAL_LIST_REQ", "{\"postlist\":\"" + Mail4 + "|+|" + Mail5 + "\"}");
 
         h.Do("send MainSystemDlg OnClickPostalWindow");
         h.Assert(h.Until(() => h.Active("PostalDlg/pkPostData(Clone)"), 5f), "mail list");
@@ -434,7 +441,6 @@ public class EconomyTests : IDisposable
         // Newest first.
         Assert.Equal("Gift", h.Text("PostalDlg/pkPostData(Clone)/pkPostTitle"));
 
-        h.Server.Reply("SOCKET_POSTAL_READ_REQ", "{\"postid\":5}");
         h.Do("click PostalDlg/pkPostData(Clone)/pkPostView");
         Assert.Equal("Gift", h.Text("PostalDlg/pkPostTitle"));
         Assert.Equal("A gift for you", h.Text("PostalDlg/pkPostMsg"));
@@ -445,7 +451,6 @@ public class EconomyTests : IDisposable
         h.Assert(h.Until(() => h.Sent("SOCKET_POSTAL_READ_REQ").Count == 1, 3f), "read notice");
         Assert.Equal("{\"postid\":5}", h.Sent("SOCKET_POSTAL_READ_REQ")[0]);
 
-        h.Server.Reply("SOCKET_POSTAL_ITEM_REQ", "{\"postid\":5,\"crystal\":40,\"item1\":\"101,3\",\"item2\":\"\",\"item3\":\"\"}");
         h.Do("click PostalDlg/pkGetItem");
         Assert.False(Interactable("PostalDlg/pkGetItem"));
         h.Assert(h.Until(() => h.Active("ItemGetDlg/pkItemIcon[0]"), 5f), "mail items");
