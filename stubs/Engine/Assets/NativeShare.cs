@@ -1,5 +1,5 @@
 // Stands in for the NativeShare plugin (global class NativeShare): nothing is shown to the user; Share()
-// keeps what was shared in NativeShare.LastShared so a test can read it.
+// keeps what was shared in NativeShare.LastShared so a test can read it, and logs it.
 using System.Collections.Generic;
 
 public class NativeShare
@@ -43,5 +43,6 @@ public class NativeShare
         c.Files.AddRange(files);
         c.MimeTypes.AddRange(mimes);
         LastShared = c;
+        UnityEngine.Debug.Log("NativeShare: " + (subject.Length > 0 ? subject : title) + (files.Count > 0 ? " with " + string.Join(", ", System.Linq.Enumerable.Select(files, System.IO.Path.GetFileName)) : string.Empty));
     }
 }
