@@ -33,16 +33,7 @@ public class EconomyTests : IDisposable
     private void ToVillage(bool shopOpen = true)
     {
         h.SetReplies("SOCKET_CHAR_OPMODE_REQ", "{\"op1\":" + (shopOpen ? 1 : 0) + ",\"op2\":0,\"op3\":0,\"op4\":0,\"op5\":0,\"op6\":0}");
-        h.ToLogin();
-        h.LogIn();
-        h.Assert(h.Until(() => h.InStage<StageCreateChar>()), "character creation");
-        h.Do("send CreateSelect StartSelect");
-        h.Do("send CreateSelect SelectRace pkRaceArea/human");
-        h.Do("send CreateSelect SelectVocation pkVocationArea/Swordman");
-        h.Wait(2f);
-        h.Do("type CreateSelect/pkCharName Hero1");
-        h.Do("click CreateSelect/pkCreateButton");
-        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>() && h.Text("InitCharInfoDlg/pkCharName").Length > 0), "Tree of Life");
+        h.ToTreeOfLife();
         h.Do("send TreeOfLifeEvent OnGoToVillage");
         h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg/pkMyCharInfo")), "village");
         // Once the village has loaded, the day's login bonus shows.
