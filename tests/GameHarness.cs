@@ -128,10 +128,12 @@ public sealed class GameHarness : IDisposable
         DontDestroyRoot._instance = null;
     }
 
-    // Runs frames until the condition holds or the game time passes; tells whether it holds.
+    // Runs frames until the condition holds or both the game time and 30 s of real time pass (replies of the
+    // servers take real time, however loaded the machine is); tells whether it holds.
     public bool Until(Func<bool> condition, float seconds = 60f)
     {
-        for (float t = 0f; t < seconds && !condition(); t += GameStart.FrameTime) GameStart.Frame();
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float t = 0f; (t < seconds || clock.Elapsed.TotalSeconds < 30) && !condition(); t += GameStart.FrameTime) GameStart.Frame();
         return condition();
     }
 
