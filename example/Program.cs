@@ -156,6 +156,9 @@ public static class GameStart
     }
 
     // Runs one typed command; false after quit. Commands other than wait run one frame after them.
+    // The stand-in game server of the start (Main sets it), through which `push` sends.
+    public static StandInServer Server;
+
     public static bool Command(string line, TextWriter output)
     {
         string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -189,7 +192,19 @@ public static class GameStart
                 if (target == null || call.Length == 0) output.WriteLine("usage: send PATH METHOD [ARG] (no object at that path?)");
                 else target.SendMessage(call[0], call.Length > 1 ? Argument(target, call[0], call[1]) : null);
                 break;
-            default: output.WriteLine("commands: wait SECONDS | show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | quit"); return true;
+            // A key held down: the input axis ("Horizontal", "Vertical") keeps that value until it is set again.
+            case "axis":
+                float value;
+                if (parts.Length < 3 || !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    output.WriteLine("usage: axis NAME VALUE");
+                else Input.SimulateAxis(parts[1], value);
+                break;
+            // What the game server sends by itself (another player comes or goes, a notice): a packet event to the client.
+            case "push":
+                if (Server == null || parts.Length < 3) output.WriteLine("usage: push PACKETNAME PDATA (with the start's server)");
+                else Server.Push("SPacket", parts[1], parts[2]);
+                break;
+            default: output.WriteLine("commands: wait SECONDS | show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | axis NAME VALUE | push PACKETNAME PDATA | quit"); return true;
         }
         Frame();
         return true;
@@ -227,6 +242,7 @@ public static class GameStart
         server.Log = text => Console.WriteLine("[server] " + text);
         server.LoadReplies(Path.Combine(root, RepliesFile));
         server.Start();
+        Server = server;
 
         // A fresh device each run, unless UNITY_DATA_FOLDER names one to keep.
         string data = Environment.GetEnvironmentVariable("UNITY_DATA_FOLDER");

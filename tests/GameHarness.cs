@@ -117,6 +117,7 @@ public sealed class GameHarness : IDisposable
         GameStart.Speed = 20f;
         Application.logMessageReceived += (message, stack, type) => { lock (kGameLog) kGameLog.Add(type + " " + message); };
         prepare?.Invoke();
+        GameStart.Server = Server;
         GameStart.Boot();
     }
 

@@ -92,7 +92,7 @@ public class VillageTests : IDisposable
     {
         h.SetReplies("SOCKET_CHAR_OPMODE_REQ", "{\"op1\":1,\"op2\":1,\"op3\":150,\"op4\":120,\"op5\":0,\"op6\":0}");
         ToVillage(Char(level: 12, str: 27, gold: 12345, crystal: 7, soul: 3, key1: 2, key2: 1, hp: 400, mp: 100));
-        h.Server.Push("SPacket", "SOCKET_DAILYBONUS_NFY", "{\"result\":0,\"dayid\":1,\"lbonus\":1,\"tbonus\":0,\"sbonus\":0,\"sdate\":" +
+        h.Do("push SOCKET_DAILYBONUS_NFY {\"result\":0,\"dayid\":1,\"lbonus\":1,\"tbonus\":0,\"sbonus\":0,\"sdate\":" +
             (int)ObvaTec.SPUtil.DateTimeToUnixTimestamp(DateTime.UtcNow) + ",\"mbonus\":0}");
         h.Wait(2f);
 
@@ -642,7 +642,7 @@ public class VillageTests : IDisposable
     private void RivalComes(int level = 12)
     {
         h.Server.Reply("SOCKET_OTHERUSER_BASICALL_REQ", "{\"charunique\":8,\"weapon\":0,\"age\":3,\"oplevel\":0,\"buffinfo\":\"\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
-        h.Server.Push("SPacket", "SOCKET_USER_LOGIN_NFY", "{\"a\":8,\"b\":502,\"c\":\"Rival\",\"d\":" + level + ",\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
+        h.Do("push SOCKET_USER_LOGIN_NFY {\"a\":8,\"b\":502,\"c\":\"Rival\",\"d\":" + level + ",\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
         h.Assert(h.Until(() => h.Text("_CharBase/Rival_8/NamePanel(Clone)/pkNameText").Length > 0, 5f), "the rival");
     }
 
@@ -657,10 +657,10 @@ public class VillageTests : IDisposable
         Assert.Equal("Hunter\r\nRival", h.Text("Rival_8/NamePanel(Clone)/pkNameText"));
 
         // A position from the server walks the rival there.
-        h.Server.Push("SPacket", "SOCKET_CHAR_MOVEPOS_ACK", "{\"c\":8,\"m\":3,\"x\":6,\"y\":0,\"z\":6}");
+        h.Do("push SOCKET_CHAR_MOVEPOS_ACK {\"c\":8,\"m\":3,\"x\":6,\"y\":0,\"z\":6}");
         h.Assert(h.Until(() => Vector3.Distance(rival.GetCharPos(), new Vector3(6, 0, 6)) < 0.5f, 10f), "the rival's move");
 
-        h.Server.Push("SPacket", "SOCKET_USER_LOGOUT_NFY", "{\"charunique\":8}");
+        h.Do("push SOCKET_USER_LOGOUT_NFY {\"charunique\":8}");
         h.Assert(h.Until(() => GameStart.Find("_CharBase/Rival_8") == null, 5f), "the rival leaving");
         Assert.Null(TSingleton<GkCharManager>.Instance.GetCharByCharUnique(8));
     }
@@ -673,10 +673,10 @@ public class VillageTests : IDisposable
         int before = h.Sent("SOCKET_CHAR_MOVEPOS_REQ").Count;
         // The arrow key held for 2.5 s walks the character and sends its position each second; letting go stops it
         // and sends where it stopped.
-        Input.SimulateAxis("Vertical", 1f);
+        h.Do("axis Vertical 1");
         h.Wait(2.5f);
         Assert.InRange(h.Sent("SOCKET_CHAR_MOVEPOS_REQ").Count - before, 2, 3);
-        Input.SimulateAxis("Vertical", 0f);
+        h.Do("axis Vertical 0");
         h.Wait(0.5f);
         List<string> moves = h.Sent("SOCKET_CHAR_MOVEPOS_REQ");
         Assert.InRange(moves.Count - before, 3, 4);

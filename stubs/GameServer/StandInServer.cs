@@ -235,7 +235,9 @@ namespace GameServer
 
             public void CloseNow()
             {
-                if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID);
+                // The client may close the socket itself meanwhile; a session already gone needs no closing.
+                try { if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID); }
+                catch (InvalidOperationException) { }
             }
 
             protected override void OnOpen()
