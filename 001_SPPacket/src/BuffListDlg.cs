@@ -130,7 +130,7 @@ public class BuffListDlg : PrivaRa.UIBaseDialog
             {
                 buffrate = mychar.GetBuffRate(i);
 
-                Text pkBuffValue = pkBuffData[i].GetComponentInChildren<Text>();
+                Text pkBuffValue = pkBuffData[i].GetComponentInChildren<Text>(true);
                 if (pkBuffValue != null)
                 {
                     pkBuffValue.text = string.Format(szBuffRates[i], buffrate);
