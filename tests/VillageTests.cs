@@ -420,6 +420,30 @@ public class VillageTests : IDisposable
     }
 
     [Fact]
+    public void VocationUpgradesToMasterOnceEveryBaseVocationIsLearned()
+    {
+        h.SetReplies("SOCKET_CHAR_VOCENHANCE_REQ", "{\"result\":0,\"charunique\":7,\"charexp\":100000,\"charstr\":17,\"chardex\":15,\"charphy\":16," +
+            "\"charint\":14,\"charluc\":15,\"mastervoc\":1023,\"vocation\":\"Master\"}");
+        // All nine base vocations learned (bits 0-8); Master's GRADEEXP is 10 x 10000.
+        ToVillage(Char(level: 5, str: 20, exp: 200000, mvoc: 511));
+        OpenMenu();
+        h.Do("send MainMenuDlg OnAcionCharMenu");
+        h.Assert(h.Until(() => GameObject.Find("Hero1_1(Clone)") != null, 3f), "the preview");
+        h.Do("click CharInfoDlg/pkViewVocation");
+        h.Assert(h.Until(() => h.Active("CharInfoDlg/pkVocationList"), 3f), "the vocation list");
+        Assert.Equal(("Master", "UPGRADE"), (h.Text("pkVocationData(Clone)/pkVocName#9"), h.Text("pkVocationData(Clone)/pkUpgradeVoc/Text#9")));
+        Assert.Equal("Enhanced", h.Text("pkVocationData(Clone)/pkUpgradeVoc/Text#1"));
+
+        // The upgrade names the vocation the character holds; the answer makes it a Master.
+        h.Do("click pkVocationData(Clone)/pkUpgradeVoc#9");
+        h.Do("send MessageBoxDlg OnOK");
+        Assert.Equal("Swordman", SentOnce("SOCKET_CHAR_VOCENHANCE_REQ").GetProperty("vocation").GetString());
+        NoticeShows("Your vocation grew.");
+        Assert.Equal(("Master", 1), (My.GetCharVocation(), My.GetVocGrade()));
+        Assert.Equal("Master", h.Text("CharInfoDlg/pkVocationText"));
+    }
+
+    [Fact]
     public void SkillInfoLearnsEnhancesAndSavesTheAutoSkillsOnClose()
     {
         Skills(itemuse: "101,0,0,0,0");

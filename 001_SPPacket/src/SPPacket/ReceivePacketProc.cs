@@ -1217,7 +1217,7 @@ namespace SPPacket
                 kStatInfo.SetExp(packet.charexp);
 				
 				kChar.UpdateCharNameObject() ;
-                if (kChar.GetCharID() == 1)
+                if (kChar.GetID() == 1)
                 {
 				
                     CharInfoDlg charInfoDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_CHARINFO_DLG) as CharInfoDlg ;
