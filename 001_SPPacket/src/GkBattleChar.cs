@@ -4385,7 +4385,7 @@ public class GkBattleChar
                 m_eDamageStatus = dmgtype;
                 calctype = m_eDamageStatus;
                 break;
-            case eBattleDamageKind.SELFDOUBLE:
+            case eBattleDamageKind.DMGKIND_BUFF:
                 if (IsUserChar() == false)
                     lifetime /= 2;            
                 PushDamageStatus(dmgtype, lifetime, UnityEngine.Random.value, param);
@@ -4393,7 +4393,7 @@ public class GkBattleChar
                 break;
             case eBattleDamageKind.DMGKIND_DEBUFF:
                 bool bSetDebuff = true;
-                if (m_eDeBuffStatus == eBattleDamageType.DEFENSE_UP)
+                if (m_eDeBuffStatus == eBattleDamageType.DMGTYPE_PROTECT)
                 {
                     switch (dmgtype)
                     {
@@ -4515,17 +4515,17 @@ public class GkBattleChar
     {
         switch (dmgtype)
         {
-            case GAME.eBattleDamageType.DEFENSE_UP:
+            case GAME.eBattleDamageType.DMGTYPE_PROTECT:
                 return eBuffTimeType.DMGBUFF_PROTECT;
-            case GAME.eBattleDamageType.MANA_BURN:
+            case GAME.eBattleDamageType.DMGTYPE_STONEBODY:
                 return eBuffTimeType.DMGBUFF_STONEBODY;
-            case GAME.eBattleDamageType.NORMALIZE:
+            case GAME.eBattleDamageType.DMGTYPE_INVISIBLE:
                 return eBuffTimeType.DMGBUFF_INVISIBLE;
-            case GAME.eBattleDamageType.BREAKOUT:
+            case GAME.eBattleDamageType.DMGTYPE_REFLECT:
                 return eBuffTimeType.DMGBUFF_REFLECT;
-            case GAME.eBattleDamageType.EQUIPON:
+            case GAME.eBattleDamageType.DMGTYPE_HOLYSPIRIT:
                 return eBuffTimeType.DMGBUFF_HOLYSPIRIT;
-            case GAME.eBattleDamageType.ATTACK_MORE:
+            case GAME.eBattleDamageType.DMGTYPE_OVERMIND:
                 return eBuffTimeType.DMGBUFF_OVERMIND;
             default:
                 return eBuffTimeType.SKILL_TIMER;
@@ -4710,7 +4710,7 @@ public class GkBattleChar
                 UpdateHP(param);
                 break;
 
-            case eBattleDamageType.DEFENSE_UP:
+            case eBattleDamageType.DMGTYPE_PROTECT:
                 InitDeBuffStatus();
                 float fDefenseUpTimer = Time.time + lifetime;
                 int defenseupindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4726,7 +4726,7 @@ public class GkBattleChar
                 m_nBuffStatusDefense[defenseupindex] = param;
                 SetBuffDamagePercent();
                 break;
-            case eBattleDamageType.MANA_BURN:
+            case eBattleDamageType.DMGTYPE_STONEBODY:
                 InitDeBuffStatus();
                 float fManaBurnTimer = Time.time + lifetime;
                 int manaburnindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4742,7 +4742,7 @@ public class GkBattleChar
                 m_nBuffStatusDefense[manaburnindex] = param;
                 SetBuffDamagePercent();
                 break;
-            case eBattleDamageType.NORMALIZE:
+            case eBattleDamageType.DMGTYPE_INVISIBLE:
                 InitDeBuffStatus();
                 float fNormalizeTimer = Time.time + lifetime;
                 int normalizeindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4758,7 +4758,7 @@ public class GkBattleChar
                 m_nBuffStatusDefense[normalizeindex] = param;
                 SetBuffDamagePercent();
                 break;
-            case eBattleDamageType.BREAKOUT:
+            case eBattleDamageType.DMGTYPE_REFLECT:
                 InitDeBuffStatus();
                 float fBreakOutTimer = Time.time + lifetime;
                 int breakoutindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4773,7 +4773,7 @@ public class GkBattleChar
                 m_fBuffStatusTimer[breakoutindex] = fBreakOutTimer;
                 m_nCounterAttackPercent = param;
                 break;
-            case eBattleDamageType.EQUIPON:
+            case eBattleDamageType.DMGTYPE_HOLYSPIRIT:
                 InitDeBuffStatus();
                 float fEquipOnTimer = Time.time + lifetime;
                 int equipindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4789,7 +4789,7 @@ public class GkBattleChar
                 m_nBuffStatusDefense[equipindex] = param;
                 SetBuffDamagePercent();
                 break;
-            case eBattleDamageType.ATTACK_MORE:
+            case eBattleDamageType.DMGTYPE_OVERMIND:
                 InitDeBuffStatus();
                 float fAttackupTimer = Time.time + lifetime;
                 int attackindex = (int)GetBuffTypeChange(DamageStatus);
@@ -4851,12 +4851,12 @@ public class GkBattleChar
         if (IsCharATB(16L))
         {
             int addper = 30 * GkBattleManager.Difficulty;
-            SetDamageType(eBattleDamageKind.SELFDOUBLE, eBattleDamageType.MANA_BURN, 600.0f, addper);
+            SetDamageType(eBattleDamageKind.DMGKIND_BUFF, eBattleDamageType.DMGTYPE_STONEBODY, 600.0f, addper);
             return;
         }
         else if (IsCharATB(4096L))
         {
-            SetDamageType(eBattleDamageKind.SELFDOUBLE, eBattleDamageType.MANA_BURN, 600.0f, 80);
+            SetDamageType(eBattleDamageKind.DMGKIND_BUFF, eBattleDamageType.DMGTYPE_STONEBODY, 600.0f, 80);
             return;
         }
         List<GkCharBuffInfo> buffinfo = null;
@@ -4896,7 +4896,7 @@ public class GkBattleChar
                 damagepercent += skilldata.DAMAGEPARAM * charskill.CharSkill.GetGradeIncRate() / 100;
                 damagepercent += skilldata.DAMAGEPARAM * charskill.CharSkill.GetLevelIncRate() / 100;
             }
-            SetDamageType(eBattleDamageKind.SELFDOUBLE, (GAME.eBattleDamageType)skilldata.DAMAGETYPE, (int)BuffSkill.GetRemainTime(), damagepercent);
+            SetDamageType(eBattleDamageKind.DMGKIND_BUFF, (GAME.eBattleDamageType)skilldata.DAMAGETYPE, (int)BuffSkill.GetRemainTime(), damagepercent);
         }
     }
 }

@@ -261,11 +261,11 @@ public class GkBattleCharSkill
         }
         else if (SkillData.DAMAGETYPE > 0)
         {
-            eBattleDamageKind damagekind = eBattleDamageKind.DISABLE;
+            eBattleDamageKind damagekind = eBattleDamageKind.DMGKIND_NONE;
             if (IsATB(1))
-                damagekind = eBattleDamageKind.DAMAGE;
+                damagekind = eBattleDamageKind.DMGKIND_DEBUFF;
             else
-                damagekind = eBattleDamageKind.HEAL;
+                damagekind = eBattleDamageKind.DMGKIND_BUFF;
 
             int param = GetDamageParam();
             if (attack != null)

@@ -71,7 +71,7 @@ public class GkBattleRoom
 		// Begin and end are checked once per frame, after a batch of joins and leaves, and never
 		// in SAFE rooms. The flag is cleared after the check, so changes made during the check
 		// loop below are handled next frame.
-		if (m_bChangedChar && m_eRoomMode != eBattleRoomMode.SAFE) {
+		if (m_bChangedChar && m_eRoomMode != eBattleRoomMode.BATTLEROOM_WAITING) {
 			CheckBattleRoomStatus();
 			m_bChangedChar = false;
 		}
@@ -279,7 +279,7 @@ public class GkBattleRoom
 	//전투 시작..
 	private void BeginBattleRoom()
 	{
-		if (GetRoomMode () == eBattleRoomMode.SAFE) {
+		if (GetRoomMode () == eBattleRoomMode.BATTLEROOM_WAITING) {
 			return;
 		}
 		m_bOnBattleStatus = true;
@@ -297,7 +297,7 @@ public class GkBattleRoom
 	//전투 종료
 	private void EndBattleRoom()
 	{
-		if (GetRoomMode () == eBattleRoomMode.SAFE) {
+		if (GetRoomMode () == eBattleRoomMode.BATTLEROOM_WAITING) {
 			return;
 		}
 		m_bOnBattleStatus = false;

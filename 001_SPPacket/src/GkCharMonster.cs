@@ -326,13 +326,13 @@ public class GkCharMonster : GkCharBase
 	{
 		switch (dmgtype)
 		{
-			case GAME.eBattleDamageType.ATTACK_MORE:
+			case GAME.eBattleDamageType.DMGTYPE_OVERMIND:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
 				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_11, pkCharObj, Vector3.zero, 1f);
 			}
 				break;
-			case GAME.eBattleDamageType.DEFENSE_UP:
+			case GAME.eBattleDamageType.DMGTYPE_PROTECT:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
 				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_12, pkCharObj, Vector3.zero, 1f);

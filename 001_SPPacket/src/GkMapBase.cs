@@ -406,23 +406,23 @@ public class GkMapBase : System.IDisposable
             TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_PVP);
 
         if (IsMapATB((long)eMAP_ATB.MAP_TEAM))
-            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.TEAM);
+            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_VS);
 
         if (IsMapATB((long)eMAP_ATB.MAP_ATKDEF))
-            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.ATKDEF);
+            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_FIGHT);
 
         if (IsMapATB((long)eMAP_ATB.MAP_BOSSBATTLE))
-            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BOSSBATTLE);
+            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_DUNGEON);
 
         if (IsMapATB((long)eMAP_ATB.MAP_GUARDBATTLE))
-            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.GUARD);
+            TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.BATTLEMODE_WAVE);
 
         if (IsMapATB((long)eMAP_ATB.MAP_CONTINENT_PVP))
             TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.WORLDPVP);
 
         // In boss battles MyCharType is left as set elsewhere. Every other mode forces the local
         // side to Player.
-        if (GkBattleManager.BattleMode != eBattleMode.BOSSBATTLE)
+        if (GkBattleManager.BattleMode != eBattleMode.BATTLEMODE_DUNGEON)
             GkBattleManager.MyCharType = eBattleCharType.ALLY;
     }
 
@@ -459,7 +459,7 @@ public class GkMapBase : System.IDisposable
 
                 if (areainfo.IsAreaATB((long)eMAPAREA_ATB.MAPAREA_HPMODE))
                 {
-                    battleroom.SetRoomMode(eBattleRoomMode.HPMODE);
+                    battleroom.SetRoomMode(eBattleRoomMode.BATTLEROOM_LIFETREE);
                     Vector3 hppos = roomcenterpos;
                     hppos.y += 0.5f;
                     // The effect scales with area size. An area of 50 gives scale 1.
@@ -489,7 +489,7 @@ public class GkMapBase : System.IDisposable
 
                 // HPMODE rooms are reserved as the ally or the enemy area, depending on the ally
                 // type set just above.
-                if (eBattleRoomMode.HPMODE == battleroom.GetRoomMode())
+                if (eBattleRoomMode.BATTLEROOM_LIFETREE == battleroom.GetRoomMode())
                 {
                     if (eBattleCharType.ALLY == battleroom.GetRoomAllyType())
                     {

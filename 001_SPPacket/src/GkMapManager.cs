@@ -1234,11 +1234,11 @@ public class GkMapManager : TSingleton<GkMapManager>
                     // The AI is informed in the way each mode needs: a position for RPG_WPS, only
                     // the area for RPG_10vs10. Battle targets are always cleared after the area
                     // changes.
-                    if( GkBattleManager.BattleMode == eBattleMode.RPG_WPS ) // 1vs1 이면
+                    if( GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_PVP ) // 1vs1 이면
                     {
                         mychar.SendAICharPos(raycastpos, 0, m_pkCurrentMap.GetCurrentAreaNum());
                     }
-                    else if( GkBattleManager.BattleMode == eBattleMode.RPG_10vs10 ) // 10vs10 이면
+                    else if( GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE ) // 10vs10 이면
                     {
                         mychar.SendAICharArea(m_pkCurrentMap.GetCurrentAreaNum());
                     }

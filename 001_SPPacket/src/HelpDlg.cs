@@ -363,7 +363,7 @@ public class HelpDlg : UIBaseDialog
 						b_DMG_DMGDOWN=true;
 						break;
 
-					case GAME.eBattleDamageType.DEFENSE_UP:
+					case GAME.eBattleDamageType.DMGTYPE_PROTECT:
 						b_DMG_DEFUP=true;
 						break;
 						

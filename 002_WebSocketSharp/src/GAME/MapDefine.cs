@@ -77,16 +77,10 @@ namespace GAME
         BATTLEMODE_WAVE,    // 웨이브전투 (입구 진영)
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
-        TEAM,
-        ATKDEF,
-        BOSSBATTLE,
-        GUARD,
         WORLDPVP,
         COMPETITION,
         STORY,
         RESULT,
-        RPG_WPS,
-        RPG_10vs10,
         TEAMATTACK,
     }
 
@@ -100,9 +94,6 @@ namespace GAME
         NEUTRAL,        // 중립
 
         MAX_BATTLECHAR_TYPE,
-
-        // Names callers use that no member above means; appended so the values above stay unchanged.
-        MASTER,
     }
 
     public enum eBattleRoomMode
@@ -118,9 +109,7 @@ namespace GAME
         // Names callers use that no member above means; appended so the values above stay unchanged.
         EMBT_CLEARED,
         PROTECTED,
-        HPMODE,
         MPMODE,
-        SAFE,
         RAID,
     }
 
@@ -188,11 +177,7 @@ namespace GAME
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
         SELFNORMAL,
-        SELFDOUBLE,
         CRITICAL,
-        DAMAGE,
-        DISABLE,
-        HEAL,
         DMKIND_POS_UP,
     };
 
@@ -237,12 +222,6 @@ namespace GAME
         SPORE,
         SETDELAY,
         ATTACK,
-        DEFENSE_UP,
-        MANA_BURN,
-        NORMALIZE,
-        BREAKOUT,
-        EQUIPON,
-        ATTACK_MORE,
         VIOLENCE,
         FEARLESS,
         MINIMAL,
