@@ -89,7 +89,7 @@ public class GkCharMove
 		if( GkScene.IsCurScene( GkScene.SceneType.SCENE_DUNGEON ) )
 		{
 			GameObject oChar = m_pk3DChar.GetRootGameObject();
-			if( oChar != null && m_pkChar.GetCharKindType() != GAME.eCharKindType.SUB_USER )
+			if( oChar != null && m_pkChar.GetCharKindType() != GAME.eCharKindType.CKT_USER )
 			{
 				// NPC, MONSTER
 				Vector3 vAreaPos = TSingleton<GkMapManager>.Instance.GetAreaCenterPos();

@@ -435,7 +435,7 @@ public class GkItemManager : TSingleton<GkItemManager>
 		GkCharUser monster = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
 		if (monster == null)
 			return;
-		if (usetype == eItemUseType.ITEMUSE_TOOTHER) {
+		if (usetype == eItemUseType.ITEMUSE_BUFF) {
 			GkItemInfo itemInfo = GetItemInfo(itemunique);
 			if (itemInfo == null) {
 				return;

@@ -272,7 +272,6 @@ namespace GAME
         CKT_OBJECT,     // 사물 캐릭터
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
-        SUB_USER,
         CHAR_USER_FRIEND,
     }
 
@@ -558,7 +557,6 @@ namespace GAME
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
         ITEMUSE_MY,
-        ITEMUSE_TOOTHER,
     }
 
     public enum eItemUpdateType
