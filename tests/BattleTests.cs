@@ -35,6 +35,12 @@ public class BattleTests : IDisposable
     {
         h.SetReplies("SOCKET_LOAD_CHAR_REQ", character);
         h.ToLogin();
+        // Exceptions the engine caught in a frame are printed with their stacks (read on a failure).
+        UnityEngine.Application.logMessageReceived += (message, stack, type) =>
+        {
+            if (type == UnityEngine.LogType.Exception || message.StartsWith("ReceivePacket Exception"))
+                Console.WriteLine(message + "\n" + stack);
+        };
         h.LogIn();
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "tree of life");
         h.Do("send TreeOfLifeEvent OnGoToVillage");
@@ -123,5 +129,109 @@ public class BattleTests : IDisposable
         Assert.True(SentOnce("SOCKET_CHAR_HPMP_REQ"), "hp and mp reported");
         Assert.False(h.Active("BattleAutoSkillDlg") || h.Active("MoveControlDlg") || h.Active("MiniMapDlg") || h.Active("BattleRewardDlg"));
         Assert.False(Battle.IsBattleStatus());
+    }
+
+    // The server lets me into a map, as the map-enter acks of MapClearDlg, the notices and the rank dialogs do.
+    private void EnterMap(int mapindex, int result = 0)
+    {
+        h.Server.Push("SPacket", "SOCKET_MAPENTER_KEY_ACK", "{\"result\":" + result + ",\"mapindex\":" + mapindex + ",\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}");
+    }
+
+    private bool StageUp()
+    {
+        return h.InStage<StageDungeon>() && Battle.IsReadyAllBattleChar() && !TSingleton<GkUIManager>.Instance.IsShowLoadingPage();
+    }
+
+    [Theory]
+    [InlineData(10, eBattleMode.BATTLEMODE_DUNGEON)]
+    [InlineData(9, eBattleMode.BATTLEMODE_WAVE)]
+    [InlineData(7, eBattleMode.BATTLEMODE_PVP)]
+    [InlineData(6, eBattleMode.BATTLEMODE_FIGHT)]
+    [InlineData(22, eBattleMode.BATTLEMODE_VS)]
+    [InlineData(8, eBattleMode.BATTLEMODE_STAGE)]
+    public void EachBattleModeIsEnteredFromItsMapAndLeftForTheVillage(int mapindex, eBattleMode mode)
+    {
+        ToVillage(Char());
+        EnterMap(mapindex);
+        h.Assert(h.Until(StageUp), "the battle stage of map " + mapindex);
+        h.Wait(1f);
+
+        Assert.Equal(mode, GkBattleManager.BattleMode);
+        Assert.Equal(mapindex, TSingleton<GkMapManager>.Instance.GetCurrentMapIndex());
+        Assert.NotNull(My);
+        Assert.Equal(eBattleCharType.ALLY, My.GetBattleCharType());
+        // Each mode's own screen (StageDungeon.AfterLoadingAction).
+        switch (mode)
+        {
+            case eBattleMode.BATTLEMODE_DUNGEON:
+                Assert.True(h.Active("BattleRewardDlg") && h.Active("BattleItemUseDlg") && h.Active("MoveControlDlg"));
+                Assert.True(SentOnce("SOCKET_DUNGEON_REPORT"));
+                break;
+            case eBattleMode.BATTLEMODE_PVP:
+                Assert.True(SentOnce("SOCKET_PVP_START_REQ"));
+                Assert.False(Battle.IsBattleStatus() || h.Active("MoveControlDlg"));
+                break;
+            case eBattleMode.BATTLEMODE_WAVE:
+                Assert.True(h.Active("BattleWaveStatusDlg") && h.Active("BattleItemUseDlg"));
+                Assert.False(h.Active("MoveControlDlg"));
+                break;
+            case eBattleMode.BATTLEMODE_VS:
+                Assert.True(h.Active("BattleVSStatusDlg") && h.Active("BattleItemUseDlg"));
+                Assert.False(h.Active("MoveControlDlg") || h.Active("BattleRewardDlg"));
+                break;
+            default:
+                Assert.Empty(h.Sent("SOCKET_DUNGEON_REPORT"));
+                Assert.False(h.Active("BattleRewardDlg"));
+                break;
+        }
+
+        h.Do("send MainSystemDlg OnClickReturnToVillage");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg")), "back in the village");
+        Assert.True(SentOnce("SOCKET_CHAR_HPMP_REQ"));
+        Assert.Equal(eBattleMode.BATTLEMODE_DUNGEON, GkBattleManager.BattleMode);
+        Assert.False(Battle.IsBattleStatus());
+        Assert.Equal(0, Battle.GetBattleCharCount());
+        Assert.False(h.Active("BattleVSStatusDlg") || h.Active("BattleWaveStatusDlg") || h.Active("BattleItemUseDlg"));
+    }
+
+    [Fact]
+    public void RefusedEntryShowsItsNoticeAndStaysInTheVillage()
+    {
+        ToVillage(Char());
+        // No key for the map: "keycheck"; a map that does not take me: "wrongmap".
+        EnterMap(10, 3);
+        h.Assert(h.Until(() => h.Active("GeneralNoticeDlg")), "the key notice");
+        Assert.Equal(TSingleton<GkTextManager>.Instance.GetTextFromUI("keycheck"), h.Text("GeneralNoticeDlg/pkNoticeText"));
+        EnterMap(10, 5);
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == TSingleton<GkTextManager>.Instance.GetTextFromUI("wrongmap")), "the map notice");
+        h.Wait(2f);
+        Assert.True(h.InStage<StageVillage>());
+        Assert.Equal("5", h.Text("MainSystemDlg/pkKey1Count"));
+    }
+
+    [Fact]
+    public void DefeatAboveLevelTenReportsTheLossAndSendsMeToTheTreeOfLife()
+    {
+        // A weak character of level 10 or more does not revive: it falls to the boss room.
+        ToVillage(Char(level: 12, stat: 5, hp: 300));
+        ToDungeon();
+        string dietotree = TSingleton<GkTextManager>.Instance.GetTextFromUI("dietotree");
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText") == dietotree || Cleared(2), 120f), "area 2");
+        if (Cleared(2))
+        {
+            h.Do("click MoveControlDlg/pkEastMove");
+        }
+        h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText") == dietotree, 120f), "the defeat box");
+        Assert.True(SentOnce("SOCKET_MAPCLEAR_UPDATE_REQ"));
+        Assert.Equal("{\"mapindex\":10,\"ntry\":1,\"ndie\":1,\"nclear\":0}", h.Sent("SOCKET_MAPCLEAR_UPDATE_REQ")[0]);
+        Assert.False(Battle.IsBattleStatus());
+        Assert.Null(My);
+        Assert.Equal(0, TSingleton<GkCharManager>.Instance.GetMyChar().GetHP());
+
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "the tree of life");
+        Assert.True(SentOnce("SOCKET_CHAR_HPMP_REQ"));
     }
 }
