@@ -196,7 +196,7 @@ public class AppDefine
 	public enum eTBASKILL : long
 	{
 		IMMEDIATELY = 0x00008000,			// no skill code
-		NOT_MP_GAGE = 0x00010000,			// no skill code
+		NOT_MP_GAGE = 0x00000200,			// COLLECT: the group spell, cast at once and offered to the others
 	}
 }
 
