@@ -234,4 +234,124 @@ public class BattleTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "the tree of life");
         Assert.True(SentOnce("SOCKET_CHAR_HPMP_REQ"));
     }
+
+    // Into area 2 of the Slime Cave, until the fight there has begun.
+    private void ToFight()
+    {
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => My.GetAreaNum() == 2 && My.IsBattleStarted(), 30f), "the fight in area 2");
+    }
+
+    // HP left to the living enemies in an area.
+    private static int EnemyHP(int areanum)
+    {
+        int hp = 0;
+        for (int bid = 2; bid < 60; bid++)
+        {
+            GkBattleChar each = Battle.GetBattleChar(bid);
+            if (each != null && each.IsValidChar() && each.GetAreaNum() == areanum && each.GetBattleCharType() == eBattleCharType.ENEMY)
+                hp += each.GetHP();
+        }
+        return hp;
+    }
+
+    // Effects made under the root of an effect type.
+    private static int EffectCount(int effecttype)
+    {
+        UnityEngine.GameObject root = GameStart.Find("Root_" + ((eEffectType)effecttype).ToString());
+        return root == null ? 0 : root.transform.childCount;
+    }
+
+    private const string Skills = "1001,1,2,0,0|1021,1,1,0,0|1022,1,1,0,0|1023,1,1,0,0|1101,1,1,0,0";
+
+    [Fact]
+    public void BattleAutoSkillDlgShowsTheSlotsUsesATappedSkillAndKeepsTheAutoToggle()
+    {
+        SkillsAndItems(Skills, "1001,1021,1022,1023");
+        ToVillage(Char());
+        ToDungeon();
+        Assert.Equal("Hero1 Lv.12", h.Text("BattleAutoSkillDlg/pkCharName"));
+        Assert.Equal("Lv.2", h.Text("BattleAutoSkillDlg/pkSkillLevel[0]"));
+        Assert.Equal("Lv.1", h.Text("BattleAutoSkillDlg/pkSkillLevel[3]"));
+        Assert.False(h.Active("BattleAutoSkillDlg/pkSkillLevel[4]"));
+        // The special skill has its own slot.
+        Assert.True(h.Active("BattleAutoSkillDlg/pkSpecialSkillIcon[0]"));
+
+        ToFight();
+        GkBattleCharSkill slash = My.GetBattleSkill(1001);
+        int need = My.GetNeedMP(slash.GetNeedMP());
+        int mp = My.GetMP();
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 1");
+        h.Assert(h.Until(() => My.GetMP() == mp - need, 3f), "the skill's MP spent");
+        Assert.True(h.Active("BattleAutoSkillDlg/pkCoolTime[0]"));
+        Assert.StartsWith("00:0", h.Text("BattleAutoSkillDlg/pkCoolTime[0]"));
+
+        // The auto toggle, bound by the prefab to OnChangeUseAuto: kept in PlayerPrefs, my character acts by itself.
+        h.Do("click BattleAutoSkillDlg/pkAutoToggle");
+        h.Do("send BattleAutoSkillDlg OnChangeUseAuto");
+        Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("SaveAutoSkillUse"));
+        Assert.True(My.IsUseAutoSkill());
+        Assert.Equal(GkBattleChar.eBattleCharAction.ATTACK, My.GetBattleCharAction());
+        h.Do("click BattleAutoSkillDlg/pkAutoToggle");
+        h.Do("send BattleAutoSkillDlg OnChangeUseAuto");
+        Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("SaveAutoSkillUse"));
+        Assert.False(My.IsUseAutoSkill());
+    }
+
+    [Fact]
+    public void SkillsSpendTheirMPAndWaitTheirCoolTime()
+    {
+        SkillsAndItems(Skills, "1001,1021,1022,1023");
+        ToVillage(Char());
+        ToDungeon();
+        ToFight();
+        GkBattleCharSkill slash = My.GetBattleSkill(1001);
+        GkBattleCharSkill song = My.GetBattleSkill(1023);
+        // The need is the skill's MP plus a tenth of it per grade, less 1% per 10 INT (60 here: 6%):
+        // 10 + 1 = 11 for the slash, 30 + 3 = 33, less 1, for the song.
+        Assert.Equal(11, My.GetNeedMP(slash.GetNeedMP()));
+        Assert.Equal(32, My.GetNeedMP(song.GetNeedMP()));
+        // MP drawn down to 20, as a long fight leaves it.
+        My.SetMP(20);
+        int mp = My.GetMP();
+
+        // Too little MP: the skill is refused with its need.
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 4");
+        Assert.Equal("Need MP 32", h.Text("BattleAutoSkillDlg/pkNeedMP"));
+        Assert.Equal(mp, My.GetMP());
+        Assert.True(song.IsValidSkill());
+
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 1");
+        h.Assert(h.Until(() => My.GetMP() == mp - 11, 3f), "the slash's MP spent");
+        // Cooling down (3 s): no second use, no MP spent, the slot shows the time left.
+        Assert.False(slash.IsValidSkill());
+        Assert.Equal(0, slash.GetNeedMP());
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 1");
+        h.Wait(0.5f);
+        Assert.Equal(mp - 11, My.GetMP());
+        h.Assert(h.Until(() => slash.IsValidSkill(), 4f), "the cool time over");
+        h.Assert(h.Until(() => !h.Active("BattleAutoSkillDlg/pkCoolTime[0]"), 2f), "the slot ready");
+    }
+
+    [Fact]
+    public void SkillEffectsHitTheirTargetsAndTheRoomSkillIsNamed()
+    {
+        SkillsAndItems(Skills, "1001,1021,1022,1023");
+        ToVillage(Char(stat: 20));
+        ToDungeon();
+        ToFight();
+        int before = EnemyHP(2);
+        // A breath on the target, then the stage song over the whole room: its name is shown.
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 2");
+        h.Assert(h.Until(() => My.GetBattleSkill(1021).GetRemainCoolTime() > 0, 3f), "the breath");
+        h.Do("send BattleAutoSkillDlg OnClickSkillUse 4");
+        h.Assert(h.Until(() => h.Active("MagicNoticeDlg"), 3f), "the magic notice");
+        Assert.Equal("Earth Song", h.Text("MagicNoticeDlg/pkSkillName"));
+        Assert.Equal("Grade 1 / Level 1", h.Text("MagicNoticeDlg/pkSkillLevel"));
+        h.Wait(2f);
+        Assert.True(EnemyHP(2) < before);
+        // GkEffectManager keeps each battle skill's effects under the root of its effect number (81 + EFFECTNUM - 1).
+        Assert.True(EffectCount(86) > 0, "breath effect");
+        Assert.True(EffectCount(88) > 0, "stage effect");
+    }
 }
