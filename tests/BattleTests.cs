@@ -354,4 +354,68 @@ public class BattleTests : IDisposable
         Assert.True(EffectCount(86) > 0, "breath effect");
         Assert.True(EffectCount(88) > 0, "stage effect");
     }
+
+    [Fact]
+    public void BattleItemUseDlgDrinksAPotionOnTapAndByItselfWithTheAutoToggle()
+    {
+        // Potions 101 (HP +100) and 102 (MP +50) in the battle slots, five of each in the bag.
+        SkillsAndItems(Skills, "1001", "101,102", "101,5|102,5");
+        ToVillage(Char(hp: 1000));
+        ToDungeon();
+        Assert.Equal("5", h.Text("BattleItemUseDlg/pkItemSlot[0]/pkItemNum"));
+        Assert.Equal("5", h.Text("BattleItemUseDlg/pkItemSlot[1]/pkItemNum"));
+
+        int hp = My.GetHP();
+        h.Do("send BattleItemUseDlg OnClickItemUse pkItemSlot[0]");
+        Assert.Equal(hp + 100, My.GetHP());
+        Assert.Equal("4", h.Text("BattleItemUseDlg/pkItemSlot[0]/pkItemNum"));
+        // The first slot cools down 10 s; a tap meanwhile does nothing.
+        Assert.Equal("10", h.Text("BattleItemUseDlg/pkCoolTime[0]"));
+        h.Do("send BattleItemUseDlg OnClickItemUse pkItemSlot[0]");
+        Assert.Equal(hp + 100, My.GetHP());
+        Assert.Equal("4", h.Text("BattleItemUseDlg/pkItemSlot[0]/pkItemNum"));
+
+        // With the auto toggle on, the MP slot is drunk by itself at 30% MP or less.
+        My.SetMP(100);
+        h.Do("click BattleAutoSkillDlg/pkAutoToggle");
+        h.Do("send BattleAutoSkillDlg OnChangeUseAuto");
+        h.Assert(h.Until(() => h.Text("BattleItemUseDlg/pkItemSlot[1]/pkItemNum") == "4", 3f), "the auto MP potion");
+        Assert.True(My.GetMP() >= 150);
+
+        // The uses go to the server in one request when the area is cleared.
+        h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
+        Assert.True(SentOnce("SOCKET_ITEMINFO_REMOVE_REQ"));
+        Assert.Equal("{\"usetype\":1,\"item1\":101,\"num1\":1,\"item2\":102,\"num2\":1,\"item3\":0,\"num3\":0,\"item4\":0,\"num4\":0,\"item5\":0,\"num5\":0}", h.Sent("SOCKET_ITEMINFO_REMOVE_REQ")[0]);
+    }
+
+    [Fact]
+    public void GroupSpellIsOfferedJoinedAndCastWithTheJoinersPower()
+    {
+        SkillsAndItems(Skills, "1001");
+        ToVillage(Char());
+        // In the village another player's call shows an invitation; joining it sends my power.
+        h.Server.Push("SPacket", "SOCKET_SKILL_COLLECTHELP_ACK", "{\"charunique\":99,\"skillid\":1101,\"charvoc\":\"Swordman\",\"charname\":\"Friend\"}");
+        h.Assert(h.Until(() => h.Active("MainSystemDlg/pkSkillCollectData(Clone)"), 5f), "the invitation");
+        h.Wait(0.1f);
+        h.Do("click MainSystemDlg/pkSkillCollectData(Clone)/pkJoinCollect");
+        Assert.True(SentOnce("SOCKET_SKILL_COLLECTJOIN_REQ"));
+        Assert.StartsWith("{\"charunique\":99,\"skillid\":1101,\"usersp\":", h.Sent("SOCKET_SKILL_COLLECTJOIN_REQ")[0]);
+
+        // In battle my own call: the special skill asks the others and is cast at once.
+        ToDungeon();
+        ToFight();
+        int mp = My.GetMP();
+        h.Do("send BattleAutoSkillDlg OnClickSpecialSkillUse 0");
+        Assert.True(SentOnce("SOCKET_SKILL_COLLECTHELP_REQ"));
+        Assert.Equal("{\"skillid\":1101}", h.Sent("SOCKET_SKILL_COLLECTHELP_REQ")[0]);
+        Assert.True(My.GetMP() < mp);
+        Assert.Equal("Gather Light", h.Text("BattleAutoSkillDlg/pkSkillTitle"));
+        h.Assert(h.Until(() => h.Text("BattleAutoSkillDlg/pkNoticeCollect") == "Gather Light By Hero1", 5f), "my call cast");
+
+        // A joiner's power comes back from the server: it is cast in turn and reported for the joiner's reward.
+        h.Server.Push("SPacket", "SOCKET_SKILL_COLLECTJOIN_ACK", "{\"charunique\":99,\"skillid\":1101,\"usersp\":300,\"charname\":\"Friend\"}");
+        h.Assert(h.Until(() => h.Text("BattleAutoSkillDlg/pkNoticeCollect") == "Gather Light By Friend", 10f), "the joiner's cast");
+        Assert.True(SentOnce("SOCKET_SKILL_COLLECTRESULT_REQ"));
+        Assert.StartsWith("{\"charunique\":99,\"skillid\":1101,\"dmgcount\":", h.Sent("SOCKET_SKILL_COLLECTRESULT_REQ")[0]);
+    }
 }
