@@ -418,4 +418,83 @@ public class BattleTests : IDisposable
         Assert.True(SentOnce("SOCKET_SKILL_COLLECTRESULT_REQ"));
         Assert.StartsWith("{\"charunique\":99,\"skillid\":1101,\"dmgcount\":", h.Sent("SOCKET_SKILL_COLLECTRESULT_REQ")[0]);
     }
+
+    // Children of an object found by path whose names start with a prefix (the clones a dialog made from a template).
+    private static int Clones(string path, string prefix)
+    {
+        UnityEngine.GameObject root = GameStart.Find(path);
+        int count = 0;
+        if (root != null)
+            foreach (UnityEngine.Transform child in root.GetComponentsInChildren<UnityEngine.Transform>(false))
+                if (child.name.StartsWith(prefix)) count++;
+        return count;
+    }
+
+    [Fact]
+    public void MiniMapDlgDrawsTheAreasTheirBridgesAndTheCommanders()
+    {
+        ToVillage(Char());
+        ToDungeon();
+        // Three areas in a row, linked east-west: four bridge ends; the start area in the ally colour.
+        Assert.True(h.Active("MiniMapDlg"));
+        Assert.Equal(3, Clones("MiniMapDlg/pkPos", "pkArea(Clone)"));
+        Assert.Equal(4, Clones("MiniMapDlg/pkPos", "pkBridge(Clone)"));
+        // Area size 50: cells of 20 with spacing 2.5, so the grid is 67.5 by 22.5.
+        UnityEngine.RectTransform grid = GameStart.Find("MiniMapDlg").GetComponent<UnityEngine.RectTransform>();
+        Assert.Equal(new UnityEngine.Vector2(67.5f, 22.5f), grid.sizeDelta);
+        // My marker in area 1, the boss's in area 3 (markers are placed by the commanders, my character and the boss).
+        Assert.True(h.Active("MiniMapDlg/pkCharIndicator[0]"));
+        Assert.True(h.Active("MiniMapDlg/pkEnemyIndicator[0]"));
+        float cell = 22.5f;
+        UnityEngine.Vector2 mine = GameStart.Find("MiniMapDlg/pkCharIndicator[0]").GetComponent<UnityEngine.RectTransform>().anchoredPosition;
+        UnityEngine.Vector2 boss = GameStart.Find("MiniMapDlg/pkEnemyIndicator[0]").GetComponent<UnityEngine.RectTransform>().anchoredPosition;
+        Assert.Equal(2 * cell, boss.x - mine.x - 4f, 2);
+    }
+
+    [Fact]
+    public void MoveControlDlgOpensTheWaysOutAndPatrolsTheBossRoomBeforeEnteringIt()
+    {
+        ToVillage(Char());
+        ToDungeon();
+        // Area 1 opens only to the east (the buttons are named after the other side: pkEastMove sends east).
+        Assert.True(h.Active("MoveControlDlg/pkEastMove"));
+        Assert.False(h.Active("MoveControlDlg/pkWestMove") || h.Active("MoveControlDlg/pkNorthMove") || h.Active("MoveControlDlg/pkSouthMove"));
+        MapCameraController camera = TSingleton<GkMapManager>.Instance.GetCameraController();
+        Assert.NotNull(camera);
+
+        h.Do("click MoveControlDlg/pkEastMove");
+        Assert.True(TSingleton<GkMapManager>.Instance.IsMovingArea());
+        Assert.False(h.Active("MoveControlDlg/pkEastMove"));
+        h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
+        Assert.True(h.Active("MoveControlDlg/pkEastMove") && h.Active("MoveControlDlg/pkWestMove"));
+
+        // Into the boss room: the camera patrols it first, with the arrows hidden, then the move follows.
+        h.Do("click MoveControlDlg/pkEastMove");
+        Assert.False(h.Active("MoveControlDlg"));
+        Assert.Equal(2, My.GetAreaNum());
+        Assert.Equal(2, TSingleton<GkMapManager>.Instance.GetCurrentMapInfo().GetCurrentAreaNum());
+        h.Assert(h.Until(() => My.GetAreaNum() == 3, 20f), "the boss room after the patrol");
+        Assert.Equal(3, TSingleton<GkMapManager>.Instance.GetCurrentMapInfo().GetCurrentAreaNum());
+    }
+
+    [Fact]
+    public void BattleRoomsBeginAndEndTheirFightsAndTheTreeOfLifeHeals()
+    {
+        ToVillage(Char(hp: 1000));
+        ToDungeon();
+        Assert.True(Room(1).IsTreeArea(eBattleCharType.ALLY));
+        Assert.False(Room(2).IsOnBattleStatus());
+        int hp = My.GetHP();
+        // The tree heals its side 3% of the maximum (plus half the luck) every 4 s.
+        h.Assert(h.Until(() => My.GetHP() > hp, 10f), "the tree's heal");
+        Assert.Equal(My.GetMaxHP() * 3 / 100 + 30, My.GetHP() - hp);
+
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => Room(2).IsOnBattleStatus(), 30f), "the fight in area 2");
+        Assert.Equal(1, Room(2).GetAllyCharCount(eBattleCharType.ALLY));
+        Assert.True(Room(2).GetAllyCharCount(eBattleCharType.ENEMY) > 0);
+        h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
+        Assert.False(Room(2).IsOnBattleStatus());
+        Assert.Equal(0, Room(2).GetEnemyCharCount(eBattleCharType.ALLY));
+    }
 }
