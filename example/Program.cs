@@ -43,6 +43,14 @@ public static class GameStart
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }
 
+    // The scripts the prefabs under Resources carry, which the code looks for on their copies.
+    public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
+    {
+        ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
+        ["Prefabs/HitCount"] = new[] { typeof(HitCount) },
+        ["Prefabs/DropMana"] = new[] { typeof(DropMana) },
+    };
+
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
     public static float Speed = 4f;
     static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -52,6 +60,7 @@ public static class GameStart
     public static GameObject Boot()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        foreach (KeyValuePair<string, Type[]> prefab in Prefabs) Resources.PrefabScripts[prefab.Key] = prefab.Value;
         GameObject root = new GameObject("DontDestroyRoot");
         root.AddComponent<DontDestroyRoot>();
         Make(root.transform, "EventSystem").AddComponent<EventSystem>();

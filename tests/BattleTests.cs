@@ -469,9 +469,12 @@ public class BattleTests : IDisposable
         Assert.True(h.Active("MoveControlDlg/pkEastMove") && h.Active("MoveControlDlg/pkWestMove"));
 
         // Into the boss room: the camera patrols it first, with the arrows hidden, then the move follows.
+        // The map camera follows my character into the area it cleared (area 2's centre is at x 85).
+        Assert.InRange(camera.transform.position.x, 60f, 110f);
         h.Do("click MoveControlDlg/pkEastMove");
         Assert.False(h.Active("MoveControlDlg"));
         Assert.Equal(2, My.GetAreaNum());
+        h.Assert(h.Until(() => camera.transform.position.x > 120f, 10f), "the camera over the boss room (x 145)");
         Assert.Equal(2, TSingleton<GkMapManager>.Instance.GetCurrentMapInfo().GetCurrentAreaNum());
         h.Assert(h.Until(() => My.GetAreaNum() == 3, 20f), "the boss room after the patrol");
         Assert.Equal(3, TSingleton<GkMapManager>.Instance.GetCurrentMapInfo().GetCurrentAreaNum());
@@ -496,5 +499,116 @@ public class BattleTests : IDisposable
         h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
         Assert.False(Room(2).IsOnBattleStatus());
         Assert.Equal(0, Room(2).GetEnemyCharCount(eBattleCharType.ALLY));
+    }
+
+    [Fact]
+    public void AutoBattleTakesTheNearestTargetsKillsThemAndLeavesTheBossRoomClearedOnlyWithTheBoss()
+    {
+        ToVillage(Char());
+        ToDungeon();
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => My.IsBattleStarted() && Battle.GetBattleChar(My.GetBattleTargetID()) != null, 30f), "a target");
+        // The target is the nearest enemy of the room.
+        GkBattleChar target = Battle.GetBattleChar(My.GetBattleTargetID());
+        Assert.Equal(2, target.GetAreaNum());
+        Assert.Equal(Room(2).FindAttackTarget(My).GetBID(), target.GetBID());
+        int bid = target.GetBID();
+        int hp = target.GetHP();
+        h.Assert(h.Until(() => Battle.GetBattleChar(bid) == null || Battle.GetBattleChar(bid).GetHP() < hp, 10f), "a hit");
+        // Dead enemies leave the battle; the kills count on the reward dialog's report.
+        h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
+        Assert.Null(Battle.GetBattleChar(bid));
+        Assert.Equal(1, Battle.GetBattleEnemyCount() - Room(3).GetEnemyCharCount(eBattleCharType.ALLY) + 1);
+
+        h.Do("click MoveControlDlg/pkEastMove");
+        GkBattleChar boss = null;
+        for (int each = 2; each < 40; each++)
+            if (Battle.GetBattleChar(each) != null && Battle.GetBattleChar(each).IsBossChar()) boss = Battle.GetBattleChar(each);
+        Assert.NotNull(boss);
+        Assert.Equal(3, boss.GetAreaNum());
+        h.Assert(h.Until(() => Cleared(3), 120f), "the boss room cleared");
+        Assert.Equal(0, Battle.GetBattleEnemyCount());
+        Assert.Equal(0, boss.GetHP());
+    }
+
+    [Fact]
+    public void BelowLevelTenMyFallenCharacterRevivesAtTheTreeOfLife()
+    {
+        ToVillage(Char(level: 5, stat: 5, hp: 300));
+        ToDungeon();
+        h.Do("click MoveControlDlg/pkEastMove");
+        // A beginner falls in area 2 and comes back in the tree of life's area with 50 HP.
+        h.Assert(h.Until(() => My.GetAreaNum() == 1 && My.GetHP() > 0 && h.Text("GeneralNoticeDlg/pkNoticeText") == TSingleton<GkTextManager>.Instance.GetTextFromUI("newbiecare3"), 120f), "the revival");
+        Assert.True(My.GetHP() <= 50 + My.GetMaxHP() * 6 / 100 + 2);
+        Assert.Empty(h.Sent("SOCKET_MAPCLEAR_UPDATE_REQ"));
+        Assert.True(Battle.IsBattleStatus());
+        Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("SaveAutoSkillUse"));
+    }
+
+    [Fact]
+    public void FloatingNumbersHPBarsAndDrainedManaShowOverTheFighters()
+    {
+        // Luck 150 drains 30% of a killed enemy's MP; the boss's 200 MP give a floating "+60".
+        ToVillage(Char(stat: 150));
+        ToDungeon();
+        // A monster's HP bar shows its name and level.
+        GkBattleChar slime = Battle.GetBattleChar(2);
+        HPBarControl bar = slime.GetCharBase().Get3DChar().GetRootGameObject().GetComponentInChildren<HPBarControl>();
+        Assert.Equal("mon_slime", bar.pkCharName.text);
+        Assert.Equal("Lv1", bar.pkCharLevel.text);
+        float full = bar.pkHPGage.rectTransform.rect.width;
+
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => slime.GetHP() < slime.GetMaxHP() || !slime.IsValidChar(), 30f), "a hit on the slime");
+        // The hit floats over it as a number from the pool of the battle stage.
+        h.Assert(h.Until(() => UnityEngine.Object.FindObjectsOfType<HitCount>().Any(n => n.pkDamage.text.Length > 0 && int.Parse(n.pkDamage.text) > 0), 5f), "a damage number");
+        if (slime.IsValidChar())
+            h.Assert(h.Until(() => bar.pkHPGage.rectTransform.rect.width < full, 5f), "the slime's gauge");
+        h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => UnityEngine.Object.FindObjectsOfType<DropMana>(true).Any(), 120f), "the drained mana");
+        DropMana mana = UnityEngine.Object.FindObjectsOfType<DropMana>(true).First();
+        Assert.True(int.Parse(mana.pkManaCount.text) > 50);
+    }
+
+    [Fact]
+    public void DamageIsTheAttackOverTheDefenseSpreadTwentyPercentAndAtLeastTheAttackersMinimum()
+    {
+        ToVillage(Char());
+        ToDungeon();
+        GkBattleChar wolf = null;
+        for (int each = 2; each < 40; each++)
+            if (Battle.GetBattleChar(each) != null && Battle.GetBattleChar(each).GetCharName() == "mon_wolf") wolf = Battle.GetBattleChar(each);
+        // Powers (GkBattlePower): attack = (70% STR + 30% DEX + 10% LUC) * 5 + level / 2 (+ the weapon); the minimum
+        // damage a tenth of it.
+        Assert.Equal((60 * 70 + 60 * 30 + 60 * 10) * 5 / 100 + 12 * 5 / 10 + ((GkCharUser)My.GetCharBase()).GetEquipAttack(), My.GetAttackPower());
+        Assert.Equal(-My.GetAttackPower() / 10, My.GetMinDamage());
+        // My weapon short of the enemy's grade takes 30% of my attack per grade.
+        int gap = Math.Min(0, ((GkCharUser)My.GetCharBase()).GetWeaponLevel() - wolf.GetCharGrade());
+        Assert.Equal(My.GetAttackPower() * gap * 30 / 100, My.GetAddWeaponAttack(wolf.GetCharGrade()));
+
+        // A hit of 100 on the wolf: less its defense, times 8..12 tenths by the roll.
+        UnityEngine.Random.InitState(11);
+        float roll = UnityEngine.Random.value;
+        UnityEngine.Random.InitState(11);
+        int hp = wolf.GetHP();
+        int raw = 100 + My.GetAddWeaponAttack(wolf.GetCharGrade());
+        int expected = Math.Min(0, wolf.GetDefensePower() - raw) * ((int)(roll * 5) + 8) / 10;
+        wolf.SetDamage(My, 100, false, false, null);
+        Assert.Equal(hp + expected, wolf.GetHP());
+
+        // A hit weaker than the defense still takes the attacker's minimum.
+        UnityEngine.Random.InitState(12);
+        roll = UnityEngine.Random.value;
+        UnityEngine.Random.InitState(12);
+        hp = wolf.GetHP();
+        wolf.SetDamage(My, 1, false, false, null);
+        Assert.Equal(hp + My.GetMinDamage() * ((int)(roll * 5) + 8) / 10, wolf.GetHP());
+
+        // Critical hits: users crit from the weapon's rate and 1% per 5 luck, adding 150% plus a tenth of STR; a
+        // monster crits 2% per grade for 150%.
+        Assert.Equal((((GkCharUser)My.GetCharBase()).GetEquipCriticalRate() + 60 / 5) / 100f, My.GetCriticalRate(), 3);
+        Assert.Equal(150 + 60 / 10, My.GetWeaponCriticalDamage());
+        Assert.Equal(wolf.GetCharGrade() * 0.02f, wolf.GetCriticalRate(), 3);
     }
 }
