@@ -336,23 +336,32 @@ public class BattleTests : IDisposable
     [Fact]
     public void SkillEffectsHitTheirTargetsAndTheRoomSkillIsNamed()
     {
-        SkillsAndItems(Skills, "1001,1021,1022,1023");
-        ToVillage(Char(stat: 20));
+        SkillsAndItems(Skills + "|1002,1,1,0,0", "1001,1021,1022,1023,1002");
+        ToVillage(Char(stat: 8));
         ToDungeon();
         ToFight();
         int before = EnemyHP(2);
-        // A breath on the target, then the stage song over the whole room: its name is shown.
-        h.Do("send BattleAutoSkillDlg OnClickSkillUse 2");
-        h.Assert(h.Until(() => My.GetBattleSkill(1021).GetRemainCoolTime() > 0, 3f), "the breath");
-        h.Do("send BattleAutoSkillDlg OnClickSkillUse 4");
-        h.Assert(h.Until(() => h.Active("MagicNoticeDlg"), 3f), "the magic notice");
-        Assert.Equal("Earth Song", h.Text("MagicNoticeDlg/pkSkillName"));
+        // Each kind once: a bullet, a breath, the room's tension, the stage song and a buff. Only the room skills
+        // name themselves (MagicNoticeDlg).
+        for (int slot = 1; slot <= 5; slot++)
+        {
+            int skillid = new[] { 1001, 1021, 1022, 1023, 1002 }[slot - 1];
+            h.Do("send BattleAutoSkillDlg OnClickSkillUse " + slot);
+            h.Assert(h.Until(() => My.GetBattleSkill(skillid).GetRemainCoolTime() > 0, 5f), "skill " + skillid);
+            if (skillid == 1022)
+            {
+                h.Assert(h.Until(() => h.Active("MagicNoticeDlg"), 3f), "the magic notice");
+                Assert.Equal("War Cry", h.Text("MagicNoticeDlg/pkSkillName"));
+            }
+            if (skillid == 1023)
+                h.Assert(h.Until(() => h.Text("MagicNoticeDlg/pkSkillName") == "Earth Song", 3f), "the song's notice");
+            h.Wait(1.2f);
+        }
         Assert.Equal("Grade 1 / Level 1", h.Text("MagicNoticeDlg/pkSkillLevel"));
-        h.Wait(2f);
         Assert.True(EnemyHP(2) < before);
         // GkEffectManager keeps each battle skill's effects under the root of its effect number (81 + EFFECTNUM - 1).
-        Assert.True(EffectCount(86) > 0, "breath effect");
-        Assert.True(EffectCount(88) > 0, "stage effect");
+        foreach (int effect in new[] { 81, 82, 86, 87, 88 })
+            Assert.True(EffectCount(effect) > 0, "effect " + effect);
     }
 
     [Fact]
@@ -538,7 +547,9 @@ public class BattleTests : IDisposable
         ToDungeon();
         h.Do("click MoveControlDlg/pkEastMove");
         // A beginner falls in area 2 and comes back in the tree of life's area with 50 HP.
-        h.Assert(h.Until(() => My.GetAreaNum() == 1 && My.GetHP() > 0 && h.Text("GeneralNoticeDlg/pkNoticeText") == TSingleton<GkTextManager>.Instance.GetTextFromUI("newbiecare3"), 120f), "the revival");
+        h.Assert(h.Until(() => My.GetHP() == 0, 120f), "the fall");
+        h.Assert(h.Until(() => My.GetAreaNum() == 1 && My.GetHP() > 0, 10f), "the revival");
+        Assert.Equal(TSingleton<GkTextManager>.Instance.GetTextFromUI("newbiecare3"), h.Text("GeneralNoticeDlg/pkNoticeText"));
         Assert.True(My.GetHP() <= 50 + My.GetMaxHP() * 6 / 100 + 2);
         Assert.Empty(h.Sent("SOCKET_MAPCLEAR_UPDATE_REQ"));
         Assert.True(Battle.IsBattleStatus());
