@@ -89,6 +89,8 @@ public class BattleTests : IDisposable
     [Fact]
     public void DungeonBattleRunsFromTheVillageToItsResultAndBack()
     {
+        h.SetReplies("SOCKET_BATTLEREWARD_SAVE_REQ", "{\"result\":0,\"charid\":501,\"charlevel\":12,\"charexp\":640,\"charhp\":3000,\"charmp\":400,\"goldcoin\":1620,\"skillinfo\":\"\"}");
+        h.SetReplies("SOCKET_MAPCLEAR_UPDATE_REQ", "{\"result\":0,\"mapindex\":10,\"ntry\":1,\"nkill\":5,\"ndie\":0,\"nclear\":1,\"key1\":6,\"key2\":0,\"key3\":0,\"item1\":\"201,2\",\"item2\":\"\"}");
         ToVillage(Char());
         ToDungeon();
 
@@ -102,7 +104,6 @@ public class BattleTests : IDisposable
         Assert.Equal("{\"mapid\":10,\"trycount\":0}", h.Sent("SOCKET_DUNGEON_REPORT")[0]);
         Assert.Equal("Slime Cave", h.Text("BattleRewardDlg/pkMapName"));
 
-        h.Server.Reply("SOCKET_BATTLEREWARD_SAVE_REQ", "{\"result\":0,\"charid\":501,\"charlevel\":12,\"charexp\":640,\"charhp\":3000,\"charmp\":400,\"goldcoin\":1620,\"skillinfo\":\"\"}");
         h.Do("click MoveControlDlg/pkEastMove");
         h.Assert(h.Until(() => Cleared(2), 90f), "area 2 cleared");
         Assert.True(SentOnce("SOCKET_BATTLEREWARD_SAVE_REQ"), "area 2 reward");
@@ -113,7 +114,6 @@ public class BattleTests : IDisposable
         Assert.Equal(1, save.Split("102,").Length - 1);
         h.Assert(h.Until(() => h.Text("MainSystemDlg/pkMyGoldcoinCount") == "1,620", 5f), "the saved gold");
 
-        h.Server.Reply("SOCKET_MAPCLEAR_UPDATE_REQ", "{\"result\":0,\"mapindex\":10,\"ntry\":1,\"nkill\":5,\"ndie\":0,\"nclear\":1,\"key1\":6,\"key2\":0,\"key3\":0,\"item1\":\"201,2\",\"item2\":\"\"}");
         h.Do("click MoveControlDlg/pkEastMove");
         h.Assert(h.Until(() => Cleared(3), 120f), "the boss room cleared");
         Assert.True(SentOnce("SOCKET_MAPCLEAR_UPDATE_REQ"), "map clear");
