@@ -420,9 +420,9 @@ public class GkMapBase : System.IDisposable
         if (IsMapATB((long)eMAP_ATB.MAP_CONTINENT_PVP))
             TSingleton<GkBattleManager>.Instance.SetBattleMode(eBattleMode.WORLDPVP);
 
-        // In boss battles MyCharType is left as set elsewhere. Every other mode forces the local
-        // side to Player.
-        if (GkBattleManager.BattleMode != eBattleMode.BATTLEMODE_DUNGEON)
+        // In PVP battles MyCharType is left as the match packet set it. Every other mode forces the
+        // local side to Player.
+        if (GkBattleManager.BattleMode != eBattleMode.BATTLEMODE_PVP)
             GkBattleManager.MyCharType = eBattleCharType.ALLY;
     }
 
