@@ -66,6 +66,7 @@ public class GkInventory
 			ItemData temp		= new ItemData();
 			temp.SetItemData(kItemData);
 			m_kItemList.Add(kItemData.nItemUnique, temp);
+			m_kItemSortList.Add(temp);
 
 			changenum			= kItemData.nItemNum;
 		}
@@ -80,8 +81,8 @@ public class GkInventory
 			if (kItemData.nItemNum <= 0)
 			{
 				// Removed from both collections so the sort list never keeps an entry the
-				// dictionary no longer has. New items reach the sort list only through
-				// SortInvenData.
+				// dictionary no longer has; a new item joins both above, so the weight and the
+				// slot count include it.
 				m_kItemSortList.Remove(temp);
 				m_kItemList.Remove(kItemData.nItemUnique);
 			}
@@ -239,8 +240,8 @@ public class GkInventory
 	}
 
 	/// <summary>
-	/// Sums weight times count over the sort list, so the total reflects the items present at the
-	/// last SortInvenData. Items with no GkItemInfo add nothing. For example, 4 items of weight 3
+	/// Sums weight times count over the sort list, which holds every item of the inventory. Items
+	/// with no GkItemInfo add nothing. For example, 4 items of weight 3
 	/// plus 2 of weight 10 give 32.
 	/// </summary>
 	public void SetCurrentWeight()

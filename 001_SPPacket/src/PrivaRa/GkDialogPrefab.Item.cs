@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,18 +14,23 @@ namespace PrivaRa
 		/// </summary>
 		static void ShapeInventoryDlg(InventoryDlg pkDialog)
 		{
-			List<Image> kBagSlots = new List<Image>(pkDialog.pkBagSlot);
-			for (int i = kBagSlots.Count; i < (int)GAME.eInvenBagSlot.MAX_INVEN_BAG; i++)
-			{
-				GameObject goSlot = new GameObject("pkBagSlot[" + i + "]");
-				goSlot.transform.SetParent(pkDialog.transform, false);
-				kBagSlots.Add(goSlot.AddComponent<Image>());
-			}
-			pkDialog.pkBagSlot = kBagSlots.ToArray();
+			pkDialog.pkBagSlot = SetCount(pkDialog, pkDialog.pkBagSlot, "pkBagSlot", (int)GAME.eInvenBagSlot.MAX_INVEN_BAG);
 			foreach (Image pkSlot in pkDialog.pkBagSlot)
 				AddScript<UIBagSlot>(pkSlot);
 
 			AddScript<UIItemSlot>(pkDialog.pkItemSlot0);
+		}
+
+		/// <summary>
+		/// Four material slots for crafting (ITEM_CRAFTINFO's four items) and four for enchanting:
+		/// the weapon itself, the two enchant items and the crystals.
+		/// </summary>
+		static void ShapeWeaponCraftDlg(WeaponCraftDlg pkDialog)
+		{
+			pkDialog.pkCraftNeedItem = SetCount(pkDialog, pkDialog.pkCraftNeedItem, "pkCraftNeedItem", 4);
+			pkDialog.pkCraftNeedNum = SetCount(pkDialog, pkDialog.pkCraftNeedNum, "pkCraftNeedNum", 4);
+			pkDialog.pkEnchantNeedItem = SetCount(pkDialog, pkDialog.pkEnchantNeedItem, "pkEnchantNeedItem", 4);
+			pkDialog.pkEnchantNeedNum = SetCount(pkDialog, pkDialog.pkEnchantNeedNum, "pkEnchantNeedNum", 4);
 		}
 
 		/// <summary>

@@ -41,6 +41,29 @@ namespace PrivaRa
 		}
 
 		/// <summary>
+		/// The elements an array field of the prefab holds: blank ones are added or let go, so the
+		/// array has that many.
+		/// </summary>
+		static T[] SetCount<T>(Component pkDialog, T[] arWidgets, string szField, int nCount) where T : Component
+		{
+			T[] arResult = new T[nCount];
+			for (int i = 0; i < arWidgets.Length; i++)
+			{
+				if (i < nCount)
+					arResult[i] = arWidgets[i];
+				else if (arWidgets[i] != null)
+					Object.DestroyImmediate(arWidgets[i].gameObject);
+			}
+			for (int i = arWidgets.Length; i < nCount; i++)
+			{
+				GameObject goWidget = new GameObject(szField + "[" + i + "]");
+				goWidget.transform.SetParent(pkDialog.transform, false);
+				arResult[i] = goWidget.AddComponent<T>();
+			}
+			return arResult;
+		}
+
+		/// <summary>
 		/// The script a template or slot object of the prefab carries beside its own widget.
 		/// </summary>
 		static T AddScript<T>(Component pkWidget) where T : Component

@@ -1,0 +1,111 @@
+using Xunit;
+using Xunit.Abstractions;
+
+// The item jobs, driven as the start does (GameHarness): from the village the start reaches, the inventory and the
+// tooltip, the item and weapon shops, the smith's craft and enchant, and the player market, with the server's replies
+// queued per test. Items (data set): 101 hp_potion, 201 iron_ore, 202 wolf_fang, 203 magic_dust, 301 slime_stone,
+// 302 fairy_soul, 401 small_bag, 623 wood_sword (enchants into 624 iron_sword).
+public class ItemTests : IDisposable
+{
+    private readonly GameHarness h = new GameHarness();
+    private readonly ITestOutputHelper o;
+
+    public ItemTests(ITestOutputHelper output)
+    {
+        o = output;
+    }
+
+    public void Dispose()
+    {
+        h.Dispose();
+    }
+
+    // The character of these tests: a human Swordman (level 5: the shop's half price) with gold and crystals.
+    private static string Char(int level = 5, int gold = 1500, int crystal = 20)
+    {
+        return "{\"result\":0,\"ssid\":1,\"usid\":1,\"unique\":7,\"cid\":501,\"loginkey\":\"L1\",\"cakey\":\"C1\",\"name\":\"Hero1\",\"kind\":1," +
+            "\"clevel\":" + level + ",\"cexp\":0,\"cstr\":16,\"cdex\":14,\"cphy\":15,\"cint\":13,\"cluc\":14,\"chp\":420,\"cmp\":150," +
+            "\"ahp\":0,\"amp\":0,\"mvoc\":0,\"crystal\":" + crystal + ",\"soul\":3,\"gold\":" + gold + ",\"key1\":0,\"key2\":0,\"key3\":0,\"voc\":\"Swordman\",\"ctry\":\"US\"}";
+    }
+
+    // From the start to the village with that character, its buffs (id,type,param,count,end) and its inventory
+    // (unique,count|...) as the server gives them.
+    private void ToVillage(string iteminfo, string buffinfo = "", string character = null)
+    {
+        h.SetReplies("SOCKET_LOAD_CHAR_REQ", character ?? Char());
+        h.SetReplies("SOCKET_SKILLBUFFINFO_REQ", "{\"buffinfo\":\"" + buffinfo + "\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
+        h.SetReplies("SOCKET_ITEMINFO_GET_REQ", "{\"iteminfo\":\"" + iteminfo + "\"}");
+        h.ToLogin();
+        h.LogIn();
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "tree of life");
+        h.Do("send TreeOfLifeEvent OnGoToVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg") && h.Active("MainMenuDlg")), "village");
+    }
+
+    private void Reply(string request, string pdata)
+    {
+        h.Server.Reply(request, pdata);
+    }
+
+    // Runs frames until the client sent that request n times; gives the last one's PDATA.
+    private string Sends(string request, int n = 1)
+    {
+        h.Assert(h.Until(() => h.Sent(request).Count >= n, 5f), request);
+        return h.Sent(request)[n - 1];
+    }
+
+    // The notice line that shows last (the general notice shows them one after another).
+    private bool Notice(string text)
+    {
+        return h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == text, 10f);
+    }
+
+    private static GkCharUser Me
+    {
+        get { return TSingleton<GkCharManager>.Instance.GetMyChar(); }
+    }
+
+    private static int Count(int itemunique)
+    {
+        GAME.ItemData data = TSingleton<GkItemManager>.Instance.GetInvenItemData(itemunique);
+        return data == null ? 0 : data.nItemNum;
+    }
+
+    // The item model and the inventory: ITEMINFO_GET fills the bag, the weight and slot counts take the bag buff, the
+    // first bag slot shows the bag and its remove icon sends ITEMBUFF_REMOVE; the reply empties the slot.
+    [Fact]
+    public void InventoryShowsTheBagWithItsWeightSlotsAndBagSlots()
+    {
+        ToVillage("101,5|201,4|623,1|301,12", "1,1,401,1,2000000000");
+        Assert.Single(h.Sent("SOCKET_ITEMINFO_GET_REQ"));
+
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+        Assert.True(h.Active("InventoryDlg"));
+        // 5 + 4 + 10 + 12; the small bag adds 50 weight (the vocation's 300 caps it) and 10 slots.
+        Assert.Equal("31 / 300", h.Text("InventoryDlg/pkUsedWeight"));
+        Assert.Equal("4 / 30", h.Text("InventoryDlg/pkSlotCount"));
+        Assert.Equal("1,500", h.Text("InventoryDlg/pkGoldCoin"));
+        Assert.Equal("5", h.Text("InventoryDlg/pkItemSlot0(Clone)/pkItemNum"));
+        Assert.Equal("Lv1", h.Text("InventoryDlg/pkBagSlot[0]/pkItemLevel"));
+        Assert.True(h.Active("InventoryDlg/pkBagSlot[0]/pkRemoveIcon"));
+        Assert.Equal("Need\r\nLv.10", h.Text("InventoryDlg/pkBagSlot[1]/pkSlotInfo"));
+
+        Reply("SOCKET_ITEMBUFF_REMOVE_REQ", "{\"result\":0,\"buffid\":1,\"iteminfo\":\"401,1\"}");
+        h.Do("send InventoryDlg/pkBagSlot[0] OnClickBagItemChange");
+        Assert.Equal("{\"buffid\":1}", Sends("SOCKET_ITEMBUFF_REMOVE_REQ"));
+        h.Assert(h.Until(() => !h.Active("InventoryDlg/pkBagSlot[0]/pkRemoveIcon"), 5f), "the bag slot emptied");
+        Assert.Equal("31 / 272", h.Text("InventoryDlg/pkUsedWeight"));
+        Assert.Equal("5 / 20", h.Text("InventoryDlg/pkSlotCount"));
+        Assert.Equal(1, Count(401));
+    }
+
+    [Fact]
+    public void Explore()
+    {
+        ToVillage("101,5|201,4|623,1|301,12", "1,1,401,1,2000000000");
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+        h.Wait(1f);
+        o.WriteLine(h.Show());
+        o.WriteLine("stats " + Me.GetSTR() + " " + Me.GetDEX() + " " + Me.GetPHY() + " " + Me.GetINT() + " " + Me.GetLUC() + " lv " + Me.GetCharLevel() + " maxw " + Me.GetCharVocationInfo().MAXWEIGHT + " save " + Me.GetInvenSavedWeight() + " max " + Me.GetMaxWeight());
+    }
+}
