@@ -60,6 +60,21 @@ public class ItemTests : IDisposable
         return h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == text, 10f);
     }
 
+    // The text of an input field at that path.
+    private static string Input(string path)
+    {
+        UnityEngine.GameObject go = GameStart.Find(path);
+        return go == null ? string.Empty : go.GetComponent<UnityEngine.UI.InputField>().text;
+    }
+
+    // The texts at that path below the rows a dialog cloned from its template, in order.
+    private static string[] Rows(string dialog, string path)
+    {
+        return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()
+            .Where(t => GameStart.PathOf(t.gameObject).EndsWith(dialog + "/" + path) && t.gameObject.activeInHierarchy)
+            .Select(t => t.text).ToArray();
+    }
+
     private static GkCharUser Me
     {
         get { return TSingleton<GkCharManager>.Instance.GetMyChar(); }
@@ -97,6 +112,95 @@ public class ItemTests : IDisposable
         Assert.Equal("31 / 272", h.Text("InventoryDlg/pkUsedWeight"));
         Assert.Equal("5 / 20", h.Text("InventoryDlg/pkSlotCount"));
         Assert.Equal(1, Count(401));
+    }
+
+    // The tooltip (ItemInfoDlg) from an inventory slot: use a potion, sell with the quantity picker, equip the sword;
+    // from the character's weapon slot, unequip it.
+    [Fact]
+    public void TooltipUsesSellsEquipsAndUnequips()
+    {
+        ToVillage("101,3|623,1");
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        Assert.True(h.Active("ItemInfoDlg"));
+        Assert.Equal("HP Potion", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemName"));
+        Assert.Equal("Potion", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemType"));
+        Assert.Equal("3", h.Text("ItemInfoDlg/SelectInfo/pkSelectWeight"));
+        Assert.Equal("12", h.Text("ItemInfoDlg/SelectInfo/pkSelectSellPrice"));
+        Assert.StartsWith("Recover HP  +100", h.Text("ItemInfoDlg/SelectInfo/pkSelectExplain"));
+        Reply("SOCKET_ITEMINFO_USE_REQ", "{\"usetype\":0,\"itemunique\":101,\"usenum\":1,\"iteminfo\":\"101,2\"}");
+        int hp = Me.GetHP();
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        Assert.Equal("{\"charunique\":7,\"usetype\":0,\"itemunique\":101,\"itemnum\":1}", Sends("SOCKET_ITEMINFO_USE_REQ"));
+        h.Assert(h.Until(() => Count(101) == 2, 5f), "the potion used");
+        Assert.True(Me.GetHP() >= hp + 100);
+        Assert.False(h.Active("ItemInfoDlg"));
+
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectSellButton");
+        Assert.Equal("1", Input("ItemInfoDlg/SellInfo/pkSellItemNum"));
+        h.Do("click ItemInfoDlg/SellInfo/pkSellPlusButton");
+        h.Do("click ItemInfoDlg/SellInfo/pkSellPlusButton");
+        Assert.Equal("24", h.Text("ItemInfoDlg/SellInfo/pkSellItemPrice"));
+        Reply("SOCKET_ITEMINFO_SELL_REQ", "{\"result\":0,\"goldcoin\":1524,\"iteminfo\":\"101,0\"}");
+        h.Do("click ItemInfoDlg/SellInfo/pkSellItemButton");
+        Assert.Equal("{\"itemunique\":101,\"itemnum\":2}", Sends("SOCKET_ITEMINFO_SELL_REQ"));
+        h.Assert(Notice("Got 24 gold."), "the sell notice");
+        Assert.Equal(0, Count(101));
+        Assert.Equal("1 / 20", h.Text("InventoryDlg/pkSlotCount"));
+
+        // The sword is the first slot now.
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        Assert.Equal("Wooden Sword", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemName"));
+        Assert.Equal("+10", h.Text("ItemInfoDlg/BattlePowerInfo/pkBattleAP"));
+        Reply("SOCKET_ITEMINFO_EQUIP_REQ", "{\"result\":0,\"charunique\":7,\"weapon\":623,\"item1\":\"623,0\",\"item2\":\"\"}");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        Assert.Equal("{\"charunique\":7,\"itemunique\":623}", Sends("SOCKET_ITEMINFO_EQUIP_REQ"));
+        h.Assert(h.Until(() => Me.GetEquipInfo().m_nItemUnique[0] == 623, 5f), "the sword equipped");
+        Assert.Equal(0, Count(623));
+
+        h.Do("send MainMenuDlg OnAcionCharMenu");
+        h.Do("send CharInfoDlg OnClickShowWeaponInfo");
+        Assert.Equal("Wooden Sword", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemName"));
+        Reply("SOCKET_ITEMINFO_UNEQUIP_REQ", "{\"result\":0,\"charunique\":7,\"weapon\":0,\"item1\":\"623,1\"}");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        Assert.Equal("{\"charunique\":7}", Sends("SOCKET_ITEMINFO_UNEQUIP_REQ"));
+        h.Assert(h.Until(() => Count(623) == 1, 5f), "the sword back in the bag");
+        Assert.Equal(0, Me.GetEquipInfo().m_nItemUnique[0]);
+    }
+
+    // The item shop from the main menu: the potion tab lists the potions the level allows at half price (level 20 or
+    // below), the quantity picker buys four with ITEMINFO_BUY, and the reply pays and shows the item got; the ticket
+    // tab lists the tickets.
+    [Fact]
+    public void ItemShopBuysWithTheQuantityPicker()
+    {
+        ToVillage("");
+        h.Do("send MainMenuDlg OnAcionShopMenu");
+        Assert.True(h.Active("ItemShopDlg"));
+        Assert.Equal("HP Potion Lv.1", h.Text("ItemShopDlg/pkItemBuyData/pkItemName"));
+        Assert.Equal("25\r\n50", h.Text("ItemShopDlg/pkItemBuyData/pkPriceGold"));
+        Assert.Equal(new[] { "MP Potion Lv.1", "Big Potion Lv.2" }, Rows("ItemShopDlg", "pkItemBuyData(Clone)/pkItemName"));
+
+        h.Do("send ItemShopDlg/pkItemBuyData OnClickBuySelect");
+        Assert.True(h.Active("ItemShopDlg/pkBuyItemPanel"));
+        Assert.Equal("25", h.Text("ItemShopDlg/pkBuyItemPrice"));
+        h.Do("click ItemShopDlg/pkBuyPlusButton");
+        h.Do("click ItemShopDlg/pkBuyPlusButton");
+        h.Do("click ItemShopDlg/pkBuyPlusButton");
+        Assert.Equal("4", Input("ItemShopDlg/pkBuyItemNum"));
+        Assert.Equal("100", h.Text("ItemShopDlg/pkBuyItemPrice"));
+        Reply("SOCKET_ITEMINFO_BUY_REQ", "{\"result\":0,\"goldcoin\":1400,\"iteminfo\":\"101,4\"}");
+        h.Do("click ItemShopDlg/pkBuyItemButton");
+        Assert.Equal("{\"itemunique\":101,\"itemnum\":4}", Sends("SOCKET_ITEMINFO_BUY_REQ"));
+        h.Assert(h.Until(() => Count(101) == 4 && h.Active("ItemGetDlg"), 5f), "the potions got");
+        Assert.Equal("+4", h.Text("ItemGetDlg/pkItemNum[0]"));
+        Assert.Equal(1400, Me.GetGoldcoin());
+        Assert.False(h.Active("ItemShopDlg/pkBuyItemPanel"));
+
+        h.Do("click ItemShopDlg/pkTicketTab");
+        Assert.Equal("EXP Ticket Lv.1", h.Text("ItemShopDlg/pkItemBuyData/pkItemName"));
     }
 
     [Fact]
