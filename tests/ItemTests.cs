@@ -203,6 +203,67 @@ public class ItemTests : IDisposable
         Assert.Equal("EXP Ticket Lv.1", h.Text("ItemShopDlg/pkItemBuyData/pkItemName"));
     }
 
+    // The player market from the main HUD: a category lists the offers (ITEMTRADE_LIST), a row buys one after the
+    // confirm box (ITEMTRADE_BUY); my tab lists my four slots (ITEMTRADE_MYLIST), a slot takes a listing back
+    // (ITEMTRADE_TAKE) and an empty one registers an item of the bag with a count and unit price (ITEMTRADE_INSERT).
+    [Fact]
+    public void MarketListsBuysTakesBackAndRegisters()
+    {
+        ToVillage("201,10|623,1");
+        long close = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 2 * 86400 + 3 * 3600 + 600;
+        h.Do("send MainSystemDlg OnClickTradeWindow");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+
+        Reply("SOCKET_ITEMTRADE_LIST_REQ", "{\"itemtype\":6,\"weapontype\":1,\"tradelist\":\"11,623,1,90," + close + "|12,624,1,700," + close + "\"}");
+        h.Do("send ItemTradeDlg OnClickItemCategory 6+1");
+        Assert.Equal("{\"tid\":0,\"itemtype\":6,\"weapontype\":1}", Sends("SOCKET_ITEMTRADE_LIST_REQ"));
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkTradeArea") && !h.Active("LoadingDataDlg"), 10f), "the offers");
+        Assert.Equal(new[] { "Wooden Sword Lv1 ( x 1 )", "Iron Sword Lv2 ( x 1 )" }, Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkItemName"));
+        Assert.Equal(new[] { "90", "700" }, Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkTradePrice"));
+        Assert.Equal("Closes in: 2d 3h", Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkCloseDate")[0]);
+
+        h.Do("click ItemTradeDlg/pkTradeListData(Clone)/pkBuyItem");
+        Assert.Equal("Buy for 90 gold: Wooden Sword Lv1 ( x 1 )?", h.Text("MessageBoxDlg/pkMessageText"));
+        Reply("SOCKET_ITEMTRADE_BUY_REQ", "{\"result\":0,\"tid\":11,\"goldcoin\":1410,\"iteminfo\":\"623,2\"}");
+        h.Do("send MessageBoxDlg OnOK");
+        Assert.Equal("{\"tid\":11}", Sends("SOCKET_ITEMTRADE_BUY_REQ"));
+        h.Assert(h.Until(() => Count(623) == 2, 5f), "the sword bought");
+        Assert.Equal(new[] { "Iron Sword Lv2 ( x 1 )" }, Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkItemName"));
+        Assert.Equal(1410, Me.GetGoldcoin());
+
+        Reply("SOCKET_ITEMTRADE_MYLIST_REQ", "{\"tradelist\":\"21,201,2,100,0," + close + "|22,101,1,80,80," + close + "\"}");
+        h.Do("click ItemTradeDlg/pkMyTradeTab");
+        Sends("SOCKET_ITEMTRADE_MYLIST_REQ");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkMyListArea") && !h.Active("LoadingDataDlg"), 10f), "my listings");
+        Assert.Equal("Iron Ore Lv1 ( x 2 )", h.Text("ItemTradeDlg/pkTradeMyData/pkItemName"));
+        Assert.Equal(new[] { "HP Potion Lv1 ( x 1 )" }, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkItemName"));
+        Assert.Equal("Sold", Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkCloseDate")[0]);
+        Assert.Equal(2, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkRegistTrade/Text").Length);
+
+        h.Do("click ItemTradeDlg/pkTradeMyData/pkCancelTrade");
+        Assert.Equal("Take back this item?", h.Text("MessageBoxDlg/pkMessageText"));
+        Reply("SOCKET_ITEMTRADE_TAKE_REQ", "{\"result\":0,\"tid\":21,\"goldcoin\":1410,\"iteminfo\":\"201,12\"}");
+        h.Do("send MessageBoxDlg OnOK");
+        Assert.Equal("{\"tid\":21}", Sends("SOCKET_ITEMTRADE_TAKE_REQ"));
+        h.Assert(h.Until(() => Count(201) == 12, 5f), "the ore taken back");
+        Assert.Equal("HP Potion Lv1 ( x 1 )", h.Text("ItemTradeDlg/pkTradeMyData/pkItemName"));
+
+        h.Do("click ItemTradeDlg/pkTradeMyData(Clone)/pkRegistTrade");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkRegistArea") && !h.Active("LoadingDataDlg"), 5f), "the register area");
+        h.Do("send ItemTradeDlg/pkTradeItemSlot(Clone) OnClickSelected");
+        Assert.Equal("Iron Ore Lv1", h.Text("ItemTradeDlg/pkSelectItemName"));
+        Assert.Equal("/ 12\r\n/ Max. 30", h.Text("ItemTradeDlg/pkSelectMaxLimit"));
+        h.Do("type ItemTradeDlg/pkSelectItemNum 5");
+        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 20");
+        Assert.Equal("100", h.Text("ItemTradeDlg/pkSelectItemSellPrice"));
+        Reply("SOCKET_ITEMTRADE_INSERT_REQ", "{\"result\":0,\"iteminfo\":\"201,7\",\"tradelist\":\"22,101,1,80,80," + close + "|23,201,5,100,0," + close + "\"}");
+        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        Assert.Equal("{\"itemtype\":7,\"weapontype\":0,\"itemunique\":201,\"itemnum\":5,\"sellprice\":100}", Sends("SOCKET_ITEMTRADE_INSERT_REQ"));
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkMyListArea") && !h.Active("LoadingDataDlg"), 10f), "my listings again");
+        Assert.Equal(7, Count(201));
+        Assert.Equal(new[] { "Iron Ore Lv1 ( x 5 )" }, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkItemName"));
+    }
+
     [Fact]
     public void Explore()
     {
