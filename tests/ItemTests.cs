@@ -264,6 +264,121 @@ public class ItemTests : IDisposable
         Assert.Equal(new[] { "Iron Ore Lv1 ( x 5 )" }, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkItemName"));
     }
 
+    // Not enough gold: the shop's buy (at full price from level 21) and a market row both stop with the gold alert
+    // and send nothing.
+    [Fact]
+    public void NotEnoughGoldStopsShopAndMarketBuys()
+    {
+        ToVillage("", "", Char(level: 30, gold: 40));
+        h.Do("send MainMenuDlg OnAcionShopMenu");
+        Assert.Equal("50", h.Text("ItemShopDlg/pkItemBuyData/pkPriceGold"));
+        h.Do("send ItemShopDlg/pkItemBuyData OnClickBuySelect");
+        h.Do("click ItemShopDlg/pkBuyItemButton");
+        h.Assert(Notice("Not enough gold."), "the shop's gold alert");
+        h.Do("send ItemShopDlg onClickCloseDialog");
+
+        h.Do("send MainSystemDlg OnClickTradeWindow");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+        Reply("SOCKET_ITEMTRADE_LIST_REQ", "{\"itemtype\":1,\"weapontype\":0,\"tradelist\":\"31,101,2,45,2000000000\"}");
+        h.Do("send ItemTradeDlg OnClickItemCategory 1+0");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkTradeListData(Clone)") && !h.Active("LoadingDataDlg"), 10f), "the offer");
+        h.Assert(h.Until(() => !h.Active("GeneralNoticeDlg"), 10f), "the shop's notice gone");
+        h.Do("click ItemTradeDlg/pkTradeListData(Clone)/pkBuyItem");
+        h.Assert(Notice("Not enough gold."), "the market's gold alert");
+        Assert.DoesNotContain("Buy for", h.Text("MessageBoxDlg/pkMessageText"));
+        h.Wait(1f);
+        Assert.Empty(h.Sent("SOCKET_ITEMINFO_BUY_REQ"));
+        Assert.Empty(h.Sent("SOCKET_ITEMTRADE_BUY_REQ"));
+    }
+
+    // Items got in play (GkItemManager.GiveItem): a new item needs a free slot of the 20, an item held stacks, and
+    // the weight may not pass the maximum; only a grant that fits sends ITEMINFO_UPDATE.
+    [Fact]
+    public void FullBagAndOverweightStopItemGrants()
+    {
+        ToVillage("1,1|2,1|3,1|101,1|102,1|103,1|201,1|202,1|203,1|301,1|302,1|401,1|402,1|403,1|501,1|623,1|624,1|628,1|629,1|633,1");
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+        Assert.Equal("59 / 272", h.Text("InventoryDlg/pkUsedWeight"));
+        Assert.Equal("20 / 20", h.Text("InventoryDlg/pkSlotCount"));
+
+        TSingleton<GkItemManager>.Instance.GiveItem(634, 1, GAME.eItemUpdateType.ITEMUPDATE_BATTLEREWARD, 0);
+        h.Assert(Notice("Your bag has no free slot."), "the full bag notice");
+        TSingleton<GkItemManager>.Instance.GiveItem(201, 214, GAME.eItemUpdateType.ITEMUPDATE_BATTLEREWARD, 0);
+        h.Assert(Notice("Too heavy to carry more."), "the overweight notice");
+        h.Wait(1f);
+        Assert.Empty(h.Sent("SOCKET_ITEMINFO_UPDATE_REQ"));
+
+        TSingleton<GkItemManager>.Instance.GiveItem(201, 213, GAME.eItemUpdateType.ITEMUPDATE_BATTLEREWARD, 0);
+        Assert.Equal("{\"charunique\":7,\"updatetype\":1,\"itemunique\":201,\"itemnum\":213,\"param\":0}", Sends("SOCKET_ITEMINFO_UPDATE_REQ"));
+    }
+
+    // A bag from the tooltip takes the buff path: ITEMINFO_BUFFSET, whose reply fills the first bag slot and adds its
+    // slots; a second bag of the same kind is refused before anything is sent.
+    [Fact]
+    public void BagUseFillsABagSlotOnceAKind()
+    {
+        ToVillage("401,2");
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        Assert.Equal("Small Bag", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemName"));
+        Assert.Equal("+10", h.Text("ItemInfoDlg/BuffInfo/pkBuffAddInven"));
+        Reply("SOCKET_ITEMINFO_BUFFSET_REQ", "{\"result\":0,\"charunique\":7,\"iteminfo\":\"401,1\",\"buffinfo\":\"1,1,401,1,2000000000\"}");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        Assert.Equal("{\"itemunique\":401}", Sends("SOCKET_ITEMINFO_BUFFSET_REQ"));
+        h.Assert(h.Until(() => h.Active("InventoryDlg/pkBagSlot[0]/pkRemoveIcon"), 5f), "the bag slot");
+        Assert.Equal("1 / 30", h.Text("InventoryDlg/pkSlotCount"));
+
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        h.Assert(Notice("A bag of this kind is already in use."), "the same bag notice");
+        h.Wait(1f);
+        Assert.Single(h.Sent("SOCKET_ITEMINFO_BUFFSET_REQ"));
+    }
+
+    // The tooltip's exchange takes whole sets of the stack: 25 slime stones at 10 a set allow two exchanges.
+    [Fact]
+    public void ExchangeTakesWholeSetsOfTheStack()
+    {
+        ToVillage("301,25");
+        h.Do("send MainMenuDlg OnAcionInvenMenu");
+        h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
+        h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
+        Assert.True(h.Active("ItemInfoDlg/ExchangeInfo"));
+        Assert.Equal("10", h.Text("ItemInfoDlg/ExchangeInfo/pkChangeNeedNum"));
+        h.Do("click ItemInfoDlg/ExchangeInfo/pkChangePlusButton");
+        h.Do("click ItemInfoDlg/ExchangeInfo/pkChangePlusButton");
+        Assert.Equal("2", Input("ItemInfoDlg/ExchangeInfo/pkChangeItemNum"));
+        Assert.Equal("20", h.Text("ItemInfoDlg/ExchangeInfo/pkChangeNeedNum"));
+        Reply("SOCKET_ITEMINFO_EXCHANGE_REQ", "{\"result\":0,\"soulstone\":3,\"item1\":\"301,5\",\"item2\":\"302,2\"}");
+        h.Do("click ItemInfoDlg/ExchangeInfo/pkChangeItemButton");
+        Assert.Equal("{\"itemunique\":301,\"tonum\":2}", Sends("SOCKET_ITEMINFO_EXCHANGE_REQ"));
+        h.Assert(h.Until(() => Count(302) == 2, 5f), "the fairy souls");
+        Assert.Equal(5, Count(301));
+    }
+
+    // Registering in the market: a count above the stack or an empty unit price is refused with its notice.
+    [Fact]
+    public void MarketRegisterChecksCountAndPrice()
+    {
+        ToVillage("201,10");
+        h.Do("send MainSystemDlg OnClickTradeWindow");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+        h.Do("send ItemTradeDlg OnClickItemRegist");
+        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkRegistArea") && !h.Active("LoadingDataDlg"), 5f), "the register area");
+        h.Do("send ItemTradeDlg/pkTradeItemSlot(Clone) OnClickSelected");
+        h.Do("type ItemTradeDlg/pkSelectItemNum 11");
+        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 5");
+        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        h.Assert(Notice("Number of sales or Unit price has been over the maximum value. (Limit total 2,000 M)"), "the limit notice");
+        h.Do("type ItemTradeDlg/pkSelectItemNum 10");
+        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 31");
+        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 0");
+        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        h.Assert(Notice("Please check the number of item and Unit price."), "the empty price notice");
+        Assert.Empty(h.Sent("SOCKET_ITEMTRADE_INSERT_REQ"));
+    }
+
     [Fact]
     public void Explore()
     {
