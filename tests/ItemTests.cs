@@ -1,5 +1,4 @@
 using Xunit;
-using Xunit.Abstractions;
 
 // The item jobs, driven as the start does (GameHarness): from the village the start reaches, the inventory and the
 // tooltip, the item and weapon shops, the smith's craft and enchant, and the player market, with the server's replies
@@ -8,24 +7,17 @@ using Xunit.Abstractions;
 public class ItemTests : IDisposable
 {
     private readonly GameHarness h = new GameHarness();
-    private readonly ITestOutputHelper o;
-
-    public ItemTests(ITestOutputHelper output)
-    {
-        o = output;
-    }
-
     public void Dispose()
     {
         h.Dispose();
     }
 
     // The character of these tests: a human Swordman (level 5: the shop's half price) with gold and crystals.
-    private static string Char(int level = 5, int gold = 1500, int crystal = 20)
+    private static string Char(int level = 5, int gold = 1500, int crystal = 20, int mastered = 0)
     {
         return "{\"result\":0,\"ssid\":1,\"usid\":1,\"unique\":7,\"cid\":501,\"loginkey\":\"L1\",\"cakey\":\"C1\",\"name\":\"Hero1\",\"kind\":1," +
             "\"clevel\":" + level + ",\"cexp\":0,\"cstr\":16,\"cdex\":14,\"cphy\":15,\"cint\":13,\"cluc\":14,\"chp\":420,\"cmp\":150," +
-            "\"ahp\":0,\"amp\":0,\"mvoc\":0,\"crystal\":" + crystal + ",\"soul\":3,\"gold\":" + gold + ",\"key1\":0,\"key2\":0,\"key3\":0,\"voc\":\"Swordman\",\"ctry\":\"US\"}";
+            "\"ahp\":0,\"amp\":0,\"mvoc\":" + mastered + ",\"crystal\":" + crystal + ",\"soul\":3,\"gold\":" + gold + ",\"key1\":0,\"key2\":0,\"key3\":0,\"voc\":\"Swordman\",\"ctry\":\"US\"}";
     }
 
     // From the start to the village with that character, its buffs (id,type,param,count,end) and its inventory
@@ -67,12 +59,19 @@ public class ItemTests : IDisposable
         return go == null ? string.Empty : go.GetComponent<UnityEngine.UI.InputField>().text;
     }
 
-    // The texts at that path below the rows a dialog cloned from its template, in order.
+    // The texts at the end of a path below a dialog (in the rows it cloned from its template), in order.
     private static string[] Rows(string dialog, string path)
     {
         return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()
-            .Where(t => GameStart.PathOf(t.gameObject).EndsWith(dialog + "/" + path) && t.gameObject.activeInHierarchy)
+            .Where(t => GameStart.PathOf(t.gameObject).Contains("/" + dialog + "/") && GameStart.PathOf(t.gameObject).EndsWith("/" + path) && t.gameObject.activeInHierarchy)
             .Select(t => t.text).ToArray();
+    }
+
+    // The market switches its areas after a wait with the busy icon up; the rows it made start on the next frame.
+    private void MarketShows(string area, string what)
+    {
+        h.Assert(h.Until(() => h.Active(area) && !h.Active("LoadingDataDlg"), 10f), what);
+        h.Wait(0.1f);
     }
 
     private static GkCharUser Me
@@ -185,14 +184,14 @@ public class ItemTests : IDisposable
 
         h.Do("send ItemShopDlg/pkItemBuyData OnClickBuySelect");
         Assert.True(h.Active("ItemShopDlg/pkBuyItemPanel"));
-        Assert.Equal("25", h.Text("ItemShopDlg/pkBuyItemPrice"));
-        h.Do("click ItemShopDlg/pkBuyPlusButton");
-        h.Do("click ItemShopDlg/pkBuyPlusButton");
-        h.Do("click ItemShopDlg/pkBuyPlusButton");
-        Assert.Equal("4", Input("ItemShopDlg/pkBuyItemNum"));
-        Assert.Equal("100", h.Text("ItemShopDlg/pkBuyItemPrice"));
+        Assert.Equal("25", h.Text("ItemShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
+        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
+        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
+        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
+        Assert.Equal("4", Input("ItemShopDlg/pkBuyItemPanel/pkBuyItemNum"));
+        Assert.Equal("100", h.Text("ItemShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
         Reply("SOCKET_ITEMINFO_BUY_REQ", "{\"result\":0,\"goldcoin\":1400,\"iteminfo\":\"101,4\"}");
-        h.Do("click ItemShopDlg/pkBuyItemButton");
+        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyItemButton");
         Assert.Equal("{\"itemunique\":101,\"itemnum\":4}", Sends("SOCKET_ITEMINFO_BUY_REQ"));
         h.Assert(h.Until(() => Count(101) == 4 && h.Active("ItemGetDlg"), 5f), "the potions got");
         Assert.Equal("+4", h.Text("ItemGetDlg/pkItemNum[0]"));
@@ -212,17 +211,17 @@ public class ItemTests : IDisposable
         ToVillage("201,10|623,1");
         long close = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 2 * 86400 + 3 * 3600 + 600;
         h.Do("send MainSystemDlg OnClickTradeWindow");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+        MarketShows("ItemTradeDlg/pkCategoryArea", "the categories");
 
         Reply("SOCKET_ITEMTRADE_LIST_REQ", "{\"itemtype\":6,\"weapontype\":1,\"tradelist\":\"11,623,1,90," + close + "|12,624,1,700," + close + "\"}");
         h.Do("send ItemTradeDlg OnClickItemCategory 6+1");
         Assert.Equal("{\"tid\":0,\"itemtype\":6,\"weapontype\":1}", Sends("SOCKET_ITEMTRADE_LIST_REQ"));
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkTradeArea") && !h.Active("LoadingDataDlg"), 10f), "the offers");
+        MarketShows("ItemTradeDlg/pkTradeArea", "the offers");
         Assert.Equal(new[] { "Wooden Sword Lv1 ( x 1 )", "Iron Sword Lv2 ( x 1 )" }, Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkItemName"));
         Assert.Equal(new[] { "90", "700" }, Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkTradePrice"));
         Assert.Equal("Closes in: 2d 3h", Rows("ItemTradeDlg", "pkTradeListData(Clone)/pkCloseDate")[0]);
 
-        h.Do("click ItemTradeDlg/pkTradeListData(Clone)/pkBuyItem");
+        h.Do("click ItemTradeDlg/pkTradeArea/pkTradeListRect/pkTradeListData(Clone)/pkBuyItem");
         Assert.Equal("Buy for 90 gold: Wooden Sword Lv1 ( x 1 )?", h.Text("MessageBoxDlg/pkMessageText"));
         Reply("SOCKET_ITEMTRADE_BUY_REQ", "{\"result\":0,\"tid\":11,\"goldcoin\":1410,\"iteminfo\":\"623,2\"}");
         h.Do("send MessageBoxDlg OnOK");
@@ -234,32 +233,32 @@ public class ItemTests : IDisposable
         Reply("SOCKET_ITEMTRADE_MYLIST_REQ", "{\"tradelist\":\"21,201,2,100,0," + close + "|22,101,1,80,80," + close + "\"}");
         h.Do("click ItemTradeDlg/pkMyTradeTab");
         Sends("SOCKET_ITEMTRADE_MYLIST_REQ");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkMyListArea") && !h.Active("LoadingDataDlg"), 10f), "my listings");
-        Assert.Equal("Iron Ore Lv1 ( x 2 )", h.Text("ItemTradeDlg/pkTradeMyData/pkItemName"));
+        MarketShows("ItemTradeDlg/pkMyListArea", "my listings");
+        Assert.Equal("Iron Ore Lv1 ( x 2 )", h.Text("ItemTradeDlg/pkMyListArea/pkTradeMyData/pkItemName"));
         Assert.Equal(new[] { "HP Potion Lv1 ( x 1 )" }, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkItemName"));
         Assert.Equal("Sold", Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkCloseDate")[0]);
         Assert.Equal(2, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkRegistTrade/Text").Length);
 
-        h.Do("click ItemTradeDlg/pkTradeMyData/pkCancelTrade");
+        h.Do("click ItemTradeDlg/pkMyListArea/pkTradeMyData/pkCancelTrade");
         Assert.Equal("Take back this item?", h.Text("MessageBoxDlg/pkMessageText"));
         Reply("SOCKET_ITEMTRADE_TAKE_REQ", "{\"result\":0,\"tid\":21,\"goldcoin\":1410,\"iteminfo\":\"201,12\"}");
         h.Do("send MessageBoxDlg OnOK");
         Assert.Equal("{\"tid\":21}", Sends("SOCKET_ITEMTRADE_TAKE_REQ"));
         h.Assert(h.Until(() => Count(201) == 12, 5f), "the ore taken back");
-        Assert.Equal("HP Potion Lv1 ( x 1 )", h.Text("ItemTradeDlg/pkTradeMyData/pkItemName"));
+        Assert.Equal("HP Potion Lv1 ( x 1 )", h.Text("ItemTradeDlg/pkMyListArea/pkTradeMyData/pkItemName"));
 
-        h.Do("click ItemTradeDlg/pkTradeMyData(Clone)/pkRegistTrade");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkRegistArea") && !h.Active("LoadingDataDlg"), 5f), "the register area");
-        h.Do("send ItemTradeDlg/pkTradeItemSlot(Clone) OnClickSelected");
-        Assert.Equal("Iron Ore Lv1", h.Text("ItemTradeDlg/pkSelectItemName"));
-        Assert.Equal("/ 12\r\n/ Max. 30", h.Text("ItemTradeDlg/pkSelectMaxLimit"));
-        h.Do("type ItemTradeDlg/pkSelectItemNum 5");
-        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 20");
-        Assert.Equal("100", h.Text("ItemTradeDlg/pkSelectItemSellPrice"));
+        h.Do("click ItemTradeDlg/pkMyListArea/pkTradeMyData(Clone)/pkRegistTrade");
+        MarketShows("ItemTradeDlg/pkRegistArea", "the register area");
+        h.Do("send ItemTradeDlg/pkRegistArea/pkTradeItemRect/pkTradeItemSlot(Clone) OnClickSelected");
+        Assert.Equal("Iron Ore Lv1", h.Text("ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemName"));
+        Assert.Equal("/ 12\r\n/ Max. 30", h.Text("ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectMaxLimit"));
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemNum 5");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemUnitPrice 20");
+        Assert.Equal("100", h.Text("ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemSellPrice"));
         Reply("SOCKET_ITEMTRADE_INSERT_REQ", "{\"result\":0,\"iteminfo\":\"201,7\",\"tradelist\":\"22,101,1,80,80," + close + "|23,201,5,100,0," + close + "\"}");
-        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        h.Do("click ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemRegist");
         Assert.Equal("{\"itemtype\":7,\"weapontype\":0,\"itemunique\":201,\"itemnum\":5,\"sellprice\":100}", Sends("SOCKET_ITEMTRADE_INSERT_REQ"));
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkMyListArea") && !h.Active("LoadingDataDlg"), 10f), "my listings again");
+        MarketShows("ItemTradeDlg/pkMyListArea", "my listings again");
         Assert.Equal(7, Count(201));
         Assert.Equal(new[] { "Iron Ore Lv1 ( x 5 )" }, Rows("ItemTradeDlg", "pkTradeMyData(Clone)/pkItemName"));
     }
@@ -273,17 +272,17 @@ public class ItemTests : IDisposable
         h.Do("send MainMenuDlg OnAcionShopMenu");
         Assert.Equal("50", h.Text("ItemShopDlg/pkItemBuyData/pkPriceGold"));
         h.Do("send ItemShopDlg/pkItemBuyData OnClickBuySelect");
-        h.Do("click ItemShopDlg/pkBuyItemButton");
+        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyItemButton");
         h.Assert(Notice("Not enough gold."), "the shop's gold alert");
         h.Do("send ItemShopDlg onClickCloseDialog");
 
         h.Do("send MainSystemDlg OnClickTradeWindow");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+        MarketShows("ItemTradeDlg/pkCategoryArea", "the categories");
         Reply("SOCKET_ITEMTRADE_LIST_REQ", "{\"itemtype\":1,\"weapontype\":0,\"tradelist\":\"31,101,2,45,2000000000\"}");
         h.Do("send ItemTradeDlg OnClickItemCategory 1+0");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkTradeListData(Clone)") && !h.Active("LoadingDataDlg"), 10f), "the offer");
+        MarketShows("ItemTradeDlg/pkTradeArea/pkTradeListRect/pkTradeListData(Clone)", "the offer");
         h.Assert(h.Until(() => !h.Active("GeneralNoticeDlg"), 10f), "the shop's notice gone");
-        h.Do("click ItemTradeDlg/pkTradeListData(Clone)/pkBuyItem");
+        h.Do("click ItemTradeDlg/pkTradeArea/pkTradeListRect/pkTradeListData(Clone)/pkBuyItem");
         h.Assert(Notice("Not enough gold."), "the market's gold alert");
         Assert.DoesNotContain("Buy for", h.Text("MessageBoxDlg/pkMessageText"));
         h.Wait(1f);
@@ -362,30 +361,136 @@ public class ItemTests : IDisposable
     {
         ToVillage("201,10");
         h.Do("send MainSystemDlg OnClickTradeWindow");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkCategoryArea") && !h.Active("LoadingDataDlg"), 5f), "the categories");
+        MarketShows("ItemTradeDlg/pkCategoryArea", "the categories");
         h.Do("send ItemTradeDlg OnClickItemRegist");
-        h.Assert(h.Until(() => h.Active("ItemTradeDlg/pkRegistArea") && !h.Active("LoadingDataDlg"), 5f), "the register area");
-        h.Do("send ItemTradeDlg/pkTradeItemSlot(Clone) OnClickSelected");
-        h.Do("type ItemTradeDlg/pkSelectItemNum 11");
-        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 5");
-        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        MarketShows("ItemTradeDlg/pkRegistArea", "the register area");
+        h.Do("send ItemTradeDlg/pkRegistArea/pkTradeItemRect/pkTradeItemSlot(Clone) OnClickSelected");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemNum 11");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemUnitPrice 5");
+        h.Do("click ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemRegist");
         h.Assert(Notice("Number of sales or Unit price has been over the maximum value. (Limit total 2,000 M)"), "the limit notice");
-        h.Do("type ItemTradeDlg/pkSelectItemNum 10");
-        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 31");
-        h.Do("click ItemTradeDlg/pkSelectItemRegist");
-        h.Do("type ItemTradeDlg/pkSelectItemUnitPrice 0");
-        h.Do("click ItemTradeDlg/pkSelectItemRegist");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemNum 10");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemUnitPrice 31");
+        h.Do("click ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemRegist");
+        h.Do("type ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemUnitPrice 0");
+        h.Do("click ItemTradeDlg/pkRegistArea/pkSelectedItem/pkSelectItemRegist");
         h.Assert(Notice("Please check the number of item and Unit price."), "the empty price notice");
         Assert.Empty(h.Sent("SOCKET_ITEMTRADE_INSERT_REQ"));
     }
 
+    // The smith (a village NPC): craft lists the weapons of the race and level and shows each material as
+    // "X<need> (<own>)"; the forge runs, then confirm sends WEAPON_CRAFT. Enchant lists the owned weapons that have a
+    // next one, needs two of the weapon, the enchant item and crystals, and sends WEAPON_ENCHANT.
     [Fact]
-    public void Explore()
+    public void SmithCraftsAndEnchants()
     {
-        ToVillage("101,5|201,4|623,1|301,12", "1,1,401,1,2000000000");
-        h.Do("send MainMenuDlg OnAcionInvenMenu");
-        h.Wait(1f);
-        o.WriteLine(h.Show());
-        o.WriteLine("stats " + Me.GetSTR() + " " + Me.GetDEX() + " " + Me.GetPHY() + " " + Me.GetINT() + " " + Me.GetLUC() + " lv " + Me.GetCharLevel() + " maxw " + Me.GetCharVocationInfo().MAXWEIGHT + " save " + Me.GetInvenSavedWeight() + " max " + Me.GetMaxWeight());
+        ToVillage("201,4|203,1|623,2");
+        h.Assert(h.Until(() => h.Active("_CharBase/Smith Boro_2")), "the smith");
+        h.Do("send \"Smith Boro_2\" OnMouseUpAsButton");
+        Assert.True(h.Active("WeaponCraftDlg"));
+
+        h.Do("click WeaponCraftDlg/pkSelectCraft");
+        Assert.Equal("Wooden Sword", h.Text("WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData/pkItemName"));
+        Assert.Equal(new[] { "Iron Sword" }, Rows("WeaponCraftDlg", "pkItemCraftData(Clone)/pkItemName"));
+        h.Do("send WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData OnClickSelected");
+        h.Do("click WeaponCraftDlg/pkSelectionArea/pkSelectItem");
+        Assert.Equal("Wooden Sword Lv.1", h.Text("WeaponCraftDlg/pkCraftArea/pkCraftItemName"));
+        Assert.Equal("X3\r\n(4)", h.Text("WeaponCraftDlg/pkCraftArea/pkCraftNeedNum[0]"));
+        h.Do("click WeaponCraftDlg/pkCraftArea/pkStartCraft");
+        h.Assert(h.Until(() => h.Active("WeaponCraftDlg/pkSmithArea/pkConfirmItem"), 20f), "the forged sword");
+        Reply("SOCKET_WEAPON_CRAFT_REQ", "{\"result\":0,\"weapon\":623,\"target\":0,\"item1\":\"201,1\",\"item2\":\"\",\"item3\":\"\",\"item4\":\"\",\"item5\":\"623,3\"}");
+        h.Do("click WeaponCraftDlg/pkSmithArea/pkConfirmItem");
+        Assert.Equal("{\"weapon\":623}", Sends("SOCKET_WEAPON_CRAFT_REQ"));
+        h.Assert(h.Until(() => Count(623) == 3 && h.Active("ItemGetDlg"), 5f), "the crafted sword");
+        Assert.Equal(1, Count(201));
+
+        h.Do("click WeaponCraftDlg/pkSelectEnchant");
+        Assert.Equal("Wooden Sword", h.Text("WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData/pkItemName"));
+        Assert.Empty(Rows("WeaponCraftDlg", "pkItemCraftData(Clone)/pkItemName"));
+        h.Do("send WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData OnClickSelected");
+        h.Do("click WeaponCraftDlg/pkSelectionArea/pkSelectItem");
+        Assert.Equal("Lv.2", h.Text("WeaponCraftDlg/pkEnchantArea/pkEnchantNextLevel"));
+        Assert.Equal("X2\r\nLv.1", h.Text("WeaponCraftDlg/pkEnchantArea/pkEnchantNeedNum[0]"));
+        Assert.Equal("X1\r\n(1)", h.Text("WeaponCraftDlg/pkEnchantArea/pkEnchantNeedNum[1]"));
+        Assert.Equal("X0\r\n(20)", h.Text("WeaponCraftDlg/pkEnchantArea/pkEnchantNeedNum[3]"));
+        Assert.Contains("AP 10</color> (<color=white>+15</color>)", GameStart.Find("WeaponCraftDlg/pkEnchantArea/pkEnchantItemDesc").GetComponent<TMPro.TextMeshProUGUI>().text);
+        h.Do("click WeaponCraftDlg/pkEnchantArea/pkStartEnchant");
+        h.Assert(h.Until(() => h.Active("WeaponCraftDlg/pkSmithArea/pkConfirmItem"), 20f), "the enchanted sword");
+        Reply("SOCKET_WEAPON_ENCHANT_REQ", "{\"result\":0,\"crystal\":20,\"item1\":\"623,1\",\"item2\":\"203,0\",\"item3\":\"\",\"item4\":\"624,1\"}");
+        h.Do("click WeaponCraftDlg/pkSmithArea/pkConfirmItem");
+        Assert.Equal("{\"weapon\":623}", Sends("SOCKET_WEAPON_ENCHANT_REQ"));
+        h.Assert(h.Until(() => Count(624) == 1, 5f), "the iron sword");
+        Assert.Equal(1, Count(623));
+        Assert.Equal(0, Count(203));
+    }
+
+    // The weapon merchant (a village NPC) opens the weapon shop on the race's weapon (swords for a human): the weapons
+    // the level and vocation allow, cheapest first, at full price; the quantity picker buys with ITEMINFO_BUY. The
+    // bow tab lists bows without a buy button, since a human cannot equip them.
+    [Fact]
+    public void WeaponShopSellsTheRaceWeapons()
+    {
+        ToVillage("");
+        h.Assert(h.Until(() => h.Active("_CharBase/Merchant Ana_3")), "the merchant");
+        h.Do("send \"Merchant Ana_3\" OnMouseUpAsButton");
+        Assert.True(h.Active("WeaponShopDlg"));
+        Assert.Equal("Wooden Sword Lv.1", h.Text("WeaponShopDlg/pkItemBuyData/pkItemName"));
+        Assert.Equal("100", h.Text("WeaponShopDlg/pkItemBuyData/pkPriceGold"));
+        Assert.Equal(new[] { "Iron Sword Lv.2" }, Rows("WeaponShopDlg", "pkItemBuyData(Clone)/pkItemName"));
+
+        h.Do("send WeaponShopDlg/pkItemBuyData OnClickBuySelect");
+        h.Do("type WeaponShopDlg/pkBuyItemPanel/pkBuyItemNum 3");
+        h.Do("send WeaponShopDlg OnChangeBuyItemNum");
+        Assert.Equal("300", h.Text("WeaponShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
+        Reply("SOCKET_ITEMINFO_BUY_REQ", "{\"result\":0,\"goldcoin\":1200,\"iteminfo\":\"623,3\"}");
+        h.Do("click WeaponShopDlg/pkBuyItemPanel/pkBuyItemButton");
+        Assert.Equal("{\"itemunique\":623,\"itemnum\":3}", Sends("SOCKET_ITEMINFO_BUY_REQ"));
+        h.Assert(h.Until(() => Count(623) == 3, 5f), "the swords");
+        Assert.Equal(1200, Me.GetGoldcoin());
+
+        h.Do("click WeaponShopDlg/pkBowTab");
+        Assert.Equal("Wooden Bow Lv.1", h.Text("WeaponShopDlg/pkItemBuyData/pkItemName"));
+        Assert.False(h.Active("WeaponShopDlg/pkItemBuyData/pkBuyItem"));
+    }
+
+    // The weapon shop's filters: a level 1 character does not see the level 3 Iron Sword, and the Guard Sword (for
+    // Thieves) shows once the Thief vocation is mastered.
+    [Fact]
+    public void WeaponShopFiltersByLevelAndVocation()
+    {
+        ToVillage("", "", Char(level: 1, mastered: 1 << (int)GAME.eCharBaseVocation.VOC_Thief));
+        h.Assert(h.Until(() => h.Active("_CharBase/Merchant Ana_3")), "the merchant");
+        h.Do("send \"Merchant Ana_3\" OnMouseUpAsButton");
+        Assert.Equal("Wooden Sword Lv.1", h.Text("WeaponShopDlg/pkItemBuyData/pkItemName"));
+        Assert.Equal(new[] { "Guard Sword Lv.2" }, Rows("WeaponShopDlg", "pkItemBuyData(Clone)/pkItemName"));
+    }
+
+    // Short materials keep the smith's start buttons off: three iron ores to craft the wooden sword with two in the bag,
+    // two swords and a magic dust to enchant it with one sword and no dust; nothing is forged or sent.
+    [Fact]
+    public void CraftAndEnchantNeedTheirMaterials()
+    {
+        ToVillage("201,2|623,1");
+        h.Assert(h.Until(() => h.Active("_CharBase/Smith Boro_2")), "the smith");
+        h.Do("send \"Smith Boro_2\" OnMouseUpAsButton");
+        h.Do("click WeaponCraftDlg/pkSelectCraft");
+        h.Do("send WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData OnClickSelected");
+        h.Do("click WeaponCraftDlg/pkSelectionArea/pkSelectItem");
+        Assert.Equal("X3\r\n(2)", h.Text("WeaponCraftDlg/pkCraftArea/pkCraftNeedNum[0]"));
+        Assert.Equal(UnityEngine.Color.red, GameStart.Find("WeaponCraftDlg/pkCraftArea/pkCraftNeedNum[0]").GetComponent<UnityEngine.UI.Text>().color);
+        Assert.False(GameStart.Find("WeaponCraftDlg/pkCraftArea/pkStartCraft").GetComponent<UnityEngine.UI.Button>().interactable);
+        h.Do("click WeaponCraftDlg/pkCraftArea/pkStartCraft");
+
+        h.Do("click WeaponCraftDlg/pkSelectEnchant");
+        h.Do("send WeaponCraftDlg/pkSelectionArea/pSelectContentRect/pkItemCraftData OnClickSelected");
+        h.Do("click WeaponCraftDlg/pkSelectionArea/pkSelectItem");
+        Assert.Equal(UnityEngine.Color.red, GameStart.Find("WeaponCraftDlg/pkEnchantArea/pkEnchantNeedNum[0]").GetComponent<UnityEngine.UI.Text>().color);
+        Assert.Equal("X1\r\n(0)", h.Text("WeaponCraftDlg/pkEnchantArea/pkEnchantNeedNum[1]"));
+        Assert.False(GameStart.Find("WeaponCraftDlg/pkEnchantArea/pkStartEnchant").GetComponent<UnityEngine.UI.Button>().interactable);
+        h.Do("click WeaponCraftDlg/pkEnchantArea/pkStartEnchant");
+        h.Wait(15f);
+        Assert.False(h.Active("WeaponCraftDlg/pkSmithArea/pkConfirmItem"));
+        Assert.Empty(h.Sent("SOCKET_WEAPON_CRAFT_REQ"));
+        Assert.Empty(h.Sent("SOCKET_WEAPON_ENCHANT_REQ"));
     }
 }

@@ -31,6 +31,46 @@ namespace PrivaRa
 			pkDialog.pkCraftNeedNum = SetCount(pkDialog, pkDialog.pkCraftNeedNum, "pkCraftNeedNum", 4);
 			pkDialog.pkEnchantNeedItem = SetCount(pkDialog, pkDialog.pkEnchantNeedItem, "pkEnchantNeedItem", 4);
 			pkDialog.pkEnchantNeedNum = SetCount(pkDialog, pkDialog.pkEnchantNeedNum, "pkEnchantNeedNum", 4);
+
+			// The areas the dialog shows one at a time hold their widgets; the list's entries sit in its
+			// scroll content.
+			PutOn(pkDialog, pkDialog.pkCraftArea.transform, "pkCraftItemIcon", "pkCraftItemName", "pkCraftItemDesc", "pkCraftNeedItem",
+				"pkCraftNeedNum", "pkStartCraft");
+			PutOn(pkDialog, pkDialog.pkEnchantArea.transform, "pkEnchantItemIcon", "pkEnchantItemName", "pkEnchantNextLevel",
+				"pkEnchantItemDesc", "pkEnchantNeedItem", "pkEnchantNeedNum", "pkStartEnchant");
+			PutOn(pkDialog, pkDialog.pSelectContentRect, "pkItemCraftData");
+			PutOn(pkDialog, pkDialog.pkSelectionArea.transform, "pkSelectIcon", "pkSelectItem", "pSelectContentRect", "pkEmptyWeapon");
+			PutOn(pkDialog, pkDialog.pkSmithArea.transform, "pkTargetItem", "pkTargetBorder", "pkProgressBar", "pkConfirmItem");
+		}
+
+		/// <summary>
+		/// The buy panel holds the quantity picker; it opens over the list.
+		/// </summary>
+		static void ShapeItemShopDlg(ItemShopDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkBuyItemPanel.transform, "pkBuyItemIcon", "pkBuyItemName", "pkBuyItemPrice", "pkBuyPriceDC",
+				"pkBuySlider", "pkBuyMinusButton", "pkBuyPlusButton", "pkBuyItemNum", "pkBuyItemButton", "pkBuyCloseButton");
+		}
+
+		static void ShapeWeaponShopDlg(WeaponShopDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkBuyItemPanel.transform, "pkBuyItemIcon", "pkBuyItemName", "pkBuyItemPrice", "pkBuySlider",
+				"pkBuyMinusButton", "pkBuyPlusButton", "pkBuyItemNum", "pkBuyItemButton", "pkBuyCloseButton");
+		}
+
+		/// <summary>
+		/// The market's areas: the offers in their list, my four slots, and the register area with
+		/// the bag's slots and the panel of the item picked (shown once one is picked).
+		/// </summary>
+		static void ShapeItemTradeDlg(ItemTradeDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkTradeListRect, "pkTradeListData");
+			PutOn(pkDialog, pkDialog.pkTradeArea.transform, "pkTradeListRect");
+			PutOn(pkDialog, pkDialog.pkMyListArea.transform, "pkTradeMyData");
+			PutOn(pkDialog, pkDialog.pkTradeItemRect, "pkTradeItemSlot");
+			PutOn(pkDialog, pkDialog.pkSelectedItem.transform, "pkSelectItemIcon", "pkSelectItemName", "pkSelectSellTitle", "pkSelectMaxLimit",
+				"pkSelectItemNum", "pkSelectItemUnitPrice", "pkSelectItemSellPrice", "pkSelectItemRegist");
+			PutOn(pkDialog, pkDialog.pkRegistArea.transform, "pkTradeItemRect", "pkSelectedItem", "pkWaitSelect");
 		}
 
 		/// <summary>

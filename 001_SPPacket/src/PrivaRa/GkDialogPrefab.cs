@@ -31,13 +31,26 @@ namespace PrivaRa
 			if (bImage)
 				goPanel.AddComponent<UnityEngine.UI.Image>();
 
+			PutOn(pkDialog, goPanel.transform, szFields);
+			return goPanel;
+		}
+
+		/// <summary>
+		/// Puts the widgets of the named fields (each element of an array field) under an object of
+		/// the dialog, such as an area the dialog shows and hides as a whole.
+		/// </summary>
+		static void PutOn(Component pkDialog, Transform trParent, params string[] szFields)
+		{
 			foreach (string szField in szFields)
 			{
 				object pkValue = pkDialog.GetType().GetField(szField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(pkDialog);
-				Transform trWidget = (pkValue is GameObject) ? ((GameObject)pkValue).transform : ((Component)pkValue).transform;
-				trWidget.SetParent(goPanel.transform, false);
+				object[] arValues = (pkValue is System.Array) ? (object[])pkValue : new object[] { pkValue };
+				foreach (object pkWidget in arValues)
+				{
+					Transform trWidget = (pkWidget is GameObject) ? ((GameObject)pkWidget).transform : ((Component)pkWidget).transform;
+					trWidget.SetParent(trParent, false);
+				}
 			}
-			return goPanel;
 		}
 
 		/// <summary>
