@@ -27,6 +27,12 @@ public class ItemTests : IDisposable
         h.SetReplies("SOCKET_LOAD_CHAR_REQ", character ?? Char());
         h.SetReplies("SOCKET_SKILLBUFFINFO_REQ", "{\"buffinfo\":\"" + buffinfo + "\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
         h.SetReplies("SOCKET_ITEMINFO_GET_REQ", "{\"iteminfo\":\"" + iteminfo + "\"}");
+        // The start's own replies to the item requests are left out: each test queues its replies.
+        foreach (string request in new[] { "SOCKET_ITEMINFO_USE_REQ", "SOCKET_ITEMINFO_SELL_REQ", "SOCKET_ITEMINFO_BUY_REQ",
+            "SOCKET_ITEMINFO_EXCHANGE_REQ", "SOCKET_ITEMINFO_BUFFSET_REQ", "SOCKET_ITEMINFO_EQUIP_REQ", "SOCKET_ITEMINFO_UNEQUIP_REQ",
+            "SOCKET_ITEMBUFF_REMOVE_REQ", "SOCKET_WEAPON_CRAFT_REQ", "SOCKET_WEAPON_ENCHANT_REQ", "SOCKET_ITEMTRADE_LIST_REQ",
+            "SOCKET_ITEMTRADE_BUY_REQ", "SOCKET_ITEMTRADE_MYLIST_REQ", "SOCKET_ITEMTRADE_TAKE_REQ", "SOCKET_ITEMTRADE_INSERT_REQ" })
+            h.SetReplies(request);
         h.ToLogin();
         h.LogIn();
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "tree of life");
