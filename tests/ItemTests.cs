@@ -3,10 +3,11 @@ using Xunit;
 // The item jobs, driven as the start does (GameHarness): from the village the start reaches, the inventory and the
 // tooltip, the item and weapon shops, the smith's craft and enchant, and the player market, with the server's replies
 // queued per test. Items (data set): 101 hp_potion, 201 iron_ore, 202 wolf_fang, 203 magic_dust, 301 slime_stone,
-// 302 fairy_soul, 401 small_bag, 623 wood_sword (enchants into 624 iron_sword).
+// 302 fairy_soul, 401 small_bag, 623 wood_sword (enchants into 624 iron_sword), 625 guard_sword (for Thieves).
 public class ItemTests : IDisposable
 {
     private readonly GameHarness h = new GameHarness();
+
     public void Dispose()
     {
         h.Dispose();
@@ -52,7 +53,7 @@ public class ItemTests : IDisposable
         return h.Sent(request)[n - 1];
     }
 
-    // The notice line that shows last (the general notice shows them one after another).
+    // Runs frames until the general notice shows that line (it shows its lines one after another).
     private bool Notice(string text)
     {
         return h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == text, 10f);
