@@ -427,7 +427,7 @@ public class GkItemManager : TSingleton<GkItemManager>
         UseItem(data.kItemData.nItemUnique, usenum, eItemUseType.ITEMUSE_MY);
     }
 	/// <summary>
-	/// Only the to-other path checks locally before sending. Equip, unequip and the default use
+	/// Only the buff path checks locally before sending. Equip, unequip and the default use
 	/// path send the request as is.
 	/// </summary>
 	public void UseItem(int itemunique, int itemnum, eItemUseType usetype)
