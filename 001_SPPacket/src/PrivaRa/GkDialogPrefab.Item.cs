@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,18 +14,63 @@ namespace PrivaRa
 		/// </summary>
 		static void ShapeInventoryDlg(InventoryDlg pkDialog)
 		{
-			List<Image> kBagSlots = new List<Image>(pkDialog.pkBagSlot);
-			for (int i = kBagSlots.Count; i < (int)GAME.eInvenBagSlot.MAX_INVEN_BAG; i++)
-			{
-				GameObject goSlot = new GameObject("pkBagSlot[" + i + "]");
-				goSlot.transform.SetParent(pkDialog.transform, false);
-				kBagSlots.Add(goSlot.AddComponent<Image>());
-			}
-			pkDialog.pkBagSlot = kBagSlots.ToArray();
+			pkDialog.pkBagSlot = SetCount(pkDialog, pkDialog.pkBagSlot, "pkBagSlot", (int)GAME.eInvenBagSlot.MAX_INVEN_BAG);
 			foreach (Image pkSlot in pkDialog.pkBagSlot)
 				AddScript<UIBagSlot>(pkSlot);
 
 			AddScript<UIItemSlot>(pkDialog.pkItemSlot0);
+		}
+
+		/// <summary>
+		/// Four material slots for crafting (ITEM_CRAFTINFO's four items) and four for enchanting:
+		/// the weapon itself, the two enchant items and the crystals.
+		/// </summary>
+		static void ShapeWeaponCraftDlg(WeaponCraftDlg pkDialog)
+		{
+			pkDialog.pkCraftNeedItem = SetCount(pkDialog, pkDialog.pkCraftNeedItem, "pkCraftNeedItem", 4);
+			pkDialog.pkCraftNeedNum = SetCount(pkDialog, pkDialog.pkCraftNeedNum, "pkCraftNeedNum", 4);
+			pkDialog.pkEnchantNeedItem = SetCount(pkDialog, pkDialog.pkEnchantNeedItem, "pkEnchantNeedItem", 4);
+			pkDialog.pkEnchantNeedNum = SetCount(pkDialog, pkDialog.pkEnchantNeedNum, "pkEnchantNeedNum", 4);
+
+			// The areas the dialog shows one at a time hold their widgets; the list's entries sit in its
+			// scroll content.
+			PutOn(pkDialog, pkDialog.pkCraftArea.transform, "pkCraftItemIcon", "pkCraftItemName", "pkCraftItemDesc", "pkCraftNeedItem",
+				"pkCraftNeedNum", "pkStartCraft");
+			PutOn(pkDialog, pkDialog.pkEnchantArea.transform, "pkEnchantItemIcon", "pkEnchantItemName", "pkEnchantNextLevel",
+				"pkEnchantItemDesc", "pkEnchantNeedItem", "pkEnchantNeedNum", "pkStartEnchant");
+			PutOn(pkDialog, pkDialog.pSelectContentRect, "pkItemCraftData");
+			PutOn(pkDialog, pkDialog.pkSelectionArea.transform, "pkSelectIcon", "pkSelectItem", "pSelectContentRect", "pkEmptyWeapon");
+			PutOn(pkDialog, pkDialog.pkSmithArea.transform, "pkTargetItem", "pkTargetBorder", "pkProgressBar", "pkConfirmItem");
+		}
+
+		/// <summary>
+		/// The buy panel holds the quantity picker; it opens over the list.
+		/// </summary>
+		static void ShapeItemShopDlg(ItemShopDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkBuyItemPanel.transform, "pkBuyItemIcon", "pkBuyItemName", "pkBuyItemPrice", "pkBuyPriceDC",
+				"pkBuySlider", "pkBuyMinusButton", "pkBuyPlusButton", "pkBuyItemNum", "pkBuyItemButton", "pkBuyCloseButton");
+		}
+
+		static void ShapeWeaponShopDlg(WeaponShopDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkBuyItemPanel.transform, "pkBuyItemIcon", "pkBuyItemName", "pkBuyItemPrice", "pkBuySlider",
+				"pkBuyMinusButton", "pkBuyPlusButton", "pkBuyItemNum", "pkBuyItemButton", "pkBuyCloseButton");
+		}
+
+		/// <summary>
+		/// The market's areas: the offers in their list, my four slots, and the register area with
+		/// the bag's slots and the panel of the item picked (shown once one is picked).
+		/// </summary>
+		static void ShapeItemTradeDlg(ItemTradeDlg pkDialog)
+		{
+			PutOn(pkDialog, pkDialog.pkTradeListRect, "pkTradeListData");
+			PutOn(pkDialog, pkDialog.pkTradeArea.transform, "pkTradeListRect");
+			PutOn(pkDialog, pkDialog.pkMyListArea.transform, "pkTradeMyData");
+			PutOn(pkDialog, pkDialog.pkTradeItemRect, "pkTradeItemSlot");
+			PutOn(pkDialog, pkDialog.pkSelectedItem.transform, "pkSelectItemIcon", "pkSelectItemName", "pkSelectSellTitle", "pkSelectMaxLimit",
+				"pkSelectItemNum", "pkSelectItemUnitPrice", "pkSelectItemSellPrice", "pkSelectItemRegist");
+			PutOn(pkDialog, pkDialog.pkRegistArea.transform, "pkTradeItemRect", "pkSelectedItem", "pkWaitSelect");
 		}
 
 		/// <summary>
