@@ -404,7 +404,7 @@ public class EconomyTests : IDisposable
         Assert.Contains("Gold +200", RewardLines());
 
         Push("SOCKET_DAILYMISSION_ACK", DailyMissionAck, "{\"result\":0,\"dayid\":20240101,\"mid\":3,\"mdata\":20}");
-        h.Wait(0.5f);
+        h.Assert(h.Until(() => TSingleton<GameClient>.Instance.GetDailyMissionData((GAME.eDailyMission)3) == 20, 3f), "mission count");
         h.Do("send MainSystemDlg OnClickDailyBonus 4");
         Assert.Contains(("Trader", "3 / 3", false, false), MissionRows());
         Assert.Contains(("Hunter", "20 / 20", true, true), MissionRows());

@@ -235,7 +235,8 @@ namespace GameServer
 
             public void CloseNow()
             {
-                if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID);
+                // The client may have closed the session a moment ago: then there is nothing to close.
+                try { if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID); } catch (Exception) { }
             }
 
             protected override void OnOpen()
