@@ -151,7 +151,7 @@ public enum GRADE
 
 /// <summary>
 /// Vocation grades (CHAR_VOCATIONINFO.GRADE; 0 when no vocation info). Stair effects are
-/// eEffectType.STAIR_BASE + grade.
+/// eEffectType.EFFECT_FAKESHADOW + grade.
 /// </summary>
 public enum eVocGradeType
 {

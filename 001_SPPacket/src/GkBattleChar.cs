@@ -502,9 +502,9 @@ public class GkBattleChar
                 else
                 {
                     if (pkUser.GetRaceType() == GAME.eCharRaceType.RACE_ELF)
-                        m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1;
+                        m_eWeaponBullet = GAME.eEffectType.EFFECT_BULLET_ARROW11;
                     else if (pkUser.GetRaceType() == GAME.eCharRaceType.RACE_ELF)
-                        m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1_2;
+                        m_eWeaponBullet = GAME.eEffectType.EFFECT_BULLET_ARROW12;
                     m_eWeaponHitEffect = GAME.eEffectType.EFFECT_HIT;
                 }
             }
@@ -556,7 +556,7 @@ public class GkBattleChar
         }
         // Falls back to the default bullet and hit effects when the weapon or table gives none.
         if (m_eWeaponBullet == GAME.eEffectType.EFFECT_NONE)
-            m_eWeaponBullet = GAME.eEffectType.CHAR_SKILLBULLET1;
+            m_eWeaponBullet = GAME.eEffectType.EFFECT_BULLET_ARROW11;
         if (m_eWeaponHitEffect == GAME.eEffectType.EFFECT_NONE)
             m_eWeaponHitEffect = GAME.eEffectType.EFFECT_HIT;
     }
@@ -2068,7 +2068,7 @@ public class GkBattleChar
         m_pkCharBase.SetAnimation(GAME.eCharAniType.Run1);
 
         if (TSingleton<GameClient>.Instance.IsOptimize() == false)
-            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.DUST, GetCharPos());
+            TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_MOVEMARK, GetCharPos());
     }
 
     private void InitCrazyEffect()
@@ -3339,7 +3339,7 @@ public class GkBattleChar
             if (bSkillAttack == false)
             {
                 if (randval < 0.6f || m_eHitEffect == GAME.eEffectType.EFFECT_NONE)
-                    m_eHitEffect = GAME.eEffectType.NORMAL_HIT2;
+                    m_eHitEffect = GAME.eEffectType.EFFECT_SLASH;
             }
         }
 
@@ -4234,7 +4234,7 @@ public class GkBattleChar
             if (charskill.SkillData.SKILLFUNC == 4)
                 bHolyMagic = true;
             else if (TSingleton<GameClient>.Instance.IsOptimize() == false)
-                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.DUST, GetCharPos());
+                TSingleton<GkEffectManager>.Instance.AddEffect(GAME.eEffectType.EFFECT_MOVEMARK, GetCharPos());
         }
         if (charskill.IsATB(1L) == false)
         {
@@ -4737,7 +4737,7 @@ public class GkBattleChar
                 {
                     pkRoot9 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[manaburnindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.BUFF_GUARD, pkRoot9, Vector3.zero, 1);
+                m_pkBuffEffect[manaburnindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_STONEBODY, pkRoot9, Vector3.zero, 1);
                 m_fBuffStatusTimer[manaburnindex] = fManaBurnTimer;
                 m_nBuffStatusDefense[manaburnindex] = param;
                 SetBuffDamagePercent();
@@ -4753,7 +4753,7 @@ public class GkBattleChar
                 {
                     pkRoot10 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[normalizeindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.MARK_INVINCIBLE, pkRoot10, Vector3.zero, 1);
+                m_pkBuffEffect[normalizeindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_INVISIBLE, pkRoot10, Vector3.zero, 1);
                 m_fBuffStatusTimer[normalizeindex] = fNormalizeTimer;
                 m_nBuffStatusDefense[normalizeindex] = param;
                 SetBuffDamagePercent();
@@ -4769,7 +4769,7 @@ public class GkBattleChar
                 {
                     pkRoot11 = m_pkCharBase.Get3DChar().GetRootGameObject();
                 }
-                m_pkBuffEffect[breakoutindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.BUFF_IMMAIL, pkRoot11, Vector3.zero, 1);
+                m_pkBuffEffect[breakoutindex] = TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_REFLECT, pkRoot11, Vector3.zero, 1);
                 m_fBuffStatusTimer[breakoutindex] = fBreakOutTimer;
                 m_nCounterAttackPercent = param;
                 break;

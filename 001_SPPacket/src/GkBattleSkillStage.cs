@@ -73,7 +73,7 @@ public class GkBattleSkillStage
     if (TSingleton<GameClient>.Instance.IsOptimize())
       eStageHit = (GAME.eEffectType)(-1);
     else
-      eStageHit = GAME.eEffectType.ET_FOOT_SPLASH_8;
+      eStageHit = GAME.eEffectType.EFFECT_STAGEHIT;
     
     fLifeTimer = 1.0f;
     nStartRate = 0;

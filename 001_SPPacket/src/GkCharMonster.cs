@@ -190,13 +190,13 @@ public class GkCharMonster : GkCharBase
 		}
 
 		// 몬스터 등급에 따라서 이펙트 등급을 표시
-		GAME.eEffectType effectgrade = GAME.eEffectType.SOUL_GRADE_A;
+		GAME.eEffectType effectgrade = GAME.eEffectType.EFFECT_FAKESHADOW;
 		int grade = GetMonGrade();
 		if (grade > 0) {
-			// Grades map onto consecutive effect values starting at SOUL_GRADE_B (grade 1 gives B,
+			// Grades map onto consecutive effect values starting at EFFECT_CHARGRADE1 (grade 1 gives it,
 			// grade 2 the next value, and so on). This relies on the enum order. Grade 0 keeps
-			// SOUL_GRADE_A.
-			effectgrade = (GAME.eEffectType)((int)GAME.eEffectType.SOUL_GRADE_B + grade - 1);
+			// EFFECT_FAKESHADOW.
+			effectgrade = (GAME.eEffectType)((int)GAME.eEffectType.EFFECT_CHARGRADE1 + grade - 1);
 		}
 
 		float effectsize = GetCharBoundX() / 1.8f;
@@ -241,7 +241,7 @@ public class GkCharMonster : GkCharBase
 					if (pkRoom.GetRoomMode() == GAME.eBattleRoomMode.RAID)
 					{
 						// Only bosses in raid-mode rooms show the raid effect.
-						TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_06, pkRootObj, effectposition, effectsize);
+						TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BOSSFX, pkRootObj, effectposition, effectsize);
 					}
 				}	
 			}
@@ -329,13 +329,13 @@ public class GkCharMonster : GkCharBase
 			case GAME.eBattleDamageType.DMGTYPE_OVERMIND:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
-				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_11, pkCharObj, Vector3.zero, 1f);
+				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_OVERMIND, pkCharObj, Vector3.zero, 1f);
 			}
 				break;
 			case GAME.eBattleDamageType.DMGTYPE_PROTECT:
 			{
 				GameObject pkCharObj = Get3DChar().GetRootGameObject();
-				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_12, pkCharObj, Vector3.zero, 1f);
+				TSingleton<GkEffectManager>.Instance.SetCloneIndendentEffect(GAME.eEffectType.EFFECT_BUFF_PROTECT, pkCharObj, Vector3.zero, 1f);
 			}
 				break;
 			case GAME.eBattleDamageType.BUFF_AVOID_UP:

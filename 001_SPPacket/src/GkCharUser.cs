@@ -480,7 +480,7 @@ public class GkCharUser : GkCharBase
 
 		chargo.transform.localPosition = Vector3.zero;
 
-		eEffectType effecttype = eEffectType.STAIR_BASE;
+		eEffectType effecttype = eEffectType.EFFECT_FAKESHADOW;
 		int grade = GetVocGrade();
 		// OP level above 1 shows at least the DRAGON_SILVER stair effect, whatever the real grade.
 		if (GetOPLevel() > 1)
@@ -489,9 +489,9 @@ public class GkCharUser : GkCharBase
 		}
 		if (grade > (int)eVocGradeType.NORMAL)
 		{
-			// Stair effects are laid out in eEffectType as consecutive values from STAIR_BASE,
+			// Stair effects are laid out in eEffectType as consecutive values from EFFECT_FAKESHADOW,
 			// offset by grade.
-			effecttype = (eEffectType)((int)eEffectType.STAIR_BASE + grade);
+			effecttype = (eEffectType)((int)eEffectType.EFFECT_FAKESHADOW + grade);
 		}
 
 		// The effect is scaled to the character's width, with 1.8 as the reference width for scale
@@ -598,7 +598,7 @@ public class GkCharUser : GkCharBase
 			GkScene.IsCurScene(GkScene.SceneType.SCENE_VILLAGE))
 		{
 			// effect
-			TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.CHAR_MIN, GetCharPos());
+			TSingleton<GkEffectManager>.Instance.AddEffect(eEffectType.EFFECT_GENERATE2, GetCharPos());
 			TSingleton<GkSoundManager>.Instance.MakeSound(eAudioType.SFX, "SFX_TELEPORT");
 
 			if (GetID() == 1 && GkBattleManager.BattleMode == eBattleMode.STORY)

@@ -784,26 +784,15 @@ namespace GAME
         MAX_EFFECT_NUM = 182,
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
-        CHAR_SKILLBULLET1,
-        CHAR_SKILLBULLET1_2,
-        NORMAL_HIT2,
         HIT_READY,
-        DUST,
         CHAR_AIR,
-        CHAR_MIN,
         BUFF_STUN,
         BUFF_LIMIT_SPELL,
         BUFF_SHOCKED,
         BUFF_SLOWED,
         BUFF_CONFUSED,
         BUFF_SPORE,
-        BUFF_GUARD,
-        MARK_INVINCIBLE,
-        BUFF_IMMAIL,
         EFFECT_BUFF_05,
-        EFFECT_BUFF_06,
-        EFFECT_BUFF_11,
-        EFFECT_BUFF_12,
         EFFECT_BUFF_13,
         EFFECT_BUFF_14,
         EFFECT_BUFF_15,
@@ -818,10 +807,6 @@ namespace GAME
         NPC_HALO,
         EFFECT_HEALMPEFF,
         EFFECT_CRAFT_SMITH,
-        ET_FOOT_SPLASH_8,
-        SOUL_GRADE_A,
-        SOUL_GRADE_B,
-        STAIR_BASE,
     }
 
     public enum eWeaponType
