@@ -1324,7 +1324,7 @@ public class GkBattleChar
             {
                 TSingleton<GkBattleManager>.Instance.SetDungeonClear();
             }
-            m_pkCharBase.SetAnimation(GAME.eCharAniType.VICTORY);
+            m_pkCharBase.SetAnimation(GAME.eCharAniType.Stay2);
             TSingleton<GkMapManager>.Instance.PlayCameraAnimation("CameraPosition");
         }
         TSingleton<GkBattleManager>.Instance.SetEnemyKillCount(0);
@@ -2241,7 +2241,7 @@ public class GkBattleChar
         }
 
         if (m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage1 ||
-            m_pkCharBase.GetCurrentAniType() == eCharAniType.STUN_START)
+            m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage2)
         {
             return true;
         }
@@ -2656,7 +2656,7 @@ public class GkBattleChar
         }
 
         if (m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage1 ||
-            m_pkCharBase.GetCurrentAniType() == eCharAniType.STUN_START)
+            m_pkCharBase.GetCurrentAniType() == eCharAniType.Damage2)
         {
             return true;
         }
@@ -3390,12 +3390,12 @@ public class GkBattleChar
                 if (bInvincible == true)
                 {
                     m_pkCharBase.GetCharMove().MoveStop(true, false);
-                    m_pkCharBase.SetAnimation(eCharAniType.STUN_START);
+                    m_pkCharBase.SetAnimation(eCharAniType.Damage2);
                 }
                 else if (IsDamageStatus(eBattleDamageType.MINIMAL) == true)
                 {
                     m_pkCharBase.GetCharMove().MoveStop(true, false);
-                    m_pkCharBase.SetAnimation(eCharAniType.STUN_LOOP);
+                    m_pkCharBase.SetAnimation(eCharAniType.Defense1);
                 }
                 else if (IsUserChar() == false || randval > 0.6f)
                 {
@@ -4258,9 +4258,9 @@ public class GkBattleChar
                 if (charskill.SkillData.SKILLFUNC == 3)
                     m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Attack4);
                 else if (charskill.SkillData.IsATB(16L) == true)
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK7);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Skill2);
                 else
-                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.ATTACK6);
+                    m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Skill1);
                 if (UnityEngine.Random.value < 0.5f)
                     PlayBattleVoice("ATTACK2");
                 else
@@ -4268,7 +4268,7 @@ public class GkBattleChar
             }
             else
             {
-                m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.VICTORY);
+                m_fAttackAniTime = m_pkCharBase.SetAnimation(eCharAniType.Stay2);
                 PlayBattleVoice("SKILL2");
             }
         }

@@ -335,9 +335,9 @@ public class GkCharAnimation
 		{
 			case eCharAniType.Stay1:	sourceanitype = eCharAniType.BStay1;		break;
 			
-			case eCharAniType.kSTN:		sourceanitype = eCharAniType.BStay1;		break;
+			case eCharAniType.Stay2:		sourceanitype = eCharAniType.BStay1;		break;
 			
-			case eCharAniType.kWALK:	sourceanitype = eCharAniType.Run1;				break;
+			case eCharAniType.Run1:	sourceanitype = eCharAniType.Run1;				break;
 		}
 		
 		return sourceanitype;
@@ -392,7 +392,7 @@ public class GkCharAnimation
 				}
 				else
 				{
-					anitype = eCharAniType.kWALK;
+					anitype = eCharAniType.Run1;
 				}
 			}
 			break;
@@ -407,8 +407,7 @@ public class GkCharAnimation
 		switch( sourceanitype )
 		{
 		case eCharAniType.Stay1:
-		case eCharAniType.kSTN:
-		case eCharAniType.kWALK:
+		case eCharAniType.Stay2:
 		case eCharAniType.Run1:
 		case eCharAniType.BStay1:
 		case eCharAniType.None:
@@ -422,7 +421,6 @@ public class GkCharAnimation
 	{
 		switch( sourceanitype )
 		{
-		case eCharAniType.kWALK:
 		case eCharAniType.Run1:
 			return true;
 		}
@@ -450,7 +448,7 @@ public class GkCharAnimation
 		switch( anitype )
 		{
 		case eCharAniType.Stay1:
-		case eCharAniType.kSTN:
+		case eCharAniType.Stay2:
 		case eCharAniType.BStay1:
 		case eCharAniType.None:
 			return true;

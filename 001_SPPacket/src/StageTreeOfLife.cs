@@ -234,11 +234,11 @@ public class StageTreeOfLife : GkStage
                 this.fUserAniTimer = Random.Range(5.0f, 15.0f);
                 if (this.fUserAniTimer < 7.0f)
                 {
-                    charBase.SetAnimation(GAME.eCharAniType.VICTORY_STAND);
+                    charBase.SetAnimation(GAME.eCharAniType.Stay2);
                 }
                 else
                 {
-                    charBase.SetAnimation(GAME.eCharAniType.RESTING_STAND);
+                    charBase.SetAnimation(GAME.eCharAniType.Stay1);
                 }
 
                 if (this.fUserAniTimer < 5.5f)
@@ -291,9 +291,9 @@ public class StageTreeOfLife : GkStage
                     // The first idle timer is 5 s, so the random idle cycle begins about five
                     // seconds after posing.
                     if (charBase.GetHP() < charBase.GetMaxHP() / 4)
-                        charBase.SetAnimation(GAME.eCharAniType.DYING_LOOP);
+                        charBase.SetAnimation(GAME.eCharAniType.Tired1);
                     else
-                        charBase.SetAnimation(GAME.eCharAniType.RESTING_STAND);
+                        charBase.SetAnimation(GAME.eCharAniType.Stay1);
 
                     this.bCharAdjust = true;
                     this.fUserAniTimer = 5.0f;
@@ -358,7 +358,7 @@ public class StageTreeOfLife : GkStage
                     // Shrunk to 40% of its current size.
                     monsterRootObj.transform.localScale *= 0.4f;
                     monsterRootObj.SetActive(true);
-                    charMonster.SetAnimation(GAME.eCharAniType.RESTING_STAND);
+                    charMonster.SetAnimation(GAME.eCharAniType.Stay1);
 
                     this.bSoulAdjust = true;
                 }

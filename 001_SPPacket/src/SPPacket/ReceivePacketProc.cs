@@ -540,9 +540,9 @@ namespace SPPacket
 						// values.
 						int result = ( packet.pm1 == myInfo.GetCharID() )? 1:0 ;
 						if( result > 0 )
-							myInfo.SetAnimation( GAME.eCharAniType.VICTORY) ;
+							myInfo.SetAnimation( GAME.eCharAniType.Stay2) ;
 						else
-							myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL) ;
+							myInfo.SetAnimation( GAME.eCharAniType.Tired1) ;
 						
 						resultDlg.SetStageResultInfo( result, (int)packet.pm2, (int)packet.pm3 ) ;
 					}
@@ -683,9 +683,9 @@ namespace SPPacket
 					int result = ( packet.winner == myInfo.GetCharUnique() )? 1:0 ;
 					resultDlg.SetPVPResultInfo( result, packet.keyindex, packet.keynum, nChange ) ;
 					if( result > 0 )
-						myInfo.SetAnimation( GAME.eCharAniType.VICTORY) ;
+						myInfo.SetAnimation( GAME.eCharAniType.Stay2) ;
 					else
-						myInfo.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL) ;
+						myInfo.SetAnimation( GAME.eCharAniType.Tired1) ;
 				}
 				
 				TSingleton<GkBattleManager>.Instance.SetBattleStatus( false ) ;
@@ -1852,10 +1852,10 @@ namespace SPPacket
 					kChar.SetKeyInfo( packet.key1, packet.key2, packet.key3 );
 					
 					if( packet.fight > 0 )
-						kChar.SetAnimation( GAME.eCharAniType.VICTORY ) ;
+						kChar.SetAnimation( GAME.eCharAniType.Stay2 ) ;
 					else
 					{
-						kChar.SetAnimation( GAME.eCharAniType.STAGERANK_FAIL);
+						kChar.SetAnimation( GAME.eCharAniType.Tired1);
 					}
 					
 					if( packet.reward > 0 )

@@ -642,17 +642,6 @@ namespace GAME
         END_ANITYPE = 20,
 
         // Names callers use that no member above means; appended so the values above stay unchanged.
-        ATTACK6,
-        ATTACK7,
-        STUN_START,
-        STUN_LOOP,
-        VICTORY,
-        STAGERANK_FAIL,
-        VICTORY_STAND,
-        RESTING_STAND,
-        DYING_LOOP,
-        kSTN,
-        kWALK,
         kDOWN,
         kMAX_HIT,
         kSKILL4,
