@@ -86,31 +86,7 @@ public class DataSetTests : IDisposable
             File.Copy(file, dst + Path.GetFileName(file));
         }
 
-        // The 23 tables as StageSystemCheck.RegistGameDataTable registers them.
-        GkDataLoadManager kDataLoadManager = new GkDataLoadManager();
-        kDataLoadManager.AddLoadInfo<TableCharRaceInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharVocationInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharKindInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharMonsterInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharExpInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharPosInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharBuffInfo>();
-        kDataLoadManager.AddLoadInfo<TableSkillInfo>();
-        kDataLoadManager.AddLoadInfo<TableMapInfo>();
-        kDataLoadManager.AddLoadInfo<TableMapAreaInfo>();
-        kDataLoadManager.AddLoadInfo<TableNationalInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemDropInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemCraftInfo>();
-        kDataLoadManager.AddLoadInfo<TableDailyBonusInfo>();
-        kDataLoadManager.AddLoadInfo<TableCashShopInfo>();
-        kDataLoadManager.AddLoadInfo<TableSoundInfo>();
-        kDataLoadManager.AddLoadInfo<TableBattleWave>();
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_CHAR, "textchar");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_ITEM, "textitem");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_UI, "textui");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_MAP, "textmap");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_SYSTEM, "textsystem");
+        GkDataLoadManager kDataLoadManager = GameDataTests.RegistGameDataTable();
         kDataLoadManager.LoadGameData();
 
         Assert.True(kDataLoadManager.IsLoadCompleted());

@@ -75,35 +75,15 @@ public class GameDataTests : IDisposable
             WriteTable(t.name, t.columns, t.pad, t.rows);
     }
 
-    // The 23 tables as StageSystemCheck.RegistGameDataTable registers them.
-    private static GkDataLoadManager RegistGameDataTable()
+    // The 23 tables, registered by StageSystemCheck's own RegistGameDataTable on a stage made as the stage
+    // manager makes it (its Init makes the load manager).
+    internal static GkDataLoadManager RegistGameDataTable()
     {
-        GkDataLoadManager kDataLoadManager = new GkDataLoadManager();
-        kDataLoadManager.AddLoadInfo<TableCharRaceInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharVocationInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharKindInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharMonsterInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharExpInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharPosInfo>();
-        kDataLoadManager.AddLoadInfo<TableCharBuffInfo>();
-        kDataLoadManager.AddLoadInfo<TableSkillInfo>();
-        kDataLoadManager.AddLoadInfo<TableMapInfo>();
-        kDataLoadManager.AddLoadInfo<TableMapAreaInfo>();
-        kDataLoadManager.AddLoadInfo<TableNationalInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemDropInfo>();
-        kDataLoadManager.AddLoadInfo<TableItemCraftInfo>();
-        kDataLoadManager.AddLoadInfo<TableDailyBonusInfo>();
-        kDataLoadManager.AddLoadInfo<TableCashShopInfo>();
-        kDataLoadManager.AddLoadInfo<TableSoundInfo>();
-        kDataLoadManager.AddLoadInfo<TableBattleWave>();
-
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_CHAR, "textchar");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_ITEM, "textitem");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_UI, "textui");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_MAP, "textmap");
-        kDataLoadManager.AddLoadInfo<TableTextInfo>(GkTextManager.eTextType.eTXT_SYSTEM, "textsystem");
-        return kDataLoadManager;
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        StageSystemCheck stage = new StageSystemCheck();
+        typeof(StageSystemCheck).GetMethod("Init", flags).Invoke(stage, null);
+        typeof(StageSystemCheck).GetMethod("RegistGameDataTable", flags).Invoke(stage, null);
+        return (GkDataLoadManager)typeof(StageSystemCheck).GetField("kDataLoadManager", flags).GetValue(stage);
     }
 
     [Fact]
