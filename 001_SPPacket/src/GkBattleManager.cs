@@ -1194,9 +1194,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (mapinfo == null)
             return;
         m_nVSBonusRate = mapinfo.DROPRATE;
-        ParseReward(mapinfo.ITEMREWARD1, out m_nVSBonusItemUnique[0], out m_nVSBonusItemNum[0]);
-        ParseReward(mapinfo.ITEMREWARD2, out m_nVSBonusItemUnique[1], out m_nVSBonusItemNum[1]);
-        ParseReward(mapinfo.KEYREWARD, out m_nVSBonusItemUnique[2], out m_nVSBonusItemNum[2]);
+        GkMapGroupInfo.ParseReward(mapinfo.ITEMREWARD1, out m_nVSBonusItemUnique[0], out m_nVSBonusItemNum[0]);
+        GkMapGroupInfo.ParseReward(mapinfo.ITEMREWARD2, out m_nVSBonusItemUnique[1], out m_nVSBonusItemNum[1]);
+        GkMapGroupInfo.ParseReward(mapinfo.KEYREWARD, out m_nVSBonusItemUnique[2], out m_nVSBonusItemNum[2]);
     }
 
     public void GetVSRewardInfo(ref int nBonusRate, ref int[] nBonusItemUnique, ref int[] nBonusItemNum)
@@ -1209,22 +1209,6 @@ public class GkBattleManager : TSingleton<GkBattleManager>
             if (nBonusItemNum != null && i < nBonusItemNum.Length)
                 nBonusItemNum[i] = m_nVSBonusItemNum[i];
         }
-    }
-
-    private static void ParseReward(string reward, out int unique, out int count)
-    {
-        unique = 0;
-        count = 0;
-        if (reward == null || reward.Length == 0)
-            return;
-        string[] parts = reward.Split(CharDefine.RewardSeperator, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length == 0 || int.TryParse(parts[0], out unique) == false)
-        {
-            unique = 0;
-            return;
-        }
-        if (parts.Length < 2 || int.TryParse(parts[1], out count) == false)
-            count = 1;
     }
 
     //---------------------------------------------------------------------

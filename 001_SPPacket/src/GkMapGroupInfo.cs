@@ -78,7 +78,7 @@ public class GkMapGroupInfo
     /// "unique+count" as joined with CharDefine.RewardSeperator. An empty text, "N" or a text
     /// that is not a number gives 0; a missing count gives 1.
     /// </summary>
-    private static void ParseReward(string reward, out int unique, out int count)
+    internal static void ParseReward(string reward, out int unique, out int count)
     {
         unique = 0;
         count = 0;
