@@ -153,7 +153,7 @@ namespace UnityEngine
             else if (double.IsNegativeInfinity(d)) sb.Append("-Infinity");
             else sb.Append(d.ToString("R", CultureInfo.InvariantCulture));
         }
-        static void WriteString(StringBuilder sb, string s)
+        internal static void WriteString(StringBuilder sb, string s)
         {
             sb.Append('"');
             foreach (char c in s)

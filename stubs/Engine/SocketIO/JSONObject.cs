@@ -104,7 +104,7 @@ public class JSONObject
         switch (type)
         {
             case Type.STRING:
-                WriteString(sb, str);
+                UnityEngine.JsonUtility.WriteString(sb, str ?? string.Empty);
                 break;
             case Type.NUMBER:
                 sb.Append(useInt ? i.ToString(CultureInfo.InvariantCulture) : n.ToString("R", CultureInfo.InvariantCulture));
@@ -117,7 +117,7 @@ public class JSONObject
                 for (int k = 0; k < list.Count; ++k)
                 {
                     if (k > 0) sb.Append(',');
-                    WriteString(sb, keys[k]);
+                    UnityEngine.JsonUtility.WriteString(sb, keys[k]);
                     sb.Append(':');
                     list[k].Write(sb);
                 }
@@ -136,29 +136,6 @@ public class JSONObject
                 sb.Append("null");
                 break;
         }
-    }
-
-    private static void WriteString(StringBuilder sb, string s)
-    {
-        sb.Append('"');
-        foreach (char c in s ?? string.Empty)
-        {
-            switch (c)
-            {
-                case '"': sb.Append("\\\""); break;
-                case '\\': sb.Append("\\\\"); break;
-                case '\n': sb.Append("\\n"); break;
-                case '\r': sb.Append("\\r"); break;
-                case '\t': sb.Append("\\t"); break;
-                case '\b': sb.Append("\\b"); break;
-                case '\f': sb.Append("\\f"); break;
-                default:
-                    if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
-                    else sb.Append(c);
-                    break;
-            }
-        }
-        sb.Append('"');
     }
 
     private static void SkipSpace(string s, ref int pos)
