@@ -235,9 +235,8 @@ namespace GameServer
 
             public void CloseNow()
             {
-                // The client may close the socket itself meanwhile; a session already gone needs no closing.
-                try { if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID); }
-                catch (InvalidOperationException) { }
+                // The client may have closed the session a moment ago: then there is nothing to close.
+                try { if (State == WebSocketSharp.WebSocketState.Open) Sessions.CloseSession(ID); } catch (Exception) { }
             }
 
             protected override void OnOpen()
