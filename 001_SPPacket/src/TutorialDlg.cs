@@ -106,47 +106,47 @@ public class TutorialDlg : UIBaseDialog
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut03", 860, -562, 420, 155);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_EnterVillage", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut04", 863, -569, 417, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_MainMenu", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut05", 190, -580, 700, 140);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_CHATSIMPLE_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_Chat", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut06", 177, -160, 863, 357);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_DAILYBONUS_DLG;
         kTutorialList.Add("TUTO_LoginBonus", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut07", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_BattleDie", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut08", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_GetItem", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(true);
         tutorialInfo.SetTutoData("tut09", 840, -569, 440, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_MAINSYSTEM_DLG;
         tutorialInfo.bBottomEdge = true;
         kTutorialList.Add("TUTO_LevelUp", tutorialInfo);
@@ -168,18 +168,18 @@ public class TutorialDlg : UIBaseDialog
         // height.
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut12", 200, -100, 700, 230);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         kTutorialList.Add("TUTO_Mission1", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut13", 200, -120, 722, 150);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_WORLDMAP_DLG;
         kTutorialList.Add("TUTO_Mission2", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut14", 200, -100, 840, 200);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         kTutorialList.Add("TUTO_Mission3", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
@@ -189,7 +189,7 @@ public class TutorialDlg : UIBaseDialog
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut16", 200, -100, 920, 160);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         kTutorialList.Add("TUTO_Mission5", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
@@ -199,7 +199,7 @@ public class TutorialDlg : UIBaseDialog
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut18", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         // szNextStep chains hints. When Info1 finishes, Info2 is queued, then Info3.
         tutorialInfo.szNextStep = "TUTO_Info2";
@@ -207,14 +207,14 @@ public class TutorialDlg : UIBaseDialog
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut19", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         tutorialInfo.szNextStep = "TUTO_Info3";
         kTutorialList.Add("TUTO_Info2", tutorialInfo);
 
         tutorialInfo = new GkTutorialInfo(false);
         tutorialInfo.SetTutoData("tut20", 200, -200, 700, 120);
-        tutorialInfo.eStageType = GkScene.SceneType.SCENE_TREE_OF_LIFE;
+        tutorialInfo.eStageType = GkScene.SceneType.SCENE_VILLAGE;
         tutorialInfo.eParentDlg = eUIDialogID.UID_SKILLINFO_DLG;
         kTutorialList.Add("TUTO_Info3", tutorialInfo);
     }

@@ -1064,6 +1064,9 @@ namespace PrivaRa
 		/// </summary>
 		public void ReceiveChatPacket(int nChatMode, string szCharName, string szMessage)
 		{
+			// The short view is there first: one made later replays the log, this line included.
+			GetDialog(eUIDialogID.UID_CHATSIMPLE_DLG);
+
 			ChatMainDlg pkDlg = GetDialog(eUIDialogID.UID_CHATMAIN_DLG) as ChatMainDlg;
 			if (pkDlg != null)
 				pkDlg.AddChatLine(nChatMode, szCharName, szMessage);
