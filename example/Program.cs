@@ -37,7 +37,7 @@ public static class GameStart
             .ToArray(),
         ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
             Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
-        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
+        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("VillageUI/ChatSimpleDlg", typeof(ChatSimpleDlg)) },
     };
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }

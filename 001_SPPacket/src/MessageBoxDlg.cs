@@ -26,6 +26,7 @@ public class MessageBoxDlg : UIBaseDialog
 		}
 
 		SetNeedBackground(true);
+		SetShow(false);
 	}
 	#endregion
 
