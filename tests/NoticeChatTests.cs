@@ -53,11 +53,11 @@ public class NoticeChatTests : IDisposable
         return JsonDocument.Parse(text).RootElement;
     }
 
-    // The texts of the active lines (clones of the template line) under a dialog, in order.
+    // The texts of the lines (the shown clones of the template line) of a dialog, shown or not, in order.
     private static List<string> Lines(string dialog)
     {
         GameObject go = GameStart.Find(dialog);
-        return go.GetComponentsInChildren<UnityEngine.UI.Text>(false).Where(t => t.name.EndsWith("(Clone)")).Select(t => t.text).ToList();
+        return go.GetComponentsInChildren<UnityEngine.UI.Text>(true).Where(t => t.name.EndsWith("(Clone)") && t.gameObject.activeSelf).Select(t => t.text).ToList();
     }
 
     // -------- chat --------
@@ -82,5 +82,120 @@ public class NoticeChatTests : IDisposable
         // The server's echo comes back as a line.
         Push("SOCKET_CHAR_CHAT_ACK", "{\"chatmode\":6,\"charname\":\"Hero1\",\"chatmsg\":\"Hi all\"}");
         h.Assert(h.Until(() => Lines("ChatMainDlg").Last() == "[Hero1] : Hi all", 3f), "own line");
+    }
+
+    [Fact]
+    public void ChatSimpleShowsTheLastTwoLinesCutShort()
+    {
+        ToVillage();
+        Push("SOCKET_CHAR_CHAT_ACK", "{\"chatmode\":6,\"charname\":\"Ana\",\"chatmsg\":\"one\"}");
+        Push("SOCKET_CHAR_CHAT_ACK", "{\"chatmode\":5,\"charname\":\"Tom\",\"chatmsg\":\"two\"}");
+        Push("SOCKET_CHAR_CHAT_ACK", "{\"chatmode\":6,\"charname\":\"Ana\",\"chatmsg\":\"" + new string('x', 40) + "\"}");
+        h.Assert(h.Until(() => Lines("ChatMainDlg").Count == 3, 3f), "three lines");
+
+        // The strip keeps the newest two, cut at 36 characters and "..."; a GM line is named "GM".
+        Assert.Equal(new[] { "[GM] : two", "[Ana] : " + new string('x', 36) + "..." }, Lines("ChatSimpleDlg"));
+        // The log cuts at 69.
+        Assert.Equal("[Ana] : " + new string('x', 40), Lines("ChatMainDlg").Last());
+        // Clicking the strip opens the log.
+        Assert.False(h.Active("ChatMainDlg"));
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        Assert.True(h.Active("ChatMainDlg"));
+    }
+
+    [Fact]
+    public void ChatLogKeepsTheNewestFiftyLines()
+    {
+        ToVillage();
+        for (int i = 1; i <= 52; i++)
+            Push("SOCKET_CHAR_CHAT_ACK", "{\"chatmode\":6,\"charname\":\"Ana\",\"chatmsg\":\"line " + i + "\"}");
+        h.Assert(h.Until(() => Lines("ChatMainDlg").LastOrDefault() == "[Ana] : line 52", 5f), "last line");
+        List<string> lines = Lines("ChatMainDlg");
+        Assert.Equal(50, lines.Count);
+        Assert.Equal("[Ana] : line 3", lines[0]);
+        Assert.Equal(2, Lines("ChatSimpleDlg").Count);
+    }
+
+    [Fact]
+    public void OperatorCommandsOpenTheSystemInfoAndMoveToADungeon()
+    {
+        OperatorChar();
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /sysdlg");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Wait(0.5f);
+        Assert.True(h.Active("SystemInfoDlg"));
+        Assert.Matches(@"^Net: \d+ms$", h.Text("SystemInfoDlg/pkInfoText"));
+        h.Do("type ChatMainDlg/pkChatInput /sysdlg");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Wait(1f);
+        Assert.False(h.Active("SystemInfoDlg"));
+
+        // Other "/" text goes out as a system line.
+        h.Do("type ChatMainDlg/pkChatInput /notice Server restarts soon");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.Sent("SOCKET_CHAR_CHAT_REQ").Count == 2, 3f), "system line");
+        JsonElement sent = Json(h.Sent("SOCKET_CHAR_CHAT_REQ").Last());
+        Assert.Equal((0, "/notice Server restarts soon"), (sent.GetProperty("chatmode").GetInt32(), sent.GetProperty("chatmsg").GetString()));
+
+        h.Do("type ChatMainDlg/pkChatInput /godun 10");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>()), "dungeon");
+        Assert.Equal(10, GkMapManager.Instance.GetTargetMapIndex());
+    }
+
+    [Fact]
+    public void CommandsOfAPlayerWithoutOperatorLevelDoNothing()
+    {
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /sysdlg");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Do("type ChatMainDlg/pkChatInput /godun 10");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Wait(1f);
+        Assert.False(h.Active("SystemInfoDlg"));
+        Assert.True(h.InStage<StageVillage>());
+        Assert.Single(h.Sent("SOCKET_CHAR_CHAT_REQ"));
+        Assert.Equal("/godun 10", GameStart.Find("ChatMainDlg/pkChatInput").GetComponent<UnityEngine.UI.InputField>().text);
+    }
+
+    [Fact]
+    public void PrivateChatJoinsSendsSplitsLongLinesAndLeaves()
+    {
+        ToVillage();
+        h.Server.Reply("SOCKET_CHATMSG_REQ", "{\"charname\":\"Hero1\",\"chatmsg\":\"Hi Ana\"}");
+        Push("SOCKET_CHATJOIN_ACK", "{\"result\":0,\"charname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Active("PrivateChatDlg"), 3f), "private chat");
+        Assert.Equal(new[] { "Ana joined the chat." }, Lines("PrivateChatDlg"));
+        Assert.Equal(" Chat On :  <color=#D2DAFF>Ana</color>", h.Text("PrivateChatDlg/pkChatOn"));
+
+        h.Do("type PrivateChatDlg/pkChatInput Hi Ana");
+        h.Do("click PrivateChatDlg/pkSendButton");
+        h.Assert(h.Until(() => Lines("PrivateChatDlg").Count == 2, 3f), "own line");
+        Assert.Equal("{\"chatmsg\":\"Hi Ana\"}", Assert.Single(h.Sent("SOCKET_CHATMSG_REQ")));
+        Assert.Equal("[Hero1] : Hi Ana", Lines("PrivateChatDlg")[1]);
+
+        // A line over 60 characters comes in three: 30, 30 and the rest.
+        Push("SOCKET_CHATMSG_ACK", "{\"charname\":\"Ana\",\"chatmsg\":\"" + new string('a', 30) + new string('b', 30) + "ccc\"}");
+        Push("SOCKET_CHATLEAVE_ACK", "{\"charname\":\"Ana\"}");
+        h.Assert(h.Until(() => Lines("PrivateChatDlg").Count == 6, 3f), "lines");
+        Assert.Equal(new[] { "[Ana] : " + new string('a', 30), " --  " + new string('b', 30), " --  ccc", "Ana left the chat." }, Lines("PrivateChatDlg").Skip(2));
+        Assert.Equal("", h.Text("PrivateChatDlg/pkChatOn"));
+
+        h.Do("click PrivateChatDlg/CloseButton");
+        h.Assert(h.Until(() => h.Sent("SOCKET_CHATLEAVE_REQ").Count == 1, 3f), "leave");
+        h.Wait(1f);
+        Assert.False(h.Active("PrivateChatDlg"));
+    }
+
+    [Fact]
+    public void RefusedPrivateChatShowsANotice()
+    {
+        ToVillage();
+        Push("SOCKET_CHATJOIN_ACK", "{\"result\":3,\"charname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The chat failed.", 3f), "notice");
+        Assert.False(h.Active("PrivateChatDlg"));
     }
 }
