@@ -198,4 +198,89 @@ public class NoticeChatTests : IDisposable
         h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The chat failed.", 3f), "notice");
         Assert.False(h.Active("PrivateChatDlg"));
     }
+
+    // -------- notices and system screens --------
+
+    [Fact]
+    public void MessageBoxAsksAndItsButtonEventsDecide()
+    {
+        ToVillage();
+        h.Do("send MainSystemDlg OnClickMenuTab");
+        h.Do("send MainMenuDlg OnAcionGoTreeMenu");
+        Assert.True(h.Active("MessageBoxDlg"));
+        Assert.Equal("Go to the Tree of Life?", h.Text("MessageBoxDlg/pkMessageText"));
+        Assert.True(h.Active("ScreenMaskDlg"));
+
+        // Cancel only closes the box (and its mask).
+        h.Do("send MessageBoxDlg OnCancel");
+        h.Wait(1f);
+        Assert.False(h.Active("MessageBoxDlg"));
+        Assert.False(h.Active("ScreenMaskDlg"));
+        Assert.True(h.InStage<StageVillage>());
+
+        // OK raises the box's event: back to the Tree of Life.
+        h.Do("send MainMenuDlg OnAcionGoTreeMenu");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "Tree of Life");
+    }
+
+    [Fact]
+    public void ScreenMaskTapClosesTheDialogBehindIt()
+    {
+        ToVillage();
+        h.Do("send MainSystemDlg OnClickMenuTab");
+        h.Do("send MainMenuDlg OnAcionGoTreeMenu");
+        Assert.True(h.Active("ScreenMaskDlg"));
+        h.Do("send ScreenMaskDlg onClickCloseParentDialog");
+        h.Wait(1f);
+        Assert.False(h.Active("MessageBoxDlg"));
+        Assert.False(h.Active("ScreenMaskDlg"));
+        Assert.True(h.InStage<StageVillage>());
+    }
+
+    [Fact]
+    public void GeneralNoticesShowOneAfterAnother()
+    {
+        ToVillage();
+        Push("SOCKET_MAPENTER_KEY_ACK", "{\"result\":5}");
+        Push("SOCKET_MAPENTER_KEY_ACK", "{\"result\":2}");
+        Push("SOCKET_CHATJOIN_ACK", "{\"result\":3,\"charname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You cannot enter this map.", 3f), "first notice");
+        float start = Time.time;
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You need a key."), "second notice");
+        Assert.InRange(Time.time - start, 3.5f, 4.0f);
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The chat failed."), "third notice");
+        Assert.True(h.Active("GeneralNoticeDlg"));
+        h.Assert(h.Until(() => !h.Active("GeneralNoticeDlg")), "notice closed");
+        Assert.InRange(Time.time - start, 10.7f, 11.5f);
+    }
+
+    [Fact]
+    public void RealtimeNoticeScrollsEachMessageTwice()
+    {
+        ToVillage();
+        Push("SOCKET_REALTIMENOTICE_ACK", "{\"rtmsg\":\"0+Server check at 9/am+++5|1+Ana+12++9|1+bad\"}");
+        h.Assert(h.Until(() => h.Active("RealtimeNoticeDlg"), 3f), "realtime notice");
+        Assert.Equal("Server check at 9", h.Text("RealtimeNoticeDlg/pkNoticeText"));
+        // The largest notice id is kept for the next request.
+        Assert.Equal("9", PlayerPrefs.GetString("LastRealTimeNotice"));
+
+        // It scrolls from the right to the left.
+        RectTransform text = GameStart.Find("RealtimeNoticeDlg/pkNoticeText").GetComponent<RectTransform>();
+        float x = text.anchoredPosition.x;
+        h.Wait(2f);
+        Assert.True(text.anchoredPosition.x < x);
+
+        // Each message starts again at the right; the record with too few fields is left out.
+        List<string> shown = new List<string> { h.Text("RealtimeNoticeDlg/pkNoticeText") };
+        GameStart.Speed = 200f;
+        float last = text.anchoredPosition.x;
+        h.Assert(h.Until(() =>
+        {
+            if (text.anchoredPosition.x > last) shown.Add(h.Text("RealtimeNoticeDlg/pkNoticeText"));
+            last = text.anchoredPosition.x;
+            return !h.Active("RealtimeNoticeDlg");
+        }, 200f), "realtime notice closed");
+        Assert.Equal(new[] { "Server check at 9", "Server check at 9", "Ana reached level 12.", "Ana reached level 12." }, shown);
+    }
 }
