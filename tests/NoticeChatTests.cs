@@ -17,19 +17,10 @@ public class NoticeChatTests : IDisposable
         h.Dispose();
     }
 
-    // From the login through the character creation and the Tree of Life into the village, its loading page closed.
+    // On from the Tree of Life into the village, its loading page closed.
     private void ToVillage()
     {
-        h.ToLogin();
-        h.LogIn();
-        h.Assert(h.Until(() => h.InStage<StageCreateChar>()), "character creation");
-        h.Do("send CreateSelect StartSelect");
-        h.Do("send CreateSelect SelectRace pkRaceArea/human");
-        h.Do("send CreateSelect SelectVocation pkVocationArea/Swordman");
-        h.Wait(2f);
-        h.Do("type CreateSelect/pkCharName Hero1");
-        h.Do("click CreateSelect/pkCreateButton");
-        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>() && h.Text("InitCharInfoDlg/pkCharName").Length > 0), "Tree of Life");
+        h.ToTreeOfLife();
         h.Do("send TreeOfLifeEvent OnGoToVillage");
         h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Sent("SOCKET_USER_LOGIN_REQ").Count > 0), "village");
         h.Assert(h.Until(() => !h.Active("LoadingDlg")), "loading page closed");
@@ -282,5 +273,134 @@ public class NoticeChatTests : IDisposable
             return !h.Active("RealtimeNoticeDlg");
         }, 200f), "realtime notice closed");
         Assert.Equal(new[] { "Server check at 9", "Server check at 9", "Ana reached level 12.", "Ana reached level 12." }, shown);
+    }
+
+    private static readonly string[] Tips =
+    {
+        "Tip: potions restore HP in battle.", "Tip: keys open dungeons.", "Tip: the smith crafts weapons.", "Tip: friends help in battle.",
+        "Tip: clear maps for rewards.", "Tip: a bag adds slots.", "Tip: skills grow with use.", "Tip: bosses drop rare items.",
+        "Tip: log in daily for a bonus.", "Tip: soul stones call companions.", "Tip: waves give gold.", "Tip: duels raise your rank.",
+    };
+
+    [Fact]
+    public void LoadingPageTypesATipAndFadesWhenTheVillageIsReady()
+    {
+        h.ToTreeOfLife();
+        h.Assert(h.Until(() => !h.Active("LoadingDlg")), "Tree of Life's loading page closed");
+        h.Do("send TreeOfLifeEvent OnGoToVillage");
+        h.Assert(h.Until(() => h.Active("LoadingDlg"), 5f), "loading page");
+        Assert.True(h.Active("LoadingDataDlg"));
+        // The tip is typed one letter a frame.
+        h.Assert(h.Until(() => h.Text("LoadingDlg/pkHelpText").Length > 3, 3f), "typing");
+        string part = h.Text("LoadingDlg/pkHelpText");
+        Assert.Contains(Tips, t => t.StartsWith(part) && t.Length > part.Length);
+        h.Assert(h.Until(() => Tips.Contains(h.Text("LoadingDlg/pkHelpText")), 5f), "whole tip");
+        Assert.StartsWith(part, h.Text("LoadingDlg/pkHelpText"));
+
+        h.Assert(h.Until(() => !h.Active("LoadingDlg")), "loading page closed");
+        Assert.True(h.InStage<StageVillage>());
+        Assert.False(h.Active("LoadingDataDlg"));
+        Assert.False(h.Active("LoadingDlg/pkReturnVillage"));
+    }
+
+    [Fact]
+    public void LoadingThatDoesNotEndOffersTheWayBackToTheVillage()
+    {
+        OperatorChar();
+        ToVillage();
+        // No map 99: the dungeon never gets ready.
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /godun 99");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.Active("LoadingDlg"), 5f), "loading page");
+        float start = Time.time;
+        h.Assert(h.Until(() => h.Active("LoadingDlg/pkReturnVillage"), 15f), "return button");
+        Assert.InRange(Time.time - start, 9.5f, 10.5f);
+
+        h.Do("click LoadingDlg/pkReturnVillage");
+        Assert.Equal("Go back to the village?", h.Text("MessageBoxDlg/pkMessageText"));
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && !h.Active("LoadingDlg")), "village");
+    }
+
+    [Fact]
+    public void LoadingDataSpinsUntilItsCloseButton()
+    {
+        OperatorChar();
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /godun 99");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.Active("LoadingDataDlg"), 5f), "busy icon");
+        // 30 degrees back every 0.1 s.
+        Transform icon = GameStart.Find("LoadingDataDlg").transform;
+        float before = icon.localRotation.eulerAngles.z;
+        h.Wait(0.2f);
+        float turned = Mathf.DeltaAngle(before, icon.localRotation.eulerAngles.z);
+        Assert.True(turned <= -29f && turned >= -61f, "turned " + turned);
+
+        h.Do("send LoadingDataDlg OnClickLoadingClose");
+        Assert.False(h.Active("LoadingDataDlg"));
+        Assert.True(h.Active("LoadingDlg"));
+    }
+
+    [Fact]
+    public void SystemInfoShowsTheNetworkTime()
+    {
+        OperatorChar();
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /sysdlg");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.Text("SystemInfoDlg/pkInfoText").StartsWith("Net: "), 2f), "system info");
+        Assert.Equal("Net: 0ms", h.Text("SystemInfoDlg/pkInfoText"));
+
+        // The first ping goes 20 s (of the clock) after the socket opened; the time shown follows within 5 s.
+        GameStart.Speed = 10f;
+        h.Assert(h.Until(() => GameProtocol.Instance.GetPingTime() > 0f, 400f), "ping answered");
+        h.Wait(5.5f);
+        Assert.Equal("Net: " + (int)(GameProtocol.Instance.GetPingTime() * 1000f) + "ms", h.Text("SystemInfoDlg/pkInfoText"));
+    }
+
+    // The hints on screen, in turn, each closed with its accept button, until none comes for 10 s.
+    private List<string> ReadHints()
+    {
+        List<string> hints = new List<string>();
+        while (h.Until(() => h.Active("TutorialDlg/pkHelpText"), 10f))
+        {
+            hints.Add(h.Text("TutorialDlg/pkHelpText"));
+            h.Do("click TutorialDlg/pkAcceptClose");
+        }
+        return hints;
+    }
+
+    [Fact]
+    public void TutorialShowsEachHintOnceWhenItsDialogIsThere()
+    {
+        ToVillage();
+        h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
+        // The login bonus hint was asked for before its dialog showed; it waited for it.
+        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here.", "Get a bonus every day." }, ReadHints());
+        Assert.All(new[] { "TUTO_Chat", "TUTO_Mission1", "TUTO_MainMenu", "TUTO_LoginBonus" }, key => Assert.Equal(1, PlayerPrefs.GetInt(key)));
+
+        // Back in the village later, no hint comes again.
+        h.Do("send MainSystemDlg OnClickMenuTab");
+        h.Do("send MainMenuDlg OnAcionGoTreeMenu");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>() && !h.Active("LoadingDlg")), "Tree of Life");
+        h.Do("send TreeOfLifeEvent OnGoToVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && !h.Active("LoadingDlg")), "village");
+        Assert.Empty(ReadHints());
+    }
+
+    [Fact]
+    public void HintWhoseDialogClosedBeforeItsTurnIsDropped()
+    {
+        ToVillage();
+        h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
+        h.Do("click DailyBonusDlg/CloseButton");
+        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here." }, ReadHints());
+        // Not seen, so it comes the next time it is asked for.
+        Assert.Equal(0, PlayerPrefs.GetInt("TUTO_LoginBonus"));
     }
 }
