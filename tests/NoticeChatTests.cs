@@ -403,4 +403,82 @@ public class NoticeChatTests : IDisposable
         // Not seen, so it comes the next time it is asked for.
         Assert.Equal(0, PlayerPrefs.GetInt("TUTO_LoginBonus"));
     }
+
+    // -------- game settings --------
+
+    private void OpenSettings()
+    {
+        h.Do("send MainSystemDlg OnClickMenuTab");
+        h.Do("send MainMenuDlg OnAcionSettingMenu");
+    }
+
+    [Fact]
+    public void GameSettingsFromTheMainMenuKeepTheOptions()
+    {
+        ToVillage();
+        OpenSettings();
+        Assert.True(h.Active("GameSettingsDlg"));
+        Assert.Contains("pkBGMSound: on", h.Show());
+        Assert.Contains("pkSFXSound: on", h.Show());
+        Assert.Contains("pkInviteFriend: on", h.Show());
+        Assert.Equal("English", h.Text("GameSettingsDlg/pkLanguageText"));
+
+        h.Do("click GameSettingsDlg/pkBGMSound");
+        h.Do("click GameSettingsDlg/pkSFXSound");
+        h.Do("click GameSettingsDlg/pkInviteFriend");
+        Assert.Equal((1, 1, 1), (PlayerPrefs.GetInt("GOpBGMSound"), PlayerPrefs.GetInt("GOpSFXSound"), PlayerPrefs.GetInt("GOpInvFriend")));
+
+        // A refused invitation asks nothing.
+        Push("SOCKET_FRIEND_ACCEPT_ACK", "{\"fromunique\":8,\"fromname\":\"Ana\"}");
+        h.Wait(1f);
+        Assert.False(h.Active("MessageBoxDlg"));
+
+        // A new language is saved and shows after a restart; the texts stay as they are.
+        h.Do("send GameSettingsDlg ChangeLanguage 2");
+        Assert.Equal(2, PlayerPrefs.GetInt("GOpLanguage"));
+        Assert.Equal("Spanish", h.Text("GameSettingsDlg/pkLanguageText"));
+        Assert.Equal("Restart the game to apply.", h.Text("MessageBoxDlg/pkMessageText"));
+        Assert.True(GameClient.Instance.IsNeedChangeLanguage());
+
+        // Closed and opened again, it shows what was saved.
+        h.Do("send MessageBoxDlg OnOK");
+        h.Do("click GameSettingsDlg/CloseButton");
+        h.Wait(1f);
+        Assert.False(h.Active("GameSettingsDlg"));
+        h.Do("send MainMenuDlg OnAcionSettingMenu");
+        Assert.True(h.Active("GameSettingsDlg"));
+        Assert.Contains("pkBGMSound: off", h.Show());
+        Assert.Equal("Spanish", h.Text("GameSettingsDlg/pkLanguageText"));
+    }
+
+    [Fact]
+    public void InvitationsComeWhileTheyAreAllowed()
+    {
+        ToVillage();
+        Push("SOCKET_FRIEND_ACCEPT_ACK", "{\"fromunique\":8,\"fromname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Active("MessageBoxDlg"), 3f), "invitation");
+        Assert.Equal("Ana is now your friend.", h.Text("MessageBoxDlg/pkMessageText"));
+    }
+
+    [Fact]
+    public void SavedLanguageChoosesTheTextsAtTheNextStart()
+    {
+        h.Start(() => PlayerPrefs.SetInt("GOpLanguage", 2));
+        h.Assert(h.Until(() => h.Active("SystemVersion/ServerArea")), "server list");
+        h.Do("click SystemVersion/ServerList[0]");
+        h.Assert(h.Until(() => h.InStage<StageLogin>() && h.Active("LoginDlg/pkLoginButton")), "login");
+        h.LogIn();
+        h.Assert(h.Until(() => h.InStage<StageCreateChar>()), "character creation");
+        h.PickRaceAndVocation();
+        h.CreateChar("Hero1");
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "Tree of Life");
+        h.Do("send TreeOfLifeEvent OnGoToVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && !h.Active("LoadingDlg")), "village");
+
+        Push("SOCKET_CHATJOIN_ACK", "{\"result\":3,\"charname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "No se pudo chatear.", 3f), "notice in Spanish");
+        // A text without a Spanish line shows in English.
+        Push("SOCKET_MAPENTER_KEY_ACK", "{\"result\":5}");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You cannot enter this map."), "notice in English");
+    }
 }
