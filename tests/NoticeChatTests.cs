@@ -264,7 +264,6 @@ public class NoticeChatTests : IDisposable
 
         // Each message starts again at the right; the record with too few fields is left out.
         List<string> shown = new List<string> { h.Text("RealtimeNoticeDlg/pkNoticeText") };
-        GameStart.Speed = 200f;
         float last = text.anchoredPosition.x;
         h.Assert(h.Until(() =>
         {
@@ -356,8 +355,7 @@ public class NoticeChatTests : IDisposable
         Assert.Equal("Net: 0ms", h.Text("SystemInfoDlg/pkInfoText"));
 
         // The first ping goes 20 s (of the clock) after the socket opened; the time shown follows within 5 s.
-        GameStart.Speed = 10f;
-        h.Assert(h.Until(() => GameProtocol.Instance.GetPingTime() > 0f, 400f), "ping answered");
+        h.Assert(h.Until(() => GameProtocol.Instance.GetPingTime() > 0f, 800f), "ping answered");
         h.Wait(5.5f);
         Assert.Equal("Net: " + (int)(GameProtocol.Instance.GetPingTime() * 1000f) + "ms", h.Text("SystemInfoDlg/pkInfoText"));
     }
