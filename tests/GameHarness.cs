@@ -17,6 +17,7 @@ public sealed class GameHarness : IDisposable
     private readonly string szResourcesFolder = Resources.Folder;
     private readonly JsonObject kReplies;
     private readonly List<string> kServerLog = new List<string>();
+    private readonly List<string> kGameLog = new List<string>();
 
     public GameHarness()
     {
@@ -114,6 +115,7 @@ public sealed class GameHarness : IDisposable
         ClearSingletons();
         Resources.Folder = Path.Combine(szRoot, "Resources");
         GameStart.Speed = 20f;
+        Application.logMessageReceived += (message, stack, type) => { lock (kGameLog) kGameLog.Add(type + " " + message); };
         prepare?.Invoke();
         GameStart.Boot();
     }
@@ -128,10 +130,12 @@ public sealed class GameHarness : IDisposable
         DontDestroyRoot._instance = null;
     }
 
-    // Runs frames until the condition holds or the game time passes; tells whether it holds.
+    // Runs frames until the condition holds or both the game time and 30 s of real time pass (replies of the
+    // servers take real time, however loaded the machine is); tells whether it holds.
     public bool Until(Func<bool> condition, float seconds = 60f)
     {
-        for (float t = 0f; t < seconds && !condition(); t += GameStart.FrameTime) GameStart.Frame();
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float t = 0f; (t < seconds || clock.Elapsed.TotalSeconds < 30) && !condition(); t += GameStart.FrameTime) GameStart.Frame();
         return condition();
     }
 
@@ -234,7 +238,12 @@ public sealed class GameHarness : IDisposable
 
     public void Assert(bool condition, string what)
     {
-        if (!condition) throw new Xunit.Sdk.XunitException("did not reach " + what + "\n" + Show());
+        if (!condition)
+        {
+            string log;
+            lock (kGameLog) log = string.Join("\n", kGameLog.Skip(Math.Max(0, kGameLog.Count - 40)));
+            throw new Xunit.Sdk.XunitException("did not reach " + what + "\n" + Show() + "\nlast log lines:\n" + log);
+        }
     }
 
     public void Dispose()

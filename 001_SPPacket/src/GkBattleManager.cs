@@ -33,6 +33,7 @@ public class GkBattleManager : TSingleton<GkBattleManager>
     private const float IMPACT_TIME_SCALE = 0.05f;
     private const float IMPACT_HOLD_TIME = 0.15f;
     private const float SAFE_POS_SPREAD = 10.0f;
+    private const int DAMAGE_POOL_SIZE = 10;
 
     public static eBattleMode BattleMode { get; private set; } = eBattleMode.BATTLEMODE_DUNGEON;
     public static int Difficulty { get; set; } = 1;
@@ -205,6 +206,15 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         transitroom.SetRoomMode(eBattleRoomMode.BATTLEROOM_WAITING);
 
         m_goDamageRoot = new GameObject("BattleDamageRoot");
+        // The pool of floating numbers is made with the stage: a number hides itself when it
+        // starts, so one made at the moment of a hit would not be seen.
+        for (int i = 0; i < DAMAGE_POOL_SIZE; i++)
+        {
+            GkBattleDamage battledamage = new GkBattleDamage();
+            battledamage.Init();
+            battledamage.CreateDamageEffect(i, m_goDamageRoot, GetDamageEffect());
+            m_kBattleDamageList.Add(battledamage);
+        }
         m_bBattleStatus = true;
     }
 
@@ -246,6 +256,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
             GameObject.Destroy(m_goDamageRoot);
             m_goDamageRoot = null;
         }
+
+        // The battle HUD is global UI: it closes with the battle stage, so the next stage does not
+        // show it.
+        TSingleton<GkUIManager>.Instance.CloseBattleBaseDlg();
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MINIMAP_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_BATTLEREWARD_DLG);
     }
 
     private void ClearBattleData()
@@ -1082,9 +1098,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         {
             m_bImpactReserved = false;
             Time.timeScale = IMPACT_TIME_SCALE;
-            m_fImpactEndRealTime = Time.realtimeSinceStartup + IMPACT_HOLD_TIME;
+            m_fImpactEndRealTime = Time.unscaledTime + IMPACT_HOLD_TIME;
         }
-        if (m_fImpactEndRealTime > 0.0f && Time.realtimeSinceStartup >= m_fImpactEndRealTime)
+        if (m_fImpactEndRealTime > 0.0f && Time.unscaledTime >= m_fImpactEndRealTime)
         {
             m_fImpactEndRealTime = 0.0f;
             Time.timeScale = 1.0f;
