@@ -133,7 +133,8 @@ public class NoticeChatTests : IDisposable
         h.Do("type ChatMainDlg/pkChatInput /godun 10");
         h.Do("click ChatMainDlg/pkSendButton");
         h.Assert(h.Until(() => h.InStage<StageDungeon>()), "dungeon");
-        Assert.Equal(10, GkMapManager.Instance.GetTargetMapIndex());
+        h.Assert(h.Until(() => !h.Active("LoadingDlg")), "dungeon ready");
+        Assert.Equal(10, GkMapManager.Instance.GetCurrentMapIndex());
     }
 
     [Fact]
@@ -360,15 +361,18 @@ public class NoticeChatTests : IDisposable
         Assert.Equal("Net: " + (int)(GameProtocol.Instance.GetPingTime() * 1000f) + "ms", h.Text("SystemInfoDlg/pkInfoText"));
     }
 
-    // The hints on screen, in turn, each closed with its accept button, until none comes for 10 s.
-    private List<string> ReadHints()
+    // The hints on screen, in turn, each closed with its accept button; then none comes for 10 s.
+    private List<string> ReadHints(int count)
     {
         List<string> hints = new List<string>();
-        while (h.Until(() => h.Active("TutorialDlg/pkHelpText"), 10f))
+        for (int i = 0; i < count; i++)
         {
+            h.Assert(h.Until(() => h.Active("TutorialDlg/pkHelpText"), 10f), "hint " + (i + 1));
             hints.Add(h.Text("TutorialDlg/pkHelpText"));
             h.Do("click TutorialDlg/pkAcceptClose");
         }
+        h.Wait(10f);
+        Assert.False(h.Active("TutorialDlg/pkHelpText"));
         return hints;
     }
 
@@ -378,7 +382,7 @@ public class NoticeChatTests : IDisposable
         ToVillage();
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         // The login bonus hint was asked for before its dialog showed; it waited for it.
-        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here.", "Get a bonus every day." }, ReadHints());
+        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here.", "Get a bonus every day." }, ReadHints(4));
         Assert.All(new[] { "TUTO_Chat", "TUTO_Mission1", "TUTO_MainMenu", "TUTO_LoginBonus" }, key => Assert.Equal(1, PlayerPrefs.GetInt(key)));
 
         // Back in the village later, no hint comes again.
@@ -388,7 +392,7 @@ public class NoticeChatTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>() && !h.Active("LoadingDlg")), "Tree of Life");
         h.Do("send TreeOfLifeEvent OnGoToVillage");
         h.Assert(h.Until(() => h.InStage<StageVillage>() && !h.Active("LoadingDlg")), "village");
-        Assert.Empty(ReadHints());
+        Assert.Empty(ReadHints(0));
     }
 
     [Fact]
@@ -397,7 +401,7 @@ public class NoticeChatTests : IDisposable
         ToVillage();
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         h.Do("click DailyBonusDlg/CloseButton");
-        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here." }, ReadHints());
+        Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here." }, ReadHints(3));
         // Not seen, so it comes the next time it is asked for.
         Assert.Equal(0, PlayerPrefs.GetInt("TUTO_LoginBonus"));
     }
