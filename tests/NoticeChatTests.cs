@@ -483,4 +483,76 @@ public class NoticeChatTests : IDisposable
         Push("SOCKET_MAPENTER_KEY_ACK", "{\"result\":5}");
         h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You cannot enter this map."), "notice in English");
     }
+
+    [Fact]
+    public void NoticeBannerSlidesDownAndItsConfirmRunsTheAction()
+    {
+        ToVillage();
+        h.Assert(h.Until(() => h.Active("_CharBase/Cave Gate_6")), "the cave gate");
+        h.Do("send \"Cave Gate_6\" OnMouseDown");
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg"), 3f), "notice");
+        RectTransform banner = GameStart.Find("NoticeMessageDlg").GetComponent<RectTransform>();
+        Assert.Equal("Go to Slime Cave.", h.Text("NoticeMessageDlg/pkNoticeMessage"));
+        // It slides one banner height down from where it rests.
+        float height = banner.rect.height;
+        h.Wait(2f);
+        Assert.Equal(-height, banner.anchoredPosition.y, 3);
+
+        // Closed, it slides up out of sight and nothing else happens.
+        h.Do("send NoticeMessageDlg OnClickClose");
+        h.Assert(h.Until(() => !h.Active("NoticeMessageDlg"), 3f), "notice closed");
+        Assert.Equal(height, banner.anchoredPosition.y, 3);
+        h.Wait(1f);
+        Assert.True(h.InStage<StageVillage>());
+        // A second close does nothing more.
+        h.Do("send NoticeMessageDlg OnClickClose");
+        Assert.False(h.Active("NoticeMessageDlg"));
+
+        // Confirmed, it takes the character into the dungeon.
+        h.Do("send \"Cave Gate_6\" OnMouseDown");
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg"), 3f), "notice again");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        Assert.False(h.Active("NoticeMessageDlg"));
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && !h.Active("LoadingDlg")), "dungeon");
+        Assert.Equal(10, GkMapManager.Instance.GetCurrentMapIndex());
+    }
+
+    [Fact]
+    public void NotifyResultQueuesTheBossNoticesOfARaidDungeon()
+    {
+        OperatorChar();
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /godun 12");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && !h.Active("LoadingDlg")), "Abyss Lair");
+        PlayerPrefs.SetInt("BossBattleTryCount12", 3);
+
+        // No boss for 150 s, then the boss is up: two notices, the second waits for the first.
+        Push("SOCKET_DUNGEON_RESULT", "{\"result\":0,\"seed\":5,\"rtime\":150,\"cname\":\"Ana\"}");
+        Push("SOCKET_DUNGEON_RESULT", "{\"result\":0,\"seed\":5,\"rtime\":0,\"cname\":\"Ana\"}");
+        h.Assert(h.Until(() => h.Active("NotifyResultDlg"), 3f), "notice");
+        // On a map with a boss cool time the notice names the player, and the boss tries count again.
+        Assert.Equal("Hero1 beat the boss. It comes back in 2 minutes.", h.Text("NotifyResultDlg/pkMessageText"));
+        Assert.Equal(0, PlayerPrefs.GetInt("BossBattleTryCount12"));
+        float start = Time.time;
+        h.Assert(h.Until(() => h.Text("NotifyResultDlg/pkMessageText") == "The boss is here!", 6f), "second notice");
+        Assert.InRange(Time.time - start, 4.0f, 4.5f);
+        h.Assert(h.Until(() => !h.Active("NotifyResultDlg"), 6f), "notices closed");
+        Assert.InRange(Time.time - start, 8.2f, 8.8f);
+    }
+
+    [Fact]
+    public void NoBossNoticeOnAnOrdinaryDungeon()
+    {
+        OperatorChar();
+        ToVillage();
+        h.Do("send ChatSimpleDlg OnClickShowChatMain");
+        h.Do("type ChatMainDlg/pkChatInput /godun 10");
+        h.Do("click ChatMainDlg/pkSendButton");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && !h.Active("LoadingDlg")), "Slime Cave");
+        Push("SOCKET_DUNGEON_RESULT", "{\"result\":0,\"seed\":5,\"rtime\":150,\"cname\":\"Ana\"}");
+        h.Wait(2f);
+        Assert.False(h.Active("NotifyResultDlg"));
+    }
 }
