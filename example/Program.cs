@@ -49,6 +49,7 @@ public static class GameStart
         ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
         ["Prefabs/HitCount"] = new[] { typeof(HitCount) },
         ["Prefabs/DropMana"] = new[] { typeof(DropMana) },
+        ["Prefabs/AudioUnit"] = new[] { typeof(AudioSource) },
     };
 
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.

@@ -555,4 +555,49 @@ public class NoticeChatTests : IDisposable
         h.Wait(2f);
         Assert.False(h.Active("NotifyResultDlg"));
     }
+
+    // The sounds being made (under the sound root, with their clip) and their volumes.
+    private static List<(string clip, float volume)> Sounds()
+    {
+        return GameStart.Find("_SoundRoot").GetComponentsInChildren<AudioSource>(true).Where(a => a.clip != null && a.gameObject.activeSelf)
+            .Select(a => (a.clip.name, a.volume)).ToList();
+    }
+
+    [Fact]
+    public void SoundOptionsSilenceTheMusicPlayingAndTheMusicToCome()
+    {
+        ToVillage();
+        h.Assert(h.Until(() => Sounds().Any(s => s.clip == "bgm_village" && s.volume > 0.5f), 5f), "village music");
+
+        OpenSettings();
+        h.Do("click GameSettingsDlg/pkBGMSound");
+        Assert.Equal(0f, Sounds().Single(s => s.clip == "bgm_village").volume);
+        h.Do("click GameSettingsDlg/pkBGMSound");
+        h.Assert(h.Until(() => Sounds().Single(s => s.clip == "bgm_village").volume > 0.5f, 5f), "music back");
+
+        // Off, the next place's music is not made; effects still are.
+        h.Do("click GameSettingsDlg/pkBGMSound");
+        h.Assert(h.Until(() => h.Active("_CharBase/Cave Gate_6")), "the cave gate");
+        h.Do("send \"Cave Gate_6\" OnMouseDown");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        Assert.Contains(Sounds(), s => s.clip == "sfx_warp");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && !h.Active("LoadingDlg")), "dungeon");
+        h.Wait(2f);
+        Assert.DoesNotContain(Sounds(), s => s.clip.StartsWith("bgm_") && s.volume > 0f);
+    }
+
+    [Fact]
+    public void EffectSoundsOffMakeNoWarpSound()
+    {
+        ToVillage();
+        OpenSettings();
+        h.Do("click GameSettingsDlg/pkSFXSound");
+        h.Assert(h.Until(() => h.Active("_CharBase/Cave Gate_6")), "the cave gate");
+        h.Do("send \"Cave Gate_6\" OnMouseDown");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        Assert.DoesNotContain(Sounds(), s => s.clip == "sfx_warp");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && !h.Active("LoadingDlg")), "dungeon");
+        // The dungeon's own music, or (three times in ten) the battle music.
+        h.Assert(h.Until(() => Sounds().Any(s => (s.clip == "bgm_dungeon" || s.clip == "bgm_battle0") && s.volume > 0f), 5f), "dungeon music");
+    }
 }

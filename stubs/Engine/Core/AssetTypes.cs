@@ -256,6 +256,8 @@ namespace UnityEngine
                 if (o is AssetBundleManifest m && m_Path != null) m.m_Folder = Path.GetDirectoryName(m_Path);
                 // A model from a bundle stands on the capsule that a character prefab carries as its pick collider.
                 if (o is GameObject g) g.AddComponent<CapsuleCollider>().center = Vector3.up;
+                // A prefab from a sound bundle holds the AudioSource whose clip the game plays.
+                if (o is GameObject a && m_Path != null && Path.GetFileName(Path.GetDirectoryName(m_Path)) == "sound") a.AddComponent<AudioSource>().clip = (AudioClip)Resources.Placeholder(typeof(AudioClip), a.name);
                 return m_Assets[key] = o;
             }
         }
