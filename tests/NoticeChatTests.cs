@@ -217,6 +217,19 @@ public class NoticeChatTests : IDisposable
     }
 
     [Fact]
+    public void LostServerAsksToConnectAgain()
+    {
+        ToVillage();
+        h.Server.Stop();
+        // Two failed checks in a row (the second 5 s after the first) open the box.
+        h.Assert(h.Until(() => h.Active("MessageBoxDlg"), 40f), "connection box");
+        Assert.StartsWith("Cannot connect to the server. Please try again later.", h.Text("MessageBoxDlg/pkMessageText"));
+        h.Server.Start();
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageSystemCheck>()), "system check");
+    }
+
+    [Fact]
     public void ScreenMaskTapClosesTheDialogBehindIt()
     {
         ToVillage();
@@ -460,6 +473,12 @@ public class NoticeChatTests : IDisposable
         Push("SOCKET_FRIEND_ACCEPT_ACK", "{\"fromunique\":8,\"fromname\":\"Ana\"}");
         h.Assert(h.Until(() => h.Active("MessageBoxDlg"), 3f), "invitation");
         Assert.Equal("Ana is now your friend.", h.Text("MessageBoxDlg/pkMessageText"));
+        // OK answers with the inviter the box carried.
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Sent("SOCKET_FRIEND_MAKE_REQ").Count == 1, 3f), "friend made");
+        Assert.Equal("{\"fromunique\":8}", h.Sent("SOCKET_FRIEND_MAKE_REQ")[0]);
+        h.Wait(1f);
+        Assert.False(h.Active("MessageBoxDlg"));
     }
 
     [Fact]
