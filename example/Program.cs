@@ -37,7 +37,8 @@ public static class GameStart
             .ToArray(),
         ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
             Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
-        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("VillageUI/ChangeVillageDlg", typeof(ChangeVillageDlg)) },
+        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("VillageUI/ChangeVillageDlg", typeof(ChangeVillageDlg)),
+            Row("VillageUI/ChatSimpleDlg", typeof(ChatSimpleDlg)) },
         ["SceneDungeon"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
     };
 
@@ -50,6 +51,7 @@ public static class GameStart
         ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
         ["Prefabs/HitCount"] = new[] { typeof(HitCount) },
         ["Prefabs/DropMana"] = new[] { typeof(DropMana) },
+        ["Prefabs/AudioUnit"] = new[] { typeof(AudioSource) },
     };
 
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
