@@ -153,27 +153,45 @@ public class NoticeChatTests : IDisposable
         Assert.Equal("/godun 10", GameStart.Find("ChatMainDlg/pkChatInput").GetComponent<UnityEngine.UI.InputField>().text);
     }
 
+    // Another player comes into the village with his name plate.
+    private void MioComes()
+    {
+        Push("SOCKET_USER_LOGIN_NFY", "{\"a\":8,\"b\":502,\"c\":\"Mio\",\"d\":12,\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
+        Push("SOCKET_OTHERUSER_BASICALL_ACK", "{\"charunique\":8,\"weapon\":0,\"age\":3,\"oplevel\":0,\"buffinfo\":\"\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
+        h.Assert(h.Until(() => h.Text("_CharBase/Mio_8/NamePanel(Clone)/pkNameText").Length > 0, 5f), "Mio");
+    }
+
     [Fact]
     public void PrivateChatJoinsSendsSplitsLongLinesAndLeaves()
     {
+        h.SetReplies("SOCKET_CHATJOIN_REQ", "{\"result\":0,\"charname\":\"Mio\"}");
+        h.SetReplies("SOCKET_CHATMSG_REQ", "{\"charname\":\"Hero1\",\"chatmsg\":\"Hi Mio\"}");
         ToVillage();
-        h.Server.Reply("SOCKET_CHATMSG_REQ", "{\"charname\":\"Hero1\",\"chatmsg\":\"Hi Ana\"}");
-        Push("SOCKET_CHATJOIN_ACK", "{\"result\":0,\"charname\":\"Ana\"}");
+        MioComes();
+        h.Do("click Mio_8/NamePanel(Clone)/pkPanelButton");
+        h.Do("click Mio_8/NamePanel(Clone)/pkChat");
         h.Assert(h.Until(() => h.Active("PrivateChatDlg"), 3f), "private chat");
-        Assert.Equal(new[] { "Ana joined the chat." }, Lines("PrivateChatDlg"));
-        Assert.Equal(" Chat On :  <color=#D2DAFF>Ana</color>", h.Text("PrivateChatDlg/pkChatOn"));
+        Assert.Equal("{\"charunique\":8}", Assert.Single(h.Sent("SOCKET_CHATJOIN_REQ")));
+        Assert.Equal(new[] { "Mio joined the chat." }, Lines("PrivateChatDlg"));
+        Assert.Equal(" Chat On :  <color=#D2DAFF>Mio</color>", h.Text("PrivateChatDlg/pkChatOn"));
 
-        h.Do("type PrivateChatDlg/pkChatInput Hi Ana");
+        // One private chat at a time.
+        h.Do("click Mio_8/NamePanel(Clone)/pkPanelButton");
+        h.Do("click Mio_8/NamePanel(Clone)/pkChat");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You cannot chat now.", 3f), "one chat");
+        Assert.Single(h.Sent("SOCKET_CHATJOIN_REQ"));
+
+        h.Do("type PrivateChatDlg/pkChatInput Hi Mio");
         h.Do("click PrivateChatDlg/pkSendButton");
         h.Assert(h.Until(() => Lines("PrivateChatDlg").Count == 2, 3f), "own line");
-        Assert.Equal("{\"chatmsg\":\"Hi Ana\"}", Assert.Single(h.Sent("SOCKET_CHATMSG_REQ")));
-        Assert.Equal("[Hero1] : Hi Ana", Lines("PrivateChatDlg")[1]);
+        Assert.Equal("{\"chatmsg\":\"Hi Mio\"}", Assert.Single(h.Sent("SOCKET_CHATMSG_REQ")));
+        Assert.Equal("[Hero1] : Hi Mio", Lines("PrivateChatDlg")[1]);
 
         // A line over 60 characters comes in three: 30, 30 and the rest.
-        Push("SOCKET_CHATMSG_ACK", "{\"charname\":\"Ana\",\"chatmsg\":\"" + new string('a', 30) + new string('b', 30) + "ccc\"}");
-        Push("SOCKET_CHATLEAVE_ACK", "{\"charname\":\"Ana\"}");
+        Push("SOCKET_CHATMSG_ACK", "{\"charname\":\"Mio\",\"chatmsg\":\"" + new string('a', 30) + new string('b', 30) + "ccc\"}");
+        Push("SOCKET_CHATLEAVE_ACK", "{\"charname\":\"Mio\"}");
         h.Assert(h.Until(() => Lines("PrivateChatDlg").Count == 6, 3f), "lines");
-        Assert.Equal(new[] { "[Ana] : " + new string('a', 30), " --  " + new string('b', 30), " --  ccc", "Ana left the chat." }, Lines("PrivateChatDlg").Skip(2));
+        Assert.Equal(new[] { "[Mio] : " + new string('a', 30), " --  " + new string('b', 30), " --  ccc", "Mio left the chat." }, Lines("PrivateChatDlg").Skip(2));
         Assert.Equal("", h.Text("PrivateChatDlg/pkChatOn"));
 
         h.Do("click PrivateChatDlg/CloseButton");
@@ -358,7 +376,7 @@ public class NoticeChatTests : IDisposable
     }
 
     [Fact]
-    public void SystemInfoShowsTheNetworkTime()
+    public void SystemInfoShowsWhereTheCharacterWentAndTheNetworkTime()
     {
         OperatorChar();
         ToVillage();
@@ -367,6 +385,16 @@ public class NoticeChatTests : IDisposable
         h.Do("click ChatMainDlg/pkSendButton");
         h.Assert(h.Until(() => h.Text("SystemInfoDlg/pkInfoText").StartsWith("Net: "), 2f), "system info");
         Assert.Equal("Net: 0ms", h.Text("SystemInfoDlg/pkInfoText"));
+
+        // A walk: each position sent (CHAR_MOVEPOS) is shown as X, Y (the ground's z) and H.
+        int before = h.Sent("SOCKET_CHAR_MOVEPOS_REQ").Count;
+        h.Do("axis Vertical 1");
+        h.Wait(1.5f);
+        h.Do("axis Vertical 0");
+        h.Assert(h.Until(() => h.Sent("SOCKET_CHAR_MOVEPOS_REQ").Count > before, 3f), "moved");
+        h.Wait(0.5f);
+        JsonElement pos = Json(h.Sent("SOCKET_CHAR_MOVEPOS_REQ").Last());
+        Assert.Equal(string.Format("X:{0},Y:{1},H:{2}", (int)pos.GetProperty("x").GetSingle(), (int)pos.GetProperty("z").GetSingle(), (int)pos.GetProperty("y").GetSingle()), h.Text("SystemInfoDlg/pkInfoText"));
 
         // The first ping goes 20 s (of the clock) after the socket opened; the time shown follows within 5 s.
         h.Assert(h.Until(() => GameProtocol.Instance.GetPingTime() > 0f, 800f), "ping answered");
