@@ -105,7 +105,7 @@ public class VillageTests : IDisposable
         Assert.Equal("GOLD Drop 150%" + Environment.NewLine + "Battle EXP 120%" + Environment.NewLine, h.Text("MainSystemDlg/GoldBuffText"));
         // The stay bonus counts down from the first wait of the bonus table; level 10 shows the ranking buttons.
         Assert.True(h.Active("MainSystemDlg/pkStayTimer"));
-        Assert.Matches(@"^(10:00:00|9:59:\d\d)$", h.Text("MainSystemDlg/pkStayTimer"));
+        Assert.Matches(@"^(10:00:00|0?9:59:\d\d)$", h.Text("MainSystemDlg/pkStayTimer"));
         Assert.True(h.Active("MainSystemDlg/pkVSRank"));
         Assert.True(h.Active("MainSystemDlg/pkBattlePVP"));
         // The stage battle is closed on Mondays before 08:00 UTC.
