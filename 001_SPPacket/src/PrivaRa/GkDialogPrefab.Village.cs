@@ -27,15 +27,15 @@ namespace PrivaRa
 		/// </summary>
 		static void ShapeWorldMapDlg(WorldMapDlg pkDialog)
 		{
-			pkDialog.pkWarpButton = SetLength(pkDialog, pkDialog.pkWarpButton, "pkWarpButton", 6);
-			pkDialog.pkWarpIcon = SetLength(pkDialog, pkDialog.pkWarpIcon, "pkWarpIcon", 6);
-			pkDialog.pkAreaWay = SetLength(pkDialog, pkDialog.pkAreaWay, "pkAreaWay", 5);
-			pkDialog.pkRankPos = SetLength(pkDialog, pkDialog.pkRankPos, "pkRankPos", 6);
+			pkDialog.pkWarpButton = SetCount(pkDialog, pkDialog.pkWarpButton, "pkWarpButton", 6);
+			pkDialog.pkWarpIcon = SetCount(pkDialog, pkDialog.pkWarpIcon, "pkWarpIcon", 6);
+			pkDialog.pkAreaWay = SetCount(pkDialog, pkDialog.pkAreaWay, "pkAreaWay", 5);
+			pkDialog.pkRankPos = SetCount(pkDialog, pkDialog.pkRankPos, "pkRankPos", 6);
 
 			UITopRankData pkRank = pkDialog.pkTopRank;
-			pkRank.pkRank = SetLength(pkRank, pkRank.pkRank, "pkRank", 3);
-			pkRank.pkNational = SetLength(pkRank, pkRank.pkNational, "pkNational", 3);
-			pkRank.pkCharName = SetLength(pkRank, pkRank.pkCharName, "pkCharName", 3);
+			pkRank.pkRank = SetCount(pkRank, pkRank.pkRank, "pkRank", 3);
+			pkRank.pkNational = SetCount(pkRank, pkRank.pkNational, "pkNational", 3);
+			pkRank.pkCharName = SetCount(pkRank, pkRank.pkCharName, "pkCharName", 3);
 		}
 
 		/// <summary>
@@ -47,8 +47,8 @@ namespace PrivaRa
 			PutUnder(pkDialog.pkMapViewData, pkDialog.pkContentRect);
 
 			UIMapClearViewData pkRow = pkDialog.pkMapViewData;
-			pkRow.pkRewardIcon = SetLength(pkRow, pkRow.pkRewardIcon, "pkRewardIcon", 4);
-			pkRow.pkRewardBG = SetLength(pkRow, pkRow.pkRewardBG, "pkRewardBG", 4);
+			pkRow.pkRewardIcon = SetCount(pkRow, pkRow.pkRewardIcon, "pkRewardIcon", 4);
+			pkRow.pkRewardBG = SetCount(pkRow, pkRow.pkRewardBG, "pkRewardBG", 4);
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace PrivaRa
 		{
 			PutUnder(pkDialog.pkContentRect, pkDialog.pkVocationList.transform);
 			PutUnder(pkDialog.pkVocationData, pkDialog.pkContentRect);
-			pkDialog.pkSlotText = SetLength(pkDialog, pkDialog.pkSlotText, "pkSlotText", 3);
+			pkDialog.pkSlotText = SetCount(pkDialog, pkDialog.pkSlotText, "pkSlotText", 3);
 		}
 
 		/// <summary>
@@ -72,11 +72,11 @@ namespace PrivaRa
 			PutUnder(pkDialog.pkLearnSkillSlot, pkDialog.pkLearnSkillRect.content);
 			PutUnder(pkDialog.pkBattleItemSlot, pkDialog.pkItemContentRect);
 
-			pkDialog.pkSkillStep = SetLength(pkDialog, pkDialog.pkSkillStep, "pkSkillStep", 5);
-			pkDialog.pkRemoveSkill = SetLength(pkDialog, pkDialog.pkRemoveSkill, "pkRemoveSkill", 5);
-			pkDialog.pkBattleUseItem = SetLength(pkDialog, pkDialog.pkBattleUseItem, "pkBattleUseItem", 5);
-			pkDialog.pkHPStatus = SetLength(pkDialog, pkDialog.pkHPStatus, "pkHPStatus", 3);
-			pkDialog.pkMPStatus = SetLength(pkDialog, pkDialog.pkMPStatus, "pkMPStatus", 3);
+			pkDialog.pkSkillStep = SetCount(pkDialog, pkDialog.pkSkillStep, "pkSkillStep", 5);
+			pkDialog.pkRemoveSkill = SetCount(pkDialog, pkDialog.pkRemoveSkill, "pkRemoveSkill", 5);
+			pkDialog.pkBattleUseItem = SetCount(pkDialog, pkDialog.pkBattleUseItem, "pkBattleUseItem", 5);
+			pkDialog.pkHPStatus = SetCount(pkDialog, pkDialog.pkHPStatus, "pkHPStatus", 3);
+			pkDialog.pkMPStatus = SetCount(pkDialog, pkDialog.pkMPStatus, "pkMPStatus", 3);
 		}
 
 		/// <summary>
@@ -122,26 +122,7 @@ namespace PrivaRa
 		/// <summary>
 		/// The number of elements an array field of the prefab holds: blank ones are added or let go.
 		/// </summary>
-		static T[] SetLength<T>(Component pkOwner, T[] arWidgets, string szField, int nCount) where T : Component
-		{
-			T[] arResult = new T[nCount];
-			for (int i = 0; i < arWidgets.Length; i++)
-			{
-				if (i < nCount)
-					arResult[i] = arWidgets[i];
-				else if (arWidgets[i] != null)
-					Object.DestroyImmediate(arWidgets[i].gameObject);
-			}
-			for (int i = arWidgets.Length; i < nCount; i++)
-			{
-				GameObject goWidget = new GameObject(szField + "[" + i + "]");
-				goWidget.transform.SetParent(pkOwner.transform, false);
-				arResult[i] = goWidget.AddComponent<T>();
-			}
-			return arResult;
-		}
-
-		static GameObject[] SetLength(Component pkOwner, GameObject[] arWidgets, string szField, int nCount)
+		static GameObject[] SetCount(Component pkOwner, GameObject[] arWidgets, string szField, int nCount)
 		{
 			GameObject[] arResult = new GameObject[nCount];
 			for (int i = 0; i < arWidgets.Length; i++)
