@@ -675,7 +675,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         {
             GkCharUser fightuser = TSingleton<GkCharManager>.Instance.CreateFightUser();
             if (fightuser != null)
+            {
+                // The clone's maximum HP and MP are reckoned from its copied stats now, as its model
+                // does again when ready, so the recovery before the fight fills it.
+                fightuser.SetMaxHPMP();
                 PrepareBattleUserChar(fightuser, areanum, enemytype, true, "FIGHT", 0);
+            }
             return;
         }
 

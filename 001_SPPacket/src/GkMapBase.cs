@@ -91,7 +91,7 @@ public class GkMapBase : System.IDisposable
 
         // Area layouts and monster kinds are loaded only for maps carrying one of these mode bits.
         // Other maps keep an empty area list and only get drop info.
-        if (IsMapATB((long)(eMAP_ATB.MAP_PVP | eMAP_ATB.MAP_TEAM | eMAP_ATB.MAP_ATKDEF | eMAP_ATB.MAP_BOSSBATTLE | eMAP_ATB.MAP_GUARDBATTLE | eMAP_ATB.MAP_CONTINENT_PVP)))
+        if (IsMapATB((long)(eMAP_ATB.MAP_PVP | eMAP_ATB.MAP_TEAM | eMAP_ATB.MAP_ATKDEF | eMAP_ATB.MAP_BOSSBATTLE | eMAP_ATB.MAP_GUARDBATTLE | eMAP_ATB.MAP_CONTINENT_PVP) | MapDefine.ATB_STAGEBATTLE))
         {
             Dictionary<string, GkBaseData> datalist = TSingleton<GkGameDataManager>.Instance.GetAllData(GkBaseData.eGameDataType.eGDT_MAP_AREAINFO);
             if (datalist != null)
@@ -537,9 +537,12 @@ public class GkMapBase : System.IDisposable
         int findstartareanum = TSingleton<GkBattleManager>.Instance.PrepareBattleAllyChar();
         SetMapAreaInfo(findstartareanum);
 
+        // The stage-rank opponent and the PVP room owner that a joiner meets are reserved before
+        // the stage, like the duel clone.
         if (IsMapATB((long)eMAP_ATB.MAP_ATKDEF) ||
             IsMapATB((long)eMAP_ATB.MAP_BOSSBATTLE) ||
-            IsMapATB((long)eMAP_ATB.MAP_GUARDBATTLE))
+            IsMapATB((long)eMAP_ATB.MAP_GUARDBATTLE) ||
+            IsMapATB(MapDefine.ATB_STAGEBATTLE | (long)eMAP_ATB.MAP_PVP))
         {
             TSingleton<GkBattleManager>.Instance.PrepareBattleFightUser();
         }

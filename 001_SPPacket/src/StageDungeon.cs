@@ -220,7 +220,7 @@ public class StageDungeon : GkStage
 			}
 
 		}
-		else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
+		else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_STAGE)
 		{
 			TSingleton<GkBattleManager>.Instance.SetBattleStatus(false);
 
