@@ -48,7 +48,9 @@ public class GkMapAreaInfo
 	{
 		m_pkMapAreaInfo = null;
 		kCenterPos = Vector3.zero;
-		eAllyCharType = eBattleCharType.NEUTRAL;
+		// The militia of a friendly area is on the player's side (it takes the player's country
+		// below); other areas set the enemy side.
+		eAllyCharType = eBattleCharType.ALLY;
 		for(int i = 0; i < (int)eMapAreaDirType.MAX_AREADIR_NUM; ++i) {
 			LINK_AREANUM[i] = 0;
 		}
