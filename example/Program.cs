@@ -41,6 +41,22 @@ public static class GameStart
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }
 
+    // Serialized arrays whose length the prefabs fix, where the code counts on it ("DeclaringType.field"); the others
+    // get the engine stand-in's blank length.
+    public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+    {
+        // BuffListDlg: one entry per buff rate.
+        ["BuffListDlg.pkBuffData"] = 10,
+        // Wave rooms have three player slots; a round pays up to five rewards (two items, gold, crystal, exp).
+        ["UIWaveData.pkUserCountry"] = 3, ["UIWaveData.pkUserVocation"] = 3, ["UIWaveData.pkUserWeapon"] = 3, ["UIWaveData.pkUserName"] = 3,
+        ["BattleWaveStatusDlg.pkUserCountry"] = 3, ["BattleWaveStatusDlg.pkUserVocation"] = 3, ["BattleWaveStatusDlg.pkUserName"] = 3,
+        ["BattleWaveStatusDlg.pkUserStatus"] = 3, ["BattleWaveStatusDlg.pkRewardIcon"] = 5, ["BattleWaveStatusDlg.pkRewardNum"] = 5,
+        // The VS result's three bonus slots; the six map groups of the VS and stage rankings, six rank slots a map.
+        ["BattleVSResultDlg.pkBonusIcon"] = 3, ["BattleVSResultDlg.pkBonusNum"] = 3, ["VSRankingDlg.pkVSMapButton"] = 6,
+        ["StageBattleDlg.pkMapButton"] = 6, ["StageBattleDlg.pkCountry"] = 6, ["StageBattleDlg.pkCharInfo"] = 6,
+        ["StageBattleDlg.pkBattleStatus"] = 6, ["StageBattleDlg.pkVSIcon"] = 6, ["StageBattleDlg.pkStatusText"] = 6,
+    };
+
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
     public static float Speed = 4f;
     static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -50,6 +66,7 @@ public static class GameStart
     public static GameObject Boot()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        foreach (KeyValuePair<string, int> each in ArrayLengths) EngineLoop.SerializedArrayLengths[each.Key] = each.Value;
         GameObject root = new GameObject("DontDestroyRoot");
         root.AddComponent<DontDestroyRoot>();
         Make(root.transform, "EventSystem").AddComponent<EventSystem>();

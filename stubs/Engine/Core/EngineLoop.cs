@@ -12,6 +12,9 @@ namespace UnityEngine
     {
         /// <summary>Number of blank elements given to null/empty arrays and lists of objects in serialized fields.</summary>
         public const int SerializedArrayLength = 4;
+        /// <summary>Lengths a scene's prefabs give particular serialized arrays and lists, keyed "DeclaringType.field"
+        /// (the others get SerializedArrayLength); the start program fills it.</summary>
+        public static readonly Dictionary<string, int> SerializedArrayLengths = new Dictionary<string, int>();
         /// <summary>Blank objects made for serialized fields get their own fields filled down to this depth.</summary>
         public const int SerializedFillDepth = 3;
         internal const string DontDestroyScene = "DontDestroyOnLoad";
@@ -507,7 +510,7 @@ namespace UnityEngine
                         var et = ft.GetElementType();
                         if (v != null && ((Array)v).Length > 0) continue;
                         bool fill = IsObjectFillable(et) && go.m_FillDepth < SerializedFillDepth;
-                        var arr = Array.CreateInstance(et, fill ? SerializedArrayLength : 0);
+                        var arr = Array.CreateInstance(et, fill ? ArrayLengthOf(f) : 0);
                         if (fill) for (int i = 0; i < arr.Length; i++) arr.SetValue(MakeBlank(et, f.Name + "[" + i + "]", go), i);
                         if (v == null || fill) f.SetValue(c, arr);
                         continue;
@@ -519,7 +522,7 @@ namespace UnityEngine
                         if (list != null && list.Count > 0) continue;
                         if (list == null) { list = (IList)Activator.CreateInstance(ft); f.SetValue(c, list); }
                         if (IsObjectFillable(et) && go.m_FillDepth < SerializedFillDepth)
-                            for (int i = 0; i < SerializedArrayLength; i++) list.Add(MakeBlank(et, f.Name + "[" + i + "]", go));
+                            for (int i = 0; i < ArrayLengthOf(f); i++) list.Add(MakeBlank(et, f.Name + "[" + i + "]", go));
                         continue;
                     }
                     if (v == null && ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
@@ -530,6 +533,11 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
+        static int ArrayLengthOf(FieldInfo f)
+        {
+            return SerializedArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : SerializedArrayLength;
+        }
+
         static object MakeBlank(Type t, string name, GameObject parent)
         {
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
