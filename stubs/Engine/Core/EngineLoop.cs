@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class EngineLoop
     {
         /// <summary>Number of blank elements given to null/empty arrays and lists of objects in serialized fields.</summary>
-        public const int SerializedArrayLength = 4;
+        public const int SerializedArrayLength = 10;
         /// <summary>Lengths a scene's prefabs give particular serialized arrays and lists, keyed "DeclaringType.field"
         /// (the others get SerializedArrayLength); the start program fills it.</summary>
         public static readonly Dictionary<string, int> SerializedArrayLengths = new Dictionary<string, int>();
