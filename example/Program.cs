@@ -57,6 +57,13 @@ public static class GameStart
         ["StageBattleDlg.pkBattleStatus"] = 6, ["StageBattleDlg.pkVSIcon"] = 6, ["StageBattleDlg.pkStatusText"] = 6,
     };
 
+    // The scripts on the prefabs the code loads from Resources by path (the engine stand-in's placeholders get them).
+    public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
+    {
+        ["Prefabs/NamePanel"] = new[] { typeof(CharNamePanel) },
+        ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
+    };
+
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
     public static float Speed = 4f;
     static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -67,6 +74,7 @@ public static class GameStart
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
         foreach (KeyValuePair<string, int> each in ArrayLengths) EngineLoop.SerializedArrayLengths[each.Key] = each.Value;
+        foreach (KeyValuePair<string, Type[]> each in Prefabs) Resources.PrefabScripts[each.Key] = each.Value;
         GameObject root = new GameObject("DontDestroyRoot");
         root.AddComponent<DontDestroyRoot>();
         Make(root.transform, "EventSystem").AddComponent<EventSystem>();
