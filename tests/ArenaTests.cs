@@ -42,29 +42,107 @@ public class ArenaTests : IDisposable
         return go == null ? charname + "/" + below : "\"" + GameStart.PathOf(go) + "\"";
     }
 
-    [Fact]
-    public void WaveGuardListsTheRoomsAndJoiningEntersTheWaveBattle()
+    private const string WaveJoin = "{\"result\":0,\"roomid\":1001,\"cuid\":7,\"round\":0,\"clist\":\"88,1,0,US,Hunter,Bob,0|7,0,1,US,Swordman,Hero1,0\"}";
+
+    // From the village: the wave guard's room list, the first room's join box confirmed (the join reply decides).
+    private void JoinWave(string items, string joinReply)
     {
-        ToVillage(("SOCKET_ITEMINFO_GET_REQ", "{\"iteminfo\":\"501,2\"}"),
+        ToVillage(("SOCKET_ITEMINFO_GET_REQ", "{\"iteminfo\":\"" + items + "\"}"),
             ("SOCKET_WAVE_LIST_REQ", "{\"battlelist\":\"R,1001,2,300,501,1+U,88,US,Hunter,628,Bob|R,1002,1,200,501,1\"}"),
-            ("SOCKET_WAVE_JOIN_REQ", "{\"result\":0,\"roomid\":1001,\"cuid\":7,\"round\":0,\"clist\":\"88,1,0,US,Hunter,Bob,0|7,0,1,US,Swordman,Hero1,0\"}"));
+            ("SOCKET_WAVE_JOIN_REQ", joinReply));
         h.Assert(h.Until(() => CharPath("Guard Tom", "pkPanelButton").StartsWith("\"")), "wave guard");
         h.Wait(1f);
         h.Do("click " + CharPath("Guard Tom", "pkPanelButton"));
         h.Assert(h.Until(() => h.Active("BattleWaveDlg/pkWaveData(Clone)")), "wave rooms");
-        Assert.Equal("Round 2", h.Text("BattleWaveDlg/pkWaveData(Clone)/pkRoundInfo"));
-        Assert.Equal("Bob", h.Text("BattleWaveDlg/pkWaveData(Clone)/pkUserName[0]"));
-
         h.Wait(0.5f);
         h.Do("click BattleWaveDlg/pkWaveData(Clone)/pkEnterBattle");
+    }
+
+    [Fact]
+    public void WaveGuardListsTheRoomsAndJoiningEntersTheWaveBattle()
+    {
+        JoinWave("501,2", WaveJoin);
+        Assert.Equal("Round 2", h.Text("BattleWaveDlg/pkWaveData(Clone)/pkRoundInfo"));
+        Assert.Equal("Bob", h.Text("BattleWaveDlg/pkWaveData(Clone)/pkUserName[0]"));
         Assert.Equal("Join this wave?", h.Text("MessageBoxDlg/pkMessageText"));
+
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleWaveStatusDlg/pkUserReady")), "wave battle");
         Assert.Equal("{\"roomid\":1001}", h.Sent("SOCKET_WAVE_JOIN_REQ").Single());
         Assert.Equal(GAME.eBattleMode.BATTLEMODE_WAVE, GkBattleManager.BattleMode);
         Assert.Equal("Bob", h.Text("BattleWaveStatusDlg/pkUserName[0]"));
         Assert.Equal("Hero1", h.Text("BattleWaveStatusDlg/pkUserName[1]"));
+    }
+
+    [Fact]
+    public void WaveStatusReadiesStartsTheRoundAndShowsItsReward()
+    {
+        h.SetReplies("SOCKET_WAVE_READY_REQ", "{\"cuid\":7,\"rd\":1,\"a\":1}");
+        h.SetReplies("SOCKET_WAVE_ROUND_REQ", "{\"round\":1,\"closetime\":120}");
+        JoinWave("501,2", WaveJoin);
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Active("BattleWaveStatusDlg/pkUserReady")), "wave battle");
+
+        // Ready: my slot is ready and the next round's reward is offered.
+        h.Do("click BattleWaveStatusDlg/pkUserReady");
+        h.Assert(h.Until(() => h.Active("BattleWaveStatusDlg/pkRoundInfo")), "round info");
+        Assert.Equal("Ready", h.Text("BattleWaveStatusDlg/pkUserStatus[1]"));
+        Assert.Contains("Round 1!", h.Text("BattleWaveStatusDlg/pkRewardExplain"));
+        Assert.Equal("+100", h.Text("BattleWaveStatusDlg/pkRewardNum[1]"));
         o.WriteLine(h.Show());
+
+        // The round: its monsters come and the clock runs; the server starts it.
+        h.Do("click BattleWaveStatusDlg/pkNextRound");
+        h.Assert(h.Until(() => h.Text("BattleWaveStatusDlg/pkBattleRound").Contains(">1<")), "round 1");
+        Assert.Equal("{\"round\":1,\"kcount\":0}", h.Sent("SOCKET_WAVE_ROUND_REQ").Single());
+        Assert.Equal("Monsters  :  5", h.Text("BattleWaveStatusDlg/pkMonsterCount"));
+        h.Server.Push("SPacket", "SOCKET_WAVE_START_NFY", "{\"result\":0,\"round\":1,\"itemunique\":501,\"iteminfo\":\"501,1\"}");
+        h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.IsBattleStatus() && TSingleton<GkItemManager>.Instance.GetInvenItemData(501).nItemNum == 1), "round start");
+
+        // The round is won: gold, exp and the next round's offer.
+        h.Server.Push("SPacket", "SOCKET_WAVE_RESULT_NFY", "{\"result\":0,\"charexp\":20050,\"goldcoin\":50100,\"crystal\":0,\"item1\":\"101,1\",\"item2\":\"\"}");
+        h.Assert(h.Until(() => h.Text("MainSystemDlg/pkMyGoldcoinCount") == "50,100"), "round reward");
+        h.Assert(h.Until(() => h.Text("BattleWaveStatusDlg/pkRewardExplain").Contains("Round 2!")), "next round offer");
+        o.WriteLine(h.Show());
+    }
+
+    [Fact]
+    public void WaveEntryIsRefusedWithoutTheEntryItemAndForAFullRoom()
+    {
+        JoinWave("", "{\"result\":-3}");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "Not enough items."), "item notice");
+        Assert.Empty(h.Sent("SOCKET_WAVE_JOIN_REQ"));
+
+        // With the entry item the player may ask, and the server refuses: the room is full.
+        h.Server.Push("SPacket", "SOCKET_ITEMINFO_UPDATE_ACK", "{\"result\":0,\"updatetype\":1,\"itemunique\":501,\"iteminfo\":\"501,1\"}");
+        h.Assert(h.Until(() => TSingleton<GkItemManager>.Instance.GetInvenItemData(501) != null), "entry item");
+        h.Do("click BattleWaveDlg/pkWaveData(Clone)/pkEnterBattle");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText") == "The wave room is full."), "full room");
+        h.Wait(1f);
+        Assert.True(h.InStage<StageVillage>());
+    }
+
+    [Fact]
+    public void WaveRoundTimeOverStopsTheBattleAndTheReturnButtonLeads()
+    {
+        h.SetReplies("SOCKET_WAVE_READY_REQ", "{\"cuid\":7,\"rd\":1,\"a\":1}");
+        h.SetReplies("SOCKET_WAVE_ROUND_REQ", "{\"round\":1,\"closetime\":3}");
+        JoinWave("501,2", WaveJoin);
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Active("BattleWaveStatusDlg/pkUserReady")), "wave battle");
+        h.Do("click BattleWaveStatusDlg/pkUserReady");
+        h.Assert(h.Until(() => h.Active("BattleWaveStatusDlg/pkRoundInfo")), "round info");
+        h.Do("click BattleWaveStatusDlg/pkNextRound");
+        h.Server.Push("SPacket", "SOCKET_WAVE_START_NFY", "{\"result\":11,\"round\":1}");
+        h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.IsBattleStatus()), "round start");
+
+        h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText") == "Time over.", 10f), "time over");
+        Assert.False(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
+        h.Do("send MessageBoxDlg OnOK");
+        h.Do("send MainSystemDlg OnClickReturnToVillage");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
     }
 
     [Fact]
