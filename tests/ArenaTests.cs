@@ -20,7 +20,7 @@ public class ArenaTests : IDisposable
     }
 
     // A level-12 character (the rank, PVP and duel menus open from level 10) with 5 daily keys, loaded at the login.
-    private const string MyChar = "{\"result\":0,\"usid\":1,\"unique\":7,\"cid\":501,\"loginkey\":\"L1\",\"name\":\"Hero1\",\"kind\":1,\"clevel\":12,\"cexp\":20000,"
+    private const string MyChar = "{\"result\":0,\"usid\":1,\"unique\":7,\"cid\":501,\"loginkey\":\"L1\",\"name\":\"Hero1\",\"kind\":1,\"clevel\":12,\"cexp\":100000,"
         + "\"cstr\":20,\"cdex\":18,\"cphy\":20,\"cint\":10,\"cluc\":10,\"chp\":900,\"cmp\":300,\"gold\":50000,\"key1\":5,\"voc\":\"Swordman\",\"ctry\":\"US\"}";
 
     private void ToVillage(params (string request, string pdata)[] replies)
@@ -143,6 +143,37 @@ public class ArenaTests : IDisposable
         h.Do("send MainSystemDlg OnClickReturnToVillage");
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
+    }
+
+    private const string PvpList = "{\"roomlist\":\"1,0|2,1700000000,Bob,Hunter,Hunter,US,0,15,628,20|3,0\"}";
+    private const string PvpMatch = "{\"roomid\":1,\"allyunique\":7,\"enemyunique\":88,\"a\":88,\"b\":8801,\"c\":\"Bob\",\"d\":15,\"e\":2,\"f\":\"Elf\",\"g\":\"Hunter\",\"h\":\"KR\","
+        + "\"charstr\":15,\"chardex\":20,\"charphy\":15,\"charint\":10,\"charluc\":10,\"charhp\":800,\"charmp\":200}";
+
+    // From the village: the PVP button's room list, the first open room made (its reply decides).
+    private void MakePvpRoom(string makeReply)
+    {
+        ToVillage(("SOCKET_PVP_LIST_REQ", PvpList), ("SOCKET_PVP_MAKE_REQ", makeReply));
+        h.Do("click MainSystemDlg/pkBattlePVP");
+        h.Assert(h.Until(() => h.Active("PVPInfoDlg/pkPVPListData(Clone)")), "PVP rooms");
+        h.Wait(0.5f);
+        h.Do("click PVPInfoDlg/pkPVPListData(Clone)/pkCreateBattle");
+    }
+
+    [Fact]
+    public void PvpButtonListsTheRoomsAndMakingOneEntersTheArena()
+    {
+        MakePvpRoom("{\"result\":0,\"roomid\":1}");
+        Assert.Equal("1", h.Text("PVPInfoDlg/pkPVPListData(Clone)/pkRoomID"));
+        Assert.Contains("Bob Lv.15 [Age:20]", GameStart.Show());
+        Assert.Equal("Make a battle room", h.Text("MessageBoxDlg/pkMessageText"));
+
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Sent("SOCKET_PVP_START_REQ").Count > 0), "arena");
+        Assert.Equal(GAME.eBattleMode.BATTLEMODE_PVP, GkBattleManager.BattleMode);
+        Assert.Equal("{\"roomid\":1,\"myhp\":" + TSingleton<GkCharManager>.Instance.GetMyChar().GetMaxHP() + "}", h.Sent("SOCKET_PVP_MAKE_REQ").Single());
+        Assert.Equal("{\"roomid\":1,\"mode\":1}", h.Sent("SOCKET_PVP_START_REQ").Single());
+        h.Assert(h.Until(() => h.Text("NoticeMessageDlg/pkNoticeMessage") == "Waiting for an enemy."), "waiting notice");
+        o.WriteLine(h.Show());
     }
 
     [Fact]

@@ -216,6 +216,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
             m_kBattleDamageList.Add(battledamage);
         }
         m_bBattleStatus = true;
+
+        // The village menus a battle is entered from are global UI too: they close as it begins.
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_PVPINFO_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_STAGEBATTLE_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MYRANKING_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_VSRANKING_DLG);
     }
 
     /// <summary>

@@ -207,7 +207,7 @@ public class StageDungeon : GkStage
 			req.mode = 1;
 			TSingleton<GameProtocol>.Instance.SendPacket(PID.eSOCKET_PacketID.SOCKET_PVP_START_REQ, req);
 
-			if (GkBattleManager.MyCharType == eBattleCharType.MASTER)
+			if (GkBattleManager.MyCharType == eBattleCharType.ALLY)
 			{
 				string showMsg = TSingleton<GkTextManager>.Instance.GetTextFromUI("waitpvp");
 				TSingleton<GkUIManager>.Instance.SetNoticeMessage(showMsg , NoticeMessageDlg.eNoticeActionType.NONE);

@@ -100,9 +100,6 @@ namespace GAME
         NEUTRAL,        // 중립
 
         MAX_BATTLECHAR_TYPE,
-
-        // Names callers use that no member above means; appended so the values above stay unchanged.
-        MASTER,
     }
 
     public enum eBattleRoomMode
