@@ -177,6 +177,30 @@ public class ArenaTests : IDisposable
     }
 
     [Fact]
+    public void PvpStartShowsBothSidesCountsDownAndStartsTheFight()
+    {
+        h.SetReplies("SOCKET_PVP_START_REQ", "{\"result\":0,\"mode\":1}", "{\"result\":0,\"mode\":2,\"charexp\":82000}");
+        MakePvpRoom("{\"result\":0,\"roomid\":1}");
+        h.Do("send MessageBoxDlg OnOK");
+        // The room's owner waits; an enemy joins the room.
+        h.Assert(h.Until(() => h.Active("PVPStartDlg/pkAllyName")), "PVP start");
+        Assert.Equal("Hero1", h.Text("PVPStartDlg/pkAllyName"));
+        Assert.Equal("Waiting", h.Text("PVPStartDlg/pkEnemyName"));
+        h.Server.Push("SPacket", "SOCKET_PVP_MATCH_ACK", PvpMatch);
+        h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.GetBattleCharByCharUnique(88) != null), "enemy");
+
+        // After its wait the dialog asks to start: both names, the EXP paid, then 3-2-1 and the fight.
+        h.Assert(h.Until(() => h.Text("PVPStartDlg/pkEnemyName") == "Bob"), "both sides");
+        Assert.Equal("{\"roomid\":1,\"mode\":2}", h.Sent("SOCKET_PVP_START_REQ").Last());
+        Assert.Equal("Bob joined.", h.Text("PVPStartDlg/pkNoticeEnter"));
+        Assert.Equal(82000, TSingleton<GkCharManager>.Instance.GetMyChar().GetCurrentExp());
+        h.Assert(h.Until(() => !h.Active("PVPStartDlg/pkAllyName") && TSingleton<GkBattleManager>.Instance.IsBattleStatus(), 10f), "fight");
+        Assert.True(h.Active("BattleVSStatusDlg/pkAllyGageCount"));
+        Assert.Equal(GAME.eBattleCharType.ENEMY, TSingleton<GkBattleManager>.Instance.GetBattleCharByCharUnique(88).GetBattleCharType());
+        o.WriteLine(h.Show());
+    }
+
+    [Fact]
     public void Probe()
     {
         ToVillage();
