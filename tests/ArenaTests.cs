@@ -200,6 +200,63 @@ public class ArenaTests : IDisposable
         o.WriteLine(h.Show());
     }
 
+    private const string Bob = "{\"a\":88,\"b\":8801,\"c\":\"Bob\",\"d\":15,\"e\":1,\"g\":\"Swordman\",\"h\":\"KR\",\"x\":3.0,\"y\":0.0,\"z\":3.0}";
+
+    // From the village: another player comes, and his name plate's duel button asks for the fee.
+    private void AskDuel(params (string request, string pdata)[] replies)
+    {
+        ToVillage(replies.Append(("SOCKET_OTHERUSER_BASICALL_REQ", "{\"charunique\":88,\"weapon\":623,\"age\":20}")).ToArray());
+        h.Server.Push("SPacket", "SOCKET_USER_LOGIN_NFY", Bob);
+        h.Assert(h.Until(() => CharPath("Bob", "pkPanelButton").StartsWith("\"")), "Bob");
+        h.Wait(1f);
+        h.Do("click " + CharPath("Bob", "pkPanelButton"));
+        h.Wait(0.5f);
+        h.Do("click " + CharPath("Bob", "pkFight"));
+    }
+
+    [Fact]
+    public void DuelButtonShowsTheFeeAndGoEntersTheDuelGround()
+    {
+        AskDuel(("SOCKET_FIGHT_TOTALFEE_REQ", "{\"charunique\":88,\"totalfee\":12000,\"reward\":3000}"),
+            ("SOCKET_FIGHT_USER_REQ", "{\"result\":0,\"goldcoin\":49700,\"charstr\":20,\"chardex\":15,\"charphy\":18,\"charint\":10,\"charluc\":10,\"charhp\":900,\"charmp\":200}"));
+        h.Assert(h.Until(() => h.Active("FightUserDlg/pkGoFight")), "duel fee");
+        Assert.Equal("{\"charunique\":88}", h.Sent("SOCKET_FIGHT_TOTALFEE_REQ").Single());
+        Assert.Equal("Bob Lv.15", h.Text("FightUserDlg/pkUserName"));
+        Assert.Equal("12,000 gold", h.Text("FightUserDlg/pkTotalFee"));
+        Assert.Contains("(remain : 20)", h.Text("FightUserDlg/pkFightFee"));
+        o.WriteLine(h.Show());
+
+        h.Do("click FightUserDlg/pkGoFight");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && TSingleton<GkBattleManager>.Instance.GetBattleChar(2) != null), "duel ground");
+        Assert.Equal("{\"usercid\":8801}", h.Sent("SOCKET_FIGHT_USER_REQ").Single());
+        Assert.Equal(GAME.eBattleMode.BATTLEMODE_FIGHT, GkBattleManager.BattleMode);
+        Assert.Equal("Bob", TSingleton<GkBattleManager>.Instance.GetBattleChar(2).GetCharName());
+        Assert.Equal("49,700", h.Text("MainSystemDlg/pkMyGoldcoinCount"));
+    }
+
+    [Fact]
+    public void DuelFoughtToTheEndShowsTheResultAndReturnsToTheVillage()
+    {
+        AskDuel(("SOCKET_FIGHT_TOTALFEE_REQ", "{\"charunique\":88,\"totalfee\":12000,\"reward\":3000}"),
+            ("SOCKET_FIGHT_USER_REQ", "{\"result\":0,\"goldcoin\":49990,\"charstr\":20,\"chardex\":15,\"charphy\":18,\"charint\":10,\"charluc\":10,\"charhp\":900,\"charmp\":200}"),
+            ("SOCKET_FIGHT_RESULT_REQ", "{\"result\":0,\"fight\":1,\"goldcoin\":64990,\"key1\":6,\"key2\":0,\"key3\":0,\"totalfee\":12000,\"reward\":15000}"));
+        h.Assert(h.Until(() => h.Active("FightUserDlg/pkGoFight")), "duel fee");
+        h.Do("click FightUserDlg/pkGoFight");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>()), "duel ground");
+
+        // One of the two falls; the client reports it and the server's verdict is shown.
+        h.Assert(h.Until(() => h.Sent("SOCKET_FIGHT_RESULT_REQ").Count > 0, 120f), "fight result");
+        h.Assert(h.Until(() => h.Active("FightResultDlg/pkYouWin")), "result");
+        Assert.Equal("15,000 gold", h.Text("FightResultDlg/pkVictoryReward"));
+        Assert.Equal("12,000 gold", h.Text("FightResultDlg/pkTotalFee"));
+        Assert.Equal(64990, TSingleton<GkCharManager>.Instance.GetMyChar().GetGoldcoin());
+        h.Assert(h.Until(() => h.Sent("SOCKET_CHAR_CHAT_REQ").Any(c => c.Contains("Hero1 won the jackpot: 15000 gold!"))), "jackpot notice");
+        o.WriteLine(h.Show());
+
+        h.Do("click FightResultDlg/pkReturnVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
+    }
+
     [Fact]
     public void Probe()
     {
