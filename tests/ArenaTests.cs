@@ -257,6 +257,58 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
     }
 
+    private static readonly (string, string)[] VsRanks =
+    {
+        ("SOCKET_CHAR_OPMODE_REQ", "{\"op1\":1,\"op2\":1,\"op3\":0,\"op4\":0,\"op5\":0,\"op6\":0}"),
+        ("SOCKET_BATTLEVS_EXP_REQ", "{\"result\":0,\"lastweek\":0,\"mapexpinfo\":\"10,12345|30,500\"}"),
+        ("SOCKET_BATTLEVS_RANK_REQ", "{\"result\":0,\"lastweek\":0,\"groupnum\":10,\"myrank\":2,\"mypoint\":900,"
+            + "\"rankinfo\":\"501,Hero1,US,Swordman,900,0,0,623,12|8801,Bob,KR,Hunter,1500,101,0,628,20\"}"),
+        ("SOCKET_BATTLEVS_MYRANK_REQ", "{\"result\":0,\"lastinfo\":\"10,3,800,0\",\"nowinfo\":\"10,2,900,0\"}"),
+    };
+
+    [Fact]
+    public void VsRankButtonShowsTheWeeklyRanksOfTheMapGroup()
+    {
+        ToVillage(VsRanks);
+        h.Do("click MainSystemDlg/pkVSRank");
+        h.Assert(h.Until(() => h.Active("VSRankingDlg/pkVSRankData(Clone)")), "VS ranking");
+        Assert.Equal("{\"lastweek\":0}", h.Sent("SOCKET_BATTLEVS_EXP_REQ").Single());
+        Assert.Equal("{\"lastweek\":0,\"groupnum\":10}", h.Sent("SOCKET_BATTLEVS_RANK_REQ").Single());
+        // Sorted by points: Bob first.
+        Assert.Equal("1", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharRank"));
+        Assert.Contains("Bob [Age:20]", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharName"));
+        Assert.Equal("This week: rank 2, 900 points", h.Text("VSRankingDlg/pkMyRankInfo"));
+        // The map-group labels are found while the dialog is up: a group button fills them.
+        h.Wait(0.5f);
+        h.Do("click VSRankingDlg/pkVSMapButton[0]");
+        Assert.Equal("Team Field\r\nExp: 12,345", h.Text("VSRankingDlg/pkVSMapButton[0]/Text"));
+        o.WriteLine(h.Show());
+    }
+
+    [Fact]
+    public void MyRankingShowsMyTrialMapsAndItsRewardCountsUp()
+    {
+        ToVillage(VsRanks.Append(("SOCKET_BATTLEVS_REWARD_REQ", "{\"result\":0,\"mapid\":10,\"charexp\":112000,\"goldcoin\":53000,\"iteminfo\":\"203,1\"}")).ToArray());
+        h.Do("click MainSystemDlg/pkVSRank");
+        h.Assert(h.Until(() => h.Active("VSRankingDlg/pkMyRankMore")), "VS ranking");
+        h.Do("click VSRankingDlg/pkMyRankMore");
+        h.Assert(h.Until(() => h.Active("MyRankingDlg/pkMyRankData(Clone)")), "my ranking");
+        Assert.Equal("Team Field", h.Text("MyRankingDlg/pkMyRankData(Clone)/pkMapName"));
+        Assert.Equal("3", h.Text("MyRankingDlg/pkMyRankData(Clone)/pkLastRank"));
+        Assert.Equal("2", h.Text("MyRankingDlg/pkMyRankData(Clone)/pkNowRank"));
+        o.WriteLine(h.Show());
+
+        // Last week's reward: EXP, then gold count up in RankRewardDlg; then the notice.
+        h.Wait(0.5f);
+        h.Do("click MyRankingDlg/pkMyRankData(Clone)/pkGetReward");
+        h.Assert(h.Until(() => h.Active("RankRewardDlg/pkRewardExp")), "rank reward");
+        Assert.Equal("{\"mapid\":10}", h.Sent("SOCKET_BATTLEVS_REWARD_REQ").Single());
+        h.Assert(h.Until(() => h.Text("RankRewardDlg/pkRewardGold") == "3,000"), "counted reward");
+        Assert.Equal("12,000", h.Text("RankRewardDlg/pkRewardExp"));
+        h.Assert(h.Until(() => h.Active("RankRewardDlg/pkRewardItem")), "reward item");
+        o.WriteLine(h.Show());
+    }
+
     [Fact]
     public void Probe()
     {
