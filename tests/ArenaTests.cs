@@ -310,6 +310,23 @@ public class ArenaTests : IDisposable
     }
 
     [Fact]
+    public void NewRankersShowOnEnteringTheVillageUntilClosed()
+    {
+        ToVillage(("SOCKET_MAP_RANKERNEW_REQ", "{\"result\":0,\"rankinfo\":\"10,1,Bob,KR|10,2,Ann,US|30,1,Hero1,US\"}"));
+        h.Assert(h.Until(() => h.Active("NewRankerInfoDlg/pkNewRankerData(Clone)")), "new rankers");
+        Assert.Single(h.Sent("SOCKET_MAP_RANKERNEW_REQ"));
+        string shown = h.Show();
+        Assert.Contains("pkNewRankerData(Clone)/pkRank1Name: Bob", shown);
+        Assert.Contains("pkNewRankerData(Clone)/pkRank2Name: Ann", shown);
+        Assert.Contains("pkNewRankerData(Clone)/pkRank1Name: Hero1", shown);
+        o.WriteLine(shown);
+
+        // Closed, it is not asked again when the village is entered anew.
+        h.Do("click NewRankerInfoDlg/CloseButton");
+        Assert.True(TSingleton<GameClient>.Instance.IsNewTopRankerEvent());
+    }
+
+    [Fact]
     public void Probe()
     {
         ToVillage();
