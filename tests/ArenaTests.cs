@@ -34,6 +34,13 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg/pkBattlePVP")), "village");
     }
 
+    // The requests of that name the server got (they may be recorded just after the reply has gone).
+    private List<string> Sent(string name)
+    {
+        h.Until(() => h.Sent(name).Count > 0, 5f);
+        return h.Sent(name);
+    }
+
     // The full path of an object below a character of the village (its name has spaces, so the command quotes it).
     private static string CharPath(string charname, string below)
     {
@@ -68,7 +75,7 @@ public class ArenaTests : IDisposable
 
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleWaveStatusDlg/pkUserReady")), "wave battle");
-        Assert.Equal("{\"roomid\":1001}", h.Sent("SOCKET_WAVE_JOIN_REQ").Single());
+        Assert.Equal("{\"roomid\":1001}", Sent("SOCKET_WAVE_JOIN_REQ").Single());
         Assert.Equal(GAME.eBattleMode.BATTLEMODE_WAVE, GkBattleManager.BattleMode);
         Assert.Equal("Bob", h.Text("BattleWaveStatusDlg/pkUserName[0]"));
         Assert.Equal("Hero1", h.Text("BattleWaveStatusDlg/pkUserName[1]"));
@@ -94,7 +101,7 @@ public class ArenaTests : IDisposable
         // The round: its monsters come and the clock runs; the server starts it.
         h.Do("click BattleWaveStatusDlg/pkNextRound");
         h.Assert(h.Until(() => h.Text("BattleWaveStatusDlg/pkBattleRound").Contains(">1<")), "round 1");
-        Assert.Equal("{\"round\":1,\"kcount\":0}", h.Sent("SOCKET_WAVE_ROUND_REQ").Single());
+        Assert.Equal("{\"round\":1,\"kcount\":0}", Sent("SOCKET_WAVE_ROUND_REQ").Single());
         Assert.Equal("Monsters  :  5", h.Text("BattleWaveStatusDlg/pkMonsterCount"));
         h.Server.Push("SPacket", "SOCKET_WAVE_START_NFY", "{\"result\":0,\"round\":1,\"itemunique\":501,\"iteminfo\":\"501,1\"}");
         h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.IsBattleStatus() && TSingleton<GkItemManager>.Instance.GetInvenItemData(501).nItemNum == 1), "round start");
@@ -170,8 +177,8 @@ public class ArenaTests : IDisposable
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Sent("SOCKET_PVP_START_REQ").Count > 0), "arena");
         Assert.Equal(GAME.eBattleMode.BATTLEMODE_PVP, GkBattleManager.BattleMode);
-        Assert.Equal("{\"roomid\":1,\"myhp\":" + TSingleton<GkCharManager>.Instance.GetMyChar().GetMaxHP() + "}", h.Sent("SOCKET_PVP_MAKE_REQ").Single());
-        Assert.Equal("{\"roomid\":1,\"mode\":1}", h.Sent("SOCKET_PVP_START_REQ").Single());
+        Assert.Equal("{\"roomid\":1,\"myhp\":" + TSingleton<GkCharManager>.Instance.GetMyChar().GetMaxHP() + "}", Sent("SOCKET_PVP_MAKE_REQ").Single());
+        Assert.Equal("{\"roomid\":1,\"mode\":1}", Sent("SOCKET_PVP_START_REQ").Single());
         h.Assert(h.Until(() => h.Text("NoticeMessageDlg/pkNoticeMessage") == "Waiting for an enemy."), "waiting notice");
         o.WriteLine(h.Show());
     }
@@ -191,7 +198,7 @@ public class ArenaTests : IDisposable
 
         // After its wait the dialog asks to start: both names, the EXP paid, then 3-2-1 and the fight.
         h.Assert(h.Until(() => h.Text("PVPStartDlg/pkEnemyName") == "Bob"), "both sides");
-        Assert.Equal("{\"roomid\":1,\"mode\":2}", h.Sent("SOCKET_PVP_START_REQ").Last());
+        Assert.Equal("{\"roomid\":1,\"mode\":2}", Sent("SOCKET_PVP_START_REQ").Last());
         Assert.Equal("Bob joined.", h.Text("PVPStartDlg/pkNoticeEnter"));
         Assert.Equal(82000, TSingleton<GkCharManager>.Instance.GetMyChar().GetCurrentExp());
         h.Assert(h.Until(() => !h.Active("PVPStartDlg/pkAllyName") && TSingleton<GkBattleManager>.Instance.IsBattleStatus(), 10f), "fight");
@@ -220,7 +227,7 @@ public class ArenaTests : IDisposable
         AskDuel(("SOCKET_FIGHT_TOTALFEE_REQ", "{\"charunique\":88,\"totalfee\":12000,\"reward\":3000}"),
             ("SOCKET_FIGHT_USER_REQ", "{\"result\":0,\"goldcoin\":49700,\"charstr\":20,\"chardex\":15,\"charphy\":18,\"charint\":10,\"charluc\":10,\"charhp\":900,\"charmp\":200}"));
         h.Assert(h.Until(() => h.Active("FightUserDlg/pkGoFight")), "duel fee");
-        Assert.Equal("{\"charunique\":88}", h.Sent("SOCKET_FIGHT_TOTALFEE_REQ").Single());
+        Assert.Equal("{\"charunique\":88}", Sent("SOCKET_FIGHT_TOTALFEE_REQ").Single());
         Assert.Equal("Bob Lv.15", h.Text("FightUserDlg/pkUserName"));
         Assert.Equal("12,000 gold", h.Text("FightUserDlg/pkTotalFee"));
         Assert.Contains("(remain : 20)", h.Text("FightUserDlg/pkFightFee"));
@@ -228,7 +235,7 @@ public class ArenaTests : IDisposable
 
         h.Do("click FightUserDlg/pkGoFight");
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && TSingleton<GkBattleManager>.Instance.GetBattleChar(2) != null), "duel ground");
-        Assert.Equal("{\"usercid\":8801}", h.Sent("SOCKET_FIGHT_USER_REQ").Single());
+        Assert.Equal("{\"usercid\":8801}", Sent("SOCKET_FIGHT_USER_REQ").Single());
         Assert.Equal(GAME.eBattleMode.BATTLEMODE_FIGHT, GkBattleManager.BattleMode);
         Assert.Equal("Bob", TSingleton<GkBattleManager>.Instance.GetBattleChar(2).GetCharName());
         Assert.Equal("49,700", h.Text("MainSystemDlg/pkMyGoldcoinCount"));
@@ -272,8 +279,8 @@ public class ArenaTests : IDisposable
         ToVillage(VsRanks);
         h.Do("click MainSystemDlg/pkVSRank");
         h.Assert(h.Until(() => h.Active("VSRankingDlg/pkVSRankData(Clone)")), "VS ranking");
-        Assert.Equal("{\"lastweek\":0}", h.Sent("SOCKET_BATTLEVS_EXP_REQ").Single());
-        Assert.Equal("{\"lastweek\":0,\"groupnum\":10}", h.Sent("SOCKET_BATTLEVS_RANK_REQ").Single());
+        Assert.Equal("{\"lastweek\":0}", Sent("SOCKET_BATTLEVS_EXP_REQ").Single());
+        Assert.Equal("{\"lastweek\":0,\"groupnum\":10}", Sent("SOCKET_BATTLEVS_RANK_REQ").Single());
         // Sorted by points: Bob first.
         Assert.Equal("1", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharRank"));
         Assert.Contains("Bob [Age:20]", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharName"));
@@ -302,7 +309,7 @@ public class ArenaTests : IDisposable
         h.Wait(0.5f);
         h.Do("click MyRankingDlg/pkMyRankData(Clone)/pkGetReward");
         h.Assert(h.Until(() => h.Active("RankRewardDlg/pkRewardExp")), "rank reward");
-        Assert.Equal("{\"mapid\":10}", h.Sent("SOCKET_BATTLEVS_REWARD_REQ").Single());
+        Assert.Equal("{\"mapid\":10}", Sent("SOCKET_BATTLEVS_REWARD_REQ").Single());
         h.Assert(h.Until(() => h.Text("RankRewardDlg/pkRewardGold") == "3,000"), "counted reward");
         Assert.Equal("12,000", h.Text("RankRewardDlg/pkRewardExp"));
         h.Assert(h.Until(() => h.Active("RankRewardDlg/pkRewardItem")), "reward item");
@@ -314,7 +321,7 @@ public class ArenaTests : IDisposable
     {
         ToVillage(("SOCKET_MAP_RANKERNEW_REQ", "{\"result\":0,\"rankinfo\":\"10,1,Bob,KR|10,2,Ann,US|30,1,Hero1,US\"}"));
         h.Assert(h.Until(() => h.Active("NewRankerInfoDlg/pkNewRankerData(Clone)")), "new rankers");
-        Assert.Single(h.Sent("SOCKET_MAP_RANKERNEW_REQ"));
+        Assert.Single(Sent("SOCKET_MAP_RANKERNEW_REQ"));
         string shown = h.Show();
         Assert.Contains("pkNewRankerData(Clone)/pkRank1Name: Bob", shown);
         Assert.Contains("pkNewRankerData(Clone)/pkRank2Name: Ann", shown);
@@ -324,6 +331,50 @@ public class ArenaTests : IDisposable
         // Closed, it is not asked again when the village is entered anew.
         h.Do("click NewRankerInfoDlg/CloseButton");
         Assert.True(TSingleton<GameClient>.Instance.IsNewTopRankerEvent());
+    }
+
+    private const string StageRanks = "{\"result\":0,\"mapid\":10,\"savedexp\":4242,\"rankinfo\":\"5,10,1,0,Bob,Hunter,KR|5,10,2,0,Ann,Swordman,US\"}";
+
+    [Fact]
+    public void StageRankingChallengeEntersTheTrialHallAndEndsWithItsResult()
+    {
+        // The server answers the fight's start (1001); the army reports after it get an empty echo.
+        h.SetReplies("SOCKET_STAGERANK_FIGHT_REQ", "{\"ft\":1001,\"pm1\":0,\"pm2\":501,\"pm3\":120}", "{\"ft\":0}");
+        ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks),
+            ("SOCKET_STAGERANK_BATTLE_REQ", "{\"result\":0,\"mapid\":10,\"rank\":3,\"a\":0,\"key1\":4,\"key2\":0,\"key3\":0}"));
+        // The button is hidden on Mondays before 08:00 UTC (the weekly close); then its handler is called.
+        DateTime now = DateTime.UtcNow;
+        bool closed = now.DayOfWeek == DayOfWeek.Monday && now.Hour < 8;
+        Assert.Equal(!closed, h.Active("MainSystemDlg/pkStageBattle"));
+        h.Do(closed ? "send MainSystemDlg OnClickShowStageBattle" : "click MainSystemDlg/pkStageBattle");
+        h.Assert(h.Until(() => h.Text("StageBattleDlg/pkExpCount") == "4,242"), "stage ranking");
+        Assert.Equal("{\"mapid\":10}", Sent("SOCKET_STAGERANK_GET_REQ").Single());
+        Assert.Equal("Slime Cave ranking", h.Text("StageBattleDlg/pkTitle"));
+        Assert.EndsWith("Bob", h.Text("StageBattleDlg/pkCharInfo[0]"));
+        Assert.Equal("No rank", h.Text("StageBattleDlg/pkCharInfo[2]"));
+        o.WriteLine(h.Show());
+
+        // The free third rank: the key box, then the trial hall against the map's monsters.
+        h.Wait(1f);
+        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText").StartsWith("Use")), "challenge box");
+        h.Do("send MessageBoxDlg OnOK");
+        // The army fight waits for the server's start (1001), then its clock and gauges run.
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkEnemyGageCount")), "trial hall");
+        Assert.Equal("{\"mapid\":10,\"rank\":3}", Sent("SOCKET_STAGERANK_BATTLE_REQ").Single());
+        Assert.Equal(GAME.eBattleMode.BATTLEMODE_STAGE, GkBattleManager.BattleMode);
+        Assert.StartsWith("{\"ft\":1001,\"pm1\":0,\"pm2\":501,", Sent("SOCKET_STAGERANK_FIGHT_REQ").First());
+        Assert.True(TSingleton<GkBattleManager>.Instance.GetEnemyMonsterCount() > 0);
+        Assert.True(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
+        o.WriteLine(h.Show());
+
+        // The server ends the fight: won, the third rank of the Slime Cave.
+        h.Server.Push("SPacket", "SOCKET_STAGERANK_FIGHT_ACK", "{\"ft\":1003,\"pm1\":501,\"pm2\":10,\"pm3\":3}");
+        h.Assert(h.Until(() => h.Active("FightResultDlg/pkVictoryRank")), "stage result");
+        Assert.Equal("You are rank Commander in Slime Cave!", h.Text("FightResultDlg/pkVictoryRank"));
+        Assert.False(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
+        h.Do("click FightResultDlg/pkReturnVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
     }
 
     [Fact]
