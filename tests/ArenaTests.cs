@@ -377,6 +377,36 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
     }
 
+    // From the village: my ranking's challenge of the Team Field, confirmed on its notice banner.
+    private void ChallengeTeamField(params (string request, string pdata)[] replies)
+    {
+        ToVillage(VsRanks.Concat(replies).ToArray());
+        h.Do("click MainSystemDlg/pkVSRank");
+        h.Assert(h.Until(() => h.Active("VSRankingDlg/pkMyRankMore")), "VS ranking");
+        h.Do("click VSRankingDlg/pkMyRankMore");
+        h.Assert(h.Until(() => h.Active("MyRankingDlg/pkMyRankData(Clone)")), "my ranking");
+        h.Wait(0.5f);
+        h.Do("click MyRankingDlg/pkMyRankData(Clone)/pkChallenge");
+    }
+
+    [Fact]
+    public void VsChallengeEntersTheTeamFieldWithBothArmiesOnTheStatus()
+    {
+        ChallengeTeamField(("SOCKET_MAPENTER_KEY_REQ", "{\"result\":0,\"mapindex\":22,\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}"));
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg/pkNoticeMessage")), "challenge notice");
+        Assert.Equal("Use Yellow Key x1 to fight in Team Field?", h.Text("NoticeMessageDlg/pkNoticeMessage"));
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
+        Assert.Equal("{\"mapindex\":22,\"ratio\":1}", Sent("SOCKET_MAPENTER_KEY_REQ").Single());
+        Assert.Equal("{\"mapid\":22}", Sent("SOCKET_BATTLEVS_REPORT").Single());
+        Assert.Equal(GAME.eBattleMode.BATTLEMODE_VS, GkBattleManager.BattleMode);
+        // Each side's militia of its areas: two slimes for me, two wolves against me.
+        Assert.Equal("2 / 2", h.Text("BattleVSStatusDlg/pkAllyGageCount"));
+        Assert.Equal("2 / 2", h.Text("BattleVSStatusDlg/pkEnemyGageCount"));
+        Assert.Equal(4, TSingleton<GkCharManager>.Instance.GetMyChar().GetKeyCount(1));
+        o.WriteLine(h.Show());
+    }
+
     [Fact]
     public void Probe()
     {
