@@ -1,3 +1,4 @@
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -405,6 +406,50 @@ public class ArenaTests : IDisposable
         Assert.Equal("2 / 2", h.Text("BattleVSStatusDlg/pkEnemyGageCount"));
         Assert.Equal(4, TSingleton<GkCharManager>.Instance.GetMyChar().GetKeyCount(1));
         o.WriteLine(h.Show());
+    }
+
+    [Fact]
+    public void VsBattleEndsWithTheResultItsRewardAndTheWayBack()
+    {
+        ChallengeTeamField(("SOCKET_MAPENTER_KEY_REQ", "{\"result\":0,\"mapindex\":22,\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}"),
+            ("SOCKET_BATTLEVS_RESULT_REQ", "{\"result\":0,\"charexp\":100500,\"key1\":4,\"key2\":0,\"key3\":0,\"item1\":\"203,1\",\"item2\":\"\"}"));
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg/pkNoticeMessage")), "challenge notice");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
+
+        // Into the enemy's area: the armies fight until one is gone.
+        h.Wait(1f);
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => h.Active("BattleVSResultDlg/pkBattleResult"), 240f), "VS result");
+        o.WriteLine(h.Show());
+        // Won before the clock ran out: the kills' points and the seconds left count up to the total.
+        Assert.True(h.Active("BattleVSResultDlg/pkWinTitle"));
+        JsonElement result = JsonDocument.Parse(Sent("SOCKET_BATTLEVS_RESULT_REQ").Single()).RootElement;
+        int point = result.GetProperty("battlepoint").GetInt32(), time = result.GetProperty("battletime").GetInt32();
+        Assert.True(point > 0 && time > 0);
+        Assert.Equal("Total Point  " + (point + time).ToString("n0"), h.Text("BattleVSResultDlg/pkBattleResult"));
+        Assert.Equal("Point : " + point.ToString("n0") + ", Revive : 0", h.Text("BattleVSResultDlg/pkAllyStatus"));
+        Assert.False(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
+        h.Assert(h.Until(() => h.Sent("SOCKET_BATTLEVS_RANK_REQ").Count == 2), "rank refresh");
+        Assert.Equal(100500, TSingleton<GkCharManager>.Instance.GetMyChar().GetCurrentExp());
+        h.Do("click BattleVSResultDlg/pkReturnVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
+    }
+
+    [Fact]
+    public void VsTimeOverWithoutAFightIsADefeat()
+    {
+        ChallengeTeamField(("SOCKET_MAPENTER_KEY_REQ", "{\"result\":0,\"mapindex\":22,\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}"));
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg/pkNoticeMessage")), "challenge notice");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
+
+        // Staying in the own area the armies never meet; the map's 180 seconds run out.
+        h.Assert(h.Until(() => h.Active("BattleVSResultDlg/pkBattleResult"), 240f), "VS result");
+        Assert.True(h.Active("BattleVSResultDlg/pkDefeatTitle"));
+        Assert.Equal("Total Point  0", h.Text("BattleVSResultDlg/pkBattleResult"));
+        Assert.Equal("0", h.Text("BattleVSResultDlg/pkBonusExp"));
+        Assert.Equal("{\"mapid\":22,\"battletime\":0,\"battlepoint\":0}", Sent("SOCKET_BATTLEVS_RESULT_REQ").Single());
     }
 
     [Fact]

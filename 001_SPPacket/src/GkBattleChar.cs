@@ -424,7 +424,7 @@ public class GkBattleChar
              
             // AI and dungeon-victory modes never revive. Versus modes, and user characters below
             // level 10, do revive.
-            if (GkBattleManager.IsAIMode() || GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_VS)
+            if (GkBattleManager.IsAIMode() || GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
             {
                 m_bRevivalChar = false;
             }
@@ -3457,7 +3457,7 @@ public class GkBattleChar
                     pkDlg.SetArmyCount(GetBattleCharType(), curHP, false);
             }
         }
-        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
+        else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_STAGE)
         {
             BattleVSStatusDlg pkDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_BATTLEVSSTATUS_DLG) as BattleVSStatusDlg;
             if (pkDlg != null)
@@ -3846,7 +3846,7 @@ public class GkBattleChar
                     TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_PVP_END_REQ, kPacket);
                     TSingleton<GkBattleManager>.Instance.SetPVPRoomID(0);
                 }
-                else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_VS)
+                else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_STAGE)
                 {
                 }
                 else if (GkBattleManager.BattleMode == eBattleMode.BATTLEMODE_WAVE)
