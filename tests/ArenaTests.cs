@@ -24,9 +24,12 @@ public class ArenaTests : IDisposable
     private const string MyChar = "{\"result\":0,\"usid\":1,\"unique\":7,\"cid\":501,\"loginkey\":\"L1\",\"name\":\"Hero1\",\"kind\":1,\"clevel\":12,\"cexp\":100000,"
         + "\"cstr\":20,\"cdex\":18,\"cphy\":20,\"cint\":10,\"cluc\":10,\"chp\":900,\"cmp\":300,\"gold\":50000,\"key1\":5,\"voc\":\"Swordman\",\"ctry\":\"US\"}";
 
+    // The character the login loads (a test may change it before ToVillage).
+    private string myChar = MyChar;
+
     private void ToVillage(params (string request, string pdata)[] replies)
     {
-        h.SetReplies("SOCKET_LOAD_CHAR_REQ", MyChar);
+        h.SetReplies("SOCKET_LOAD_CHAR_REQ", myChar);
         foreach ((string request, string pdata) in replies) h.SetReplies(request, pdata);
         h.ToLogin();
         h.LogIn();
@@ -450,6 +453,48 @@ public class ArenaTests : IDisposable
         Assert.Equal("Total Point  0", h.Text("BattleVSResultDlg/pkBattleResult"));
         Assert.Equal("0", h.Text("BattleVSResultDlg/pkBonusExp"));
         Assert.Equal("{\"mapid\":22,\"battletime\":0,\"battlepoint\":0}", Sent("SOCKET_BATTLEVS_RESULT_REQ").Single());
+    }
+
+    [Fact]
+    public void PvpLostShowsTheDefeatAndTheWayBack()
+    {
+        h.SetReplies("SOCKET_PVP_START_REQ", "{\"result\":0,\"mode\":1}");
+        MakePvpRoom("{\"result\":0,\"roomid\":1}");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Active("PVPStartDlg/pkAllyName")), "PVP start");
+        h.Server.Push("SPacket", "SOCKET_PVP_MATCH_ACK", PvpMatch);
+        h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.GetBattleCharByCharUnique(88) != null), "enemy");
+
+        // The server names the winner: Bob. The loser keeps his key and gets no EXP line.
+        h.Server.Push("SPacket", "SOCKET_PVP_END_ACK", "{\"result\":0,\"winner\":88,\"key1\":5,\"key2\":0,\"key3\":0,\"charexp\":100000,\"keyindex\":1,\"keynum\":1}");
+        h.Assert(h.Until(() => h.Active("FightResultDlg/pkYouLose")), "defeat");
+        Assert.False(h.Active("FightResultDlg/pkYouWin"));
+        Assert.Equal("X1", h.Text("FightResultDlg/pkKeyNum"));
+        Assert.False(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
+        h.Do("click FightResultDlg/pkReturnVillage");
+        h.Assert(h.Until(() => h.InStage<StageVillage>()), "village");
+    }
+
+    [Fact]
+    public void PvpRoomIsRefusedWithoutTheExpItCosts()
+    {
+        myChar = MyChar.Replace("\"cexp\":100000", "\"cexp\":1000");
+        MakePvpRoom("{\"result\":0,\"roomid\":1}");
+        // Making a room costs 18,000 EXP; with 1,000 only the notice comes.
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "EXP 18000%"), "EXP notice");
+        h.Wait(1f);
+        Assert.Empty(h.Sent("SOCKET_PVP_MAKE_REQ"));
+        Assert.True(h.InStage<StageVillage>());
+    }
+
+    [Fact]
+    public void PvpRoomTheServerRefusesLeavesThePlayerInTheVillage()
+    {
+        MakePvpRoom("{\"result\":1,\"roomid\":0}");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The battle could not start."), "refusal");
+        h.Wait(1f);
+        Assert.True(h.InStage<StageVillage>());
     }
 
     [Fact]
