@@ -35,7 +35,9 @@ public class ArenaTests : IDisposable
         h.LogIn();
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "Tree of Life");
         h.Do("send TreeOfLifeEvent OnGoToVillage");
-        h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg/pkBattlePVP")), "village");
+        h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Text("MainSystemDlg/pkMyCharVocation").Length > 0
+            && !TSingleton<PrivaRa.GkUIManager>.Instance.IsShowLoadingPage()), "village");
+        h.Wait(0.5f);
     }
 
     // The requests of that name the server got (they may be recorded just after the reply has gone).
@@ -421,6 +423,7 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
 
         // Into the enemy's area: the armies fight until one is gone.
+        h.Assert(h.Until(() => h.Active("MoveControlDlg/pkEastMove")), "move control");
         h.Wait(1f);
         h.Do("click MoveControlDlg/pkEastMove");
         h.Assert(h.Until(() => h.Active("BattleVSResultDlg/pkBattleResult"), 240f), "VS result");
@@ -495,6 +498,66 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The battle could not start."), "refusal");
         h.Wait(1f);
         Assert.True(h.InStage<StageVillage>());
+    }
+
+    // The stage ranking as the start opens it (its button is hidden on Mondays before 08:00 UTC).
+    private void OpenStageRanking()
+    {
+        DateTime now = DateTime.UtcNow;
+        bool closed = now.DayOfWeek == DayOfWeek.Monday && now.Hour < 8;
+        h.Do(closed ? "send MainSystemDlg OnClickShowStageBattle" : "click MainSystemDlg/pkStageBattle");
+        h.Assert(h.Until(() => h.Text("StageBattleDlg/pkExpCount") == "4,242"), "stage ranking");
+        h.Wait(1f);
+    }
+
+    [Fact]
+    public void StageChallengeIsRefusedWithoutTheEntryKey()
+    {
+        myChar = MyChar.Replace("\"key1\":5", "\"key1\":0");
+        ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks));
+        OpenStageRanking();
+        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        Assert.Equal("You need 1 keys (Yellow Key).", h.Text("MessageBoxDlg/pkMessageText"));
+        h.Do("send MessageBoxDlg OnOK");
+        h.Wait(1f);
+        Assert.Empty(h.Sent("SOCKET_STAGERANK_BATTLE_REQ"));
+        Assert.True(h.InStage<StageVillage>());
+    }
+
+    [Fact]
+    public void StageChallengeOfARankTakenMeanwhileIsRefusedAndTheSlotAskedAgain()
+    {
+        ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks), ("SOCKET_STAGERANK_BATTLE_REQ", "{\"result\":-1,\"mapid\":10,\"rank\":3}"),
+            ("SOCKET_STAGERANK_UPDATE_REQ", "{\"result\":0,\"mapid\":10,\"rank\":3,\"rankdata\":\"5,10,3,0,Cid,Hunter,KR\"}"));
+        OpenStageRanking();
+        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        h.Do("send MessageBoxDlg OnOK");
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The rank changed. Try again."), "refusal");
+        Assert.Equal("{\"mapid\":10,\"rank\":3,\"mode\":\"update\"}", Sent("SOCKET_STAGERANK_UPDATE_REQ").Single());
+        h.Assert(h.Until(() => h.Text("StageBattleDlg/pkCharInfo[2]").EndsWith("Cid")), "slot update");
+        Assert.True(h.InStage<StageVillage>());
+    }
+
+    [Fact]
+    public void BelowLevelTenTheBattleMenusAreHiddenAndDuelsRefused()
+    {
+        myChar = MyChar.Replace("\"clevel\":12", "\"clevel\":5");
+        AskDuel(("SOCKET_FIGHT_TOTALFEE_REQ", "{\"charunique\":88,\"totalfee\":12000,\"reward\":3000}"));
+        Assert.False(h.Active("MainSystemDlg/pkBattlePVP"));
+        Assert.False(h.Active("MainSystemDlg/pkVSRank"));
+        Assert.False(h.Active("MainSystemDlg/pkStageBattle"));
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "You need level 10 to duel."), "duel refusal");
+        Assert.Empty(h.Sent("SOCKET_FIGHT_TOTALFEE_REQ"));
+    }
+
+    [Fact]
+    public void VsChallengeIsRefusedWhileTeamBattlesAreClosed()
+    {
+        ChallengeTeamField(("SOCKET_CHAR_OPMODE_REQ", "{\"op1\":1,\"op2\":0,\"op3\":0,\"op4\":0,\"op5\":0,\"op6\":0}"));
+        h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == TSingleton<GkTextManager>.Instance.GetTextFromUI("vsalert")), "closed notice");
+        Assert.False(h.Active("NoticeMessageDlg/pkNoticeMessage"));
+        h.Wait(1f);
+        Assert.Empty(h.Sent("SOCKET_MAPENTER_KEY_REQ"));
     }
 
     [Fact]
