@@ -560,13 +560,40 @@ public class ArenaTests : IDisposable
         Assert.Empty(h.Sent("SOCKET_MAPENTER_KEY_REQ"));
     }
 
+    // From the village into a dungeon through its gate; the server answers the dungeon report with its result.
+    private void ThroughGate(string gate, string dungeonResult)
+    {
+        h.Assert(h.Until(() => CharPath(gate, "pkNameText").StartsWith("\"")), gate);
+        h.Server.Reply("SOCKET_DUNGEON_REPORT", dungeonResult, "SOCKET_DUNGEON_RESULT");
+        h.Wait(1f);
+        h.Do("send " + CharPath(gate, "NamePanel(Clone)").Replace("/NamePanel(Clone)", "") + " OnMouseDown");
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg/pkNoticeMessage")), "gate notice");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleRewardDlg") && h.Active("MoveControlDlg/pkEastMove")), "dungeon");
+    }
+
     [Fact]
-    public void Probe()
+    public void RaidDungeonResultTellsWhenItsBossComesBack()
     {
         ToVillage();
-        h.Wait(3);
+        ThroughGate("Nest Gate", "{\"result\":0,\"seed\":7,\"rtime\":150,\"cname\":\"Bob\"}");
+        Assert.Equal("{\"mapid\":12,\"trycount\":0}", Sent("SOCKET_DUNGEON_REPORT").Single());
+        // The nest keeps its own boss clock: the player's name and the minutes left (rounded down, at least 1).
+        h.Assert(h.Until(() => h.Active("NotifyResultDlg/pkMessageText")), "dungeon notice");
+        Assert.Equal("Hero1 beat the boss. It comes back in 2 minutes.", h.Text("NotifyResultDlg/pkMessageText"));
         o.WriteLine(h.Show());
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>(true))
-            if (GameStart.PathOf(t.gameObject).StartsWith("_CharBase")) o.WriteLine(GameStart.PathOf(t.gameObject) + " " + t.gameObject.activeInHierarchy + " " + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)));
     }
+
+    [Fact]
+    public void HiddenGateFoundOnClearingItsAreaIsTold()
+    {
+        ToVillage();
+        // The server's dungeon result opens the hidden route (its attribute bit) for this run.
+        ThroughGate("Cave Gate", "{\"result\":256,\"seed\":7,\"rtime\":0,\"cname\":\"\"}");
+        UnityEngine.Random.InitState(7);
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => h.Text("NotifyResultDlg/pkMessageText") == "You found a hidden map!", 120f), "hidden gate");
+        Assert.False(TSingleton<GkCharManager>.Instance.GetCharByCharID(1042).IsHiddenChar());
+    }
+
 }
