@@ -595,5 +595,4 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.Text("NotifyResultDlg/pkMessageText") == "You found a hidden map!", 120f), "hidden gate");
         Assert.False(TSingleton<GkCharManager>.Instance.GetCharByCharID(1042).IsHiddenChar());
     }
-
 }
