@@ -43,25 +43,13 @@ public static class GameStart
 
     static (string, Type[]) Row(string path, params Type[] types) { return (path, types); }
 
-    // Serialized arrays whose length the prefabs fix, where the code counts on it ("DeclaringType.field"); the others
-    // get the engine stand-in's blank length.
-    public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
-    {
-        // Wave rooms have three player slots; a round pays up to five rewards (two items, gold, crystal, exp).
-        ["UIWaveData.pkUserCountry"] = 3, ["UIWaveData.pkUserVocation"] = 3, ["UIWaveData.pkUserWeapon"] = 3, ["UIWaveData.pkUserName"] = 3,
-        ["BattleWaveStatusDlg.pkUserCountry"] = 3, ["BattleWaveStatusDlg.pkUserVocation"] = 3, ["BattleWaveStatusDlg.pkUserName"] = 3,
-        ["BattleWaveStatusDlg.pkUserStatus"] = 3, ["BattleWaveStatusDlg.pkRewardIcon"] = 5, ["BattleWaveStatusDlg.pkRewardNum"] = 5,
-        // The VS result's three bonus slots; the six map groups of the VS and stage rankings, six rank slots a map.
-        ["BattleVSResultDlg.pkBonusIcon"] = 3, ["BattleVSResultDlg.pkBonusNum"] = 3, ["VSRankingDlg.pkVSMapButton"] = 6,
-        ["StageBattleDlg.pkMapButton"] = 6, ["StageBattleDlg.pkCountry"] = 6, ["StageBattleDlg.pkCharInfo"] = 6,
-        ["StageBattleDlg.pkBattleStatus"] = 6, ["StageBattleDlg.pkVSIcon"] = 6, ["StageBattleDlg.pkStatusText"] = 6,
-    };
-
-    // The scripts on the prefabs the code loads from Resources by path (the engine stand-in's placeholders get them).
+    // The scripts the prefabs under Resources carry, which the code looks for on their copies.
     public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
     {
-        ["Prefabs/NamePanel"] = new[] { typeof(CharNamePanel) },
         ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
+        ["Prefabs/NamePanel"] = new[] { typeof(CharNamePanel) },
+        ["Prefabs/HitCount"] = new[] { typeof(HitCount) },
+        ["Prefabs/DropMana"] = new[] { typeof(DropMana) },
     };
 
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
@@ -73,8 +61,7 @@ public static class GameStart
     public static GameObject Boot()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
-        foreach (KeyValuePair<string, int> each in ArrayLengths) EngineLoop.SerializedArrayLengths[each.Key] = each.Value;
-        foreach (KeyValuePair<string, Type[]> each in Prefabs) Resources.PrefabScripts[each.Key] = each.Value;
+        foreach (KeyValuePair<string, Type[]> prefab in Prefabs) Resources.PrefabScripts[prefab.Key] = prefab.Value;
         GameObject root = new GameObject("DontDestroyRoot");
         root.AddComponent<DontDestroyRoot>();
         Make(root.transform, "EventSystem").AddComponent<EventSystem>();

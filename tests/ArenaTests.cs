@@ -301,7 +301,7 @@ public class ArenaTests : IDisposable
     [Fact]
     public void MyRankingShowsMyTrialMapsAndItsRewardCountsUp()
     {
-        ToVillage(VsRanks.Append(("SOCKET_BATTLEVS_REWARD_REQ", "{\"result\":0,\"mapid\":10,\"charexp\":112000,\"goldcoin\":53000,\"iteminfo\":\"203,1\"}")).ToArray());
+        ToVillage(VsRanks.Append(("SOCKET_BATTLEVS_REWARD_REQ", "{\"result\":0,\"mapid\":10,\"charexp\":112000,\"goldcoin\":53000,\"iteminfo\":\"202,1\"}")).ToArray());
         h.Do("click MainSystemDlg/pkVSRank");
         h.Assert(h.Until(() => h.Active("VSRankingDlg/pkMyRankMore")), "VS ranking");
         h.Do("click VSRankingDlg/pkMyRankMore");
@@ -356,13 +356,13 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.Text("StageBattleDlg/pkExpCount") == "4,242"), "stage ranking");
         Assert.Equal("{\"mapid\":10}", Sent("SOCKET_STAGERANK_GET_REQ").Single());
         Assert.Equal("Slime Cave ranking", h.Text("StageBattleDlg/pkTitle"));
-        Assert.EndsWith("Bob", h.Text("StageBattleDlg/pkCharInfo[0]"));
-        Assert.Equal("No rank", h.Text("StageBattleDlg/pkCharInfo[2]"));
+        Assert.EndsWith("Bob", h.Text("StageBattleDlg/pkRankSlot[0]/pkCharInfo[0]"));
+        Assert.Equal("No rank", h.Text("StageBattleDlg/pkRankSlot[2]/pkCharInfo[2]"));
         o.WriteLine(h.Show());
 
         // The free third rank: the key box, then the trial hall against the map's monsters.
         h.Wait(1f);
-        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        h.Do("click StageBattleDlg/pkRankSlot[2]/pkBattleStatus[2]");
         h.Assert(h.Until(() => h.Text("MessageBoxDlg/pkMessageText").StartsWith("Use")), "challenge box");
         h.Do("send MessageBoxDlg OnOK");
         // The army fight waits for the server's start (1001), then its clock and gauges run.
@@ -516,7 +516,7 @@ public class ArenaTests : IDisposable
         myChar = MyChar.Replace("\"key1\":5", "\"key1\":0");
         ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks));
         OpenStageRanking();
-        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        h.Do("click StageBattleDlg/pkRankSlot[2]/pkBattleStatus[2]");
         Assert.Equal("You need 1 keys (Yellow Key).", h.Text("MessageBoxDlg/pkMessageText"));
         h.Do("send MessageBoxDlg OnOK");
         h.Wait(1f);
@@ -530,11 +530,11 @@ public class ArenaTests : IDisposable
         ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks), ("SOCKET_STAGERANK_BATTLE_REQ", "{\"result\":-1,\"mapid\":10,\"rank\":3}"),
             ("SOCKET_STAGERANK_UPDATE_REQ", "{\"result\":0,\"mapid\":10,\"rank\":3,\"rankdata\":\"5,10,3,0,Cid,Hunter,KR\"}"));
         OpenStageRanking();
-        h.Do("click StageBattleDlg/pkBattleStatus[2]");
+        h.Do("click StageBattleDlg/pkRankSlot[2]/pkBattleStatus[2]");
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "The rank changed. Try again."), "refusal");
         Assert.Equal("{\"mapid\":10,\"rank\":3,\"mode\":\"update\"}", Sent("SOCKET_STAGERANK_UPDATE_REQ").Single());
-        h.Assert(h.Until(() => h.Text("StageBattleDlg/pkCharInfo[2]").EndsWith("Cid")), "slot update");
+        h.Assert(h.Until(() => h.Text("StageBattleDlg/pkRankSlot[2]/pkCharInfo[2]").EndsWith("Cid")), "slot update");
         Assert.True(h.InStage<StageVillage>());
     }
 
