@@ -108,10 +108,14 @@ public static class GameStart
     }
 
     // The object at PATH: the full path of an object, or its end (such as LoginDlg/pkLoginButton); active ones first.
+    // A "*" in PATH stands for any characters within one name (a character's object is named after it and the order it
+    // came in, such as "Guard Tom_*").
     public static GameObject Find(string path)
     {
+        System.Text.RegularExpressions.Regex pattern = path.Contains('*')
+            ? new System.Text.RegularExpressions.Regex("(^|/)" + System.Text.RegularExpressions.Regex.Escape(path).Replace("\\*", "[^/]*") + "$") : null;
         return UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
-            .Where(go => PathOf(go) == path || PathOf(go).EndsWith("/" + path))
+            .Where(go => pattern != null ? pattern.IsMatch(PathOf(go)) : PathOf(go) == path || PathOf(go).EndsWith("/" + path))
             .OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
     }
 
@@ -218,7 +222,19 @@ public static class GameStart
         }
         using StandInServer server = new StandInServer(ServerCert.LoadOrMake(pem), Path.Combine(root, PatchFolder));
         server.Log = text => Console.WriteLine("[server] " + text);
-        server.LoadReplies(Path.Combine(root, RepliesFile));
+        // UNITY_REPLIES names more replies (a file of the repository, such as example/arena.json): its requests are
+        // answered by its lists instead of the start's.
+        string more = Environment.GetEnvironmentVariable("UNITY_REPLIES");
+        string merged = null;
+        if (!string.IsNullOrEmpty(more))
+        {
+            System.Text.Json.Nodes.JsonObject replies = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, RepliesFile))).AsObject();
+            foreach (KeyValuePair<string, System.Text.Json.Nodes.JsonNode> entry in System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, more))).AsObject())
+                replies[entry.Key] = entry.Value?.DeepClone();
+            merged = Path.Combine(Path.GetTempPath(), "gamestart_replies_" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(merged, replies.ToJsonString());
+        }
+        server.LoadReplies(merged ?? Path.Combine(root, RepliesFile));
         server.Start();
 
         // A fresh device each run, unless UNITY_DATA_FOLDER names one to keep.
@@ -240,6 +256,7 @@ public static class GameStart
             EngineLoop.Quit();
             server.Stop();
             if (fresh && Directory.Exists(EngineLoop.DataFolder)) Directory.Delete(EngineLoop.DataFolder, true);
+            if (merged != null) File.Delete(merged);
         }
         return 0;
     }

@@ -423,9 +423,11 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
 
         // Into the enemy's area: the armies fight until one is gone.
-        h.Assert(h.Until(() => h.Active("MoveControlDlg/pkEastMove")), "move control");
+        h.Assert(h.Until(() => h.Active("MoveControlDlg/pkEastMove") && !TSingleton<GkMapManager>.Instance.IsMovingArea()), "move control");
         h.Wait(1f);
+        UnityEngine.Random.InitState(7);
         h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => TSingleton<GkMapManager>.Instance.GetCurrentMapInfo().GetCurrentAreaNum() == 2), "the enemy's area");
         h.Assert(h.Until(() => h.Active("BattleVSResultDlg/pkBattleResult"), 240f), "VS result");
         o.WriteLine(h.Show());
         // Won before the clock ran out: the kills' points and the seconds left count up to the total.

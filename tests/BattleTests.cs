@@ -177,7 +177,7 @@ public class BattleTests : IDisposable
                 break;
             case eBattleMode.BATTLEMODE_VS:
                 Assert.True(h.Active("BattleVSStatusDlg") && h.Active("BattleItemUseDlg"));
-                Assert.False(h.Active("MoveControlDlg") || h.Active("BattleRewardDlg"));
+                Assert.False(h.Active("BattleRewardDlg"));
                 break;
             default:
                 Assert.Empty(h.Sent("SOCKET_DUNGEON_REPORT"));

@@ -268,6 +268,14 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         TSingleton<GkUIManager>.Instance.CloseBattleBaseDlg();
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MINIMAP_DLG);
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_BATTLEREWARD_DLG);
+
+        // The dialogs of a battle's start and end go with its scene: the next battle stage brings
+        // new ones, so no army total, banner or rank line of this battle is left on them.
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_PVPSTART_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEVSSTATUS_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEVSRESULT_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_FIGHTRESULT_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEWAVESTATUS_DLG);
     }
 
     private void ClearBattleData()
