@@ -37,7 +37,8 @@ public static class GameStart
             .ToArray(),
         ["SceneTreeOfLife"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("SoulPos"), Row("TreeOfLifeUI/TreeOfLifeEvent", typeof(TreeOfLifeEvent)),
             Row("TreeOfLifeUI/InitCharInfoDlg", typeof(InitCharInfoDlg)) },
-        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
+        ["SceneVillage"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase"), Row("VillageUI/ChangeVillageDlg", typeof(ChangeVillageDlg)),
+            Row("VillageUI/ChatSimpleDlg", typeof(ChatSimpleDlg)) },
         ["SceneDungeon"] = new[] { Row("Main Camera", typeof(Camera)), Row("_CharBase") },
     };
 
@@ -46,10 +47,11 @@ public static class GameStart
     // The scripts the prefabs under Resources carry, which the code looks for on their copies.
     public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
     {
-        ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
         ["Prefabs/NamePanel"] = new[] { typeof(CharNamePanel) },
+        ["Prefabs/HPBar"] = new[] { typeof(HPBarControl) },
         ["Prefabs/HitCount"] = new[] { typeof(HitCount) },
         ["Prefabs/DropMana"] = new[] { typeof(DropMana) },
+        ["Prefabs/AudioUnit"] = new[] { typeof(AudioSource) },
     };
 
     // Game seconds run per real second at most, so that server replies arrive within the game's own waits.
@@ -108,15 +110,25 @@ public static class GameStart
     }
 
     // The object at PATH: the full path of an object, or its end (such as LoginDlg/pkLoginButton); active ones first.
+    // PATH#N is the N-th (from 0) of the objects at that path in the hierarchy's order, such as rows cloned from one template.
     // A "*" in PATH stands for any characters within one name (a character's object is named after it and the order it
     // came in, such as "Guard Tom_*").
     public static GameObject Find(string path)
     {
+        int nth = 0, mark = path.LastIndexOf('#');
+        if (mark > 0 && int.TryParse(path.Substring(mark + 1), out nth)) path = path.Substring(0, mark);
+        else nth = 0;
         System.Text.RegularExpressions.Regex pattern = path.Contains('*')
             ? new System.Text.RegularExpressions.Regex("(^|/)" + System.Text.RegularExpressions.Regex.Escape(path).Replace("\\*", "[^/]*") + "$") : null;
-        return UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
-            .Where(go => pattern != null ? pattern.IsMatch(PathOf(go)) : PathOf(go) == path || PathOf(go).EndsWith("/" + path))
-            .OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        IEnumerable<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
+            .Where(go => pattern != null ? pattern.IsMatch(PathOf(go)) : PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+        if (mark > 0 && path.Length == mark) found = found.OrderBy(SiblingPath, StringComparer.Ordinal).Skip(nth);
+        return found.OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+    }
+
+    static string SiblingPath(GameObject go)
+    {
+        return (go.transform.parent == null ? string.Empty : SiblingPath(go.transform.parent.gameObject)) + go.transform.GetSiblingIndex().ToString("D6") + "/";
     }
 
     public static string PathOf(GameObject go)
@@ -153,6 +165,9 @@ public static class GameStart
     }
 
     // Runs one typed command; false after quit. Commands other than wait run one frame after them.
+    // The stand-in game server of the start (Main sets it), through which `push` sends.
+    public static StandInServer Server;
+
     public static bool Command(string line, TextWriter output)
     {
         string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -186,7 +201,19 @@ public static class GameStart
                 if (target == null || call.Length == 0) output.WriteLine("usage: send PATH METHOD [ARG] (no object at that path?)");
                 else target.SendMessage(call[0], call.Length > 1 ? Argument(target, call[0], call[1]) : null);
                 break;
-            default: output.WriteLine("commands: wait SECONDS | show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | quit"); return true;
+            // A key held down: the input axis ("Horizontal", "Vertical") keeps that value until it is set again.
+            case "axis":
+                float value;
+                if (parts.Length < 3 || !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    output.WriteLine("usage: axis NAME VALUE");
+                else Input.SimulateAxis(parts[1], value);
+                break;
+            // What the game server sends by itself (another player comes or goes, a notice): a packet event to the client.
+            case "push":
+                if (Server == null || parts.Length < 3) output.WriteLine("usage: push PACKETNAME PDATA (with the start's server)");
+                else Server.Push("SPacket", parts[1], parts[2]);
+                break;
+            default: output.WriteLine("commands: wait SECONDS | show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | axis NAME VALUE | push PACKETNAME PDATA | quit"); return true;
         }
         Frame();
         return true;
@@ -236,6 +263,7 @@ public static class GameStart
         }
         server.LoadReplies(merged ?? Path.Combine(root, RepliesFile));
         server.Start();
+        Server = server;
 
         // A fresh device each run, unless UNITY_DATA_FOLDER names one to keep.
         string data = Environment.GetEnvironmentVariable("UNITY_DATA_FOLDER");

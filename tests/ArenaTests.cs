@@ -578,7 +578,7 @@ public class ArenaTests : IDisposable
     public void RaidDungeonResultTellsWhenItsBossComesBack()
     {
         ToVillage();
-        ThroughGate("Nest Gate", "{\"result\":0,\"seed\":7,\"rtime\":150,\"cname\":\"Bob\"}");
+        ThroughGate("Abyss Gate", "{\"result\":0,\"seed\":7,\"rtime\":150,\"cname\":\"Bob\"}");
         Assert.Equal("{\"mapid\":12,\"trycount\":0}", Sent("SOCKET_DUNGEON_REPORT").Single());
         // The nest keeps its own boss clock: the player's name and the minutes left (rounded down, at least 1).
         h.Assert(h.Until(() => h.Active("NotifyResultDlg/pkMessageText")), "dungeon notice");
