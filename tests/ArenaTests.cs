@@ -445,6 +445,30 @@ public class ArenaTests : IDisposable
     }
 
     [Fact]
+    public void VsArrivalsInTheSmallTeamFieldAreasStayWithinReachOfItsFighters()
+    {
+        ChallengeTeamField(("SOCKET_MAPENTER_KEY_REQ", "{\"result\":0,\"mapindex\":22,\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}"));
+        h.Assert(h.Until(() => h.Active("NoticeMessageDlg/pkNoticeMessage")), "challenge notice");
+        h.Do("send NoticeMessageDlg OnClickConfirm");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleVSStatusDlg/pkAllyGageCount")), "team field");
+
+        // The wolves stand on the enemy area's centre, so a walk there is moved aside. The Team
+        // Field's areas are 10 wide, and a fighter only looks 8 units (80% of that) for a foe: an
+        // arrival spread beyond the area could never be found, nor find anyone.
+        GkBattleManager battle = TSingleton<GkBattleManager>.Instance;
+        GkBattleRoom room = battle.GetBattleRoom(2);
+        Assert.Equal(10f, room.GetMapSize());
+        UnityEngine.Vector3 centre = room.GetCenterPos();
+        for (int seed = 0; seed < 50; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            UnityEngine.Vector3 pos = battle.GetSafePos(2, centre, 1f);
+            Assert.NotEqual(centre, pos);
+            Assert.True(System.Math.Abs(pos.x - centre.x) <= 5f && System.Math.Abs(pos.z - centre.z) <= 5f, "seed " + seed + ": " + pos);
+        }
+    }
+
+    [Fact]
     public void VsTimeOverWithoutAFightIsADefeat()
     {
         ChallengeTeamField(("SOCKET_MAPENTER_KEY_REQ", "{\"result\":0,\"mapindex\":22,\"ratio\":1,\"key1\":4,\"key2\":0,\"key3\":0}"));

@@ -464,7 +464,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
 
     /// <summary>
     /// Keeps a target position free of the characters in the area: when it overlaps one, up to
-    /// three positions around the area centre are tried and the last one is used.
+    /// three positions around the area centre are tried and the last one is used. They stay within
+    /// the area: a small area (size 10, as the arena maps have) spreads them by half its size, so
+    /// a character placed there is still in reach of the area's own fighters.
     /// </summary>
     public Vector3 GetSafePos(int areanum, Vector3 targetpos, float checkbound)
     {
@@ -472,10 +474,13 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (battleroom == null)
             return targetpos;
         Vector3 centerpos = battleroom.GetCenterPos();
+        float spread = SAFE_POS_SPREAD;
+        if (battleroom.GetMapSize() > 0.0f)
+            spread = Mathf.Min(spread, battleroom.GetMapSize() / 2.0f);
         for (int i = 0; i < 3 && battleroom.IsSafePos(targetpos, checkbound) == false; i++)
         {
-            targetpos.x = centerpos.x + UnityEngine.Random.Range(-SAFE_POS_SPREAD, SAFE_POS_SPREAD);
-            targetpos.z = centerpos.z + UnityEngine.Random.Range(-SAFE_POS_SPREAD, SAFE_POS_SPREAD);
+            targetpos.x = centerpos.x + UnityEngine.Random.Range(-spread, spread);
+            targetpos.z = centerpos.z + UnityEngine.Random.Range(-spread, spread);
         }
         return targetpos;
     }
