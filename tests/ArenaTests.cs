@@ -602,7 +602,11 @@ public class ArenaTests : IDisposable
     public void RaidDungeonResultTellsWhenItsBossComesBack()
     {
         ToVillage();
-        ThroughGate("Abyss Gate", "{\"result\":0,\"seed\":7,\"rtime\":150,\"cname\":\"Bob\"}");
+        // The Abyss Lair has no gate of its own: the server lets the character in (its enter answer names map 12).
+        h.Server.Reply("SOCKET_DUNGEON_REPORT", "{\"result\":0,\"seed\":7,\"rtime\":150,\"cname\":\"Bob\"}", "SOCKET_DUNGEON_RESULT");
+        h.Do("push SOCKET_MAPENTER_KEY_ACK {\"result\":0,\"mapindex\":12,\"ratio\":1,\"key1\":0,\"key2\":0,\"key3\":0}");
+        h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleRewardDlg") && h.Active("MoveControlDlg/pkEastMove")), "Abyss Lair");
+        Assert.Equal(12, GkMapManager.Instance.GetCurrentMapIndex());
         Assert.Equal("{\"mapid\":12,\"trycount\":0}", Sent("SOCKET_DUNGEON_REPORT").Single());
         // The nest keeps its own boss clock: the player's name and the minutes left (rounded down, at least 1).
         h.Assert(h.Until(() => h.Active("NotifyResultDlg/pkMessageText")), "dungeon notice");
