@@ -111,13 +111,17 @@ public static class GameStart
 
     // The object at PATH: the full path of an object, or its end (such as LoginDlg/pkLoginButton); active ones first.
     // PATH#N is the N-th (from 0) of the objects at that path in the hierarchy's order, such as rows cloned from one template.
+    // A "*" in PATH stands for any characters within one name (a character's object is named after it and the order it
+    // came in, such as "Guard Tom_*").
     public static GameObject Find(string path)
     {
         int nth = 0, mark = path.LastIndexOf('#');
         if (mark > 0 && int.TryParse(path.Substring(mark + 1), out nth)) path = path.Substring(0, mark);
         else nth = 0;
+        System.Text.RegularExpressions.Regex pattern = path.Contains('*')
+            ? new System.Text.RegularExpressions.Regex("(^|/)" + System.Text.RegularExpressions.Regex.Escape(path).Replace("\\*", "[^/]*") + "$") : null;
         IEnumerable<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject)
-            .Where(go => PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+            .Where(go => pattern != null ? pattern.IsMatch(PathOf(go)) : PathOf(go) == path || PathOf(go).EndsWith("/" + path));
         if (mark > 0 && path.Length == mark) found = found.OrderBy(SiblingPath, StringComparer.Ordinal).Skip(nth);
         return found.OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
     }
@@ -245,7 +249,19 @@ public static class GameStart
         }
         using StandInServer server = new StandInServer(ServerCert.LoadOrMake(pem), Path.Combine(root, PatchFolder));
         server.Log = text => Console.WriteLine("[server] " + text);
-        server.LoadReplies(Path.Combine(root, RepliesFile));
+        // UNITY_REPLIES names more replies (a file of the repository, such as example/arena.json): its requests are
+        // answered by its lists instead of the start's.
+        string more = Environment.GetEnvironmentVariable("UNITY_REPLIES");
+        string merged = null;
+        if (!string.IsNullOrEmpty(more))
+        {
+            System.Text.Json.Nodes.JsonObject replies = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, RepliesFile))).AsObject();
+            foreach (KeyValuePair<string, System.Text.Json.Nodes.JsonNode> entry in System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, more))).AsObject())
+                replies[entry.Key] = entry.Value?.DeepClone();
+            merged = Path.Combine(Path.GetTempPath(), "gamestart_replies_" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(merged, replies.ToJsonString());
+        }
+        server.LoadReplies(merged ?? Path.Combine(root, RepliesFile));
         server.Start();
         Server = server;
 
@@ -268,6 +284,7 @@ public static class GameStart
             EngineLoop.Quit();
             server.Stop();
             if (fresh && Directory.Exists(EngineLoop.DataFolder)) Directory.Delete(EngineLoop.DataFolder, true);
+            if (merged != null) File.Delete(merged);
         }
         return 0;
     }

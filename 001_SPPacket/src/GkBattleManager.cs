@@ -216,6 +216,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
             m_kBattleDamageList.Add(battledamage);
         }
         m_bBattleStatus = true;
+
+        // The village menus a battle is entered from are global UI too: they close as it begins.
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_PVPINFO_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_STAGEBATTLE_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MYRANKING_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_VSRANKING_DLG);
     }
 
     /// <summary>
@@ -262,6 +268,14 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         TSingleton<GkUIManager>.Instance.CloseBattleBaseDlg();
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MINIMAP_DLG);
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_BATTLEREWARD_DLG);
+
+        // The dialogs of a battle's start and end go with its scene: the next battle stage brings
+        // new ones, so no army total, banner or rank line of this battle is left on them.
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_PVPSTART_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEVSSTATUS_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEVSRESULT_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_FIGHTRESULT_DLG);
+        TSingleton<GkUIManager>.Instance.RemoveDialog(eUIDialogID.UID_BATTLEWAVESTATUS_DLG);
     }
 
     private void ClearBattleData()
@@ -450,7 +464,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
 
     /// <summary>
     /// Keeps a target position free of the characters in the area: when it overlaps one, up to
-    /// three positions around the area centre are tried and the last one is used.
+    /// three positions around the area centre are tried and the last one is used. They stay within
+    /// the area: a small area (size 10, as the arena maps have) spreads them by half its size, so
+    /// a character placed there is still in reach of the area's own fighters.
     /// </summary>
     public Vector3 GetSafePos(int areanum, Vector3 targetpos, float checkbound)
     {
@@ -458,10 +474,13 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (battleroom == null)
             return targetpos;
         Vector3 centerpos = battleroom.GetCenterPos();
+        float spread = SAFE_POS_SPREAD;
+        if (battleroom.GetMapSize() > 0.0f)
+            spread = Mathf.Min(spread, battleroom.GetMapSize() / 2.0f);
         for (int i = 0; i < 3 && battleroom.IsSafePos(targetpos, checkbound) == false; i++)
         {
-            targetpos.x = centerpos.x + UnityEngine.Random.Range(-SAFE_POS_SPREAD, SAFE_POS_SPREAD);
-            targetpos.z = centerpos.z + UnityEngine.Random.Range(-SAFE_POS_SPREAD, SAFE_POS_SPREAD);
+            targetpos.x = centerpos.x + UnityEngine.Random.Range(-spread, spread);
+            targetpos.z = centerpos.z + UnityEngine.Random.Range(-spread, spread);
         }
         return targetpos;
     }
@@ -691,7 +710,12 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         {
             GkCharUser fightuser = TSingleton<GkCharManager>.Instance.CreateFightUser();
             if (fightuser != null)
+            {
+                // The clone's maximum HP and MP are reckoned from its copied stats now, as its model
+                // does again when ready, so the recovery before the fight fills it.
+                fightuser.SetMaxHPMP();
                 PrepareBattleUserChar(fightuser, areanum, enemytype, true, "FIGHT", 0);
+            }
             return;
         }
 
