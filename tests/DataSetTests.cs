@@ -23,13 +23,7 @@ public class DataSetTests : IDisposable
 
     public DataSetTests()
     {
-        szDataFolder = Path.Combine(Path.GetTempPath(), "datasettests_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(szDataFolder);
-        EngineLoop.DataFolder = szDataFolder;
-        EngineLoop.Reset();
-        for (int i = 1; i < (int)GkBaseData.eGameDataType.eGDT_MAX; i++)
-            TSingleton<GkGameDataManager>.Instance.RemoveGameDataInfo((GkBaseData.eGameDataType)i);
-        TSingleton<GkTextManager>.Instance.ClearData();
+        szDataFolder = GameDataTests.NewDataFolder("datasettests_");
 
         string dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "Assets", "PatchServer")))

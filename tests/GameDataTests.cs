@@ -11,15 +11,21 @@ public class GameDataTests : IDisposable
 
     public GameDataTests()
     {
-        szDataFolder = Path.Combine(Path.GetTempPath(), "gamedatatests_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(szDataFolder);
-        EngineLoop.DataFolder = szDataFolder;
-        EngineLoop.Reset();
+        szDataFolder = NewDataFolder("gamedatatests_");
+    }
 
-        // The managers are singletons: empty them so each test sees only its own files.
+    // A fresh data folder for the engine; the managers are singletons: empty them so each test sees
+    // only its own files.
+    internal static string NewDataFolder(string prefix)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        EngineLoop.DataFolder = folder;
+        EngineLoop.Reset();
         for (int i = 1; i < (int)GkBaseData.eGameDataType.eGDT_MAX; i++)
             TSingleton<GkGameDataManager>.Instance.RemoveGameDataInfo((GkBaseData.eGameDataType)i);
         TSingleton<GkTextManager>.Instance.ClearData();
+        return folder;
     }
 
     public void Dispose()

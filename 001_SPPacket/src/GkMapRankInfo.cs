@@ -175,11 +175,16 @@ public class GkMapRankInfo
             if (int.TryParse(fields[0], out mapgroupid) == false || int.TryParse(fields[1], out myrank) == false ||
                 int.TryParse(fields[2], out mypoint) == false || int.TryParse(fields[3], out reward) == false)
                 continue;
-            GkMyRankData data = GetOrAddRank(ranks, mapgroupid);
-            data.nMyRank = myrank;
-            data.nMyPoint = mypoint;
-            data.nReward = reward;
+            SetRank(ranks, mapgroupid, myrank, mypoint, reward);
         }
+    }
+
+    private static void SetRank(Dictionary<int, GkMyRankData> ranks, int mapgroupid, int myrank, int mypoint, int reward)
+    {
+        GkMyRankData data = GetOrAddRank(ranks, mapgroupid);
+        data.nMyRank = myrank;
+        data.nMyPoint = mypoint;
+        data.nReward = reward;
     }
 
     public void SetMyRankInfo(string rankinfo)
@@ -189,10 +194,7 @@ public class GkMapRankInfo
 
     public void SetMyRankInfo(int mapgroupid, int myrank, int mypoint, int reward)
     {
-        GkMyRankData data = GetOrAddRank(m_kMyRank, mapgroupid);
-        data.nMyRank = myrank;
-        data.nMyPoint = mypoint;
-        data.nReward = reward;
+        SetRank(m_kMyRank, mapgroupid, myrank, mypoint, reward);
     }
 
     public void SetLastRankInfo(string rankinfo)
@@ -202,10 +204,7 @@ public class GkMapRankInfo
 
     public void SetLastRankInfo(int mapgroupid, int myrank, int mypoint, int reward)
     {
-        GkMyRankData data = GetOrAddRank(m_kLastRank, mapgroupid);
-        data.nMyRank = myrank;
-        data.nMyPoint = mypoint;
-        data.nReward = reward;
+        SetRank(m_kLastRank, mapgroupid, myrank, mypoint, reward);
     }
 
     /// <summary>
