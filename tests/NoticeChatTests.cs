@@ -18,9 +18,10 @@ public class NoticeChatTests : IDisposable
     }
 
     // On from the Tree of Life into the village, its loading page closed.
-    private void ToVillage()
+    private void ToVillage(Action atTree = null)
     {
         h.ToTreeOfLife();
+        atTree?.Invoke();
         h.Do("send TreeOfLifeEvent OnGoToVillage");
         h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Sent("SOCKET_USER_LOGIN_REQ").Count > 0), "village");
         h.Assert(h.Until(() => !h.Active("LoadingDlg")), "loading page closed");
@@ -402,6 +403,9 @@ public class NoticeChatTests : IDisposable
         Assert.Equal("Net: " + (int)(GameProtocol.Instance.GetPingTime() * 1000f) + "ms", h.Text("SystemInfoDlg/pkInfoText"));
     }
 
+    // Another player's info brings the TUTO_Mission3 hint by chance (one in ten): marked as seen, it stays away.
+    private static void NoChanceHint() => PlayerPrefs.SetInt("TUTO_Mission3", 1);
+
     // The hints on screen, in turn, each closed with its accept button; then none comes for 10 s.
     private List<string> ReadHints(int count)
     {
@@ -413,14 +417,14 @@ public class NoticeChatTests : IDisposable
             h.Do("click TutorialDlg/pkAcceptClose");
         }
         h.Wait(10f);
-        Assert.False(h.Active("TutorialDlg/pkHelpText"));
+        Assert.False(h.Active("TutorialDlg/pkHelpText"), h.Text("TutorialDlg/pkHelpText"));
         return hints;
     }
 
     [Fact]
     public void TutorialShowsEachHintOnceWhenItsDialogIsThere()
     {
-        ToVillage();
+        ToVillage(NoChanceHint);
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         // The login bonus hint was asked for before its dialog showed; it waited for it.
         Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here.", "Get a bonus every day." }, ReadHints(4));
@@ -439,7 +443,7 @@ public class NoticeChatTests : IDisposable
     [Fact]
     public void HintWhoseDialogClosedBeforeItsTurnIsDropped()
     {
-        ToVillage();
+        ToVillage(NoChanceHint);
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         h.Do("click DailyBonusDlg/CloseButton");
         Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here." }, ReadHints(3));
