@@ -249,19 +249,11 @@ public static class GameStart
         }
         using StandInServer server = new StandInServer(ServerCert.LoadOrMake(pem), Path.Combine(root, PatchFolder));
         server.Log = text => Console.WriteLine("[server] " + text);
+        server.LoadReplies(Path.Combine(root, RepliesFile));
         // UNITY_REPLIES names more replies (a file of the repository, such as example/arena.json): its requests are
         // answered by its lists instead of the start's.
         string more = Environment.GetEnvironmentVariable("UNITY_REPLIES");
-        string merged = null;
-        if (!string.IsNullOrEmpty(more))
-        {
-            System.Text.Json.Nodes.JsonObject replies = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, RepliesFile))).AsObject();
-            foreach (KeyValuePair<string, System.Text.Json.Nodes.JsonNode> entry in System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(root, more))).AsObject())
-                replies[entry.Key] = entry.Value?.DeepClone();
-            merged = Path.Combine(Path.GetTempPath(), "gamestart_replies_" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(merged, replies.ToJsonString());
-        }
-        server.LoadReplies(merged ?? Path.Combine(root, RepliesFile));
+        if (!string.IsNullOrEmpty(more)) server.LoadReplies(Path.Combine(root, more));
         server.Start();
         Server = server;
 
@@ -284,7 +276,6 @@ public static class GameStart
             EngineLoop.Quit();
             server.Stop();
             if (fresh && Directory.Exists(EngineLoop.DataFolder)) Directory.Delete(EngineLoop.DataFolder, true);
-            if (merged != null) File.Delete(merged);
         }
         return 0;
     }

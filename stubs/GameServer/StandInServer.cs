@@ -94,11 +94,13 @@ namespace GameServer
 
         // Loads a replies file: {"<REQ name>": [{"PNAME": "<reply name>", "PDATA": {...}}, ...], ...}.
         // Replies of a list answer the requests in turn; the last one answers every later request (until another is queued).
+        // A list replaces what an earlier file listed for its request.
         public void LoadReplies(string path)
         {
             using JsonDocument root = JsonDocument.Parse(File.ReadAllText(path));
             foreach (JsonProperty entry in root.RootElement.EnumerateObject())
             {
+                replies[entry.Name] = new Queue<QueuedReply>();
                 int count = entry.Value.GetArrayLength(), n = 0;
                 foreach (JsonElement reply in entry.Value.EnumerateArray())
                 {
