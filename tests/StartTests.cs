@@ -234,6 +234,12 @@ public class StartTests : IDisposable
         h.Wait(2f);
         Assert.Single(h.Sent("SOCKET_LOAD_CHAR_REQ"));
         Assert.True(h.InStage<StageCreateChar>());
+
+        // The creation scene starts again, so another name can be sent.
+        h.PickRaceAndVocation();
+        h.CreateChar("Hero2");
+        h.Assert(h.Until(() => h.Sent("SOCKET_CHAR_CREATE_REQ").Count == 2), "second create");
+        Assert.Equal("Hero2", Json(h.Sent("SOCKET_CHAR_CREATE_REQ")[1]).GetProperty("charname").GetString());
     }
 
     // -------- Tree of Life and the village --------

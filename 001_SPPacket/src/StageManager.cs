@@ -92,9 +92,10 @@ public class StageManager : TSingleton<StageManager> {
 		// A repeated dungeon request is sent to the empty scene first, and the dungeon is reserved
 		// so the dungeon scene is torn down and loaded again.
 		// A settled village is left the same way for another village (the village move, a village
-		// gate); a request made while a change is under way is dropped.
+		// gate); a request made while a change is under way is dropped. A refused character
+		// creation starts the creation scene again the same way.
 		if( eNextStage == target ) {
-			if( target != GkScene.SceneType.SCENE_DUNGEON && ( target != GkScene.SceneType.SCENE_VILLAGE || bStageStable == false ) ) {
+			if( target != GkScene.SceneType.SCENE_DUNGEON && target != GkScene.SceneType.SCENE_CREATE_CHAR && ( target != GkScene.SceneType.SCENE_VILLAGE || bStageStable == false ) ) {
 				return;
 			}
 			eReservedNextStage = target;
