@@ -30,7 +30,8 @@ public static class GameStart
         ["SceneIntro"] = new[] { Row("IntroUI/FadeLogo", typeof(FadeLogo), typeof(AudioSource)) },
         ["SceneSystemCheck"] = new[] { Row("SystemCheckUI/SystemLoad", typeof(SystemLoad)), Row("SystemCheckUI/SystemVersion", typeof(SystemVersion)) },
         ["SceneLogin"] = new[] { Row("LoginUI/LoginDlg", typeof(LoginDlg)) },
-        ["SceneCreateChar"] = new[] { Row("Main Camera", typeof(Camera)), Row("PlayerChar"), Row("CreateCharUI/CreateSelect", typeof(CreateSelect)) }
+        ["SceneCreateChar"] = new[] { Row("Main Camera", typeof(Camera)), Row("PlayerChar"), Row("CreateCharUI", typeof(Animator)),
+            Row("CreateCharUI/GameIntro", typeof(GameIntro)), Row("CreateCharUI/CreateSelect", typeof(CreateSelect)) }
             .Concat("human elf dragon viking wizard".Split(' ').Select(r => Row("CreateCharUI/CreateSelect/pkRaceArea/" + r, typeof(Button))))
             .Concat("Swordman Assassin Warrior Hunter".Split(' ').Select(v => Row("CreateCharUI/CreateSelect/pkVocationArea/" + v, typeof(Button))))
             .Concat("STR DEX PHY INT LUC".Split(' ').Select(s => Row("CreateCharUI/CreateSelect/pkCharStat/pkStat" + s + "/Text", typeof(Text))))

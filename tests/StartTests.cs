@@ -242,6 +242,20 @@ public class StartTests : IDisposable
         Assert.Equal("Hero2", Json(h.Sent("SOCKET_CHAR_CREATE_REQ")[1]).GetProperty("charname").GetString());
     }
 
+    [Fact]
+    public void StoryIntroPlaysItsSlidesUntilSkipped()
+    {
+        h.ToCreateChar();
+        Assert.Equal(("The Beginning", "Long ago the Tree of Life grew at the heart of the world."), (h.Text("GameIntro/pkStepTitle"), h.Text("GameIntro/pkStepStory")));
+        h.Assert(h.Until(() => h.Text("GameIntro/pkStepTitle") == "The Tree", 20f), "second slide");
+        Assert.Equal("Its light kept every race alive.", h.Text("GameIntro/pkStepStory"));
+
+        h.Do("click GameIntro/pkSkipIntro");
+        Assert.False(h.Active("GameIntro/pkStepTitle"));
+        Assert.True(h.Active("GameIntro/pkTreeEffect1"));
+        Assert.Equal(1, PlayerPrefs.GetInt("SkipGameIntro"));
+    }
+
     // -------- Tree of Life and the village --------
 
     [Fact]
