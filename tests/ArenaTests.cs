@@ -374,7 +374,16 @@ public class ArenaTests : IDisposable
         Assert.True(TSingleton<GkBattleManager>.Instance.IsBattleStatus());
         o.WriteLine(h.Show());
 
-        // The server ends the fight: won, the third rank of the Slime Cave.
+        // The monsters walk over from their tree and both sides fight until one side's HP is gone; the fight's end (1003)
+        // reports both sides' HP, which fell from the full armies of the start report (1002).
+        h.Assert(h.Until(() => h.Sent("SOCKET_STAGERANK_FIGHT_REQ").Any(s => s.StartsWith("{\"ft\":1003,"))), "the fight's end");
+        JsonElement full = JsonDocument.Parse(Sent("SOCKET_STAGERANK_FIGHT_REQ")[1]).RootElement;
+        JsonElement end = JsonDocument.Parse(h.Sent("SOCKET_STAGERANK_FIGHT_REQ").First(s => s.StartsWith("{\"ft\":1003,"))).RootElement;
+        long allyHP = end.GetProperty("pm1").GetInt64(), enemyHP = end.GetProperty("pm2").GetInt64();
+        Assert.True(allyHP < full.GetProperty("pm1").GetInt64() && enemyHP < full.GetProperty("pm2").GetInt64(), "both sides hit");
+        Assert.Equal(0, Math.Min(allyHP, enemyHP));
+
+        // The server's verdict on it: won, the third rank of the Slime Cave.
         h.Server.Push("SPacket", "SOCKET_STAGERANK_FIGHT_ACK", "{\"ft\":1003,\"pm1\":501,\"pm2\":10,\"pm3\":3}");
         h.Assert(h.Until(() => h.Active("FightResultDlg/pkVictoryRank")), "stage result");
         Assert.Equal("You are rank Commander in Slime Cave!", h.Text("FightResultDlg/pkVictoryRank"));
