@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using GAME;
 using PrivaRa;
 using UnityEngine;
@@ -45,6 +46,14 @@ public class VillageTests : IDisposable
         h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "tree of life");
         h.Do("send TreeOfLifeEvent OnGoToVillage");
         h.Assert(h.Until(() => h.InStage<StageVillage>() && h.Active("MainSystemDlg") && !h.Active("LoadingDlg")), "village");
+    }
+
+    // The server's channels: 1 here and 2 under this server's other name, with that many users (a full one above 790).
+    private void Channels(int curnum2 = 20)
+    {
+        string conn = "{{\"ip\":\"{0}\",\"sid\":1,\"cid\":{1},\"usernum\":200,\"curnum\":{2},\"eastnum\":3,\"westnum\":5,\"southnum\":2,\"northnum\":2,\"rtime\":0}}";
+        h.SetReplies("HTTP_GET_SERVERINFO_REQ", new JsonObject { ["conn1"] = string.Format(conn, h.Server.GameDomain, 1, 12),
+            ["conn2"] = string.Format(conn, h.Server.GameDomain.Replace("127.0.0.1", "localhost"), 2, curnum2), ["conn3"] = "", ["conn4"] = "", ["conn5"] = "" }.ToJsonString());
     }
 
     private static GkCharUser My
@@ -321,6 +330,21 @@ public class VillageTests : IDisposable
         Assert.Equal((2, "east"), (login.GetProperty("mapindex").GetInt32(), login.GetProperty("village").GetString()));
         Assert.Equal("east", PlayerPrefs.GetString("LastChannelVillage"));
         h.Assert(h.Until(() => h.Text("MapNoticeAreaDlg/pkAreaName") == "East Village", 5f), "the east village's name");
+    }
+
+    [Fact]
+    public void ChannelChangeEntersTheVillageAgainOnTheNewChannel()
+    {
+        Channels();
+        ToVillage(Char());
+        h.Do("send ChangeVillageDlg ShowVillageButton");
+        h.Do("click \"ChangeVillageDlg/pkChannel(Clone)\"");
+        // The system check connects to channel 2 and the socket starts there again; the character is kept, so neither
+        // the login nor the load is asked again.
+        h.Assert(h.Until(() => h.Sent("SOCKET_USER_LOGIN_REQ").Count == 2 && h.InStage<StageVillage>() && !h.Active("LoadingDlg"), 30f), "the village again");
+        Assert.Equal("<color=red>Local</color>  Ch.2  <color=yellow>WEST</color>", h.Text("MainSystemDlg/pkChannelInfo"));
+        Assert.Equal((2, 1, 1), (h.Sent("SOCKET_GET_SOCKETID_REQ").Count, h.Sent("HTTP_LOGIN_USER_REQ").Count, h.Sent("SOCKET_LOAD_CHAR_REQ").Count));
+        Assert.Equal(7, Json(h.Sent("SOCKET_USER_LOGIN_REQ")[1]).GetProperty("charunique").GetInt32());
     }
 
     [Fact]

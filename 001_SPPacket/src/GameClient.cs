@@ -405,15 +405,11 @@ public class GameClient : TSingleton<GameClient>
 
 	/// <summary>
 	/// Starts over from the system check, which reads the saved channel (LastChannelIP), asks the
-	/// servers again and connects to the channel; the character is loaded again after the login
-	/// that follows, so the old one is cleared here.
+	/// servers again and connects to the channel; the character is kept, so the login that follows
+	/// only connects the socket again and goes back to the village.
 	/// </summary>
 	public void Reconnection()
 	{
-		TSingleton<GkCharManager>.Instance.InitAll();
-		CharID = 0L;
-		CharUnique = 0;
-
 		TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_SYSTEM_CHECK);
 	}
 

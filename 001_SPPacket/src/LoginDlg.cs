@@ -40,6 +40,14 @@ public class LoginDlg : UIBaseDialog
 		{
 			pkLoginButton.onClick.AddListener(OnClickLogin);
 		}
+
+		// A reconnect keeps the character (GameClient.Reconnection): the account is in already, so
+		// the socket connects to the new channel without asking again.
+		if (TSingleton<GkCharManager>.Instance.GetMyChar() != null)
+		{
+			TSingleton<GameProtocol>.Instance.SetSocketConnectInfo();
+			LoginSuccess();
+		}
 	}
 
 	#region button

@@ -3506,6 +3506,11 @@ namespace SPPacket
 					sendpkt.village = TSingleton<GameClient>.Instance.Village;
 					TSingleton<GameProtocol>.Instance.SendPacket(SPPacket.PID.eSOCKET_PacketID.SOCKET_LOAD_CHAR_REQ, sendpkt);
 				}
+				// After a reconnect's login, the village is entered again with the current character.
+				else if( TSingleton<StageManager>.Instance.GetProcStage() is StageLogin )
+				{
+					TSingleton<StageManager>.Instance.MoveStage(GkScene.SceneType.SCENE_VILLAGE);
+				}
 			}
 			else
 			{

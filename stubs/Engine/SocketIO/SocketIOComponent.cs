@@ -95,7 +95,8 @@ namespace SocketIO
 
         public void Connect()
         {
-            if (cts != null) cts.Cancel();
+            // A socket still open (a start again, for another channel) is closed as the server expects.
+            if (cts != null) Close();
             connected = true;
             cts = new CancellationTokenSource();
             CancellationToken token = cts.Token;
