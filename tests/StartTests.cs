@@ -148,6 +148,18 @@ public class StartTests : IDisposable
     }
 
     [Fact]
+    public void ReconnectAnswerConnectsToTheSavedChannelAgain()
+    {
+        h.SetReplies("SOCKET_LOAD_CHAR_REQ", "{\"result\":7,\"loginkey\":\"L2\"}", h.StartReply("SOCKET_LOAD_CHAR_REQ", 1));
+        h.ToLogin();
+        h.LogIn();
+        // The system check again, on the channel picked before: no server list, the login opens again.
+        h.Assert(h.Until(() => h.Sent("HTTP_CHECKCONN_REQ").Count == 2 && h.InStage<StageLogin>() && h.Active("LoginDlg/pkLoginButton")), "the login again");
+        h.LogIn();
+        h.Assert(h.Until(() => h.InStage<StageTreeOfLife>()), "Tree of Life");
+    }
+
+    [Fact]
     public void RegisterSendsTheAccountThenLogsIn()
     {
         h.ToLogin();

@@ -551,8 +551,9 @@ public class StageSystemCheck : GkStage
 
                         TSingleton<GameClient>.Instance.Village = szServerVillage;
 
-                        // The chosen channel is saved so the next launch can offer it again. The
-                        // server ID is read from LastServerID, which is not written in this stage.
+                        // The chosen server and channel are saved so a reconnect and the next launch
+                        // connect to them again without the server list.
+                        UnityEngine.PlayerPrefs.SetInt("LastServerID", nServerInfo.sid);
                         UnityEngine.PlayerPrefs.SetString("LastChannelIP", szServerDomain);
                         UnityEngine.PlayerPrefs.SetString("LastChannelVillage", szServerVillage);
 
