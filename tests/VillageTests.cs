@@ -313,6 +313,7 @@ public class VillageTests : IDisposable
     public void ChangeVillageListsTheChannelsAndMovesToAnotherVillage()
     {
         h.SetReplies("SOCKET_VILLAGE_MOVE_REQ", "{\"result\":0,\"village\":\"east\"}");
+        Channels(900);
         ToVillage(Char());
         Assert.Equal("CH 1", h.Text("ChangeVillageDlg/pkChannel/Text"));
         Assert.False(GameStart.Find("ChangeVillageDlg/pkChannel").GetComponent<UnityEngine.UI.Button>().interactable);
@@ -320,6 +321,9 @@ public class VillageTests : IDisposable
         Assert.False(GameStart.Find("ChangeVillageDlg/pkWestVillage").GetComponent<UnityEngine.UI.Button>().interactable);
         h.Do("send ChangeVillageDlg ShowVillageButton");
         Assert.True(h.Active("ChangeVillageDlg/pkVillBG"));
+        // A full channel is refused with its notice.
+        h.Do("click \"ChangeVillageDlg/pkChannel(Clone)\"");
+        NoticeShows("This channel is full. Choose another channel.");
 
         h.Do("click ChangeVillageDlg/pkEastVillage");
         Assert.Equal("east", SentOnce("SOCKET_VILLAGE_MOVE_REQ").GetProperty("village").GetString());
