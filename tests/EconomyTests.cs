@@ -467,6 +467,20 @@ public class EconomyTests : IDisposable
         Assert.Equal("{\"postid\":5,\"langtype\":0}", h.Sent("SOCKET_POSTAL_LIST_REQ")[1]);
     }
 
+    [Fact]
+    public void MailOfCrystalsAloneCountsThem()
+    {
+        h.SetReplies("SOCKET_POSTAL_LIST_REQ", "{\"postlist\":\"6|,|0|,|0|,|0|,|0|,|0|,|0|,|0|,|0|,||,|1700000000|,|30|,|Crystals|,|For you\"}");
+        h.SetReplies("SOCKET_POSTAL_ITEM_REQ", "{\"postid\":6,\"crystal\":50,\"item1\":\"\",\"item2\":\"\",\"item3\":\"\"}");
+        ToVillage();
+        h.Do("send MainSystemDlg OnClickPostalWindow");
+        h.Assert(h.Until(() => h.Active("PostalDlg/pkPostData(Clone)"), 5f), "mail list");
+        h.Do("click PostalDlg/pkPostData(Clone)/pkPostView");
+        h.Do("click PostalDlg/pkGetItem");
+        h.Assert(h.Until(() => RewardLines().Contains("Crystal +30"), 5f), "crystal line");
+        h.Assert(h.Until(() => h.Text("MainSystemDlg/pkMyCrystalCount") == "50", 2f), "crystals");
+    }
+
     // -------- share --------
 
     [Fact]

@@ -2006,10 +2006,11 @@ namespace SPPacket
                     drop3 = pkData.nItemUnique;
             }
 
-            if (drop1 > 0 || drop2 > 0 || drop3 > 0)
+            int changeCrystal = kChar.SetCrystal(packet.crystal);
+            if (drop1 > 0 || drop2 > 0 || drop3 > 0 || changeCrystal > 0)
             {
                 ItemGetDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_ITEMGET_DLG) as ItemGetDlg;
-                if (dlg != null)
+                if (dlg != null && (drop1 > 0 || drop2 > 0 || drop3 > 0))
                 {
                     dlg.ClearItem();
                     dlg.AddItemInfo(drop1, dropnum1);
@@ -2017,8 +2018,6 @@ namespace SPPacket
                     dlg.AddItemInfo(drop3, dropnum3);
                     dlg.ShowItemGet();
                 }
-
-                int changeCrystal = kChar.SetCrystal(packet.crystal);
 
                 // 획득 아이템을 WORLDMAP과 VILLAGE에서 표시해주도록 수정
                 RewardNoticeDlg noticeDlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_REWARDNOTICE_DLG) as RewardNoticeDlg;
