@@ -665,7 +665,6 @@ public class VillageTests : IDisposable
 
     private void RivalComes(int level = 12)
     {
-        h.Server.Reply("SOCKET_OTHERUSER_BASICALL_REQ", "{\"charunique\":8,\"weapon\":0,\"age\":3,\"oplevel\":0,\"buffinfo\":\"\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
         h.Do("push SOCKET_USER_LOGIN_NFY {\"a\":8,\"b\":502,\"c\":\"Rival\",\"d\":" + level + ",\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
         h.Assert(h.Until(() => h.Text("_CharBase/Rival_8/NamePanel(Clone)/pkNameText").Length > 0, 5f), "the rival");
     }
