@@ -272,11 +272,17 @@ public class VillageTests : IDisposable
         // Double entry needs 150 clears in the group.
         Assert.False(GameStart.Find("MapClearDlg/pkEnter2XButton").GetComponent<UnityEngine.UI.Button>().interactable);
 
+        // The world map opened again over the records.
+        h.Do("send \"World Gate_5\" OnMouseDown");
+        h.Assert(h.Until(() => h.Active("WorldMapDlg"), 3f), "the world map again");
         h.Do("click MapClearDlg/pkEnter1XButton");
         JsonElement enter = SentOnce("SOCKET_MAPENTER_KEY_REQ");
         Assert.Equal((10, 1), (enter.GetProperty("mapindex").GetInt32(), enter.GetProperty("ratio").GetInt32()));
         h.Assert(h.Until(() => h.InStage<StageDungeon>(), 10f), "the dungeon");
         Assert.Equal(1, My.GetKeyCount(1));
+        // The world map and the map records close over the battle; the HUD stays.
+        h.Assert(h.Until(() => !h.Active("WorldMapDlg") && !h.Active("MapClearDlg"), 5f), "the maps closing");
+        Assert.True(h.Active("MainSystemDlg"));
     }
 
     [Fact]

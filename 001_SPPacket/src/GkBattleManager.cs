@@ -222,6 +222,8 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_STAGEBATTLE_DLG);
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MYRANKING_DLG);
         TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_VSRANKING_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_WORLDMAP_DLG);
+        TSingleton<GkUIManager>.Instance.CloseDialog(eUIDialogID.UID_MAPCLEAR_DLG);
     }
 
     /// <summary>
