@@ -281,11 +281,17 @@ public class VillageTests : IDisposable
         // Double entry needs 150 clears in the group.
         Assert.False(GameStart.Find("MapClearDlg/pkEnter2XButton").GetComponent<UnityEngine.UI.Button>().interactable);
 
+        // The world map opened again over the records.
+        h.Do("send \"World Gate_5\" OnMouseDown");
+        h.Assert(h.Until(() => h.Active("WorldMapDlg"), 3f), "the world map again");
         h.Do("click MapClearDlg/pkEnter1XButton");
         JsonElement enter = SentOnce("SOCKET_MAPENTER_KEY_REQ");
         Assert.Equal((10, 1), (enter.GetProperty("mapindex").GetInt32(), enter.GetProperty("ratio").GetInt32()));
         h.Assert(h.Until(() => h.InStage<StageDungeon>(), 10f), "the dungeon");
         Assert.Equal(1, My.GetKeyCount(1));
+        // The world map and the map records close over the battle; the HUD stays.
+        h.Assert(h.Until(() => !h.Active("WorldMapDlg") && !h.Active("MapClearDlg"), 5f), "the maps closing");
+        Assert.True(h.Active("MainSystemDlg"));
     }
 
     [Fact]
@@ -693,7 +699,6 @@ public class VillageTests : IDisposable
 
     private void RivalComes(int level = 12)
     {
-        h.Server.Reply("SOCKET_OTHERUSER_BASICALL_REQ", "{\"charunique\":8,\"weapon\":0,\"age\":3,\"oplevel\":0,\"buffinfo\":\"\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
         h.Do("push SOCKET_USER_LOGIN_NFY {\"a\":8,\"b\":502,\"c\":\"Rival\",\"d\":" + level + ",\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
         h.Assert(h.Until(() => h.Text("_CharBase/Rival_8/NamePanel(Clone)/pkNameText").Length > 0, 5f), "the rival");
     }
