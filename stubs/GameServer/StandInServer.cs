@@ -37,6 +37,10 @@ namespace GameServer
         private readonly List<string> socketAuthKeys = new List<string>();
         private readonly ConcurrentDictionary<SocketIoSession, bool> sessions = new ConcurrentDictionary<SocketIoSession, bool>();
 
+        // A reply's PDATA that stands for the PDATA the client sent: the request is passed back under the reply's name,
+        // as the game server passes a room's sync packets to everyone in the room, the sender too.
+        private const string SentMarker = "\"SENT\"";
+
         private sealed class QueuedReply
         {
             public string PName;
@@ -94,6 +98,7 @@ namespace GameServer
 
         // Loads a replies file: {"<REQ name>": [{"PNAME": "<reply name>", "PDATA": {...}}, ...], ...}.
         // Replies of a list answer the requests in turn; the last one answers every later request (until another is queued).
+        // A PDATA of "SENT" (SentMarker) answers with the PDATA of the request it answers.
         // A list replaces what an earlier file listed for its request.
         public void LoadReplies(string path)
         {
@@ -162,7 +167,7 @@ namespace GameServer
             QueuedReply reply = TakeReply(pname);
             Write(eventName + " " + pname + (reply != null ? " -> " + reply.PName : " (no reply queued)"));
             if (reply == null) return null;
-            return Envelope(pid + 1, reply.PName, reply.PData);
+            return Envelope(pid + 1, reply.PName, reply.PData == SentMarker ? pdataText : reply.PData);
         }
 
         private static string Envelope(long pid, string pname, string pdataJson)
