@@ -92,6 +92,7 @@ public class ArenaTests : IDisposable
     {
         h.SetReplies("SOCKET_WAVE_READY_REQ", "{\"cuid\":7,\"rd\":1,\"a\":1}");
         h.SetReplies("SOCKET_WAVE_ROUND_REQ", "{\"round\":1,\"closetime\":120}");
+        h.SetReplies("SOCKET_WAVE_BATTLE_REQ", "\"SENT\"");
         JoinWave("501,2", WaveJoin);
         h.Do("send MessageBoxDlg OnOK");
         h.Assert(h.Until(() => h.Active("BattleWaveStatusDlg/pkUserReady")), "wave battle");
@@ -111,6 +112,11 @@ public class ArenaTests : IDisposable
         Assert.Equal("Monsters  :  5", h.Text("BattleWaveStatusDlg/pkMonsterCount"));
         h.Server.Push("SPacket", "SOCKET_WAVE_START_NFY", "{\"result\":0,\"round\":1,\"itemunique\":501,\"iteminfo\":\"501,1\"}");
         h.Assert(h.Until(() => TSingleton<GkBattleManager>.Instance.IsBattleStatus() && TSingleton<GkItemManager>.Instance.GetInvenItemData(501).nItemNum == 1), "round start");
+
+        // The round is fought: my attacks play as the server passes them back, and the five monsters fall to my kills.
+        h.Assert(h.Until(() => h.Sent("SOCKET_WAVE_CLEAR_REQ").Count > 0), "round cleared");
+        Assert.Equal("Monsters  :  0", h.Text("BattleWaveStatusDlg/pkMonsterCount"));
+        Assert.Equal("Kills 5", h.Text("BattleWaveStatusDlg/pkUserStatus[1]"));
 
         // The round is won: gold, exp and the next round's offer.
         h.Server.Push("SPacket", "SOCKET_WAVE_RESULT_NFY", "{\"result\":0,\"charexp\":20050,\"goldcoin\":50100,\"crystal\":0,\"item1\":\"101,1\",\"item2\":\"\"}");

@@ -1471,6 +1471,7 @@ public class GkBattleManager : TSingleton<GkBattleManager>
 
     public void AddWaveCharKillCount(int charunique, int count)
     {
+        UpdateWaveMonsterCount(count);
         GkWaveCharInfo info = GetWaveCharInfo(charunique);
         if (info == null)
             return;
