@@ -199,6 +199,8 @@ public class ArenaTests : IDisposable
     public void PvpStartShowsBothSidesCountsDownAndStartsTheFight()
     {
         h.SetReplies("SOCKET_PVP_START_REQ", "{\"result\":0,\"mode\":1}", "{\"result\":0,\"mode\":2,\"charexp\":82000}");
+        h.SetReplies("SOCKET_PVP_BATTLE_REQ", "\"SENT\"");
+        h.SetReplies("SOCKET_PVP_END_REQ", "{\"result\":0,\"winner\":7,\"key1\":5,\"key2\":0,\"key3\":0,\"charexp\":90000,\"keyindex\":1,\"keynum\":1}");
         MakePvpRoom("{\"result\":0,\"roomid\":1}");
         h.Do("send MessageBoxDlg OnOK");
         // The room's owner waits; an enemy joins the room.
@@ -216,6 +218,21 @@ public class ArenaTests : IDisposable
         h.Assert(h.Until(() => !h.Active("PVPStartDlg/pkAllyName") && TSingleton<GkBattleManager>.Instance.IsBattleStatus(), 10f), "fight");
         Assert.True(h.Active("BattleVSStatusDlg/pkAllyGageCount"));
         Assert.Equal(GAME.eBattleCharType.ENEMY, TSingleton<GkBattleManager>.Instance.GetBattleCharByCharUnique(88).GetBattleCharType());
+        o.WriteLine(h.Show());
+
+        // Bob's client sends his move, attack and HP through the server (pushed here); my attacks on him come back the
+        // same way. Both HP fall, and his fall ends the fight with the server's result.
+        h.Server.Push("SPacket", "SOCKET_PVP_POS_ACK", "{\"c\":88,\"a\":1,\"x\":6.5,\"y\":0,\"z\":5,\"s\":0}");
+        h.Assert(h.Until(() => h.Sent("SOCKET_PVP_BATTLE_REQ").Any(p => p.Contains("\"c\":7,\"t\":88"))), "my attack on Bob");
+        h.Server.Push("SPacket", "SOCKET_PVP_BATTLE_ACK", "{\"c\":88,\"t\":7,\"mp\":200,\"at\":0,\"ds\":1,\"x\":6.5,\"y\":0,\"z\":5}");
+        GkBattleChar me = TSingleton<GkBattleManager>.Instance.GetBattleChar(1);
+        h.Assert(h.Until(() => me.GetHP() < me.GetMaxHP()), "Bob's hit");
+        Assert.NotEqual(me.GetMaxHP() + " / " + me.GetMaxHP(), h.Text("BattleVSStatusDlg/pkAllyGageCount"));
+        h.Server.Push("SPacket", "SOCKET_PVP_HPMP_ACK", "{\"c\":88,\"hp\":300}");
+        h.Assert(h.Until(() => h.Text("BattleVSStatusDlg/pkEnemyGageCount") == "300 / 800"), "Bob's HP");
+        h.Server.Push("SPacket", "SOCKET_PVP_HPMP_ACK", "{\"c\":88,\"hp\":0}");
+        h.Assert(h.Until(() => h.Active("FightResultDlg/pkYouWin")), "victory");
+        Assert.Equal("{\"roomid\":1}", Sent("SOCKET_PVP_END_REQ").Single());
         o.WriteLine(h.Show());
     }
 

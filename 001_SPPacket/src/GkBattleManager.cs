@@ -596,7 +596,7 @@ public class GkBattleManager : TSingleton<GkBattleManager>
     /// Makes the battle character of a GkCharBase, computes its stats and puts it in the room of
     /// its area (the transit room when the area has none).
     /// </summary>
-    private GkBattleChar AddBattleChar(GkCharBase charbase, int areanum, eBattleCharType allytype, bool bBoss, bool bUser, int battleid)
+    private GkBattleChar AddBattleChar(GkCharBase charbase, int areanum, eBattleCharType allytype, bool bBoss, bool bUser, int battleid, string aitype = null)
     {
         GkBattleChar battlechar = new GkBattleChar();
         battlechar.Init();
@@ -608,6 +608,9 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         battlechar.SetAreaNum(areanum);
         battlechar.SetCharBase(charbase);
         battlechar.CalcStat(false);
+        // The action is set before the room is joined: a character the network moves (PVPAI) reports no position there.
+        if (aitype != null && aitype.Length > 0)
+            battlechar.SetBattleCharAction(aitype);
 
         GkBattleRoom battleroom = GetBattleRoom(areanum);
         if (battleroom == null)
@@ -663,10 +666,8 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (charmonster == null)
             return null;
 
-        GkBattleChar battlechar = AddBattleChar(charmonster, areanum, allytype, bBoss, false, m_nNextBattleID++);
+        GkBattleChar battlechar = AddBattleChar(charmonster, areanum, allytype, bBoss, false, m_nNextBattleID++, aitype);
         m_nCharCreateCount++;
-        if (aitype != null && aitype.Length > 0)
-            battlechar.SetBattleCharAction(aitype);
         SetFollower(battlechar, followid);
         if (bCallSafe || (m_bSafeMonsterCall && allytype != MyCharType))
             battlechar.SetCallSafe();
@@ -683,10 +684,8 @@ public class GkBattleManager : TSingleton<GkBattleManager>
         if (charuser == null)
             return null;
 
-        GkBattleChar battlechar = AddBattleChar(charuser, areanum, allytype, bBoss, true, m_nNextBattleID++);
+        GkBattleChar battlechar = AddBattleChar(charuser, areanum, allytype, bBoss, true, m_nNextBattleID++, aitype);
         m_nCharCreateCount++;
-        if (aitype != null && aitype.Length > 0)
-            battlechar.SetBattleCharAction(aitype);
         SetFollower(battlechar, followid);
         return battlechar;
     }
