@@ -158,7 +158,6 @@ public class NoticeChatTests : IDisposable
     private void MioComes()
     {
         Push("SOCKET_USER_LOGIN_NFY", "{\"a\":8,\"b\":502,\"c\":\"Mio\",\"d\":12,\"e\":2,\"x\":3,\"y\":0,\"z\":2,\"g\":\"Hunter\",\"h\":\"KR\"}");
-        Push("SOCKET_OTHERUSER_BASICALL_ACK", "{\"charunique\":8,\"weapon\":0,\"age\":3,\"oplevel\":0,\"buffinfo\":\"\",\"skillinfo\":\"\",\"itemuse\":\"\",\"autoskill\":\"\"}");
         h.Assert(h.Until(() => h.Text("_CharBase/Mio_8/NamePanel(Clone)/pkNameText").Length > 0, 5f), "Mio");
     }
 
