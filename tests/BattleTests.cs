@@ -4,8 +4,8 @@ using Xunit;
 
 // The dungeon battle jobs, driven as the start does (GameHarness): from the village the start reaches through the
 // Cave Gate into the Slime Cave (map 10: the tree of life in area 1, slimes and a wolf in area 2, the boss room in
-// area 3), with the server's replies queued per test. UnityEngine.Random is seeded once the battle stage is up, so a
-// fight goes the same way each run.
+// area 3), with the server's replies queued per test. UnityEngine.Random is seeded before the map places its monsters
+// and again once the battle stage is up, so a fight goes the same way each run.
 public class BattleTests : IDisposable
 {
     private readonly GameHarness h = new GameHarness();
@@ -54,6 +54,7 @@ public class BattleTests : IDisposable
         h.Do("send \"Cave Gate_6\" OnMouseDown");
         h.Assert(h.Until(() => h.Active("NoticeMessageDlg")), "the cave notice");
         Assert.Equal("Go to Slime Cave.", h.Text("NoticeMessageDlg/pkNoticeMessage"));
+        UnityEngine.Random.InitState(7);
         h.Do("send NoticeMessageDlg OnClickConfirm");
         h.Assert(h.Until(() => h.InStage<StageDungeon>() && h.Active("BattleRewardDlg") && h.Active("MoveControlDlg/pkEastMove")), "the dungeon");
         UnityEngine.Random.InitState(7);
@@ -543,7 +544,8 @@ public class BattleTests : IDisposable
     [Fact]
     public void BelowLevelTenMyFallenCharacterRevivesAtTheTreeOfLife()
     {
-        ToVillage(Char(level: 5, stat: 5, hp: 300));
+        // Stats of 1 (attack 7, 80 HP) cannot clear area 2 whatever the rolls.
+        ToVillage(Char(level: 5, stat: 1, hp: 80));
         ToDungeon();
         h.Do("click MoveControlDlg/pkEastMove");
         // A beginner falls in area 2 and comes back in the tree of life's area with 50 HP.
