@@ -30,12 +30,21 @@ public sealed class ServerFixture : IDisposable
         Directory.Delete(PatchFolder, true);
     }
 
+    // A free loopback port, never the one given just before: a test's two servers ask one after the other, and the
+    // system may hand the port it just freed out again.
+    private static int nLastPort;
+
     public static int FreePort()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        int port;
+        do
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+        } while (port == nLastPort);
+        nLastPort = port;
         return port;
     }
 
