@@ -405,6 +405,15 @@ public class NoticeChatTests : IDisposable
     // Another player's info brings the TUTO_Mission3 hint by chance (one in ten): marked as seen, it stays away.
     private static void NoChanceHint() => PlayerPrefs.SetInt("TUTO_Mission3", 1);
 
+    // At the tree, its enter-village hint comes 4 s (of the clock) after the character info, in place of the vocation
+    // hint left on from the creation. Closed there, it can't follow into the village, however long a loading took.
+    private void AtTreeReadItsHint()
+    {
+        NoChanceHint();
+        h.Assert(h.Until(() => h.Text("TutorialDlg/pkHelpText") == "Welcome to the village.", 10f), "tree hint");
+        h.Do("click TutorialDlg/pkAcceptClose");
+    }
+
     // The hints on screen, in turn, each closed with its accept button; then none comes for 10 s.
     private List<string> ReadHints(int count)
     {
@@ -423,11 +432,11 @@ public class NoticeChatTests : IDisposable
     [Fact]
     public void TutorialShowsEachHintOnceWhenItsDialogIsThere()
     {
-        ToVillage(NoChanceHint);
+        ToVillage(AtTreeReadItsHint);
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         // The login bonus hint was asked for before its dialog showed; it waited for it.
         Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here.", "Get a bonus every day." }, ReadHints(4));
-        Assert.All(new[] { "TUTO_Chat", "TUTO_Mission1", "TUTO_MainMenu", "TUTO_LoginBonus" }, key => Assert.Equal(1, PlayerPrefs.GetInt(key)));
+        Assert.All(new[] { "TUTO_EnterVillage", "TUTO_Chat", "TUTO_Mission1", "TUTO_MainMenu", "TUTO_LoginBonus" }, key => Assert.Equal(1, PlayerPrefs.GetInt(key)));
 
         // Back in the village later, no hint comes again.
         h.Do("send MainSystemDlg OnClickMenuTab");
@@ -442,7 +451,7 @@ public class NoticeChatTests : IDisposable
     [Fact]
     public void HintWhoseDialogClosedBeforeItsTurnIsDropped()
     {
-        ToVillage(NoChanceHint);
+        ToVillage(AtTreeReadItsHint);
         h.Assert(h.Until(() => h.Active("DailyBonusDlg"), 3f), "login bonus");
         h.Do("click DailyBonusDlg/CloseButton");
         Assert.Equal(new[] { "Talk with other players here.", "Mission: hunt monsters.", "Open the menu here." }, ReadHints(3));
