@@ -2007,10 +2007,11 @@ namespace SPPacket
             }
 
             int changeCrystal = kChar.SetCrystal(packet.crystal);
-            if (drop1 > 0 || drop2 > 0 || drop3 > 0 || changeCrystal > 0)
+            bool bGetItem = drop1 > 0 || drop2 > 0 || drop3 > 0;
+            if (bGetItem || changeCrystal > 0)
             {
                 ItemGetDlg dlg = TSingleton<GkUIManager>.Instance.GetDialog(eUIDialogID.UID_ITEMGET_DLG) as ItemGetDlg;
-                if (dlg != null && (drop1 > 0 || drop2 > 0 || drop3 > 0))
+                if (dlg != null && bGetItem)
                 {
                     dlg.ClearItem();
                     dlg.AddItemInfo(drop1, dropnum1);
