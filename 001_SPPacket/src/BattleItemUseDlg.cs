@@ -181,7 +181,7 @@ public class BattleItemUseDlg : UIBaseDialog
     /// </summary>
     int GetItemUnique(int index)
     {
-        if( index < 0 )
+        if( nItemUnique == null || index < 0 )
             return 0;
         if (index >= nItemUnique.Length)
             return 0;
