@@ -599,6 +599,12 @@ public class BattleRewardDlg : UIBaseDialog
 		if (pkBossClear != null)
 		{
 			// SET ICON
+			nAddItem = 0;
+			for (int i = 0; i < pkItemIcon.Length; ++i)
+			{
+				if (pkItemIcon[i] != null)
+					pkItemIcon[i].gameObject.SetActive(false);
+			}
 			SetAddItem(pkMapGroup.nRewardItem1, pkMapGroup.nRewardNum1);
 			SetAddItem(pkMapGroup.nRewardItem2, pkMapGroup.nRewardNum2);
 			SetAddKey(pkMapGroup.nRewardKeyIndex, pkMapGroup.nRewardkeyNum);
