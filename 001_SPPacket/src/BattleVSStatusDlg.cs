@@ -273,7 +273,11 @@ public class BattleVSStatusDlg : UIBaseDialog
 		// The battle closes as soon as either army reaches zero; otherwise the gauges are redrawn.
 		if (this.nAllyCurrentArmy <= 0 || this.nEnemyCurrentArmy <= 0)
 		{
-			this.CloseBattle();
+			if (this.bStartBattle)
+			{
+				this.bStartBattle = false;
+				this.CloseBattle();
+			}
 		}
 		else
 		{
@@ -316,7 +320,11 @@ public class BattleVSStatusDlg : UIBaseDialog
 		}
 		if (this.nAllyCurrentArmy <= 0 || this.nEnemyCurrentArmy <= 0)
 		{
-			this.CloseBattle();
+			if (this.bStartBattle)
+			{
+				this.bStartBattle = false;
+				this.CloseBattle();
+			}
 		}
 		else
 		{
