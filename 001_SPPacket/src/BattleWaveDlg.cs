@@ -127,9 +127,12 @@ public class BattleWaveDlg : PrivaRa.UIBaseDialog
         SetWaveRewardList();
 
         // The loading indicator stays on until SetWaveDataInfo handles the server reply.
-        TSingleton<PrivaRa.GkUIManager>.Instance.ShowLoadingData(true);
+        if (Time.time >= fRefreshTimer)
+        {
+            TSingleton<PrivaRa.GkUIManager>.Instance.ShowLoadingData(true);
 
-        pkBattleListArea.SetActive(false);
+            pkBattleListArea.SetActive(false);
+        }
 
         SetShow(true);
 
