@@ -709,6 +709,7 @@ public class CashShopDlg : UIBaseDialog
 		// it; later opens redraw the rows already loaded.
 		if(bReceivedHistory == false)
 		{
+			nBaseSeq = 0;
 			OnClickMoreHistory();
 			pkShowHistory.interactable = false;
 		}
@@ -720,9 +721,9 @@ public class CashShopDlg : UIBaseDialog
 
 	void OnClickMoreHistory()
 	{
-		// After the first page, a list holding fewer than 10 cloned rows is taken as complete and
+		// After the first page, a list holding fewer than 10 rows is taken as complete and
 		// no further request is sent.
-		if(bReceivedHistory == true && kClearHistoryList.Count < 10)
+		if(bReceivedHistory == true && nHistoryCount < 10)
 		{
 			return;
 		}
@@ -748,6 +749,7 @@ public class CashShopDlg : UIBaseDialog
 		{
 			ClearHistoryData();
 			nHistoryCount = 0;
+			nBaseSeq = 0;
 		}
 
 		pkShowHistory.interactable = true;
