@@ -273,6 +273,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
         // VIP 아이템
         bHaveVIP = false;
+        pkVIPSlot.gameObject.SetActive(true);
         // Buff 15 is read as the VIP slot and buff 6 as the ticket slot. A buff counts only with a
         // positive item unique that is not expired and has item data; otherwise the slot shows the
         // empty icon at 70 percent alpha.
@@ -301,6 +302,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
         // Ticket 아이템
         bHaveTicket = false;
+        pkTicketSlot.gameObject.SetActive(true);
         GkCharBuffInfo ticketBuffInfo = user.GetBuffInfoByID(6);
         if (ticketBuffInfo != null && ticketBuffInfo.m_nItemUnique > 0 && (ticketBuffInfo.IsExpiredTime() == false))
         {
@@ -334,6 +336,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
         // 몬스터 영혼
         bHaveSoulStone = false;
+        pkSoulStoneSlot.gameObject.SetActive(true);
         int soulmontime = user.GetSoulMonsterTime();
         int soulstoneid = user.GetSoulMonsterKind();
         CHAR_KINDINFO kindinfo = TSingleton<GkGameDataManager>.Instance.GetCharKindInfo(soulstoneid.ToString());
@@ -938,10 +941,6 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
                     // of the player preview factor. For example, a player base scale of 2 and a
                     // monster base scale of 4 with the factor of 50 gives 0.5 × 30 = 15.
                     pkSoulMonster.transform.localScale *= (oldscale / oldmonsterscale) * (scale * 0.6f);
-                    if (screenrate > 1.0f)
-                    {
-                        pkMyCloneChar.transform.localScale /= screenrate;
-                    }
                     // The lift uses the x scale after scaling, so this must stay after the
                     // localScale change or the model will sit at the wrong height.
                     pkSoulMonster.transform.Translate(Vector3.up * findmon.Get3DChar().CapsuleDiff() * (pkSoulMonster.transform.localScale.x));
