@@ -462,7 +462,10 @@ public class Gk3DCharBase
 
 				// Layers are 8 for avatars, 9 for monsters and 10 for NPCs, objects and others.
 				// Collision and picking code that filters by layer depends on these numbers.
-				m_kRootGameObj.layer = 8;
+				if (m_kRootGameObj != null)
+				{
+					m_kRootGameObj.layer = 8;
+				}
 				
 				switch(m_pkChar.GetRaceType())
 				{
@@ -542,11 +545,11 @@ public class Gk3DCharBase
 				
 				// The folder string is compared instead of the kind type, so the layer follows
 				// whichever folder the switch chose.
-				if (strPathFolder == "monster")
+				if (m_kRootGameObj != null && strPathFolder == "monster")
 				{
 					m_kRootGameObj.layer = 9;
 				}
-				else
+				else if (m_kRootGameObj != null)
 				{
 					m_kRootGameObj.layer = 10;
 				}
@@ -1046,9 +1049,12 @@ public class Gk3DCharBase
 		float fMoveLenth = Time.deltaTime * GetSpeed();
 		m_vNewVelocity = toDir * fMoveLenth;
 			
-		// There is no null check on the controller, unlike MoveProcess, so this assumes
-		// AttachControllers reached the controller setup.
-		m_pkCharController.Move(m_vNewVelocity);
+		// The controller is missing when AttachControllers returned before the controller setup,
+		// and the move is skipped then.
+		if (m_pkCharController != null)
+		{
+			m_pkCharController.Move(m_vNewVelocity);
+		}
 
 		SetAnimation(GetMoveAnimation());
 	}
