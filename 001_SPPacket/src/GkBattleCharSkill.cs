@@ -290,9 +290,9 @@ public class GkBattleCharSkill
         // If neither attribute matches, the key stays empty.
         if (SkillData == null || SkillData.SOUNDKEY.Length < 5)
         {
-            if(IsATB(10)) 
+            if (SkillData != null && IsATB(10))
                 strSoundKey = "SFX_SKILLATTACK";
-            else if (IsATB(1))
+            else if (SkillData != null && IsATB(1))
                 strSoundKey = "SFX_HEALUP";
         }
         else strSoundKey = SkillData.SOUNDKEY;
