@@ -235,9 +235,13 @@ public class GkBattleRoom
 				} else {
 					m_pkEnemyHolySpiritChar = null;
 				}
-				// Passing null returns at once, so the other characters keep their reference to
-				// the departed holy-spirit character.
-				SetRoomHolySpiritChar (null);
+				// The other characters of the same type drop their reference to the departed
+				// holy-spirit character.
+				for (int j = 0; j < MAX_BATTLE_SIZE; j++) {
+					if (m_arBattleRoomChar [j] != null && m_arBattleRoomChar [j].GetBattleCharType () == battlechar.GetBattleCharType ()) {
+						m_arBattleRoomChar [j].SetHolySpiritChar (null);
+					}
+				}
 			}
 
 			return true;
@@ -546,7 +550,7 @@ public class GkBattleRoom
 		}
 
 		int nHitCount = 0;
-		float range = battleCharSkill.GetTensionRange();
+		float range = (battleCharSkill != null) ? battleCharSkill.GetTensionRange() : pkAttacker.GetAttackRange();
 
 		GkBattleChar pkHitChar = null;
 		Vector3 centerpos = pkAttacker.GetCharPos ();
