@@ -110,7 +110,7 @@ public class GkBattleSkillStage
     // Without ATB_UP, damage is spread over up to three steps. Example: vocation grade 4 gives
     // min(3, 4/2+1) = 3 steps; with a life time of 1.0 the step time is (1.0/3)*0.6 = 0.2, so hits
     // land at +0.2, +0.4 and +0.6 s.
-    if (SkillInfo.IsATB(ATB_UP) == false)
+    if (SkillInfo == null || SkillInfo.IsATB(ATB_UP) == false)
     {
       int nCount = Math.Min(MOBDAMAGESPLIT_COUNT, nVocGrade/2+1);
       float time = (lifeTime/nCount)*0.6f;
@@ -130,10 +130,12 @@ public class GkBattleSkillStage
 
     fLifeTimer = Time.time + lifeTime;
     
-    nStartRate =  SkillInfo.CharSkill.GetStageStartRate() ;
+    if (SkillInfo != null)
+      nStartRate =  SkillInfo.CharSkill.GetStageStartRate() ;
     
     // Lifts the effect one unit above the position it was spawned at.
-    effectObject.transform.localPosition += Vector3.up;
+    if (effectObject != null)
+      effectObject.transform.localPosition += Vector3.up;
   }
 
   /// <summary>
@@ -192,7 +194,7 @@ public class GkBattleSkillStage
       {
         if (Time.time > fDamageTimer[0]) 
         {
-          int nResult = targetRoom.SetRoomDamage(attackChar, nDamage, SkillInfo, bCritical, eStageHit);
+          int nResult = targetRoom.SetRoomDamage(attackChar, nDamage + nAddDamage, SkillInfo, bCritical, eStageHit);
           bStart = false;
           
           if(attackChar != null && attackChar.GetBID() == 1) //사용자 용병
