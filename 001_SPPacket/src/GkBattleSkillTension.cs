@@ -69,8 +69,11 @@ public class GkBattleSkillTension
 				this.bFinish = true;
 				return true;
 			}
-			this.effectObject.transform.position = this.targetPos;
-			this.effectObject.transform.LookAt(this.targetPos);
+			if (this.effectObject != null)
+			{
+				this.effectObject.transform.position = this.targetPos;
+				this.effectObject.transform.LookAt(this.targetPos);
+			}
 			// With no room, bStart never clears, so the lifetime never ends the effect; only the
 			// attacker's death does.
 			if (Time.time - this.fDamageTimer > 0f && this.targetRoom != null)
