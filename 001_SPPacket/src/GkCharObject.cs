@@ -6,6 +6,7 @@ public class GkCharObject : GkCharBase
 	int								nBattleAreaNum;
 	long							nDungeonATB;
 	bool							bForceVillage;
+	bool							bVillageRolled;
 	int								nTargetMapIndex;
 
 
@@ -27,6 +28,7 @@ public class GkCharObject : GkCharBase
 		nBattleAreaNum = 0;
 		nDungeonATB = 0;
 		bForceVillage = false;
+		bVillageRolled = false;
 		nTargetMapIndex = 1;
 	}
 
@@ -71,10 +73,14 @@ public class GkCharObject : GkCharBase
 
 			nTargetMapIndex = kCharPosInfo.NUMINFO;
 			// Only on maps carrying attribute 131072, roughly three objects in ten become village
-			// exits to map 2. The roll repeats on every READY frame, so once set, bForceVillage
-			// stays true.
-			if (TSingleton<GkMapManager>.Instance.IsCurrentMapATB(131072L) && Random.value < 0.3f) {
-				bForceVillage = true;
+			// exits to map 2. The roll happens once, and its result holds on later READY frames.
+			if (bVillageRolled == false) {
+				bVillageRolled = true;
+				if (TSingleton<GkMapManager>.Instance.IsCurrentMapATB(131072L) && Random.value < 0.3f) {
+					bForceVillage = true;
+				}
+			}
+			if (bForceVillage) {
 				nTargetMapIndex = 2;
 			}
 		}
