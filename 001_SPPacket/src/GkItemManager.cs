@@ -193,7 +193,7 @@ public class GkItemManager : TSingleton<GkItemManager>
                     // Flat amount plus a percent of max HP, multiplied before dividing to keep
                     // precision: 50 + (1000 * 10) / 100 = 150. Integer division truncates, so 999
                     // max HP at 10% gives 99.
-                    int nGapValue = nParam1 + ((userchar.GetMaxHP() * nParam2) / 100);
+                    int nGapValue = (nParam1 + ((userchar.GetMaxHP() * nParam2) / 100)) * itemnum;
                     userchar.SetChangeHP(userchar.GetHP() + nGapValue);
                     if (GkScene.IsBattleScene())
                     {
@@ -205,7 +205,7 @@ public class GkItemManager : TSingleton<GkItemManager>
                 break;
             case (int)eItemFunc.POTION_MP:
                 {
-                    int nGapValue = nParam1 + ((userchar.GetMaxMP() * nParam2) / 100);
+                    int nGapValue = (nParam1 + ((userchar.GetMaxMP() * nParam2) / 100)) * itemnum;
                     userchar.SetChangeMP(userchar.GetMP() + nGapValue);
                     if (GkScene.IsBattleScene())
                     {
@@ -218,10 +218,10 @@ public class GkItemManager : TSingleton<GkItemManager>
             // Both values are flat here, with no percent part.
             case (int)eItemFunc.POTION_HPMP:
                 {
-                    int nGapValue = nParam1;
+                    int nGapValue = nParam1 * itemnum;
                     userchar.SetChangeHP(userchar.GetHP() + nGapValue);
 
-                    int nGapValue2 = nParam2;
+                    int nGapValue2 = nParam2 * itemnum;
                     userchar.SetChangeMP(userchar.GetMP() + nGapValue2);
 
                     if (GkScene.IsBattleScene())
