@@ -458,7 +458,7 @@ public class GkMapManager : TSingleton<GkMapManager>
     /// </summary>
     public bool IsCurrentMapClear()
     {
-        return IsMapClear(m_nTargetMapIndex);
+        return IsMapClear(GetCurrentMapIndex());
     }
 
     //---------------------------------------------------------------------
