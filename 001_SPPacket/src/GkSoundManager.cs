@@ -116,7 +116,7 @@ public class GkSoundManager : TSingleton<GkSoundManager>
         }
 
         AudioListener temp = pkParent.GetComponentInChildren<AudioListener>();
-        if (temp != null)
+        if (temp != null && temp != m_pkAudioLisner)
         {
             GameObject.DestroyImmediate(temp.gameObject);
         }
