@@ -386,6 +386,7 @@ public class InventoryDlg : UIBaseDialog
         if (pkItemData == null || pkItemData.nItemNum <= 0)
         {
             // 팔아서 없어졌으므로 슬롯 삭제
+            kCreatedSlotList.Remove(pkCurrentItemSlot);
             GameObject.DestroyImmediate(pkCurrentItemSlot.gameObject, false);
             ClearSelectItem();
             // The freed cell is refilled by MakeEmptySlot below only if the total drops under 20.
