@@ -744,9 +744,13 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkSellItemNum != null)
 		{
-			// int.Parse throws on empty or non-numeric text. The flag is then left set, which
-			// blocks any later updates.
-			newItemNum = int.Parse(this.pkSellItemNum.text);
+			// Empty or non-numeric text is left as typed, and the flag is cleared so later
+			// updates still run.
+			if (!int.TryParse(this.pkSellItemNum.text, out newItemNum))
+			{
+				this.bSellItemUpdate = false;
+				return;
+			}
 		}
 		this.SetSellItemNum(newItemNum);
 	}
@@ -757,7 +761,7 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkSellItemNum != null)
 		{
-			newItemNum = int.Parse(this.pkSellItemNum.text);
+			int.TryParse(this.pkSellItemNum.text, out newItemNum);
 		}
 		this.SetSellItemNum(newItemNum - 1);
 	}
@@ -768,7 +772,7 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkSellItemNum != null)
 		{
-			newItemNum = int.Parse(this.pkSellItemNum.text);
+			int.TryParse(this.pkSellItemNum.text, out newItemNum);
 		}
 		this.SetSellItemNum(newItemNum + 1);
 	}
@@ -867,7 +871,11 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkChangeItemNum != null)
 		{
-			newItemNum = int.Parse(this.pkChangeItemNum.text);
+			if (!int.TryParse(this.pkChangeItemNum.text, out newItemNum))
+			{
+				this.bChangeItemUpdate = false;
+				return;
+			}
 		}
 		this.SetChangeItemNum(newItemNum);
 	}
@@ -878,7 +886,7 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkChangeItemNum != null)
 		{
-			newItemNum = int.Parse(this.pkChangeItemNum.text);
+			int.TryParse(this.pkChangeItemNum.text, out newItemNum);
 		}
 		this.SetChangeItemNum(newItemNum - 1);
 	}
@@ -889,7 +897,7 @@ public class ItemInfoDlg : UIBaseDialog
 		int newItemNum = 1;
 		if (this.pkChangeItemNum != null)
 		{
-			newItemNum = int.Parse(this.pkChangeItemNum.text);
+			int.TryParse(this.pkChangeItemNum.text, out newItemNum);
 		}
 		this.SetChangeItemNum(newItemNum + 1);
 	}
