@@ -401,9 +401,9 @@ public class ItemShopDlg : UIBaseDialog
         int nBuyNum = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            // int.Parse throws on text that is not a number or that overflows. The input field's
+            // Text that is not a number or that overflows counts as 0. The input field's
             // content type is expected to keep the text numeric.
-            nBuyNum = int.Parse(pkBuyItemNum.text);
+            int.TryParse(pkBuyItemNum.text, out nBuyNum);
         }
 
         SetBuyItemNum(nBuyNum);
@@ -417,7 +417,7 @@ public class ItemShopDlg : UIBaseDialog
         int nBuyNum = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            nBuyNum = int.Parse(pkBuyItemNum.text);
+            int.TryParse(pkBuyItemNum.text, out nBuyNum);
         }
 
         // The step is relative to the shown count, and SetBuyItemNum clamps it, so pressing minus
@@ -433,7 +433,7 @@ public class ItemShopDlg : UIBaseDialog
         int nBuyNum = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            nBuyNum = int.Parse(pkBuyItemNum.text);
+            int.TryParse(pkBuyItemNum.text, out nBuyNum);
         }
 
         SetBuyItemNum(nBuyNum + 1);
