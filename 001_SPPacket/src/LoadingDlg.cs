@@ -14,7 +14,7 @@ public class LoadingDlg : UIBaseDialog
     public Button                   pkReturnVillage;
     public Sprite[]                 pkSpriteImage;
 
-    private string                  szDefaultText;
+    private string                  szDefaultText = string.Empty;
 
     private bool                    bShowAniText;
     private int                     nIndexText;
