@@ -79,9 +79,9 @@ public class MainMenuDlg : SPUI.UIBaseDialog
 
 		if ( bActive == false )
 		{
-			// The target is relative to the current position. The guards in the callers stop a new
-			// toggle while one is still moving, so the offsets do not pile up.
-			fTargetX = currentPos.x + fWidth ;
+			// The target is relative to the current position, or to the pending target if a slide
+			// is still moving, so the offsets do not pile up.
+			fTargetX = (bToggling ? fTargetX : currentPos.x) + fWidth ;
 		}
 		else
 		{
