@@ -101,9 +101,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
     }
 
     /// <summary>
-    /// Destroys every clone made for the previous map and drops the label lookups. kAreaInfoList
-    /// and kAreaInfoData are not cleared here, so a second SetDungeonMapInfo call would make
-    /// Dictionary.Add throw on area numbers already present.
+    /// Destroys every clone made for the previous map and drops the area lists and label lookups.
     /// </summary>
     private void ClearDisableImage()
     {
@@ -115,6 +113,8 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
         }
 
         kAreaInfoText.Clear();
+        kAreaInfoList.Clear();
+        kAreaInfoData.Clear();
     }
 
     public void SetDungeonMapInfo()
