@@ -45,14 +45,12 @@ namespace PrivaRa
                         continue;
 
                     name = m_RaceIcon[i].name.ToLower();
-                    // Dictionary.Add still throws on a duplicate after this log, so Start stops
-                    // there and the flag stays false. Every later lookup then retries the build
-                    // and throws again. Names must be unique across all nine arrays, ignoring
-                    // case.
+                    // A duplicate name, ignoring case, across all nine arrays is logged and
+                    // skipped, so the first sprite with that name is kept.
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_RaceIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_RaceIcon[i]);
                 }
             }
 
@@ -66,8 +64,8 @@ namespace PrivaRa
                     name = m_VocationIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_VocationIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_VocationIcon[i]);
                 }
             }
 
@@ -81,8 +79,8 @@ namespace PrivaRa
                     name = m_SystemIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_SystemIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_SystemIcon[i]);
                 }
             }
 
@@ -96,8 +94,8 @@ namespace PrivaRa
                     name = m_NationalFlag[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_NationalFlag[i]);
+                    else
+                        m_kSprites.Add(name, m_NationalFlag[i]);
                 }
             }
 
@@ -111,8 +109,8 @@ namespace PrivaRa
                     name = m_ItemIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_ItemIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_ItemIcon[i]);
                 }
             }
 
@@ -126,8 +124,8 @@ namespace PrivaRa
                     name = m_MonsterIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_MonsterIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_MonsterIcon[i]);
                 }
             }
 
@@ -141,8 +139,8 @@ namespace PrivaRa
                     name = m_SkillIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_SkillIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_SkillIcon[i]);
                 }
             }
 
@@ -156,8 +154,8 @@ namespace PrivaRa
                     name = m_WeaponIcon[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_WeaponIcon[i]);
+                    else
+                        m_kSprites.Add(name, m_WeaponIcon[i]);
                 }
             }
 
@@ -171,8 +169,8 @@ namespace PrivaRa
                     name = m_StoryBG[i].name.ToLower();
                     if (m_kSprites.ContainsKey(name))
                         Debug.LogError("!!!!! Already contains the sprites = " + name);
-
-                    m_kSprites.Add(name, m_StoryBG[i]);
+                    else
+                        m_kSprites.Add(name, m_StoryBG[i]);
                 }
             }
 
