@@ -43,10 +43,9 @@ public class RealtimeNoticeDlg : UIBaseDialog
 
         if (Time.time < fNoticeTimer)
         {
-            // Uses fixedDeltaTime rather than deltaTime, so the scroll speed does not follow the
-            // frame time. At 60 units per step it goes from 1000 to -800 well within the 40-second
-            // show time.
-            vTextPos.x = Mathf.MoveTowards(vTextPos.x, -840.0f, Time.fixedDeltaTime * fScrollSpeed);
+            // Uses deltaTime, so the scroll speed is the same at any frame rate. At 60 units per
+            // second it goes from 1000 to -800 well within the 40-second show time.
+            vTextPos.x = Mathf.MoveTowards(vTextPos.x, -840.0f, Time.deltaTime * fScrollSpeed);
             pkNoticeText.rectTransform.anchoredPosition = vTextPos;
 
             // The fade starts once, when the text passes -100, and takes 2 seconds.
