@@ -79,6 +79,8 @@ public class UICashBuyData : MonoBehaviour
             GkItemInfo item = TSingleton<GkItemManager>.Instance.GetItemInfo(cashinfo.BONUSITEM[i]);
             if (item == null) { continue; }
             pkBonusItemIcon[nEnableCount].sprite = TSingleton<GkUIManager>.Instance.GetSpriteItemIcon(cashinfo.BONUSITEM[i]);
+            pkBonusItemIcon[nEnableCount].gameObject.SetActive(true);
+            pkBonusItemName[nEnableCount].gameObject.SetActive(true);
             pkBonusItemName[nEnableCount].text = string.Format("{0} Lv{1} (X{2})", TSingleton<GkTextManager>.Instance.GetTextFromItem(item.GetItemName()), item.GetItemLevel(), cashinfo.BONUSNUM[i]);
             nBonusItemUnique[nEnableCount] = cashinfo.BONUSITEM[i];
             ++nEnableCount;
