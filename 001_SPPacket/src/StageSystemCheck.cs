@@ -27,6 +27,7 @@ public class StageSystemCheck : GkStage
     SystemLoad pkSystemLoad = null;
 
     float fMoveStageTimer = 0f;
+    float fConnectStartTimer = 0f;
     //==================================================
     // Game Data Variables
     //==================================================
@@ -486,6 +487,7 @@ public class StageSystemCheck : GkStage
                         if (nServerID == 0)
                             break;
 
+                        fConnectStartTimer = UnityEngine.Time.time;
                         ChangeSystemStep(SystemStep.CHECK_SERVERINFO);
                     }
                 }   break;
@@ -520,7 +522,7 @@ public class StageSystemCheck : GkStage
 
             case SystemStep.CHECK_SERVERCONNECT:
                 {
-                    if (UnityEngine.Time.time - fMoveStageTimer > 60f) {
+                    if (UnityEngine.Time.time - fConnectStartTimer > 60f) {
                         string sMessageConnectFail = "Server not responding. Please try again.";
                         pkSystemVersion.ShowAlert(sMessageConnectFail);
                         ChangeSystemStep(SystemStep.WAIT);
@@ -531,9 +533,8 @@ public class StageSystemCheck : GkStage
                         pkSystemLoad.SetSystemProcessRate(fSystemProcessRate);
 
                         // After 20 seconds without a usable connection, the stage goes back to
-                        // CHECK_SERVERINFO. That resets the server connections and the timer, so
-                        // the 60 second alert above only fires if a single attempt stalls that
-                        // long.
+                        // CHECK_SERVERINFO. That resets the server connections and the step timer,
+                        // while the 60 second alert above counts from the first attempt.
                         if (UnityEngine.Time.time - fMoveStageTimer > 20f) {
                             ChangeSystemStep(SystemStep.CHECK_SERVERINFO);
                         }
@@ -664,8 +665,8 @@ public class StageSystemCheck : GkStage
 
                     strSystemStatus = "Checking Server List.";
                     fSystemProcessRate = 0.90f;
-                    // Every server step resets fMoveStageTimer on entry, so the 20 and 60 second
-                    // limits in Update are measured per step.
+                    // Every server step resets fMoveStageTimer on entry, so the 20 second limit in
+                    // Update is measured per step; the 60 second alert counts from the first attempt.
                     fMoveStageTimer = UnityEngine.Time.time;
                 }   break;
 
