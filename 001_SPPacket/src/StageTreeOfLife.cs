@@ -187,6 +187,7 @@ public class StageTreeOfLife : GkStage
                 LoadMyChar();
                 return;
             }
+            return;
         }
         if (!this.bLoadChar)
         {
