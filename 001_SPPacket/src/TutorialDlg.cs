@@ -332,6 +332,7 @@ public class TutorialDlg : UIBaseDialog
             {
                 kReservedTutorial.Add(szTutorialStepKey);
             }
+            PlayerPrefs.SetInt(szTutorialStepKey, 0);
             szTutorialStepKey = string.Empty;
         }
 
