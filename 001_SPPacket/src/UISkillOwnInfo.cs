@@ -222,10 +222,13 @@ public class UISkillOwnInfo : MonoBehaviour
 			pkAbility.SetText(szAbility);
 		}
 
-		// Passive skills cannot be added to the auto-skill list; the button is only ever disabled
-		// here.
+		// Passive skills cannot be added to the auto-skill list; the button is enabled for other
+		// skills.
 		if (skillinfo.IsATB((int)eSkillConst.eSkillConst_PASSIVE)) {
 			pkAddAutoSkill.interactable = false;
+		}
+		else {
+			pkAddAutoSkill.interactable = true;
 		}
 	}
 
