@@ -81,10 +81,10 @@ public class UIVSRankData : MonoBehaviour
 			}
 
 		}
-		else
+		else if( transform.parent.localPosition.y <= (nRank -1) * 60 + 30 )
 		{
-			// When bHideFX is already set, this branch turns the effects back on and clears the
-			// flag the next frame, so the two branches take turns each frame.
+			// When bHideFX is already set and the parent is back at or below the threshold, this
+			// branch turns the effects back on and clears the flag.
 			if(pkIconFX1 != null)
 				pkIconFX1.SetActive(true);
 			
