@@ -218,7 +218,7 @@ public class VSRankingDlg : UIBaseDialog
             thisWeek = TSingleton<GkTextManager>.Instance.GetTextFromSystem("thisweek");
         }
 
-        var pkMapInfo = TSingleton<GkGameDataManager>.Instance.GetMapInfo(nGroupNum.ToString());
+        var pkMapInfo = TSingleton<GkGameDataManager>.Instance.GetMapInfo(nBattleVSMapIndexList[nCurrentGroupIndex].ToString());
         if (pkMapInfo != null)
         {
             pkVSTop30.text = string.Format("{0} {1} RANK TOP 30", thisWeek, pkMapInfo.MAPNAME);
