@@ -708,6 +708,12 @@ public class WeaponCraftDlg : PrivaRa.UIBaseDialog
 
     public void OnClickSelectCraft()
     {
+        // A forge waiting for its confirm keeps its mode.
+        if (bStartSmith || (pkSmithArea.activeSelf && pkConfirmItem.interactable))
+        {
+            return;
+        }
+
         bCraftMode = true;
         SetCraftList();
         if (pkSelectionArea != null)
@@ -723,6 +729,12 @@ public class WeaponCraftDlg : PrivaRa.UIBaseDialog
 
     public void OnClickSelectEnchant()
     {
+        // A forge waiting for its confirm keeps its mode.
+        if (bStartSmith || (pkSmithArea.activeSelf && pkConfirmItem.interactable))
+        {
+            return;
+        }
+
         bCraftMode = false;
         SetEnchantList();
         if (pkSelectionArea != null)
