@@ -465,8 +465,8 @@ public class WeaponShopDlg : UIBaseDialog
         int nValue = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            // int.Parse throws on non-numeric text; only empty text is treated as 0.
-            nValue = int.Parse(pkBuyItemNum.text);
+            // Non-numeric text, like empty text, is treated as 0.
+            int.TryParse(pkBuyItemNum.text, out nValue);
         }
 
         SetBuyItemNum(nValue);
@@ -481,7 +481,7 @@ public class WeaponShopDlg : UIBaseDialog
         int nValue = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            nValue = int.Parse(pkBuyItemNum.text);
+            int.TryParse(pkBuyItemNum.text, out nValue);
         }
 
         SetBuyItemNum(nValue - 1);
@@ -494,7 +494,7 @@ public class WeaponShopDlg : UIBaseDialog
         int nValue = 0;
         if (pkBuyItemNum != null && pkBuyItemNum.text.Length > 0)
         {
-            nValue = int.Parse(pkBuyItemNum.text);
+            int.TryParse(pkBuyItemNum.text, out nValue);
         }
 
         SetBuyItemNum(nValue + 1);
