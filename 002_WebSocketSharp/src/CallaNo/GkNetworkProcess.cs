@@ -325,6 +325,7 @@ namespace CallaNo
             GkNetworkWeb pkNetWeb = sender as GkNetworkWeb;
             if (pkNetWeb != null)
             {
+                ServicePointManager.ServerCertificateValidationCallback -= pkNetWeb.SSLCertificateValidationCallback;
                 pkNetWeb.Dispose();
                 pkNetWeb = null;
             }

@@ -294,7 +294,7 @@ namespace CallaNo
         {
             if (deUploadStringAsync != null)
             {
-                deUploadStringAsync(sender, e);
+                deUploadStringAsync(this, e);
             }
         }
 
