@@ -145,7 +145,7 @@ namespace CallaNo
         //--------------------------------------------------------------------------------
         public void DownloadStringSync(string url)
         {
-            kWebClient.Encoding = Encoding.ASCII;
+            kWebClient.Encoding = Encoding.UTF8;
             kWebClient.Headers.Add("User-Agent: Other");
 
             string szDownloadStr = kWebClient.DownloadString(url);
@@ -167,7 +167,7 @@ namespace CallaNo
         {
             deDownloadStringAsync               = onDownloadFunc;
 
-            kWebClient.Encoding = Encoding.ASCII;
+            kWebClient.Encoding = Encoding.UTF8;
             kWebClient.Headers.Add("User-Agent: Other");
 
             kWebClient.DownloadStringCompleted  += RequestStringCompleted;
@@ -235,7 +235,7 @@ namespace CallaNo
                 Debug.Log(args.Error.Message);
             }
 
-            if (args.Cancelled == false)
+            if (args.Cancelled == false && args.Error == null)
             {
                 string szDownloadStr            = args.Result;
                 sbResultData.Append(szDownloadStr);
