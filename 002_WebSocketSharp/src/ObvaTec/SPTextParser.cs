@@ -68,6 +68,10 @@ namespace ObvaTec
             {
                 sec_pos += section.Length;
             }
+            else
+            {
+                return false;
+            }
 
             //다음 섹션 위치를 구한다.
             int next_pos = textData.IndexOf("[", sec_pos);
