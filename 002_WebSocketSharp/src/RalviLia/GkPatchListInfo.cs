@@ -151,6 +151,7 @@ namespace RalviLia
             else
             {
                 test = textData;
+                num = 0;
             }
             int num2 = textData.IndexOf(EndSection);
             if (num2 > 0)
