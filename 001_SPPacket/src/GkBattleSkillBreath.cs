@@ -88,8 +88,11 @@ public class GkBattleSkillBreath
 				this.bFinish = true;
 				return true;
 			}
-			this.effectObject.transform.position = this.attackPos;
-			this.effectObject.transform.LookAt(this.targetPos);
+			if (this.effectObject != null)
+			{
+				this.effectObject.transform.position = this.attackPos;
+				this.effectObject.transform.LookAt(this.targetPos);
+			}
 			if (Time.time - this.fDamageTimer > 0f && null != this.targetChar)
 			{
 				if (this.bCritical)
