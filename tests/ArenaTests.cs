@@ -131,6 +131,10 @@ public class ArenaTests : IDisposable
         JoinWave("", "{\"result\":-3}");
         h.Assert(h.Until(() => h.Text("GeneralNoticeDlg/pkNoticeText") == "Not enough items."), "item notice");
         Assert.Empty(h.Sent("SOCKET_WAVE_JOIN_REQ"));
+        // The list closed and the guard tapped again within the 3 s of its last request: the rooms show at once.
+        h.Do("click BattleWaveDlg/CloseButton");
+        h.Do("click " + CharPath("Guard Tom", "pkPanelButton"));
+        Assert.True(h.Active("BattleWaveDlg/pkWaveData(Clone)") && !h.Active("LoadingDataDlg"));
 
         // With the entry item the player may ask, and the server refuses: the room is full.
         h.Server.Push("SPacket", "SOCKET_ITEMINFO_UPDATE_ACK", "{\"result\":0,\"updatetype\":1,\"itemunique\":501,\"iteminfo\":\"501,1\"}");
@@ -230,8 +234,11 @@ public class ArenaTests : IDisposable
         Assert.NotEqual(me.GetMaxHP() + " / " + me.GetMaxHP(), h.Text("BattleVSStatusDlg/pkAllyGageCount"));
         h.Server.Push("SPacket", "SOCKET_PVP_HPMP_ACK", "{\"c\":88,\"hp\":300}");
         h.Assert(h.Until(() => h.Text("BattleVSStatusDlg/pkEnemyGageCount") == "300 / 800"), "Bob's HP");
+        // His fall is reported twice; the fight ends once.
+        h.Server.Push("SPacket", "SOCKET_PVP_HPMP_ACK", "{\"c\":88,\"hp\":0}");
         h.Server.Push("SPacket", "SOCKET_PVP_HPMP_ACK", "{\"c\":88,\"hp\":0}");
         h.Assert(h.Until(() => h.Active("FightResultDlg/pkYouWin")), "victory");
+        h.Wait(0.5f);
         Assert.Equal("{\"roomid\":1}", Sent("SOCKET_PVP_END_REQ").Single());
         o.WriteLine(h.Show());
     }
@@ -314,6 +321,7 @@ public class ArenaTests : IDisposable
         Assert.Equal("1", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharRank"));
         Assert.Contains("Bob [Age:20]", h.Text("VSRankingDlg/pkVSRankData(Clone)/pkCharName"));
         Assert.Equal("This week: rank 2, 900 points", h.Text("VSRankingDlg/pkMyRankInfo"));
+        Assert.Equal("This week Team Field RANK TOP 30", h.Text("VSRankingDlg/pkVSTop30"));
         // The map-group labels are found while the dialog is up: a group button fills them.
         h.Wait(0.5f);
         h.Do("click VSRankingDlg/pkVSMapButton[0]");
