@@ -80,6 +80,8 @@ public class EconomyTests : IDisposable
         Assert.Equal("<b>Crystal\r\nX 500</b>", h.Text("CashShopDlg/pkCashBuyData/pkCashName"));
         Assert.Equal("$0.01", h.Text("CashShopDlg/pkCashBuyData/pkPayPrice"));
         Assert.Equal("<b>Crystal\r\nX 2750</b>\r\n(2,500<color=yellow>+250</color>)", h.Text("CashShopDlg/pkCashBuyData(Clone)/pkCashName"));
+        // The pack with a bonus shows it, though the template row it was cloned from hid its bonus slots.
+        Assert.True(h.Active("CashShopDlg/pkCashBuyData(Clone)/pkBonusItemIcon[0]"));
         Assert.Equal("1,500", h.Text("CashShopDlg/pkGoldCoin"));
 
         h.Do("click CashShopDlg/pkCashBuyData/pkPayButton");
@@ -236,6 +238,21 @@ public class EconomyTests : IDisposable
         h.Do("click CashShopDlg/pkMoreHistory");
         h.Wait(1f);
         Assert.Single(h.Sent("SOCKET_CASH_HISTORY_REQ"));
+    }
+
+    [Fact]
+    public void FullHistoryPageAsksForTheNextPage()
+    {
+        string page = string.Join("|", Enumerable.Range(11, 10).Reverse().Select(seq => seq + ",1,1,1500000000"));
+        h.SetReplies("SOCKET_CASH_HISTORY_REQ", "{\"result\":0,\"history\":\"" + page + "\"}", "{\"result\":0,\"history\":\"\"}");
+        ToVillage();
+        OpenCashShop();
+        h.Do("click CashShopDlg/pkShowHistory");
+        h.Assert(h.Until(() => h.Active("CashShopDlg/pkHistoryArea"), 5f), "history");
+
+        h.Do("click CashShopDlg/pkMoreHistory");
+        h.Assert(h.Until(() => h.Sent("SOCKET_CASH_HISTORY_REQ").Count == 2, 3f), "second page request");
+        Assert.Equal("{\"baseseq\":11}", h.Sent("SOCKET_CASH_HISTORY_REQ")[1]);
     }
 
     // -------- rewards --------

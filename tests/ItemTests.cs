@@ -146,6 +146,8 @@ public class ItemTests : IDisposable
         h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
         h.Do("click ItemInfoDlg/SelectInfo/pkSelectSellButton");
         Assert.Equal("1", Input("ItemInfoDlg/SellInfo/pkSellItemNum"));
+        h.Do("type ItemInfoDlg/SellInfo/pkSellItemNum -");
+        h.Do("send ItemInfoDlg OnChangeSellItemNum");
         h.Do("click ItemInfoDlg/SellInfo/pkSellPlusButton");
         h.Do("click ItemInfoDlg/SellInfo/pkSellPlusButton");
         Assert.Equal("24", h.Text("ItemInfoDlg/SellInfo/pkSellItemPrice"));
@@ -192,7 +194,12 @@ public class ItemTests : IDisposable
         h.Do("send ItemShopDlg/pkItemBuyData OnClickBuySelect");
         Assert.True(h.Active("ItemShopDlg/pkBuyItemPanel"));
         Assert.Equal("25", h.Text("ItemShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
-        h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
+        // A lone "-" counts as 0 and leaves the field working.
+        h.Do("type ItemShopDlg/pkBuyItemPanel/pkBuyItemNum -");
+        h.Do("send ItemShopDlg OnChangeBuyItemNum");
+        h.Do("type ItemShopDlg/pkBuyItemPanel/pkBuyItemNum 2");
+        h.Do("send ItemShopDlg OnChangeBuyItemNum");
+        Assert.Equal("50", h.Text("ItemShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
         h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
         h.Do("click ItemShopDlg/pkBuyItemPanel/pkBuyPlusButton");
         Assert.Equal("4", Input("ItemShopDlg/pkBuyItemPanel/pkBuyItemNum"));
@@ -446,6 +453,8 @@ public class ItemTests : IDisposable
         Assert.Equal(new[] { "Iron Sword Lv.2" }, Rows("WeaponShopDlg", "pkItemBuyData(Clone)/pkItemName"));
 
         h.Do("send WeaponShopDlg/pkItemBuyData OnClickBuySelect");
+        h.Do("type WeaponShopDlg/pkBuyItemPanel/pkBuyItemNum -");
+        h.Do("send WeaponShopDlg OnChangeBuyItemNum");
         h.Do("type WeaponShopDlg/pkBuyItemPanel/pkBuyItemNum 3");
         h.Do("send WeaponShopDlg OnChangeBuyItemNum");
         Assert.Equal("300", h.Text("WeaponShopDlg/pkBuyItemPanel/pkBuyItemPrice"));
