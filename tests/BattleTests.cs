@@ -444,6 +444,8 @@ public class BattleTests : IDisposable
     public void MiniMapDlgDrawsTheAreasTheirBridgesAndTheCommanders()
     {
         ToVillage(Char());
+        // The Slime Cave cleared before: its minimap shows the monsters left in each area.
+        h.Server.Push("SPacket", "SOCKET_MAPCLEAR_GET_ACK", "{\"result\":0,\"groupnum\":10,\"clearinfo\":\"10,1,5,0,1\"}");
         ToDungeon();
         // Three areas in a row, linked east-west: four bridge ends; the start area in the ally colour.
         Assert.True(h.Active("MiniMapDlg"));
@@ -459,6 +461,14 @@ public class BattleTests : IDisposable
         UnityEngine.Vector2 mine = GameStart.Find("MiniMapDlg/pkCharIndicator[0]").GetComponent<UnityEngine.RectTransform>().anchoredPosition;
         UnityEngine.Vector2 boss = GameStart.Find("MiniMapDlg/pkEnemyIndicator[0]").GetComponent<UnityEngine.RectTransform>().anchoredPosition;
         Assert.Equal(2 * cell, boss.x - mine.x - 4f, 2);
+
+        // Drawn twice more while shown (the stage draws it hidden, where no area label is found), now with the prefab's
+        // count label on the area: nothing of the last drawing is kept, and the cleared cave's area 2 shows its 3 monsters.
+        new UnityEngine.GameObject("pkCount", typeof(UnityEngine.UI.Text)).transform.SetParent(GameStart.Find("MiniMapDlg/pkArea").transform);
+        Battle.SetMinimapSetting();
+        Battle.SetMinimapSetting();
+        Assert.Equal(3, Clones("MiniMapDlg/pkPos", "pkArea(Clone)"));
+        Assert.Equal("3", h.Text("MiniMapDlg/pkPos/pkArea(Clone)/pkCount#1"));
     }
 
     [Fact]

@@ -125,22 +125,23 @@ public class ItemTests : IDisposable
     [Fact]
     public void TooltipUsesSellsEquipsAndUnequips()
     {
-        ToVillage("101,3|623,1");
+        ToVillage("101,4|623,1");
         h.Do("send MainMenuDlg OnAcionInvenMenu");
 
         h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
         Assert.True(h.Active("ItemInfoDlg"));
         Assert.Equal("HP Potion", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemName"));
         Assert.Equal("Potion", h.Text("ItemInfoDlg/SelectInfo/pkSelectItemType"));
-        Assert.Equal("3", h.Text("ItemInfoDlg/SelectInfo/pkSelectWeight"));
+        Assert.Equal("4", h.Text("ItemInfoDlg/SelectInfo/pkSelectWeight"));
         Assert.Equal("12", h.Text("ItemInfoDlg/SelectInfo/pkSelectSellPrice"));
         Assert.StartsWith("Recover HP  +100", h.Text("ItemInfoDlg/SelectInfo/pkSelectExplain"));
-        Reply("SOCKET_ITEMINFO_USE_REQ", "{\"usetype\":0,\"itemunique\":101,\"usenum\":1,\"iteminfo\":\"101,2\"}");
+        // The server's reply names how many it used (two here): each heals.
+        Reply("SOCKET_ITEMINFO_USE_REQ", "{\"usetype\":0,\"itemunique\":101,\"usenum\":2,\"iteminfo\":\"101,2\"}");
         int hp = Me.GetHP();
         h.Do("click ItemInfoDlg/SelectInfo/pkSelectUseButton");
         Assert.Equal("{\"charunique\":7,\"usetype\":0,\"itemunique\":101,\"itemnum\":1}", Sends("SOCKET_ITEMINFO_USE_REQ"));
         h.Assert(h.Until(() => Count(101) == 2, 5f), "the potion used");
-        Assert.True(Me.GetHP() >= hp + 100);
+        Assert.Equal(hp + 200, Me.GetHP());
         Assert.False(h.Active("ItemInfoDlg"));
 
         h.Do("send InventoryDlg/pkItemSlot0(Clone) OnClickSelected");
