@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Net;
 using CallaNo;
 using GameServer;
 using SocketIO;
@@ -38,6 +39,8 @@ public class NetworkTests : IDisposable
     [Fact]
     public void HttpPacketComesBackWithTheReplyNameAndData()
     {
+        Func<int> handlers = () => ServicePointManager.ServerCertificateValidationCallback?.GetInvocationList().Length ?? 0;
+        int before = handlers();
         fixture.Server.Reply("HTTP_CHECKCONN_REQ", "{\"result\":0,\"authkey\":\"K1\",\"errormsg\":\"\"}");
 
         process.SendHttpPacket(CheckConnReq, "HTTP_CHECKCONN_REQ", CheckConn(), fixture.Server.GameHttpUrl + "/users/packetproc", "POST");
@@ -47,6 +50,8 @@ public class NetworkTests : IDisposable
         ReceivedPacket sent = Assert.Single(fixture.Server.Received);
         Assert.Equal(("POST", (long)CheckConnReq, "HTTP_CHECKCONN_REQ"), (sent.Event, sent.PID, sent.PNAME));
         Assert.Equal("{\"patchver\":10001,\"language\":\"en\",\"svcode\":\"android\",\"appver\":\"1.0.1\"}", sent.PDATA);
+        // The answered packet takes its certificate check off again.
+        Assert.True(ServerFixture.WaitUntil(() => handlers() <= before));
     }
 
     [Fact]

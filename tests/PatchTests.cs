@@ -108,6 +108,10 @@ public class PatchTests : IDisposable
         Assert.Equal(changedNew, File.ReadAllBytes(dataroot + "gdtinfo/mapinfo.gdt"));
         Assert.True(kPatchList.CheckFileMD5(dataroot));
         Assert.Equal(0, kPatchList.ComparePatchList(10003, dataroot));
+
+        // A list without the [FileList] marker is read as rows from its start.
+        kPatchList.ParsePatchListData($"/gdtinfo/textui.gdt\t10003\t1\t{Md5(same)}\r\n");
+        Assert.Equal(1, kPatchList.ComparePatchList(10001, dataroot));
     }
 
     [Fact]
@@ -133,6 +137,8 @@ public class PatchTests : IDisposable
         // A section without key=value lines is not read.
         kParser = new SPTextParser(6);
         Assert.False(kParser.SetParseDataFromString("[PatchInformation]\r\n[End]\r\n", "[PatchInformation]"));
+        // Nor is a text without the asked section.
+        Assert.False(kParser.SetParseDataFromString("[Other]\r\nappver=1.0.1\r\n", "[PatchInformation]"));
         kParser.Dispose();
     }
 

@@ -86,6 +86,17 @@ public class StartTests : IDisposable
     }
 
     [Fact]
+    public void MissingServerListIsToldAndWaitedFor()
+    {
+        File.Delete(Path.Combine(h.PatchFolder, "maininfo/serverlist.txt"));
+        List<string> log = new List<string>();
+        h.Start(() => Application.logMessageReceived += (message, stack, type) => { lock (log) log.Add(message); });
+        h.Assert(h.Until(() => { lock (log) return log.Contains("serverlist.txt Download Error"); }), "the download error");
+        Assert.Contains("GET /maininfo/serverlist.txt 404", h.Gets);
+        Assert.Equal("Checking Server List.", h.Text("SystemLoad/SystemStatus"));
+    }
+
+    [Fact]
     public void AnotherAppVersionShowsTheUpdateAlertAndStops()
     {
         h.ChangePatchFile("andapp/1.0.1/patchinfo.txt", "appver=1.0.1", "appver=1.0.2");

@@ -220,6 +220,8 @@ public class VillageTests : IDisposable
         ToVillage(Char());
         // Once the loading page is gone the map's name shows for six seconds.
         h.Assert(h.Until(() => h.Text("MapNoticeAreaDlg/pkAreaName") == "West Village" && h.Active("MapNoticeAreaDlg"), 3f), "the village name");
+        // The shared audio listener came along from the Tree of Life, left at once, to the village's camera.
+        Assert.True(h.Active("Main Camera/AudioListen"));
         h.Wait(5f);
         Assert.True(h.Active("MapNoticeAreaDlg"));
         h.Assert(h.Until(() => !h.Active("MapNoticeAreaDlg"), 2f), "the notice closing");
