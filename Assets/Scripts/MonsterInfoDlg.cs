@@ -92,10 +92,10 @@ public class MonsterInfoDlg : PrivaRa.UIBaseDialog
         GkCharUser pkCU = TSingleton<GkCharManager>.Instance.GetMyChar();
         if (pkCU == null) return;
 
-        UIMonsterInfo[] array = pkContentRect.GetComponentsInChildren<UIMonsterInfo>();
-        foreach (var item in array)
+        UIMonsterInfo[] arMonsterInfo = pkContentRect.GetComponentsInChildren<UIMonsterInfo>();
+        foreach (var pkMonster in arMonsterInfo)
         {
-            item.SetSummonInfo(pkCU.GetSoulstone(), pkCU.GetCharLevel());
+            pkMonster.SetSummonInfo(pkCU.GetSoulstone(), pkCU.GetCharLevel());
         }
     }
     
