@@ -34,7 +34,7 @@ public class MonsterInfoDlg : PrivaRa.UIBaseDialog
         }
 
         // 리스트 위치의 값만 출력해주면 되는 것이니, 셋팅만 해 두면 끝.
-        GkCharUser pkCU = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser pkCU = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (pkCU == null) return;
 
         var listMInfo = TSingleton<GkGameDataManager>.Instance.GetListAllData<CHAR_MONSTERINFO>(BradaRen.GkBaseData.eGameDataType.eGDT_CHAR_MONSTERINFO);
