@@ -223,17 +223,17 @@ public class ItemInfoDlg : UIBaseDialog
 	{
 		this.ClearItemSlot();
 		this.UpdateSelectedPanel();
-		bool flag = this.SetItemBuffInfo();
+		bool bShowBuff = this.SetItemBuffInfo();
 		if (this.pkBuffInfo != null)
 		{
-			this.pkBuffInfo.gameObject.SetActive(flag);
+			this.pkBuffInfo.gameObject.SetActive(bShowBuff);
 		}
-		bool flag2 = this.SetItemBattlePowerInfo();
+		bool bShowBattlePower = this.SetItemBattlePowerInfo();
 		if (this.pkBattlePowerInfo != null)
 		{
-			this.pkBattlePowerInfo.gameObject.SetActive(flag2);
+			this.pkBattlePowerInfo.gameObject.SetActive(bShowBattlePower);
 		}
-		this.AdjustPosition(pos, flag, flag2);
+		this.AdjustPosition(pos, bShowBuff, bShowBattlePower);
 		this.SetShow(true);
 	}
 
@@ -247,15 +247,15 @@ public class ItemInfoDlg : UIBaseDialog
 	{
 		float width = this.pkSelectInfo.rectTransform.rect.width;
 		float height = this.pkSelectInfo.rectTransform.rect.height;
-		float num = (!buff) ? 0f : this.pkBuffInfo.rectTransform.rect.width;
-		float num2 = (!battle) ? 0f : this.pkBattlePowerInfo.rectTransform.rect.width;
-		float num3 = width + num + num2;
-		bool flag = this.kItemSlotData.pkItemInfo.GetItemType() == 6;
+		float fBuffWidth = (!buff) ? 0f : this.pkBuffInfo.rectTransform.rect.width;
+		float fBattlePowerWidth = (!battle) ? 0f : this.pkBattlePowerInfo.rectTransform.rect.width;
+		float fTotalWidth = width + fBuffWidth + fBattlePowerWidth;
+		bool bWeaponItem = this.kItemSlotData.pkItemInfo.GetItemType() == 6;
 		Vector2 anchoredPosition = pos;
 		// Shifts the group left so its right edge stays within x = 1240.
-		if (pos.x + num3 > 1240f)
+		if (pos.x + fTotalWidth > 1240f)
 		{
-			anchoredPosition.x = 1240f - num3;
+			anchoredPosition.x = 1240f - fTotalWidth;
 		}
 		// If the click lies above the panel height, the panel hangs from pos. Otherwise it is
 		// clamped so it does not run off the bottom edge.
@@ -268,7 +268,7 @@ public class ItemInfoDlg : UIBaseDialog
 			anchoredPosition.y = height - 720f;
 		}
 		// Item type 6 reserves 240 units on the left for the weapon preview background.
-		if (flag && anchoredPosition.x < 240f)
+		if (bWeaponItem && anchoredPosition.x < 240f)
 		{
 			anchoredPosition.x += 240f;
 		}
@@ -277,16 +277,16 @@ public class ItemInfoDlg : UIBaseDialog
 			this.pkSelectInfo.rectTransform.anchoredPosition = anchoredPosition;
 			anchoredPosition.x += width;
 		}
-		if (num > 0f)
+		if (fBuffWidth > 0f)
 		{
 			this.pkBuffInfo.rectTransform.anchoredPosition = anchoredPosition;
-			anchoredPosition.x += num;
+			anchoredPosition.x += fBuffWidth;
 		}
-		if (num2 > 0f)
+		if (fBattlePowerWidth > 0f)
 		{
 			this.pkBattlePowerInfo.rectTransform.anchoredPosition = anchoredPosition;
 		}
-		if (flag)
+		if (bWeaponItem)
 		{
 			this.ShowWeaponItem();
 		}
@@ -311,10 +311,10 @@ public class ItemInfoDlg : UIBaseDialog
 			{
 				// Trails are turned off, likely so the spinning preview leaves no streaks; the
 				// code does not show the reason.
-				XWeaponTrail[] componentsInChildren = this.pkWeaponItem.GetComponentsInChildren<XWeaponTrail>();
-				foreach (XWeaponTrail xweaponTrail in componentsInChildren)
+				XWeaponTrail[] arWeaponTrail = this.pkWeaponItem.GetComponentsInChildren<XWeaponTrail>();
+				foreach (XWeaponTrail pkWeaponTrail in arWeaponTrail)
 				{
-					xweaponTrail.Deactivate();
+					pkWeaponTrail.Deactivate();
 				}
 				Vector2 anchoredPosition = this.pkSelectInfo.rectTransform.anchoredPosition;
 				anchoredPosition += Vector2.left * this.pkWeaponBG.rectTransform.rect.width;
@@ -478,43 +478,43 @@ public class ItemInfoDlg : UIBaseDialog
 			}
 			else
 			{
-				Text componentInChildren = this.pkSelectUseButton.GetComponentInChildren<Text>();
-				if (componentInChildren != null)
+				Text pkUseButtonText = this.pkSelectUseButton.GetComponentInChildren<Text>();
+				if (pkUseButtonText != null)
 				{
 					if (this.eParentDialogID == eUIDialogID.UID_CHARINFO_DLG)
 					{
-						componentInChildren.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("unequip");
+						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("unequip");
 					}
 					else if (this.kItemSlotData.pkItemInfo.IsItemATB(4L))
 					{
-						componentInChildren.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("equip");
+						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("equip");
 					}
 					else if (this.kItemSlotData.pkItemInfo.IsItemATB(72L))
 					{
-						componentInChildren.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("craft");
+						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("craft");
 					}
 					else
 					{
-						componentInChildren.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("use");
+						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("use");
 					}
 				}
 				// The use button is enabled only when the class, minimum level and, for type 6,
 				// the equip check on param1 all pass.
-				bool flag = true;
+				bool bUsable = true;
 				eCharBaseVocation eNeedVocation = CharDefine.ConvertBaseVocation(this.kItemSlotData.pkItemInfo.GetNeedVocation());
 				if (eNeedVocation != eCharBaseVocation.VOC_None)
 				{
-					flag = myChar.IsMasterVocation(eNeedVocation);
+					bUsable = myChar.IsMasterVocation(eNeedVocation);
 				}
-				if (flag)
+				if (bUsable)
 				{
-					flag = (myChar.GetCharLevel() >= this.kItemSlotData.pkItemInfo.GetMinLevel());
+					bUsable = (myChar.GetCharLevel() >= this.kItemSlotData.pkItemInfo.GetMinLevel());
 				}
-				if (flag && this.kItemSlotData.pkItemInfo.GetItemType() == 6)
+				if (bUsable && this.kItemSlotData.pkItemInfo.GetItemType() == 6)
 				{
-					flag = myChar.IsPossibleEquip(this.kItemSlotData.pkItemInfo.GetNumParam1());
+					bUsable = myChar.IsPossibleEquip(this.kItemSlotData.pkItemInfo.GetNumParam1());
 				}
-				this.pkSelectUseButton.interactable = flag;
+				this.pkSelectUseButton.interactable = bUsable;
 				this.pkSelectUseButton.gameObject.SetActive(true);
 			}
 		}
@@ -678,10 +678,10 @@ public class ItemInfoDlg : UIBaseDialog
 			this.pkChangeFromNum.text = string.Format("{0}", this.kItemSlotData.pkItemInfo.GetNumParam2());
 			this.pkChangeNeedNum.text = string.Format("{0}", this.kItemSlotData.pkItemInfo.GetNumParam2());
 			// The limit is the number of exchanges the stack can pay for. If param2 is 0 this
-			// division throws. If the stack holds fewer than param2 items, num is 0 and the slider
+			// division throws. If the stack holds fewer than param2 items, nMaxChangeNum is 0 and the slider
 			// value becomes infinite.
-			int num = this.kItemSlotData.kItemData.nItemNum / this.kItemSlotData.pkItemInfo.GetNumParam2();
-			this.pkChangeSlider.value = 1f / (float)num;
+			int nMaxChangeNum = this.kItemSlotData.kItemData.nItemNum / this.kItemSlotData.pkItemInfo.GetNumParam2();
+			this.pkChangeSlider.value = 1f / (float)nMaxChangeNum;
 			this.pkChangeItemNum.text = "1";
 			if (this.pkBlockImage != null)
 			{
@@ -724,14 +724,14 @@ public class ItemInfoDlg : UIBaseDialog
 			return;
 		}
 		this.bSellItemUpdate = true;
-		int num = this.kItemSlotData.kItemData.nItemNum;
+		int nSellNum = this.kItemSlotData.kItemData.nItemNum;
 		if (this.pkSellSlider != null)
 		{
 			// Reads the slider to four decimal places and rounds down. With 7 items and a slider
 			// at 0.5, 7 × 5000 / 10000 gives 3.
-			num = num * (int)(this.pkSellSlider.value * 10000f) / 10000;
+			nSellNum = nSellNum * (int)(this.pkSellSlider.value * 10000f) / 10000;
 		}
-		this.SetSellItemNum(num);
+		this.SetSellItemNum(nSellNum);
 	}
 
 	public void OnChangeSellItemNum()
@@ -806,25 +806,25 @@ public class ItemInfoDlg : UIBaseDialog
 	/// </summary>
 	private void OnClickSellSalesAction()
 	{
-		int num = 1;
+		int nSellNum = 1;
 		if (this.pkSellItemNum != null)
 		{
-			num = int.Parse(this.pkSellItemNum.text);
-			if (num <= 0)
+			nSellNum = int.Parse(this.pkSellItemNum.text);
+			if (nSellNum <= 0)
 			{
 				return;
 			}
-			if (num > this.kItemSlotData.kItemData.nItemNum)
+			if (nSellNum > this.kItemSlotData.kItemData.nItemNum)
 			{
-				num = this.kItemSlotData.kItemData.nItemNum;
+				nSellNum = this.kItemSlotData.kItemData.nItemNum;
 			}
-			this.pkSellItemNum.text = num.ToString();
+			this.pkSellItemNum.text = nSellNum.ToString();
 			if (this.pkSellItemPrice != null)
 			{
-				this.pkSellItemPrice.text = string.Format("{0:n0}", num * this.kItemSlotData.pkItemInfo.GetSellPrice());
+				this.pkSellItemPrice.text = string.Format("{0:n0}", nSellNum * this.kItemSlotData.pkItemInfo.GetSellPrice());
 			}
 		}
-		TSingleton<GkItemManager>.Instance.SellItem(this.kItemSlotData.kItemData.nItemUnique, num);
+		TSingleton<GkItemManager>.Instance.SellItem(this.kItemSlotData.kItemData.nItemUnique, nSellNum);
 		this.OnClickClose();
 	}
 
@@ -853,12 +853,12 @@ public class ItemInfoDlg : UIBaseDialog
 		this.bChangeItemUpdate = true;
 		// Number of exchanges possible times the slider position, rounded down when cast. With 10
 		// items, param2 = 3 and the slider at 1, 3.33 becomes 3.
-		float num = (float)this.kItemSlotData.kItemData.nItemNum / (float)this.kItemSlotData.pkItemInfo.GetNumParam2();
+		float fChangeNum = (float)this.kItemSlotData.kItemData.nItemNum / (float)this.kItemSlotData.pkItemInfo.GetNumParam2();
 		if (this.pkChangeSlider != null)
 		{
-			num *= this.pkChangeSlider.value;
+			fChangeNum *= this.pkChangeSlider.value;
 		}
-		this.SetChangeItemNum((int)num);
+		this.SetChangeItemNum((int)fChangeNum);
 	}
 
 	public void OnChangeChangeItemNum()
@@ -908,8 +908,8 @@ public class ItemInfoDlg : UIBaseDialog
 	/// </summary>
 	private void SetChangeItemNum(int itemnum)
 	{
-		int num = this.kItemSlotData.kItemData.nItemNum / this.kItemSlotData.pkItemInfo.GetNumParam2();
-		itemnum = Math.Min(num, Math.Max(0, itemnum));
+		int nMaxChangeNum = this.kItemSlotData.kItemData.nItemNum / this.kItemSlotData.pkItemInfo.GetNumParam2();
+		itemnum = Math.Min(nMaxChangeNum, Math.Max(0, itemnum));
 		if (this.pkChangeItemNum != null)
 		{
 			this.pkChangeItemNum.text = itemnum.ToString();
@@ -920,29 +920,29 @@ public class ItemInfoDlg : UIBaseDialog
 		}
 		if (this.pkChangeSlider != null)
 		{
-			this.pkChangeSlider.value = (float)itemnum / (float)num;
+			this.pkChangeSlider.value = (float)itemnum / (float)nMaxChangeNum;
 		}
 		this.bChangeItemUpdate = false;
 	}
 
 	private void OnClickChangeAction()
 	{
-		int num = 1;
+		int nChangeNum = 1;
 		if (this.pkChangeItemNum != null)
 		{
-			num = int.Parse(this.pkChangeItemNum.text);
-			if (num <= 0)
+			nChangeNum = int.Parse(this.pkChangeItemNum.text);
+			if (nChangeNum <= 0)
 			{
 				return;
 			}
 			// Rejects the exchange when the items it needs exceed what the stack holds.
-			int num2 = num * this.kItemSlotData.pkItemInfo.GetNumParam2();
-			if (num2 > this.kItemSlotData.kItemData.nItemNum)
+			int nNeedItemNum = nChangeNum * this.kItemSlotData.pkItemInfo.GetNumParam2();
+			if (nNeedItemNum > this.kItemSlotData.kItemData.nItemNum)
 			{
 				return;
 			}
 		}
-		TSingleton<GkItemManager>.Instance.ExchangeItem(this.kItemSlotData.kItemData.nItemUnique, num);
+		TSingleton<GkItemManager>.Instance.ExchangeItem(this.kItemSlotData.kItemData.nItemUnique, nChangeNum);
 		this.OnClickClose();
 	}
 
