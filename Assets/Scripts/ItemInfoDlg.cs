@@ -250,7 +250,7 @@ public class ItemInfoDlg : UIBaseDialog
 		float fBuffWidth = (!buff) ? 0f : this.pkBuffInfo.rectTransform.rect.width;
 		float fBattlePowerWidth = (!battle) ? 0f : this.pkBattlePowerInfo.rectTransform.rect.width;
 		float fTotalWidth = width + fBuffWidth + fBattlePowerWidth;
-		bool bWeaponItem = this.kItemSlotData.pkItemInfo.GetItemType() == 6;
+		bool bWeaponItem = this.kItemSlotData.pkItemInfo.GetItemType() == (int)eItemType.ITEMTYPE_WEAPON;
 		Vector2 anchoredPosition = pos;
 		// Shifts the group left so its right edge stays within x = 1240.
 		if (pos.x + fTotalWidth > 1240f)
@@ -304,7 +304,7 @@ public class ItemInfoDlg : UIBaseDialog
 	{
 		this.HideWeaponItem();
 		ITEM_INFO itemInfo = TSingleton<GkGameDataManager>.Instance.GetItemInfo(this.kItemSlotData.pkItemInfo.GetItemUnique().ToString());
-		if (itemInfo != null && itemInfo.IsATB(4L))
+		if (itemInfo != null && itemInfo.IsATB(ITEMATB.WEAPON))
 		{
 			this.pkWeaponItem = TSingleton<RenbeRia.GkBundleManager>.Instance.LoadWeapon(itemInfo.BUNDLENAME);
 			if (this.pkWeaponItem != null)
@@ -332,7 +332,7 @@ public class ItemInfoDlg : UIBaseDialog
 				}
 				// Param values 1, 3 and 4 are placed lower in the background than the others,
 				// which are centred vertically.
-				if (itemInfo.NUMPARAM1 == 1 || itemInfo.NUMPARAM1 == 3 || itemInfo.NUMPARAM1 == 4)
+				if (itemInfo.NUMPARAM1 == (int)eWeaponType.WEAPON_SWORD || itemInfo.NUMPARAM1 == (int)eWeaponType.WEAPON_BLADE || itemInfo.NUMPARAM1 == (int)eWeaponType.WEAPON_AXE)
 				{
 					if (screenWorldRate > 1f)
 					{
@@ -472,7 +472,7 @@ public class ItemInfoDlg : UIBaseDialog
 			{
 				this.pkSelectUseButton.gameObject.SetActive(false);
 			}
-			else if (this.eParentDialogID == eUIDialogID.UID_CHARINFO_DLG && !this.kItemSlotData.pkItemInfo.IsItemATB(4L))
+			else if (this.eParentDialogID == eUIDialogID.UID_CHARINFO_DLG && !this.kItemSlotData.pkItemInfo.IsItemATB(ITEMATB.WEAPON))
 			{
 				this.pkSelectUseButton.gameObject.SetActive(false);
 			}
@@ -485,7 +485,7 @@ public class ItemInfoDlg : UIBaseDialog
 					{
 						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("unequip");
 					}
-					else if (this.kItemSlotData.pkItemInfo.IsItemATB(4L))
+					else if (this.kItemSlotData.pkItemInfo.IsItemATB(ITEMATB.WEAPON))
 					{
 						pkUseButtonText.text = TSingleton<GkTextManager>.Instance.GetTextFromSystem("equip");
 					}
@@ -510,7 +510,7 @@ public class ItemInfoDlg : UIBaseDialog
 				{
 					bUsable = (myChar.GetCharLevel() >= this.kItemSlotData.pkItemInfo.GetMinLevel());
 				}
-				if (bUsable && this.kItemSlotData.pkItemInfo.GetItemType() == 6)
+				if (bUsable && this.kItemSlotData.pkItemInfo.GetItemType() == (int)eItemType.ITEMTYPE_WEAPON)
 				{
 					bUsable = myChar.IsPossibleEquip(this.kItemSlotData.pkItemInfo.GetNumParam1());
 				}
@@ -540,7 +540,7 @@ public class ItemInfoDlg : UIBaseDialog
 		{
 			return false;
 		}
-		if (this.kItemSlotData.pkItemInfo.GetItemFunc() != 3)
+		if (this.kItemSlotData.pkItemInfo.GetItemFunc() != (int)eItemFunction.ITEMFUNC_BUFF)
 		{
 			return false;
 		}
@@ -571,7 +571,7 @@ public class ItemInfoDlg : UIBaseDialog
 		{
 			return false;
 		}
-		if (this.kItemSlotData.pkItemInfo.GetItemFunc() != 6)
+		if (this.kItemSlotData.pkItemInfo.GetItemFunc() != (int)eItemFunction.ITEMFUNC_EQUIP)
 		{
 			return false;
 		}
@@ -696,11 +696,11 @@ public class ItemInfoDlg : UIBaseDialog
 		{
 			int useItemNum = 1;
 			eItemUseType useType = eItemUseType.ITEMUSE_NORMAL;
-			if (this.kItemSlotData.pkItemInfo.GetItemFunc() == 3)
+			if (this.kItemSlotData.pkItemInfo.GetItemFunc() == (int)eItemFunction.ITEMFUNC_BUFF)
 			{
 				useType = eItemUseType.ITEMUSE_BUFF;
 			}
-			if (this.kItemSlotData.pkItemInfo.IsItemATB(4L))
+			if (this.kItemSlotData.pkItemInfo.IsItemATB(ITEMATB.WEAPON))
 			{
 				useType = eItemUseType.ITEMUSE_EQUIP;
 			}
