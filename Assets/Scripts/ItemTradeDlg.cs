@@ -670,10 +670,10 @@ public class ItemTradeDlg : UIBaseDialog
 
     private void OnChangeSelectItemPrice(string value)
     {
-        int num = 0;
+        int nItemNum = 0;
         if (pkSelectItemNum.text.Length > 0)
         {
-            num = int.Parse(pkSelectItemNum.text);
+            nItemNum = int.Parse(pkSelectItemNum.text);
         }
         int unitprice = 0;
         if (pkSelectItemUnitPrice.text.Length > 0)
@@ -682,7 +682,7 @@ public class ItemTradeDlg : UIBaseDialog
         }
         // This preview multiplies in int and can overflow for large inputs; the register check
         // multiplies in long.
-        pkSelectItemSellPrice.text = string.Format("{0:n0}", num * unitprice);
+        pkSelectItemSellPrice.text = string.Format("{0:n0}", nItemNum * unitprice);
     }
 
     private void OnClickSelectItemRegist()
@@ -690,10 +690,10 @@ public class ItemTradeDlg : UIBaseDialog
         GkItemInfo pkInfo = TSingleton<GkItemManager>.Instance.GetItemInfo(m_nSelectItemUnique);
         if (pkInfo == null)
             return;
-        int num = 0;
+        int nItemNum = 0;
         if (pkSelectItemNum.text.Length > 0)
         {
-            num = int.Parse(pkSelectItemNum.text);
+            nItemNum = int.Parse(pkSelectItemNum.text);
         }
         int unitprice = 0;
         if (pkSelectItemUnitPrice.text.Length > 0)
@@ -701,17 +701,17 @@ public class ItemTradeDlg : UIBaseDialog
             unitprice = int.Parse(pkSelectItemUnitPrice.text);
         }
 
-        if (num <= 0 || unitprice <= 0)
+        if (nItemNum <= 0 || unitprice <= 0)
         {
             string szMessage = "Please check the number of item and Unit price.";
             TSingleton<GkUIManager>.Instance.SetGeneralNotice(szMessage);
             return;
         }
-        // Computed in long so that num times unitprice cannot wrap before the 2,000,000,000 total
+        // Computed in long so that nItemNum times unitprice cannot wrap before the 2,000,000,000 total
         // limit is checked.
-        long totalPrice = (long)num * unitprice;
+        long totalPrice = (long)nItemNum * unitprice;
         
-        if (num > m_nSelectItemMaxNum || unitprice > m_nSelectItemMaxPrice || totalPrice >= 2000000000)
+        if (nItemNum > m_nSelectItemMaxNum || unitprice > m_nSelectItemMaxPrice || totalPrice >= 2000000000)
         {
             string szMessage = "Number of sales or Unit price has been over the maximum value. (Limit total 2,000 M)";
             TSingleton<GkUIManager>.Instance.SetGeneralNotice(szMessage);
@@ -722,10 +722,10 @@ public class ItemTradeDlg : UIBaseDialog
         kReq.itemtype = pkInfo.GetItemType();
         kReq.weapontype = pkInfo.GetWeaponType();
         kReq.itemunique = m_nSelectItemUnique;
-        kReq.itemnum = num;
+        kReq.itemnum = nItemNum;
         // The request carries the total price, not the unit price; the check above keeps it below
         // 2,000,000,000.
-        kReq.sellprice = num * unitprice;
+        kReq.sellprice = nItemNum * unitprice;
 
         TSingleton<GameProtocol>.Instance.SendPacket(PID.eSOCKET_PacketID.SOCKET_ITEMTRADE_INSERT_REQ, kReq);
         SetNextStatus(eTradeStatus.MYTRADE, 3f);
