@@ -229,15 +229,15 @@ public class WeaponShopDlg : UIBaseDialog
 
 
         //아이템 정보 Table 읽기
-        List<ITEM_INFO> list = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(GkBaseData.eGameDataType.eGDT_ITEM_INFO);
-        if (list == null || list.Count <= 0)
+        List<ITEM_INFO> kItemInfoList = GkGameDataManager.Instance.GetListAllData<ITEM_INFO>(GkBaseData.eGameDataType.eGDT_ITEM_INFO);
+        if (kItemInfoList == null || kItemInfoList.Count <= 0)
         {
             pkItemBuyData.gameObject.SetActive(false);
             return;
         }
 
         // Sorting by buy price makes the list appear cheapest first.
-        list.Sort(CompareItemPrice);
+        kItemInfoList.Sort(CompareItemPrice);
 
         int nTotalCount = 0;
         int selectweapon = (int)eCurrentWeaponType;
@@ -245,26 +245,26 @@ public class WeaponShopDlg : UIBaseDialog
         // level are still filtered per item below.
         bool enableEquip = user.IsPossibleEquip(selectweapon);
 
-        for (int i = 0; i < list.Count; ++i)
+        for (int i = 0; i < kItemInfoList.Count; ++i)
         {
             // Items with a zero or negative price are skipped, so the divisions by BUYPRICE in the
             // buy panel never see zero for listed items.
-            if (list[i].BUYPRICE <= 0)
+            if (kItemInfoList[i].BUYPRICE <= 0)
                 continue;
 
-            if (list[i].IsATB((Int64)eItemATB.IATB_CANTBUY))
+            if (kItemInfoList[i].IsATB((Int64)eItemATB.IATB_CANTBUY))
                 continue;
 
-            if (list[i].ITEMTYPE != (int)eItemEquipType.IET_WEAPON)
+            if (kItemInfoList[i].ITEMTYPE != (int)eItemEquipType.IET_WEAPON)
                 continue;
 
-            if (list[i].NUMPARAM1 != selectweapon)
+            if (kItemInfoList[i].NUMPARAM1 != selectweapon)
                 continue;
 
-            if (list[i].MINLEVEL > user.GetCharLevel())
+            if (kItemInfoList[i].MINLEVEL > user.GetCharLevel())
                 continue;
 
-            eCharBaseVocation vocation = CharDefine.ConvertBaseVocation(list[i].NEEDVOCATION);
+            eCharBaseVocation vocation = CharDefine.ConvertBaseVocation(kItemInfoList[i].NEEDVOCATION);
             if (user.CheckEnableVocation(vocation) == false)
                 continue;
 
@@ -281,7 +281,7 @@ public class WeaponShopDlg : UIBaseDialog
                 pkItemBuy = Instantiate(pkItemBuyData, pkItemBuyData.transform.parent);
                 kClearItemList.Add(pkItemBuy.gameObject);
             }
-            pkItemBuy.SetItemBuyData(list[i], enableEquip, false);
+            pkItemBuy.SetItemBuyData(kItemInfoList[i], enableEquip, false);
             pkItemBuy.gameObject.SetActive(true);
 
             nTotalCount++;
@@ -293,8 +293,8 @@ public class WeaponShopDlg : UIBaseDialog
             {
                 // Two items per row, rounded up. For example, 5 items give 3 rows and a height of
                 // 3 * 102 + 16 = 322.
-                int y = (nTotalCount + 1) / 2; //next line
-                pkItemContentRect.sizeDelta = new Vector2(0.0f, (fIncItemHeight * y) + fAddItemHeight);
+                int nRowCount = (nTotalCount + 1) / 2; //next line
+                pkItemContentRect.sizeDelta = new Vector2(0.0f, (fIncItemHeight * nRowCount) + fAddItemHeight);
             }
         }
         else
@@ -413,14 +413,14 @@ public class WeaponShopDlg : UIBaseDialog
 
         // Integer division happens before the cast, so the count is whole. With 250 gold and a
         // price of 100 it is 2. It is never below 1, even when the player cannot afford one.
-        float nMaxPossible = Math.Max(1.0f, (float)(nGoldCoin / iteminfo.BUYPRICE));
+        float fMaxPossible = Math.Max(1.0f, (float)(nGoldCoin / iteminfo.BUYPRICE));
 
         pkBuyItemIcon.sprite = GkUIManager.Instance.GetSpriteIcon(pkBuyItemInfo.ICONNAME);
         pkBuyItemName.text = string.Format("{0} Lv.{1}", GkTextManager.Instance.GetTextFromItem(iteminfo.ITEMNAME), iteminfo.ITEMLEVEL);
         pkBuyItemPrice.text = string.Format("{0:n0}", iteminfo.BUYPRICE);
 
         // Places the slider at one item. With a maximum of 4, the value is 0.25.
-        pkBuySlider.value = 1.0f / nMaxPossible;
+        pkBuySlider.value = 1.0f / fMaxPossible;
         pkBuyItemNum.text = "1";
 
         if (pkBlockImage != null)
@@ -443,13 +443,13 @@ public class WeaponShopDlg : UIBaseDialog
 
         bBuyItemUpdate = true;
 
-        float nMaxPossible = Math.Max(1, nGoldCoin / pkBuyItemInfo.BUYPRICE);
+        float fMaxPossible = Math.Max(1, nGoldCoin / pkBuyItemInfo.BUYPRICE);
         int nValue = 1;
         if (pkBuySlider != null)
         {
             // The slider maps to a count by flooring, so a position of 0.6 with a maximum of 4
             // gives 2.
-            nValue = Mathf.FloorToInt(nMaxPossible * pkBuySlider.value);
+            nValue = Mathf.FloorToInt(fMaxPossible * pkBuySlider.value);
         }
 
         SetBuyItemNum(nValue);
@@ -557,8 +557,8 @@ public class WeaponShopDlg : UIBaseDialog
         // one item can reach this point.
         if (nPrice > nGoldCoin)
         {
-            string text = GkTextManager.Instance.GetTextFromUI("goldalert");
-            GkUIManager.Instance.SetGeneralNotice(text);
+            string szMessage = GkTextManager.Instance.GetTextFromUI("goldalert");
+            GkUIManager.Instance.SetGeneralNotice(szMessage);
 
             GkSoundManager.Instance.MakeSound(eAudioType.UI, "UI_ERROR");
             return;
