@@ -421,16 +421,16 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             int count = 0;
             // Class bits go from 0 to 17, and bit n of the stat info marks class n as owned. The
             // current base class is always listed even if its bit is clear.
-            for (eCharBaseVocation i = (eCharBaseVocation)0; (int)i < 18; ++i)
+            for (eCharBaseVocation voc = (eCharBaseVocation)0; (int)voc < 18; ++voc)
             {
-                int idx = (int)i;
-                if (user.GetBaseVocation() == i || statinfo.IsHaveVocation((0x01 << idx)) == true)
+                int idx = (int)voc;
+                if (user.GetBaseVocation() == voc || statinfo.IsHaveVocation((0x01 << idx)) == true)
                 {
                     if (count > 0)
                         sb.Append(", ");
                     // Class names come from the enum name with its VOC_ prefix removed, so enum
                     // names and text keys must stay in step.
-                    string vocationName = TSingleton<GkTextManager>.Instance.GetTextFromSystem(i.ToString().Replace("VOC_", string.Empty));
+                    string vocationName = TSingleton<GkTextManager>.Instance.GetTextFromSystem(voc.ToString().Replace("VOC_", string.Empty));
                     sb.Append(vocationName);
                     ++count;
                 }
@@ -695,51 +695,51 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         // 항목별 상세
         if (pkAttactPower != null)
         {
-            string item = string.Format("{0:n0}", kBattlePower.GetAttackPower());
+            string szPowerText = string.Format("{0:n0}", kBattlePower.GetAttackPower());
             int buffRate;
             buffRate = user.GetBuffAttackRate();
             if (buffRate > 0)
             {
-                item += string.Format("<color=green>(+{0}%)</color>", buffRate);
+                szPowerText += string.Format("<color=green>(+{0}%)</color>", buffRate);
             }
 
-            pkAttactPower.SetText(item);
+            pkAttactPower.SetText(szPowerText);
         }
         if (pkDefensePower != null)
         {
-            string item = string.Format("{0:n0}", kBattlePower.GetDefensePower());
+            string szPowerText = string.Format("{0:n0}", kBattlePower.GetDefensePower());
             int buffRate;
             buffRate = user.GetBuffDefenseRate();
             if (buffRate > 0)
             {
-                item += string.Format("<color=green>(+{0}%)</color>", buffRate);
+                szPowerText += string.Format("<color=green>(+{0}%)</color>", buffRate);
             }
 
-            pkDefensePower.SetText(item);
+            pkDefensePower.SetText(szPowerText);
         }
         if (pkSkillPower != null)
         {
-            string item = string.Format("{0:n0}", kBattlePower.GetSkillPower());
+            string szPowerText = string.Format("{0:n0}", kBattlePower.GetSkillPower());
             int buffRate;
             buffRate = user.GetBuffSkillRate();
             if (buffRate > 0)
             {
-                item += string.Format("<color=green>(+{0}%)</color>", buffRate);
+                szPowerText += string.Format("<color=green>(+{0}%)</color>", buffRate);
             }
 
-            pkSkillPower.SetText(item);
+            pkSkillPower.SetText(szPowerText);
         }
         if (pkMagicDefensePower != null)
         {
-            string item = string.Format("{0:n0}", kBattlePower.GetMagicDefensePower());
+            string szPowerText = string.Format("{0:n0}", kBattlePower.GetMagicDefensePower());
             int buffRate;
             buffRate = user.GetBuffMagicDefRate();
             if (buffRate > 0)
             {
-                item += string.Format("<color=green>(+{0}%)</color>", buffRate);
+                szPowerText += string.Format("<color=green>(+{0}%)</color>", buffRate);
             }
 
-            pkMagicDefensePower.SetText(item);
+            pkMagicDefensePower.SetText(szPowerText);
         }
         if (pkEvasion != null)
             pkEvasion.text = ((int)(kBattlePower.GetEvasionRate() * 100.0f)).ToString() + " %";
@@ -1046,8 +1046,8 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
     {
         // The same checks that set button interactability are re-run here, so a click that slips
         // through on a stale button sends nothing.
-        bool ret = CheckPossibleIncStat(statmode);
-        if(ret == true)
+        bool bpossible = CheckPossibleIncStat(statmode);
+        if(bpossible == true)
         {
             GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
             if (user == null)
@@ -1213,13 +1213,13 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             return;
 
         eVocationStatus status = eVocationStatus.MASTER_WAIT;
-        int itemp = 0;
+        int nVocationBit = 0;
         for (int i = 0; i < vocdatas.Length; ++i)
         {
             // Ownership is the same bit test as in SetCharInfo. Grade 0 classes and, for a base
             // master, the next-grade class show as NONE; everything else not owned shows LOCK.
-            itemp = 0x01 << (int)vocdatas[i].GetVocationType();
-            if (statinfo.IsHaveVocation(itemp) == true)
+            nVocationBit = 0x01 << (int)vocdatas[i].GetVocationType();
+            if (statinfo.IsHaveVocation(nVocationBit) == true)
             {
                 status = eVocationStatus.MASTER_WAIT;
             }
@@ -1331,11 +1331,11 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         {
             effectbase.SetLifeTime(3.0f);
 
-            GameObject obj = effectbase.GetEffectObject();
-            if (obj != null)
+            GameObject effectobject = effectbase.GetEffectObject();
+            if (effectobject != null)
             {
-                obj.transform.localScale *= 40.0f;
-                SPUtil._SetParticleLayer(LayerMask.NameToLayer("Particle"), obj.transform);
+                effectobject.transform.localScale *= 40.0f;
+                SPUtil._SetParticleLayer(LayerMask.NameToLayer("Particle"), effectobject.transform);
             }
         }
 
