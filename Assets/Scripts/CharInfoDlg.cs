@@ -188,7 +188,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         // Battle power reads character 1, the same character that every other lookup in this
         // dialog uses.
         kBattlePower = new GkBattlePower();
-        kBattlePower.SetCharInfo(TSingleton<GkCharManager>.Instance.GetChar(1));
+        kBattlePower.SetCharInfo(TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR));
 
         kClearVocList = new List<GameObject>();
         // The list is forced shut on start, and that call also shows any clone previews.
@@ -237,7 +237,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
     public void SetCharInfo()
     {
-        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (user == null)
             return;
 
@@ -421,7 +421,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             int count = 0;
             // Class bits go from 0 to 17, and bit n of the stat info marks class n as owned. The
             // current base class is always listed even if its bit is clear.
-            for (eCharBaseVocation voc = (eCharBaseVocation)0; (int)voc < 18; ++voc)
+            for (eCharBaseVocation voc = (eCharBaseVocation)0; (int)voc < (int)eCharBaseVocation.MAX_BASEVOC_NUM; ++voc)
             {
                 int idx = (int)voc;
                 if (user.GetBaseVocation() == voc || statinfo.IsHaveVocation((0x01 << idx)) == true)
@@ -500,7 +500,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
                     // The grade icon is added as a child of the slot only for items with attribute
                     // bit 4.
-                    if (iteminfo.IsATB(4L) == true)
+                    if (iteminfo.IsATB(ITEMATB.WEAPON) == true)
                         TSingleton<GkUIManager>.Instance.MakeWeaponGradeIcon(pkWeaponSlot.gameObject, iteminfo.ITEMLEVEL);
                 }
             }
@@ -607,7 +607,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         if ((Time.time - fUpdateStatTime) < 3.0f)
             return;
 
-        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (user == null)
             return;
 
@@ -654,7 +654,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         if (bAttachedCharEffect == true)
             return;
 
-        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (user == null)
             return;
 
@@ -760,7 +760,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         if (GkScene.IsBattleScene() == true)
             return false;
         
-        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (user == null)
             return false;
 
@@ -844,7 +844,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
 
     void MakeCharModelInfo()
     {
-        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+        GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
         if (user == null)
             return;
 
@@ -1049,7 +1049,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         bool bpossible = CheckPossibleIncStat(statmode);
         if(bpossible == true)
         {
-            GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(1) as GkCharUser;
+            GkCharUser user = TSingleton<GkCharManager>.Instance.GetChar(eCharViewType.CVT_MYCHAR) as GkCharUser;
             if (user == null)
                 return;
 
@@ -1089,7 +1089,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
             {
                 // The particle is put on layer 11 so it draws with the preview instead of the
                 // world camera.
-                SPUtil._SetParticleLayer(11, effectobject.transform);
+                SPUtil._SetParticleLayer(CharDefine.Layer_Paticle, effectobject.transform);
             }
 
             newbase.ChangeScale(scale);
@@ -1157,7 +1157,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         {
             CHAR_VOCATIONINFO vocinfo = null;
             int count = 0;
-            for (eCharBaseVocation voc = (eCharBaseVocation)0; (int)voc < 18; ++voc)
+            for (eCharBaseVocation voc = (eCharBaseVocation)0; (int)voc < (int)eCharBaseVocation.MAX_BASEVOC_NUM; ++voc)
             {
                 string vocationName = voc.ToString().Replace("VOC_", string.Empty);
                 vocinfo = TSingleton<GkGameDataManager>.Instance.GetCharVocationInfo(vocationName);
