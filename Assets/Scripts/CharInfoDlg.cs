@@ -384,7 +384,7 @@ public class CharInfoDlg : PrivaRa.UIBaseDialog
         {
             // A class with ENHANCEEXP of 0 gives infinity or NaN here. Only the bar is capped, so
             // the text would show that value.
-            float expper = (float)((float)expbase / (float)vocinfo.ENHANCEEXP);
+            float expper = (float)expbase / (float)vocinfo.ENHANCEEXP;
             exprateText = string.Format("Exp : {0:n0} ({1:n1}%)", expbase, (expper * 100.0f));
             exprate = fExpGageBarWidth * Mathf.Min(1.0f, expper);
         }
