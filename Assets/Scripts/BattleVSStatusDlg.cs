@@ -68,8 +68,8 @@ public class BattleVSStatusDlg : UIBaseDialog
 	{
 		// fBattleTimer is an absolute Time.time deadline, so the remaining time comes from the
 		// clock and not from summed deltas.
-		float num = this.fBattleTimer - Time.time;
-		if (num < 0f)
+		float fRemainTime = this.fBattleTimer - Time.time;
+		if (fRemainTime < 0f)
 		{
 			// Cleared before CloseBattle so the timeout cannot close the battle twice.
 			this.bStartBattle = false;
@@ -78,7 +78,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 		}
 		if (this.pkBattleTimer != null)
 		{
-			this.pkBattleTimer.SetText(SPUtil.GetTimeString((double)num));
+			this.pkBattleTimer.SetText(SPUtil.GetTimeString((double)fRemainTime));
 		}
 	}
 
@@ -161,35 +161,35 @@ public class BattleVSStatusDlg : UIBaseDialog
 		// are swapped so "ally" is always the ALLY side.
 		if (GkBattleManager.IsUserPVPMode())
 		{
-			int maxHP = myChar.GetMaxHP();
-			int hP = myChar.GetHP();
-			string text = string.Empty;
-			string text2 = string.Empty;
-			int num = 0;
-			int num2 = 0;
-			long num3 = 0L;
+			int nMyMaxHP = myChar.GetMaxHP();
+			int nMyHP = myChar.GetHP();
+			string szRivalRace = string.Empty;
+			string szRivalNation = string.Empty;
+			int nRivalMaxHP = 0;
+			int nRivalHP = 0;
+			long nRivalCharID = 0L;
 			GkCharUser reservedPVPUser = TSingleton<GkBattleManager>.Instance.GetReservedPVPUser();
 			if (reservedPVPUser != null && reservedPVPUser.IsValidChar())
 			{
-				text = reservedPVPUser.GetCharRace();
-				text2 = reservedPVPUser.GetCharCountryCode();
-				num = reservedPVPUser.GetMaxHP();
-				num2 = reservedPVPUser.GetHP();
-				num3 = reservedPVPUser.GetCharID();
+				szRivalRace = reservedPVPUser.GetCharRace();
+				szRivalNation = reservedPVPUser.GetCharCountryCode();
+				nRivalMaxHP = reservedPVPUser.GetMaxHP();
+				nRivalHP = reservedPVPUser.GetHP();
+				nRivalCharID = reservedPVPUser.GetCharID();
 			}
 			else
 			{
-				text = GkBattleManager.BattleEnemyRace();
-				text2 = GkBattleManager.BattleEnemyCountry();
+				szRivalRace = GkBattleManager.BattleEnemyRace();
+				szRivalNation = GkBattleManager.BattleEnemyCountry();
 			}
 			if (GkBattleManager.MyCharType == GAME.eBattleCharType.ALLY)
 			{
 				this.SetAllyInfo(myChar.GetCharRace(), myChar.GetCharCountryCode());
-				this.SetEnemyInfo(text, text2);
-				this.nAllyTotalArmy = maxHP;
-				this.nAllyCurrentArmy = hP;
-				this.nEnemyTotalArmy = num;
-				this.nEnemyCurrentArmy = num2;
+				this.SetEnemyInfo(szRivalRace, szRivalNation);
+				this.nAllyTotalArmy = nMyMaxHP;
+				this.nAllyCurrentArmy = nMyHP;
+				this.nEnemyTotalArmy = nRivalMaxHP;
+				this.nEnemyCurrentArmy = nRivalHP;
 				if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_STAGE)
 				{
 					this.nAllyTotalArmy = TSingleton<GkBattleManager>.Instance.GetReservedPVPAllyHP();
@@ -198,7 +198,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 					this.nEnemyCurrentArmy = TSingleton<GkBattleManager>.Instance.GetReservedPVPEnemyHP();
 					SOCKET_STAGERANK_FIGHT_REQ socket_STAGERANK_FIGHT_REQ = new SOCKET_STAGERANK_FIGHT_REQ();
 					socket_STAGERANK_FIGHT_REQ.ft = 1001;
-					socket_STAGERANK_FIGHT_REQ.pm1 = num3;
+					socket_STAGERANK_FIGHT_REQ.pm1 = nRivalCharID;
 					socket_STAGERANK_FIGHT_REQ.pm2 = myChar.GetCharID();
 					socket_STAGERANK_FIGHT_REQ.pm3 = (long)SPUtil.DateTimeToUnixTimestamp(DateTime.UtcNow);
 					TSingleton<GameProtocol>.Instance.SendPacket(PID.eSOCKET_PacketID.SOCKET_STAGERANK_FIGHT_REQ, socket_STAGERANK_FIGHT_REQ);
@@ -206,12 +206,12 @@ public class BattleVSStatusDlg : UIBaseDialog
 			}
 			else
 			{
-				this.SetAllyInfo(text, text2);
+				this.SetAllyInfo(szRivalRace, szRivalNation);
 				this.SetEnemyInfo(myChar.GetCharRace(), myChar.GetCharCountryCode());
-				this.nAllyTotalArmy = num;
-				this.nAllyCurrentArmy = num2;
-				this.nEnemyTotalArmy = maxHP;
-				this.nEnemyCurrentArmy = hP;
+				this.nAllyTotalArmy = nRivalMaxHP;
+				this.nAllyCurrentArmy = nRivalHP;
+				this.nEnemyTotalArmy = nMyMaxHP;
+				this.nEnemyCurrentArmy = nMyHP;
 			}
 		}
 		else
@@ -345,15 +345,15 @@ public class BattleVSStatusDlg : UIBaseDialog
 	{
 		// Gauge width is current over total times 320 pixels; a total of 0 gives a float division
 		// result of NaN or infinity, not an exception.
-		float num = (float)this.nAllyCurrentArmy / (float)this.nAllyTotalArmy * (float)this.nGageWidth;
-		float num2 = (float)this.nEnemyCurrentArmy / (float)this.nEnemyTotalArmy * (float)this.nGageWidth;
+		float fAllyGageWidth = (float)this.nAllyCurrentArmy / (float)this.nAllyTotalArmy * (float)this.nGageWidth;
+		float fEnemyGageWidth = (float)this.nEnemyCurrentArmy / (float)this.nEnemyTotalArmy * (float)this.nGageWidth;
 		if (this.pkAllyGageBar != null)
 		{
-			this.pkAllyGageBar.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num);
+			this.pkAllyGageBar.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, fAllyGageWidth);
 		}
 		if (this.pkEnemyGageBar != null)
 		{
-			this.pkEnemyGageBar.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num2);
+			this.pkEnemyGageBar.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, fEnemyGageWidth);
 		}
 		if (this.pkAllyGageCount != null)
 		{
