@@ -242,36 +242,36 @@ public class BattleVSResultDlg : UIBaseDialog
 		{
 			// Experience is the total points plus nBonusRate twentieths of it, in integer maths.
 			// For example, 1000 points at rate 3 gives 1000 + 3000/20 = 1150.
-			int num = this.nDestBattlePoint + this.nDestTimePoint;
-			num += num * this.nBonusRate / 20;
-			this.pkBonusExp.text = string.Format("{0:n0}", num);
+			int nBonusExp = this.nDestBattlePoint + this.nDestTimePoint;
+			nBonusExp += nBonusExp * this.nBonusRate / 20;
+			this.pkBonusExp.text = string.Format("{0:n0}", nBonusExp);
 		}
-		// num2 packs shown slots to the front, so skipped rewards leave no gaps in the row.
-		int num2 = 0;
+		// nSlot packs shown slots to the front, so skipped rewards leave no gaps in the row.
+		int nSlot = 0;
 		for (int i = 0; i < 3; i++)
 		{
 			if (this.nBonusItemUnique[i] > 0 && this.nBonusItemNum[i] > 0)
 			{
-				if (this.pkBonusIcon[num2] != null)
+				if (this.pkBonusIcon[nSlot] != null)
 				{
 					// The first two rewards are item icons; the third uses a sprite named "Key"
 					// plus its id.
 					if (i < 2)
 					{
-						this.pkBonusIcon[num2].sprite = TSingleton<GkUIManager>.Instance.GetSpriteItemIcon(this.nBonusItemUnique[i]);
+						this.pkBonusIcon[nSlot].sprite = TSingleton<GkUIManager>.Instance.GetSpriteItemIcon(this.nBonusItemUnique[i]);
 					}
 					else
 					{
-						this.pkBonusIcon[num2].sprite = TSingleton<GkUIManager>.Instance.GetSpriteIcon("Key" + this.nBonusItemUnique[i].ToString());
+						this.pkBonusIcon[nSlot].sprite = TSingleton<GkUIManager>.Instance.GetSpriteIcon("Key" + this.nBonusItemUnique[i].ToString());
 					}
-					this.pkBonusIcon[num2].gameObject.SetActive(true);
+					this.pkBonusIcon[nSlot].gameObject.SetActive(true);
 				}
-				if (this.pkBonusNum[num2] != null)
+				if (this.pkBonusNum[nSlot] != null)
 				{
-					this.pkBonusNum[num2].text = string.Format("+{0}", this.nBonusItemNum[i]);
-					this.pkBonusNum[num2].gameObject.SetActive(true);
+					this.pkBonusNum[nSlot].text = string.Format("+{0}", this.nBonusItemNum[i]);
+					this.pkBonusNum[nSlot].gameObject.SetActive(true);
 				}
-				num2++;
+				nSlot++;
 			}
 		}
 		if (this.pkBonusArea != null)
