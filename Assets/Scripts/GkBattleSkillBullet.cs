@@ -117,10 +117,10 @@ public class GkBattleSkillBullet
 			effectObject.SetActive(value: false);
 			if (bSelfCollision)
 			{
-				ParticleSystem component = effectObject.GetComponent<ParticleSystem>();
-				if (component != null)
+				ParticleSystem pkParticle = effectObject.GetComponent<ParticleSystem>();
+				if (pkParticle != null)
 				{
-					component.Stop();
+					pkParticle.Stop();
 				}
 			}
 		}
@@ -165,10 +165,10 @@ public class GkBattleSkillBullet
 					}
 					if (bSelfCollision)
 					{
-						ParticleSystem component = effectObject.GetComponent<ParticleSystem>();
-						if (component != null)
+						ParticleSystem pkParticle = effectObject.GetComponent<ParticleSystem>();
+						if (pkParticle != null)
 						{
-							component.Play();
+							pkParticle.Play();
 						}
 					}
 				}
@@ -268,17 +268,17 @@ public class GkBattleSkillBullet
 		}
 		if (bCritical)
 		{
-			int num = 180;
+			int nCriticalDamage = 180;
 			if (battleCharSkill == null)
 			{
-				num = attackChar.GetWeaponCriticalDamage();
+				nCriticalDamage = attackChar.GetWeaponCriticalDamage();
 				if (attackChar.IsCrazyMode())
 				{
 					// Integer math truncates here: 155 × 8 / 10 gives 124.
-					num = num * 8 / 10;
+					nCriticalDamage = nCriticalDamage * 8 / 10;
 				}
 			}
-			targetChar.SetDamageType(eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_NONE, 0f, num);
+			targetChar.SetDamageType(eBattleDamageKind.CRITICAL, eBattleDamageType.DMGTYPE_NONE, 0f, nCriticalDamage);
 			targetChar.PlayBattleFX("SFX_SKILLCRITICAL");
 		}
 		else
@@ -287,13 +287,13 @@ public class GkBattleSkillBullet
 		}
 		eEffectType kEffectType = eEffectType.EFFECT_NONE;
 		bool isSkill = false;
-		bool flag = false;
+		bool bSplitDamage = false;
 		if (battleCharSkill != null)
 		{
 			battleCharSkill.SetSkillDamageType(attackChar, targetChar);
 			kEffectType = CharDefine.ConvertHitEffectType(battleCharSkill.SkillData.STRPARAM);
 			isSkill = true;
-			flag = battleCharSkill.IsATB(1024L);
+			bSplitDamage = battleCharSkill.IsATB(1024L);
 		}
 		else
 		{
@@ -301,7 +301,7 @@ public class GkBattleSkillBullet
 		}
 		targetChar.SetHitEffect(kEffectType);
 		targetChar.SetDamage(attackChar, nDamage, isSkill, false, battleCharSkill);
-		if (flag)
+		if (bSplitDamage)
 		{
 			GkBattleRoom battleRoom = TSingleton<GkBattleManager>.Instance.GetBattleRoom(attackChar.GetAreaNum());
 			if (battleRoom != null)
