@@ -78,10 +78,10 @@ public class GkBattleSkillTension
 			// attacker's death does.
 			if (Time.time - this.fDamageTimer > 0f && this.targetRoom != null)
 			{
-				int num = this.targetRoom.SetRangeDamage(this.attackChar, this.nDamage, this.battleCharSkill, this.bCritical);
+				int nHitCount = this.targetRoom.SetRangeDamage(this.attackChar, this.nDamage, this.battleCharSkill, this.bCritical);
 				this.bStart = false;
 				// Slow motion needs at least one hit counted by SetRangeDamage and a GetBID of 1.
-				if (this.attackChar != null && this.attackChar.GetBID() == 1 && num > 0)
+				if (this.attackChar != null && this.attackChar.GetBID() == 1 && nHitCount > 0)
 				{
 					TSingleton<GkBattleManager>.Instance.SetImpactSlowMotion(0.1f);
 				}
