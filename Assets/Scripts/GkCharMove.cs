@@ -824,8 +824,8 @@ public class GkCharMove
 			return;
 		}
 
-		GameObject obj = m_pk3DChar.GetRootGameObject();
-        if (obj == null)
+		GameObject oChar = m_pk3DChar.GetRootGameObject();
+        if (oChar == null)
         {
             return;
         }
@@ -872,8 +872,8 @@ public class GkCharMove
 
 		if( bStart )
 		{			
-			GameObject obj = m_pk3DChar.GetRootGameObject();
-			SetCharPos( obj );
+			GameObject oChar = m_pk3DChar.GetRootGameObject();
+			SetCharPos( oChar );
 			SendCharMovePacketForKeyBoardMove( false );
 			
 			m_bArrived = false;
@@ -911,8 +911,8 @@ public class GkCharMove
 			return;
 		}
 
-		GameObject obj = m_pk3DChar.GetRootGameObject();
-        if (obj == null)
+		GameObject oChar = m_pk3DChar.GetRootGameObject();
+        if (oChar == null)
         {
             return;
         }
@@ -968,8 +968,8 @@ public class GkCharMove
 			return;
 		}
 
-		GameObject obj = m_pk3DChar.GetRootGameObject();
-        if (obj == null)
+		GameObject oChar = m_pk3DChar.GetRootGameObject();
+        if (oChar == null)
         {
             return;
         }
