@@ -67,8 +67,8 @@ namespace RalviLia
         private void SetListHeader(string headerdata)
         {
             SPTextParser sPTextParser = new SPTextParser(5);
-            bool flag = sPTextParser.SetParseDataFromString(headerdata, "[FileInfo]");
-            if (!flag)
+            bool bParsed = sPTextParser.SetParseDataFromString(headerdata, "[FileInfo]");
+            if (!bParsed)
             {
                 UnityEngine.Debug.LogWarning("Patch List Header Error!");
             }
@@ -98,10 +98,10 @@ namespace RalviLia
             // The saved list prefixes every path with "::" (see SavePatchedList), so stripping it
             // makes reloaded keys match server keys.
             filepath = filepath.Replace("::", string.Empty);
-            int result = int.Parse(lastver);
-            int result2 = int.Parse(filesize);
+            int nPatchVer = int.Parse(lastver);
+            int nFileSize = int.Parse(filesize);
             GkPatchFileInfo gkPatchFileInfo = new GkPatchFileInfo();
-            gkPatchFileInfo.SetData(filepath, result, result2, md5);
+            gkPatchFileInfo.SetData(filepath, nPatchVer, nFileSize, md5);
             // int.Parse throws on non-numeric columns, and Add throws if the same path appears
             // twice in one list.
             m_dkPatchList.Add(filepath, gkPatchFileInfo);
@@ -124,53 +124,52 @@ namespace RalviLia
         {
             // Because empty entries are removed, repeated tabs collapse. Rows with fewer than four
             // columns are logged and skipped, and any extra columns are ignored.
-            string[] array = lineData.Split(ColumnSplitor, System.StringSplitOptions.RemoveEmptyEntries);
-            if (array.GetLength(0) < 4)
+            string[] szColumns = lineData.Split(ColumnSplitor, System.StringSplitOptions.RemoveEmptyEntries);
+            if (szColumns.GetLength(0) < 4)
             {
                 UnityEngine.Debug.LogError("PatchListInfo Data Column Error.");
             }
             else
             {
-                AddFileInfo(array[0], array[1], array[2], array[3]);
+                AddFileInfo(szColumns[0], szColumns[1], szColumns[2], szColumns[3]);
             }
         }
 
         public void ParsePatchListData(string textData)
         {
             Init();
-            string test = string.Empty;
+            string szHeader = string.Empty;
             textData = textData.Trim();
             // The header is everything up to and including [FileList]; the entries are the text
             // between that marker and [End].
-            int num = textData.IndexOf(StartSection);
-            if (num >= 0)
+            int nListStart = textData.IndexOf(StartSection);
+            if (nListStart >= 0)
             {
-                num += StartSection.Length;
-                test = textData.Substring(0, num);
+                nListStart += StartSection.Length;
+                szHeader = textData.Substring(0, nListStart);
             }
             else
             {
-                test = textData;
-                num = 0;
+                szHeader = textData;
+                nListStart = 0;
             }
-            int num2 = textData.IndexOf(EndSection);
-            if (num2 > 0)
+            int nListEnd = textData.IndexOf(EndSection);
+            if (nListEnd > 0)
             {
-                textData = textData.Substring(num, num2 - num);
+                textData = textData.Substring(nListStart, nListEnd - nListStart);
             }
             else
             {
-                textData = textData.Substring(num);
+                textData = textData.Substring(nListStart);
             }
-            SetListHeader(test);
+            SetListHeader(szHeader);
             // Only CRLF separates entries.
-            string[] array = textData.Split(LineSeperator, System.StringSplitOptions.RemoveEmptyEntries);
-            string[] array2 = array;
-            foreach (var text in array2)
+            string[] szLines = textData.Split(LineSeperator, System.StringSplitOptions.RemoveEmptyEntries);
+            foreach (var szLine in szLines)
             {
-                if (text.Length != 0)
+                if (szLine.Length != 0)
                 {
-                    _addParseData(text);
+                    _addParseData(szLine);
                 }
             }
         }
@@ -184,8 +183,8 @@ namespace RalviLia
             {
                 return 0;
             }
-            string text = string.Empty;
-            bool flag = false;
+            string szLocalPath = string.Empty;
+            bool bSameMD5 = false;
             foreach (GkPatchFileInfo value in m_dkPatchList.Values)
             {
                 // In bundle-local mode only gdtinfo entries are compared.
@@ -196,11 +195,11 @@ namespace RalviLia
                 // An empty data root skips the checksum, so every entry becomes a target.
                 if (dataroot.Length > 0)
                 {
-                    text = $"{dataroot}{value.szFilePath}";
-                    text = text.Replace("//", "/");
-                    flag = GkPatchUtil.CheckMD5(value.szMD5, text);
+                    szLocalPath = $"{dataroot}{value.szFilePath}";
+                    szLocalPath = szLocalPath.Replace("//", "/");
+                    bSameMD5 = GkPatchUtil.CheckMD5(value.szMD5, szLocalPath);
                 }
-                if (!flag)
+                if (!bSameMD5)
                 {
                     m_dkPatchTargetList.Add(value.szFilePath, value);
                     // This sums the size column, which the saved list labels KB.
@@ -220,16 +219,16 @@ namespace RalviLia
             string urlsrc = string.Empty;
             string urldst = string.Empty;
             string pkey = string.Empty;
-            string text = "package";
+            string szPackageDir = "package";
             if (TSingleton<GkPatchManager>.Instance.IsIOSReview())
             {
-                text += "review";
+                szPackageDir += "review";
             }
             foreach (GkPatchFileInfo value in m_dkPatchTargetList.Values)
             {
                 if (package)
                 {
-                    urlsrc = $"{patchurl}/{text}/{value.szFilePath}";
+                    urlsrc = $"{patchurl}/{szPackageDir}/{value.szFilePath}";
                     pkey = $"Package{value.szFilePath}";
                     // A PlayerPrefs key per file holds the package version already downloaded,
                     // which is set on success further down, so an interrupted package download
@@ -283,17 +282,17 @@ namespace RalviLia
             {
                 return;
             }
-            int num = 0;
-            string text = string.Empty;
+            int nPatchVer = 0;
+            string szZipName = string.Empty;
             string urlsrc = string.Empty;
             string urldst = string.Empty;
             for (int i = fromver; i < tover; i++)
             {
-                num = i + 1;
-                text = $"{num}.zip";
-                urlsrc = $"{patchurl}/{num}/{text}";
-                urldst = $"{datapath}/{text}";
-                AddDownloadData(text, urlsrc, urldst, 0, string.Empty, num, false);
+                nPatchVer = i + 1;
+                szZipName = $"{nPatchVer}.zip";
+                urlsrc = $"{patchurl}/{nPatchVer}/{szZipName}";
+                urldst = $"{datapath}/{szZipName}";
+                AddDownloadData(szZipName, urlsrc, urldst, 0, string.Empty, nPatchVer, false);
             }
         }
 
@@ -365,14 +364,14 @@ namespace RalviLia
             GkPatchFileInfo pkFileinfo = new GkPatchFileInfo();
             // Only paths in the parsed list are recorded, so version zips such as "11.zip" never
             // count as completed.
-            bool flag = FindFileInfo(filepath, ref pkFileinfo);
-            if (flag)
+            bool bFound = FindFileInfo(filepath, ref pkFileinfo);
+            if (bFound)
             {
                 m_dkPatchDownloadList.Add(pkFileinfo.szFilePath, pkFileinfo);
                 if (pkCurrentDownloader != null && pkCurrentDownloader.GetPatchVersion() > 0 && pkCurrentDownloader.IsbPackage())
                 {
-                    string text = $"Package{filepath}";
-                    UnityEngine.PlayerPrefs.SetInt(text, pkCurrentDownloader.GetPatchVersion());
+                    string pkey = $"Package{filepath}";
+                    UnityEngine.PlayerPrefs.SetInt(pkey, pkCurrentDownloader.GetPatchVersion());
                 }
             }
         }
@@ -398,13 +397,13 @@ namespace RalviLia
 
         public float CheckDownloadProcessed()
         {
-            int num = 0;
+            int nPercent = 0;
             if (pkCurrentDownloader != null)
             {
-                num = pkCurrentDownloader.GetDownloadPercent();
+                nPercent = pkCurrentDownloader.GetDownloadPercent();
             }
             // Converts 0 to 100 into 0 to 1; for example, 45 becomes 0.45.
-            return (float)num / 100f;
+            return (float)nPercent / 100f;
         }
 
         public bool CheckFileMD5(string datapath)
@@ -416,10 +415,10 @@ namespace RalviLia
                 {
                     continue;
                 }
-                string text = datapath + value.szFilePath;
-                text = text.Replace("//", "/");
+                string szLocalPath = datapath + value.szFilePath;
+                szLocalPath = szLocalPath.Replace("//", "/");
                 // Stops at the first mismatch; an empty list reports true.
-                result = GkPatchUtil.CheckMD5(value.szMD5, text);
+                result = GkPatchUtil.CheckMD5(value.szMD5, szLocalPath);
                 if (!result)
                 {
                     break;
@@ -484,8 +483,8 @@ namespace RalviLia
                 foreach (GkPatchFileInfo value in m_dkPatchList.Values)
                 {
                     // Writes the "::" prefix and tab columns that ParsePatchListData reads back.
-                    string value2 = $"::{value.szFilePath}\t{value.nPatchVer}\t{value.nFileSize}\t{value.szMD5}";
-                    streamWriter.WriteLine(value2);
+                    string szLine = $"::{value.szFilePath}\t{value.nPatchVer}\t{value.nFileSize}\t{value.szMD5}";
+                    streamWriter.WriteLine(szLine);
                 }
                 streamWriter.WriteLine("[End]");
                 streamWriter.Close();
