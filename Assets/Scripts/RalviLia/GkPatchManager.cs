@@ -170,8 +170,8 @@ namespace RalviLia
                 return;
             }
             SPTextParser sPTextParser = new SPTextParser(2);
-            bool flag = sPTextParser.SetParseDataFromString(resultData, "[Maintenance]");
-            if (!flag)
+            bool bParsed = sPTextParser.SetParseDataFromString(resultData, "[Maintenance]");
+            if (!bParsed)
             {
                 UnityEngine.Debug.LogWarning("maintenance.txt SetParseDataFromString Error");
                 // A body without the [Maintenance] section is treated as no maintenance.
@@ -179,8 +179,8 @@ namespace RalviLia
             }
             else
             {
-                int valueToInt = sPTextParser.GetValueToInt("status");
-                if (valueToInt > 0)
+                int nStatus = sPTextParser.GetValueToInt("status");
+                if (nStatus > 0)
                 {
                     eMaintenanceStatus = eMAINTENANCE_STATUS.STATUS_ON;
                 }
@@ -220,8 +220,8 @@ namespace RalviLia
                 return;
             }
             SPTextParser sPTextParser = new SPTextParser(6);
-            bool flag = sPTextParser.SetParseDataFromString(resultData, "[PatchInformation]");
-            if (!flag)
+            bool bParsed = sPTextParser.SetParseDataFromString(resultData, "[PatchInformation]");
+            if (!bParsed)
             {
                 UnityEngine.Debug.LogWarning("patchinfo.txt SetParseDataFromString Error");
                 // A parse failure here clears maintenance but leaves the patch step and status
@@ -230,12 +230,12 @@ namespace RalviLia
             }
             else
             {
-                string propertyValue = sPTextParser.GetPropertyValue("appver");
-                int valueToInt = sPTextParser.GetValueToInt("patchver");
-                int valueToInt2 = sPTextParser.GetValueToInt("status");
+                string szAppVer = sPTextParser.GetPropertyValue("appver");
+                int nPatchVer = sPTextParser.GetValueToInt("patchver");
+                int nStatus = sPTextParser.GetValueToInt("status");
                 nNeedMaintenanceTime = sPTextParser.GetValueToInt("time");
                 nIOSReview = sPTextParser.GetValueToInt("review");
-                if (valueToInt2 > 0)
+                if (nStatus > 0)
                 {
                     eMaintenanceStatus = eMAINTENANCE_STATUS.STATUS_ON;
                 }
@@ -243,12 +243,12 @@ namespace RalviLia
                 {
                     eMaintenanceStatus = eMAINTENANCE_STATUS.STATUS_OFF;
                 }
-                kPatchInfo.SetData(propertyValue, valueToInt);
-                nNewPatchVersion = valueToInt;
+                kPatchInfo.SetData(szAppVer, nPatchVer);
+                nNewPatchVersion = nPatchVer;
                 // Relies on nNewPatchVersion having been set on the line above, since
                 // CheckPatchInfo compares against the field and not against the patchver argument.
-                CheckPatchInfo(propertyValue, valueToInt);
-                UnityEngine.Debug.LogWarningFormat("Server App = {0}, Patch = {1}, Review = {2}", propertyValue, valueToInt, nIOSReview);
+                CheckPatchInfo(szAppVer, nPatchVer);
+                UnityEngine.Debug.LogWarningFormat("Server App = {0}, Patch = {1}, Review = {2}", szAppVer, nPatchVer, nIOSReview);
             }
             sPTextParser.Dispose();
             sPTextParser = null;
@@ -301,17 +301,17 @@ namespace RalviLia
         {
             string fileData = string.Empty;
             SPFileLoader sPFileLoader = new SPFileLoader(2048);
-            eERRORFILE eERRORFILE = sPFileLoader.LoadFileInfoByText(TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath(), "packagelist.txt");
-            if (eERRORFILE != eERRORFILE.SUCCESS)
+            eERRORFILE eLoadResult = sPFileLoader.LoadFileInfoByText(TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath(), "packagelist.txt");
+            if (eLoadResult != eERRORFILE.SUCCESS)
             {
-                UnityEngine.Debug.LogWarning("packagelist.txt LoadFileInfoByText Error = " + eERRORFILE);
+                UnityEngine.Debug.LogWarning("packagelist.txt LoadFileInfoByText Error = " + eLoadResult);
             }
             else
             {
                 fileData = sPFileLoader.GetFileData();
                 SPTextParser sPTextParser = new SPTextParser(5);
-                bool flag = sPTextParser.SetParseDataFromString(fileData, "[FileInfo]");
-                if (!flag)
+                bool bParsed = sPTextParser.SetParseDataFromString(fileData, "[FileInfo]");
+                if (!bParsed)
                 {
                     UnityEngine.Debug.LogWarning("packagelist.txt SetParseDataFromString Error");
                 }
@@ -331,12 +331,12 @@ namespace RalviLia
 
         public void DownloadPackageList()
         {
-            string text = "package";
+            string szPackageDir = "package";
             if (IsIOSReview())
             {
-                text += "review";
+                szPackageDir += "review";
             }
-            string urlsrc = $"{TSingleton<GkSystemInformation>.Instance.GetCDNRootURL()}/{szPatchDataRoot}/{text}/packagelist.txt";
+            string urlsrc = $"{TSingleton<GkSystemInformation>.Instance.GetCDNRootURL()}/{szPatchDataRoot}/{szPackageDir}/packagelist.txt";
             GkNetworkWeb gkNetworkWeb = new GkNetworkWeb();
             gkNetworkWeb.DownloadStringSync(urlsrc);
             string resultData = gkNetworkWeb.GetResultData();
@@ -405,8 +405,8 @@ namespace RalviLia
         public void PrepareDownload()
         {
             ComparePatchList();
-            string cDNRootURL = TSingleton<GkSystemInformation>.Instance.GetCDNRootURL();
-            string patchurl = $"{cDNRootURL}/{szPatchDataRoot}";
+            string cdnRootURL = TSingleton<GkSystemInformation>.Instance.GetCDNRootURL();
+            string patchurl = $"{cdnRootURL}/{szPatchDataRoot}";
             string gameDataRootPath = TSingleton<GkSystemInformation>.Instance.GetGameDataRootPath();
             if (ePatchStep == ePATCHINFO_STEP.PACKAGE)
             {
@@ -433,8 +433,8 @@ namespace RalviLia
                 // Once the package queue is empty, persist the package list, move the patched
                 // version up to it, and switch to PATCH. This call returns DOWN_SUCCESS only for
                 // that transition.
-                string text = $"{TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath()}/packagelist.txt";
-                kPackageListInfo.SavePatchedList(text, kPackageListInfo.GetListPatchVersion());
+                string szListPath = $"{TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath()}/packagelist.txt";
+                kPackageListInfo.SavePatchedList(szListPath, kPackageListInfo.GetListPatchVersion());
                 TSingleton<GkSystemInformation>.Instance.SetLastPatchedVersion(kPackageListInfo.GetListPatchVersion());
                 nLastPackageVersion = kPackageListInfo.GetListPatchVersion();
                 ePatchStep = ePATCHINFO_STEP.PATCH;
@@ -474,12 +474,12 @@ namespace RalviLia
 
         public int CompletedDownloadCount()
         {
-            int num = 0;
-            num += kPackageListInfo.CompletedDownloadCount();
-            num += kDownloadListInfo.CompletedDownloadCount();
+            int nCompleted = 0;
+            nCompleted += kPackageListInfo.CompletedDownloadCount();
+            nCompleted += kDownloadListInfo.CompletedDownloadCount();
             // This total spans all three lists, so it keeps growing across the package, patch and
             // final steps.
-            return num + kPatchListInfo.CompletedDownloadCount();
+            return nCompleted + kPatchListInfo.CompletedDownloadCount();
         }
 
         public float GetDownloadProcessRate()
@@ -510,10 +510,10 @@ namespace RalviLia
         {
             SPFileLoader sPFileLoader = new SPFileLoader(256);
             string systemDataRootPath = TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath();
-            eERRORFILE eERRORFILE = sPFileLoader.LoadFileInfoByText(systemDataRootPath, "patchlist.txt");
-            if (eERRORFILE != eERRORFILE.SUCCESS)
+            eERRORFILE eLoadResult = sPFileLoader.LoadFileInfoByText(systemDataRootPath, "patchlist.txt");
+            if (eLoadResult != eERRORFILE.SUCCESS)
             {
-                UnityEngine.Debug.LogWarning("patchlist.txt SaveFileInfoByText Error = " + eERRORFILE);
+                UnityEngine.Debug.LogWarning("patchlist.txt SaveFileInfoByText Error = " + eLoadResult);
             }
             else
             {
@@ -525,19 +525,19 @@ namespace RalviLia
 
         public void SaveNewPatchInfo(bool useLastVersion)
         {
-            string text = $"{TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath()}/patchlist.txt";
-            int num = kPatchListInfo.GetListPatchVersion();
+            string szListPath = $"{TSingleton<GkSystemInformation>.Instance.GetSystemDataRootPath()}/patchlist.txt";
+            int nSaveVersion = kPatchListInfo.GetListPatchVersion();
             if (useLastVersion)
             {
                 // When useLastVersion is true, the server's version is recorded instead of the
                 // version in the list header.
-                num = nNewPatchVersion;
+                nSaveVersion = nNewPatchVersion;
             }
-            kPatchListInfo.SavePatchedList(text, num);
+            kPatchListInfo.SavePatchedList(szListPath, nSaveVersion);
             kPatchInfo.SavePatchInfo();
             // The last patched version is updated after the list is written, so the saved file and
             // the version agree.
-            TSingleton<GkSystemInformation>.Instance.SetLastPatchedVersion(num);
+            TSingleton<GkSystemInformation>.Instance.SetLastPatchedVersion(nSaveVersion);
             ePatchInfoStatus = ePATCHINFO_STATUS.COMPLETED;
             ePatchStep = ePATCHINFO_STEP.FINISH;
         }
@@ -565,8 +565,8 @@ namespace RalviLia
                 return;
             }
             SPTextParser sPTextParser = new SPTextParser(256);
-            bool flag = sPTextParser.SetParseDataFromString(resultData, "[GameServerList]");
-            if (!flag)
+            bool bParsed = sPTextParser.SetParseDataFromString(resultData, "[GameServerList]");
+            if (!bParsed)
             {
                 UnityEngine.Debug.LogWarning("serverlist.txt SetParseDataFromString Error");
                 eMaintenanceStatus = eMAINTENANCE_STATUS.STATUS_OFF;
