@@ -45,12 +45,12 @@ public class GkCharSkillInfo
 	/// </summary>
 	private void SetWeight()
 	{
-		SKILL_INFO skill_INFO = TSingleton<GkGameDataManager>.Instance.GetSkillInfo(this.m_nSkillID.ToString());
-		if (skill_INFO == null)
+		SKILL_INFO skillInfo = TSingleton<GkGameDataManager>.Instance.GetSkillInfo(this.m_nSkillID.ToString());
+		if (skillInfo == null)
 		{
 			return;
 		}
-		this.m_nWeight = skill_INFO.DIFFICULTY;
+		this.m_nWeight = skillInfo.DIFFICULTY;
 	}
 
 	public bool SetSkillData(string skilldata)
@@ -59,21 +59,21 @@ public class GkCharSkillInfo
 		{
 			return false;
 		}
-		string[] array = skilldata.Split(CharDefine.ServerDataSeperator, StringSplitOptions.None);
-		if (array.Length < 3)
+		string[] szFields = skilldata.Split(CharDefine.ServerDataSeperator, StringSplitOptions.None);
+		if (szFields.Length < 3)
 		{
 			return false;
 		}
-		this.m_nSkillID = int.Parse(array[0]);
-		this.m_nGrade = int.Parse(array[1]);
-		this.m_nLevel = int.Parse(array[2]);
-		if (array.Length > 3)
+		this.m_nSkillID = int.Parse(szFields[0]);
+		this.m_nGrade = int.Parse(szFields[1]);
+		this.m_nLevel = int.Parse(szFields[2]);
+		if (szFields.Length > 3)
 		{
-			this.m_nExp = int.Parse(array[3]);
+			this.m_nExp = int.Parse(szFields[3]);
 		}
-		if (array.Length > 4)
+		if (szFields.Length > 4)
 		{
-			this.m_nCoolTime = int.Parse(array[4]);
+			this.m_nCoolTime = int.Parse(szFields[4]);
 		}
 		this.SetWeight();
 		return true;
@@ -122,9 +122,9 @@ public class GkCharSkillInfo
 		{
 			return 0;
 		}
-		int num = this.m_nGrade + 1;
+		int nNextGrade = this.m_nGrade + 1;
 		// Cost is (grade+1)^4 * 10; grade 2 needs 3^4*10 = 810 crystals. Max grade costs 0.
-		return (int)(Math.Pow((double)num, 2.0) * Math.Pow((double)num, 2.0) * 10.0);
+		return (int)(Math.Pow((double)nNextGrade, 2.0) * Math.Pow((double)nNextGrade, 2.0) * 10.0);
 	}
 
 	public int NeedMPByGrade(int origin, int incgrade)
@@ -156,24 +156,24 @@ public class GkCharSkillInfo
 			return 0;
 		}
 		// Grade and level parts are each divided down separately, so each truncates on its own.
-		int num = skillinfo.DAMAGEPARAM * this.GetDamagePercentByGrade(skillinfo.DAMAGETYPE, this.m_nGrade + addgrade) / 100;
-		num += skillinfo.DAMAGEPARAM * this.GetDamagePercentByLevel(skillinfo.DAMAGETYPE) / 100;
-		return num;
+		int nIncrease = skillinfo.DAMAGEPARAM * this.GetDamagePercentByGrade(skillinfo.DAMAGETYPE, this.m_nGrade + addgrade) / 100;
+		nIncrease += skillinfo.DAMAGEPARAM * this.GetDamagePercentByLevel(skillinfo.DAMAGETYPE) / 100;
+		return nIncrease;
 	}
 
 	public float GetInreaseTime(SKILL_INFO skillinfo)
 	{
-		float num = skillinfo.DAMAGETIME * (float)this.m_nLevel * 4f / 100f;
+		float fLevelTime = skillinfo.DAMAGETIME * (float)this.m_nLevel * 4f / 100f;
 		// Grade part reaches twice the base duration at grade 9.
-		return num + skillinfo.DAMAGETIME * (float)this.m_nGrade * 2f / 9f;
+		return fLevelTime + skillinfo.DAMAGETIME * (float)this.m_nGrade * 2f / 9f;
 	}
 
 	public int GetStageStartRate()
 	{
 		// grade*(4+grade) + level/2 + 40; grade 3, level 11 gives 21+5+40 = 66.
-		int num = this.m_nGrade * (4 + this.m_nGrade);
-		num += this.m_nLevel / 2;
-		return num + 40;
+		int nRate = this.m_nGrade * (4 + this.m_nGrade);
+		nRate += this.m_nLevel / 2;
+		return nRate + 40;
 	}
 }
 
