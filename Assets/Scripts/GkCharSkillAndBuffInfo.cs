@@ -97,12 +97,12 @@ public class GkCharSkillInfo
 
 	public bool IsMaxGrade()
 	{
-		return this.m_nGrade >= 9;
+		return this.m_nGrade >= CharDefine.MAX_SKILL_GRADE;
 	}
 
 	public bool IsMaxLevel()
 	{
-		return this.m_nLevel >= 100;
+		return this.m_nLevel >= CharDefine.MAX_SKILL_LEVEL;
 	}
 
 	public int GetNextLevelExp()
@@ -136,8 +136,8 @@ public class GkCharSkillInfo
 	{
 		switch (dmgtype)
 		{
-		case 10:
-		case 11:
+		case (int)eBattleDamageType.DMGTYPE_CURE:
+		case (int)eBattleDamageType.DMGTYPE_RECOVER:
 			return grade * grade * 10;
 		default:
 			return grade * grade * 4;
