@@ -61,7 +61,7 @@ namespace BradaRen
         /// Any integer of 1 or more reads as true. A parse failure still returns true with false as
         /// the value, so the result only reports whether the column exists.
         /// </summary>
-        public bool GetColumn(int index, out bool output) { try { if (null != values && index < values.Count) { int t = 0; Int32.TryParse(values[index], out t); output = ((t < 1) ? false : true); return true; } }catch (Exception e) { _OutputDebug(e); } output = false; return false; }
+        public bool GetColumn(int index, out bool output) { try { if (null != values && index < values.Count) { int nValue = 0; Int32.TryParse(values[index], out nValue); output = ((nValue < 1) ? false : true); return true; } }catch (Exception e) { _OutputDebug(e); } output = false; return false; }
         /// <summary>
         /// In the numeric forms, a missing or unparsable cell yields 0 and returns false. Callers
         /// that ignore the result cannot tell an empty cell from a real 0.
@@ -91,17 +91,17 @@ namespace BradaRen
         {
             try {
                 for (int i = 0; i < args.Length; ++i) {
-                    var obj = values[i];
-                    if (args[i] is string) args[i] = obj;
-                    else if (args[i] is Int32) args[i] = Int32.Parse(obj);
-                    else if (args[i] is Double) args[i] = Double.Parse(obj);
-                    else if (args[i] is Single) args[i] = Single.Parse(obj);
-                    else if (args[i] is UInt32) args[i] = UInt32.Parse(obj);
-                    else if (args[i] is Int64) args[i] = Int64.Parse(obj);
-                    else if (args[i] is UInt64) args[i] = UInt64.Parse(obj);
-                    else if (args[i] is Int16) args[i] = Int16.Parse(obj);
-                    else if (args[i] is UInt16) args[i] = UInt16.Parse(obj);
-                    else if (args[i] is Boolean) args[i] = Boolean.Parse(obj);
+                    var szCell = values[i];
+                    if (args[i] is string) args[i] = szCell;
+                    else if (args[i] is Int32) args[i] = Int32.Parse(szCell);
+                    else if (args[i] is Double) args[i] = Double.Parse(szCell);
+                    else if (args[i] is Single) args[i] = Single.Parse(szCell);
+                    else if (args[i] is UInt32) args[i] = UInt32.Parse(szCell);
+                    else if (args[i] is Int64) args[i] = Int64.Parse(szCell);
+                    else if (args[i] is UInt64) args[i] = UInt64.Parse(szCell);
+                    else if (args[i] is Int16) args[i] = Int16.Parse(szCell);
+                    else if (args[i] is UInt16) args[i] = UInt16.Parse(szCell);
+                    else if (args[i] is Boolean) args[i] = Boolean.Parse(szCell);
                     else return false;
                 }
                 return true;
@@ -164,13 +164,13 @@ namespace BradaRen
             // A start and length of 0 together mean the whole string. A zero length with a nonzero
             // start is kept as zero.
             if (nLineLength == 0 && nStartLine == 0) nLineLength = line.Length;
-            int e = nStartLine;
+            int nFirst = nStartLine;
             char ch = '\0';
-            int te = nStartLine + nLineLength;
+            int nEnd = nStartLine + nLineLength;
             // Leading spaces are skipped only to classify the line. Tabs are not skipped, so a
             // line starting with a tab is data with an empty first column.
-            for (; e < te; ++e) {
-                ch = line[e];
+            for (; nFirst < nEnd; ++nFirst) {
+                ch = line[nFirst];
                 if (ch != ' ') break;
             }
 
@@ -179,7 +179,7 @@ namespace BradaRen
             // The line type comes from the first non-space character: "//" or "#" for a comment,
             // "[" for a section, "<" for a subsection, anything else for data. Comment, section
             // and subsection lines are still split into columns below.
-            if (ch == '/' && line[e + 1] == '/' || ch == '#') {
+            if (ch == '/' && line[nFirst + 1] == '/' || ch == '#') {
                 LineType = LINETYPE.LINE_COMMENT;
             }
             else if (ch == '[') {
@@ -192,26 +192,26 @@ namespace BradaRen
                 LineType = LINETYPE.LINE_DATA;
             }
 
-            int l = 0;
-            int s = e;
-            // The variable l counts characters since the start of the current column, including
+            int nColumnLength = 0;
+            int nColumnStart = nFirst;
+            // nColumnLength counts characters since the start of the current column, including
             // the separator just reached, so one is dropped when the column is taken. For example,
-            // "ab\tc" adds "ab" when the tab at i = 2 gives l = 3.
-            for (int i = e; i < te; ++i) {
-                ++l;
+            // "ab\tc" adds "ab" when the tab at i = 2 gives nColumnLength = 3.
+            for (int i = nFirst; i < nEnd; ++i) {
+                ++nColumnLength;
                 if (seperator == line[i]) {
-                    Values.Add(line.Substring(s, l - 1));
-                    s = i + 1;
-                    l = 0;
+                    Values.Add(line.Substring(nColumnStart, nColumnLength - 1));
+                    nColumnStart = i + 1;
+                    nColumnLength = 0;
                 }
             }
             // When no separator was found and the whole string starting at 0 was parsed, the line
             // itself is added instead of a substring. Otherwise the text after the last separator
             // is added, which is an empty column when the line ends with a separator.
-            if (s == 0 && line.Length == nLineLength)
+            if (nColumnStart == 0 && line.Length == nLineLength)
                 Values.Add(line);
             else
-                Values.Add(line.Substring(s, l));
+                Values.Add(line.Substring(nColumnStart, nColumnLength));
 
             // Only the first column of section and subsection lines is lowercased, so section
             // names can be matched without regard to case in the file.
