@@ -42,13 +42,13 @@ namespace ObvaTec
         {
             // Only the first two parts are used, so anything after a second '=' in a value is
             // dropped.
-            string[] sTemp = lineData.Split(new char[1] { '=' });
-            if (2 > sTemp.GetLength(0))
+            string[] sKeyValue = lineData.Split(new char[1] { '=' });
+            if (2 > sKeyValue.GetLength(0))
             {
                 return;
             }
             // Dictionary.Add throws ArgumentException on a repeated key within one section.
-            kParseData.Add(sTemp[0], sTemp[1]);
+            kParseData.Add(sKeyValue[0], sKeyValue[1]);
             nParseSize++;
         }
 
