@@ -182,7 +182,7 @@ namespace GAME
     };
 
     /// <summary>
-    /// Values run continuously, so MAX_DMGTYPE_NUM is 19; blank lines only group the kinds.
+    /// Values run continuously, so MAX_DMGTYPE_NUM is 20; blank lines only group the kinds.
     /// </summary>
     public enum eBattleDamageType
     {
