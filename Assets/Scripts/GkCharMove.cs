@@ -498,8 +498,8 @@ public class GkCharMove
 					arrivedDistance = 10.0f;
 				}
 
-				float distanceLimit = CheckDistance(m_vCurrentPos, m_vTargetPos);
-				if (distanceLimit <= arrivedDistance )
+				float fTargetDistance = CheckDistance(m_vCurrentPos, m_vTargetPos);
+				if (fTargetDistance <= arrivedDistance )
 				{
 					if( m_bNextMove )
 					{
