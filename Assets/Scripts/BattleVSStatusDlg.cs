@@ -71,8 +71,6 @@ public class BattleVSStatusDlg : UIBaseDialog
 		float fRemainTime = this.fBattleTimer - Time.time;
 		if (fRemainTime < 0f)
 		{
-			// Cleared before CloseBattle so the timeout cannot close the battle twice.
-			this.bStartBattle = false;
 			this.CloseBattle();
 			return;
 		}
@@ -273,11 +271,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 		// The battle closes as soon as either army reaches zero; otherwise the gauges are redrawn.
 		if (this.nAllyCurrentArmy <= 0 || this.nEnemyCurrentArmy <= 0)
 		{
-			if (this.bStartBattle)
-			{
-				this.bStartBattle = false;
-				this.CloseBattle();
-			}
+			this.CloseBattle();
 		}
 		else
 		{
@@ -320,11 +314,7 @@ public class BattleVSStatusDlg : UIBaseDialog
 		}
 		if (this.nAllyCurrentArmy <= 0 || this.nEnemyCurrentArmy <= 0)
 		{
-			if (this.bStartBattle)
-			{
-				this.bStartBattle = false;
-				this.CloseBattle();
-			}
+			this.CloseBattle();
 		}
 		else
 		{
@@ -367,6 +357,12 @@ public class BattleVSStatusDlg : UIBaseDialog
 
 	private void CloseBattle()
 	{
+		// A battle closes once, whether its timer ran out or an army reached zero first.
+		if (!this.bStartBattle)
+		{
+			return;
+		}
+		this.bStartBattle = false;
 		if (GkBattleManager.BattleMode == GAME.eBattleMode.BATTLEMODE_PVP)
 		{
 			SOCKET_PVP_END_REQ socket_PVP_END_REQ = new SOCKET_PVP_END_REQ();
