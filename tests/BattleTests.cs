@@ -469,6 +469,14 @@ public class BattleTests : IDisposable
         Battle.SetMinimapSetting();
         Assert.Equal(3, Clones("MiniMapDlg/pkPos", "pkArea(Clone)"));
         Assert.Equal("3", h.Text("MiniMapDlg/pkPos/pkArea(Clone)/pkCount#1"));
+
+        // The fallen boss's marker goes, and its slot is free for the next commander.
+        GkBattleChar pkBoss = Enumerable.Range(2, 40).Select(Battle.GetBattleChar).First(each => each != null && each.IsBossChar());
+        int bossid = pkBoss.GetBID();
+        pkBoss.SetDamage(My, 100000, false, false, null);
+        h.Assert(h.Until(() => Battle.GetBattleChar(bossid) == null, 10f), "the boss gone");
+        Assert.False(h.Active("MiniMapDlg/pkEnemyIndicator[0]"));
+        Assert.Equal(0, GameStart.Find("MiniMapDlg").GetComponent<MiniMapDlg>().GetPosIndex(eBattleCharType.ENEMY, 99, "BOSS"));
     }
 
     [Fact]
@@ -633,5 +641,32 @@ public class BattleTests : IDisposable
         Assert.Equal((((GkCharUser)My.GetCharBase()).GetEquipCriticalRate() + 60 / 5) / 100f, My.GetCriticalRate(), 3);
         Assert.Equal(150 + 60 / 10, My.GetWeaponCriticalDamage());
         Assert.Equal(wolf.GetCharGrade() * 0.02f, wolf.GetCriticalRate(), 3);
+
+        // A defense buff of 50% is gone once it has run out: a hit of 100 over my defense takes 80..120 again.
+        My.SetDamageType(eBattleDamageKind.DMGKIND_BUFF, eBattleDamageType.DMGTYPE_PROTECT, 1f, 50);
+        h.Wait(2f);
+        hp = My.GetHP();
+        My.SetDamage(wolf, My.GetDefensePower() + 100, false, false, null);
+        Assert.InRange(hp - My.GetHP(), 80, 120);
+
+        // A counter-attack buff of 50% sends half of a hit taken back to the attacker: 400..600 fell a slime of 120 HP.
+        GkBattleChar slime = Battle.GetBattleChar(2);
+        My.SetDamageType(eBattleDamageKind.DMGKIND_BUFF, eBattleDamageType.DMGTYPE_REFLECT, 10f, 50);
+        My.SetDamage(slime, My.GetDefensePower() + 1000, false, false, null);
+        Assert.Equal(0, slime.GetHP());
+    }
+
+    [Fact]
+    public void FightEndedAfterAKillWithEnemiesLeftClearsNothing()
+    {
+        ToVillage(Char());
+        ToDungeon();
+        h.Do("click MoveControlDlg/pkEastMove");
+        h.Assert(h.Until(() => Battle.GetEnemyKillCount() > 0 && My.IsBattleStarted(), 60f), "a kill");
+        Assert.True(Room(2).GetEnemyCharCount(GkBattleManager.MyCharType) > 0);
+        // The end of my fight counts the kills up (CheckAreaClear), but with enemies left it is no stage clear.
+        My.BattleEnd(Room(2));
+        Assert.Equal(0, Battle.GetEnemyKillCount());
+        Assert.False(h.Active("BattleRewardDlg/pkStageClear"));
     }
 }

@@ -1314,18 +1314,18 @@ public class GkBattleChar
                         }
                     }
                 }
-            } 
-            if (battleroom.GetRoomMode() == GAME.eBattleRoomMode.BATTLEROOM_BOSS)
-            {
-                TSingleton<GkBattleManager>.Instance.SetBossClear();
-                TSingleton<GameClient>.Instance.SetGameSlowMotion();
+                if (battleroom.GetRoomMode() == GAME.eBattleRoomMode.BATTLEROOM_BOSS)
+                {
+                    TSingleton<GkBattleManager>.Instance.SetBossClear();
+                    TSingleton<GameClient>.Instance.SetGameSlowMotion();
+                }
+                else
+                {
+                    TSingleton<GkBattleManager>.Instance.SetDungeonClear();
+                }
+                m_pkCharBase.SetAnimation(GAME.eCharAniType.Stay2);
+                TSingleton<GkMapManager>.Instance.PlayCameraAnimation("CameraPosition");
             }
-            else
-            {
-                TSingleton<GkBattleManager>.Instance.SetDungeonClear();
-            }
-            m_pkCharBase.SetAnimation(GAME.eCharAniType.Stay2);
-            TSingleton<GkMapManager>.Instance.PlayCameraAnimation("CameraPosition");
         }
         TSingleton<GkBattleManager>.Instance.SetEnemyKillCount(0);
     }
@@ -3413,11 +3413,11 @@ public class GkBattleChar
                     SetBattleTarget(null);
                 
 
-                // The counter attack reflects part of the negative calc. It is sent as self
+                // The counter attack reflects part of the damage taken. It is sent as self
                 // damage, so it cannot set off another counter attack.
                 if (bSkillAttack == false && m_nCounterAttackPercent > 0)
                 {
-                    int counterdamage = calc * m_nCounterAttackPercent / 100;
+                    int counterdamage = -calc * m_nCounterAttackPercent / 100;
                     pkAttacker.SetDamage(this, counterdamage, false, true, null); 
                 }
             }
@@ -4532,11 +4532,11 @@ public class GkBattleChar
         }
     }
     /// <summary>
-    /// Only ever raises the defense percent to the highest slot value. Expired buffs do not lower
-    /// it here.
+    /// Sets the defense percent to the highest slot value, so an expired buff lowers it.
     /// </summary>
     private void SetBuffDamagePercent()
     {
+        m_nBuffDefensePercent = 0;
         for (int i = 0; i < 6; i++)
         {
             if (m_nBuffDefensePercent < m_nBuffStatusDefense[i])

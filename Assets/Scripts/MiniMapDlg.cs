@@ -286,7 +286,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
     }
 
     /// <summary>
-    /// Only hides the indicator. The slot's battle ID is kept, so GetPosIndex will not reuse it.
+    /// Hides the indicator and frees its slot, so GetPosIndex can give it to a new character.
     /// </summary>
     public void SetDisablePosIndicator(bool bChar, bool bEnemy, int posindex)
     {
@@ -298,6 +298,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
             if (posindex >= pkCharIndicator.Length)
                 return;
             pkCharIndicator[posindex].gameObject.SetActive(false);
+            nCharBattleID[posindex] = 0;
         }
 
         if (bEnemy)
@@ -305,6 +306,7 @@ public class MiniMapDlg : PrivaRa.UIBaseDialog
             if (posindex >= pkEnemyIndicator.Length)
                 return;
             pkEnemyIndicator[posindex].gameObject.SetActive(false);
+            nEnemyBattleID[posindex] = 0;
         }
     }
 
