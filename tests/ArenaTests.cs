@@ -580,9 +580,19 @@ public class ArenaTests : IDisposable
     public void StageChallengeIsRefusedWithoutTheEntryKey()
     {
         myChar = MyChar.Replace("\"key1\":5", "\"key1\":0");
-        ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks));
+        // Ann's second rank waits out a cool time of 8 s.
+        long end = (long)ObvaTec.SPUtil.DateTimeToUnixTimestamp(DateTime.UtcNow) + 8;
+        ToVillage(("SOCKET_STAGERANK_GET_REQ", StageRanks.Replace("5,10,2,0,Ann", "5,10,2," + end + ",Ann")));
         OpenStageRanking();
         h.Do("click StageBattleDlg/pkRankSlot[2]/pkBattleStatus[2]");
+        Assert.Equal("You need 1 keys (Yellow Key).", h.Text("MessageBoxDlg/pkMessageText"));
+        h.Do("send MessageBoxDlg OnOK");
+        // Once the cool time is over, the second rank is open to a challenge, which asks for the key too.
+        StageBattleDlg dlg = GameStart.Find("StageBattleDlg").GetComponent<StageBattleDlg>();
+        string challenge = TSingleton<GkTextManager>.Instance.GetTextFromSystem("challenge");
+        Assert.NotEqual(challenge, dlg.pkStatusText[1].text);
+        h.Assert(h.Until(() => dlg.pkStatusText[1].text == challenge, 10f), "the cool time over");
+        h.Do("click StageBattleDlg/pkRankSlot[1]/pkBattleStatus[1]");
         Assert.Equal("You need 1 keys (Yellow Key).", h.Text("MessageBoxDlg/pkMessageText"));
         h.Do("send MessageBoxDlg OnOK");
         h.Wait(1f);

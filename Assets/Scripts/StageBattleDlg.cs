@@ -444,8 +444,8 @@ public class StageBattleDlg : UIBaseDialog
             }
             else
             { 
-                // An expired cooldown only changes what is shown; eCurStatus stays COOLTIME, so
-                // this runs again on every tick until the slot is rebuilt.
+                // An expired cooldown opens the slot for a challenge again.
+                data.eCurStatus = eStageRankMode.CHALLENGE;
                 SetStatus(eStageRankMode.CHALLENGE, data.nRank, data.nCoolTime);
             }
         }
