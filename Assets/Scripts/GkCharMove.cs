@@ -398,9 +398,9 @@ public class GkCharMove
 	}
 
 	/// <summary>
-	/// Clears every move mode, the speed bonus and the queued leg. The model's position is read
-	/// back only when the character is ready to act, and the main user's final position is sent at
-	/// once, bypassing the 1-second limit.
+	/// Clears every move mode, the followed character, the speed bonus and the queued leg. The
+	/// model's position is read back only when the character is ready to act, and the main user's
+	/// final position is sent at once, bypassing the 1-second limit.
 	/// </summary>
 	public void MoveStop(bool bSetAni,bool bOptionMove)
 	{
@@ -433,9 +433,7 @@ public class GkCharMove
 		m_bFastMove = false;
 
 		SetIncreaseSpeed( 0.0f );
-		// SetTargetChar returns at once on null, so this call leaves the followed character
-		// unchanged.
-		SetTargetChar( null );
+		m_pkTargetChar = null;
 
 		if( m_pkChar.GetID() == (long)GAME.eClientID.MAIN_USER )
 		{
