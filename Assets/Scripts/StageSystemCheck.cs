@@ -871,12 +871,9 @@ public class StageSystemCheck : GkStage
                 sTarget = sBundleDataPath + sFileName;
                 sTargetPath = sDataPath + sFileName;
 
-                // Existing files are never overwritten, so a stale copy with the same name stays
-                // in place.
-                if (!File.Exists(sTargetPath)) {
-                    File.Copy(sTarget, sTargetPath, true);
-                    nCount++;
-                }
+                // Existing files are overwritten, so no stale copy of an older version stays.
+                File.Copy(sTarget, sTargetPath, true);
+                nCount++;
 			}
 
             UnityEngine.Debug.LogWarning("iOS GameData Ready Count : " + nCount.ToString());
@@ -912,9 +909,9 @@ public class StageSystemCheck : GkStage
                     }
                 }
 
-                // Files that fail to read or already exist are skipped, so nCount only counts new
-                // writes.
-                if (!bReadError && !File.Exists(sTargetPath))
+                // Files that fail to read are skipped, so nCount only counts writes. Existing
+                // files are overwritten, as on iOS.
+                if (!bReadError)
                 {
                     File.WriteAllBytes(sTargetPath, www.bytes);
                     nCount++;
