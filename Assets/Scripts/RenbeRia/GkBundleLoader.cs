@@ -25,8 +25,8 @@ namespace RenbeRia
 
 		public GkBundleLoader()
 		{
-			// One slot per load type, indexed by the enum value, so MAX_eBLT must stay the last
-			// enum member.
+			// One slot per load type, indexed by the enum value, so MAX_BUNDLELOAD_NUM must stay the
+			// last enum member.
 			pkBundleManiFest	= new AssetBundleManifest[(int)eBundleLoadType.MAX_BUNDLELOAD_NUM];
 			pkLoadedBundleList	= new Dictionary<string, AssetBundle>();
 
